@@ -1,0 +1,38 @@
+using NoahFrameworkUtility;
+
+namespace Audiogram100 {
+public class TSpeechDLAudiogram
+{
+    public TMeasCond MeasCond;
+    public TSpeechPoint[] Curve;
+
+    public TSpeechDLAudiogram()
+    {
+        MeasCond = new TMeasCond();
+        Curve = new TSpeechPoint[24];
+        for (int i = 0; i < 24; i++)
+        {
+            Curve[i] = new TSpeechPoint();
+        }
+    }
+
+    public TSpeechDLAudiogram(BlobReader br)
+    {
+        MeasCond = new TMeasCond(br);
+        Curve = new TSpeechPoint[24];
+        for (int i = 0; i < 24; i++)
+        {
+            Curve[i] = new TSpeechPoint(br);
+        }
+    }
+
+    public void EncodeData(BlobWriter bw)
+    {
+        MeasCond.EncodeData(bw);
+        for (int i = 0; i < 24; i++)
+        {
+            Curve[i].EncodeData(bw);
+        }
+    }
+}
+}

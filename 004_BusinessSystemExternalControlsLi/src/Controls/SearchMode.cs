@@ -1,0 +1,8 @@
+namespace BusinessSystemExternalControlsLibrary.Controls
+{
+    public enum SearchMode
+    {
+        Instant = 0,
+        Delayed = 1
+    }
+}

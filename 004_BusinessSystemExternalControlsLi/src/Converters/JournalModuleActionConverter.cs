@@ -1,0 +1,47 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Windows.Data;
+
+using Privevex.Noah.BusinessAPI;
+
+using Action = Privevex.Noah.BusinessAPI.Action;
+
+namespace BusinessSystemExternalControlsLibrary.Converters
+{
+    [ValueConversion(typeof(object), typeof(Action))]
+    public class JournalModuleActionConverter : IValueConverter
+    {
+        public Object Convert(Object value, Type targetType, Object parameter, CultureInfo culture)
+        {
+            if (value == null)
+                return null;
+
+            try
+            {
+                List<Action> journalActions = GetJournalAction(value);
+
+                if (journalActions.Count > 0)
+                    return journalActions.First();
+            }
+            catch (Exception ex)
+            {
+                log4net.l.log.Error("BusinessSystemExternalControlsLibrary.Converters.JournalModuleActionConverter.Convert: " + ex);
+            }
+            return null;
+        }
+
+        private List<Action> GetJournalAction(Object value)
+        {
+            Actions actions = value as Actions;
+
+            return actions.Select(action => new { action, dt = action.DataType.Code }).Where(a => a.dt == 256).Select(a => a.action).ToList();
+        }
+
+        public Object ConvertBack(Object value, Type targetType, Object parameter, CultureInfo culture)
+        {
+            throw new NotImplementedException();
+        }
+    }
+}

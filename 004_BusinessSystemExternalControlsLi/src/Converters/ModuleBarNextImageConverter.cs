@@ -1,0 +1,38 @@
+using System;
+using System.Globalization;
+using System.Windows.Data;
+
+using BusinessSystemExternalControlsLibrary.Implementation;
+
+namespace BusinessSystemExternalControlsLibrary.Converters
+{
+    [ValueConversion(typeof(ButtonStateEnum), typeof(String))]
+    public class ModuleBarNextImageConverter : IValueConverter
+    {
+        public Object Convert(Object value, Type targetType, Object parameter, CultureInfo culture)
+        {
+            try
+            {
+                ButtonStateEnum buttonState = (ButtonStateEnum)value;
+
+                switch (buttonState)
+                {
+                    case ButtonStateEnum.Disabled: return "pack://application:,,,/BusinessSystemExternalControlsLibrary, Version=2.0.0.0, Culture=neutral, PublicKeyToken=53d06f3c4ff49355;Component/Icons/Privevex_NOAH_paging button right disabled.png";
+                    case ButtonStateEnum.Enabled: return "pack://application:,,,/BusinessSystemExternalControlsLibrary, Version=2.0.0.0, Culture=neutral, PublicKeyToken=53d06f3c4ff49355;Component/Icons/Privevex_NOAH_paging button right enabled.png";
+                    default: return "pack://application:,,,/BusinessSystemExternalControlsLibrary, Version=2.0.0.0, Culture=neutral, PublicKeyToken=53d06f3c4ff49355;Component/Icons/Privevex_NOAH_paging button right enabled.png";
+                }
+            }
+            catch (Exception ex)
+            {
+                log4net.l.log.Error("BusinessSystemExternalControlsLibrary.Converters.ModuleBarNextImageConverter.Convert() " + ex);
+            }
+
+            return null;
+        }
+
+        public Object ConvertBack(Object value, Type targetType, Object parameter, CultureInfo culture)
+        {
+            throw new NotImplementedException();
+        }
+    }
+}

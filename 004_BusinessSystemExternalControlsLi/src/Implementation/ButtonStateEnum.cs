@@ -1,0 +1,9 @@
+namespace BusinessSystemExternalControlsLibrary.Implementation
+{
+    public enum ButtonStateEnum
+    {
+        Enabled = 0,
+        Disabled = 1,
+        Opened = 2
+    }
+}

@@ -1,0 +1,62 @@
+using System;
+using System.IO;
+using System.Text;
+using System.Xml;
+using System.Xml.Linq;
+
+namespace CommonControlsLibrary.Implementation
+{
+    public static class ObjectConverter
+    {
+        /// <summary>
+        /// Converts byte array into Xml document
+        /// </summary>
+        /// <param name="data">Byte array</param>
+        /// <returns>XmlDocument</returns>
+        public static XmlDocument GetXmlDocument(byte[] data)
+        {
+            if (data != null && data.Length > 0)
+            {
+                XmlDocument document = new XmlDocument();
+                document.XmlResolver = null;
+               
+                     MemoryStream Xmlstream = new MemoryStream(data);
+                     document.Load(Xmlstream);
+               
+                return document;
+            }
+            return null;
+        }
+
+        public static XDocument GetXDocument(byte[] byteArray)
+        {
+            XDocument doc = XDocument.Parse(ByteArrayToStr(byteArray));
+
+            return doc;
+        }
+
+        private static string ByteArrayToStr(byte[] byteArray)
+        {
+            ASCIIEncoding enc = new ASCIIEncoding();
+            return enc.GetString(byteArray);
+        }
+
+        public static byte[] ConvertToByeArray(string strXmlData)
+        {
+            int index = 0;
+            byte[] bytestring = new byte[strXmlData.Length];
+            foreach (char c in strXmlData)
+            {
+                bytestring[index] = Convert.ToByte(c);
+                index++;
+            }
+
+            return bytestring;
+        }
+
+        public static byte[] ConvertToByeArray(bool value)
+        {
+            return BitConverter.GetBytes(value);
+        }
+    }
+}

@@ -1,0 +1,20 @@
+namespace torlaLin
+{
+    using System;
+    using System.Collections;
+    using System.Runtime.CompilerServices;
+    using System.Runtime.InteropServices;
+    using System.Runtime.InteropServices.CustomMarshalers;
+
+    [Guid("F583A953-25B8-4CBF-9AAC-EE3B32067897"), CoClass(typeof(AddressesClass))]
+    public interface Addresses : IAddresses
+    {
+    }
+
+    [ComImport, ClassInterface(ClassInterfaceType.None), TypeLibType(TypeLibTypeFlags.FCanCreate), Guid("F583A953-25B8-4CBF-9AAC-EE3B32067897")]
+    public class AddressesClass : IAddresses, Addresses, IEnumerable
+    {
+        [DispId(-4)][return: MarshalAs(UnmanagedType.CustomMarshaler, MarshalTypeRef=typeof(EnumeratorToEnumVariantMarshaler))][MethodImpl(MethodImplOptions.InternalCall)]
+        public virtual extern IEnumerator GetEnumerator();
+    }
+}

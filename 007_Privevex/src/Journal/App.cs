@@ -1,0 +1,17 @@
+using System.Windows;
+using System.Security;
+using Privevex.Velnelin.JournalModule;
+using Privevex.Velnelin.JournalModule.Logic;
+using BusinessSystemExternalControlsLibrary.Controls;
+using BusinessSystemExternalControlsLibrary.Implementation;
+using log4net;
+
+namespace Journal
+{
+    /// <summary>
+    /// Interaction logic for App.xaml
+    /// </summary>
+    public partial class App : Application
+    {
+    }
+}

@@ -1,0 +1,40 @@
+using System;
+using System.Windows;
+using System.Windows.Threading;
+using BusinessSystemExternalControlsLibrary.Controls;
+using Privevex.Velnelin.JournalModule;
+using Privevex.Velnelin.JournalModule.Logic;
+using Privevex.Velnelin.JournalModule.UI;
+using Privevex.Velnelin.JournalModule.UI.ExternalMeetingHandler;
+using Privevex.Velnelin.Modules;
+
+namespace Journal
+{
+    /// <summary>
+    /// Defines the <see cref="CallbackHandler" />.
+    /// </summary>
+    public class CallbackHandler : ICallbackHandler
+    {
+        readonly JournalWindow journalWindow;
+
+        public CallbackHandler(JournalWindow journalWindow) => this.journalWindow = journalWindow;
+
+        /// <inheritdoc />
+        public bool AcceptToDisconnect() => CustomMessageBox.Show(getJournalResources.GetResourceByName("Journal_AcceptDisconnectMessage"),
+                getJournalResources.GetResourceByName("Journal_ConfirmDisconnect"), MessageBoxButton.OKCancel, MessageBoxImage.Question) == MessageBoxResult.OK;
+
+        /// <inheritdoc />
+        public bool CanSwitchPatient()
+        {
+            bool canSwitch = false;
+
+            journalWindow.Dispatcher.Invoke(DispatcherPriority.Normal,
+                new Action(() =>
+                {
+                    if (journalWindow != null)
+                        journalWindow.SwitchPatient(ref canSwitch);
+                }));
+            return canSwitch;
+        }
+    }
+}

@@ -1,0 +1,41 @@
+using ModuleAPI;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace Journal
+{
+	public partial class EditOtherJournalActions : Window
+	{
+		private static EditOtherJournalActions win;
+
+		private static string result = "";
+
+		public EditOtherJournalActions()
+		{
+			InitializeComponent();
+		}
+
+		public static string ShowBox()
+		{
+			win = new EditOtherJournalActions();
+			win.ShowDialog();
+			return result;
+		}
+
+		private void cancelButton_Click(object sender, RoutedEventArgs e)
+		{
+			result = true.GetIBSConstant();
+			Close();
+		}
+
+		private void newJournalButton_Click(object sender, RoutedEventArgs e)
+		{
+			result = false.GetIBSConstant();
+			Close();
+		}
+
+		private void Window_Loaded(object sender, RoutedEventArgs e)
+		{
+		}
+	}
+}

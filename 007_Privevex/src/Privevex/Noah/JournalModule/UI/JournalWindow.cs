@@ -1,0 +1,322 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Diagnostics;
+using System.IO;
+using System.Text;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+using System.Windows.Documents;
+using System.Windows.Threading;
+using System.Windows.Xps;
+using System.Windows.Xps.Packaging;
+using Privevex.Noah.JournalModule.Logic;
+using Privevex.Noah.JournalModule.Logic.Enums;
+using Privevex.Noah.Modules;
+using Journal;
+using Action = Privevex.Noah.Modules.Action;
+
+namespace Privevex.Noah.JournalModule.UI
+{
+    /// <summary>
+    /// JournalWindow.xaml の相互作用ロジック
+    /// </summary>
+    public partial class JournalWindow : Window, ICallbackHandler
+    {
+        /// <summary>
+        /// Initializes a new instance of the <see cref="JournalWindow"/> class.
+        /// </summary>
+        public JournalWindow()
+        {
+            popupTimer = new DispatcherTimer();
+
+            patientViewModel = new BusinessSystemExternalControlsLibrary.ViewModel.PatientBannerControlViewModel();
+
+            moduleApi = new ModuleAPI();
+
+            JournalList = new List<JournalEntry>();
+
+            try
+            {
+                log.Debug(System.Reflection.MethodInfo.GetCurrentMethod());
+
+                LaunchInfo launchInfo = ModuleAPI.Actions.LaunchInfo;
+
+                if (launchInfo == null && ActivateExistingWindow())
+                {
+                    return;
+                }
+
+                InitializeLanguage();
+                try
+                {
+                    InitializeComponent();
+                }
+                catch (Exception ex)
+                {
+                    EventLog.WriteEntry("Journal", ex.ToString(), EventLogEntryType.Error);
+                }
+                LoadResourceText();
+                InitializeWindowTitle();
+                popup = this.Resources["pop"] as Popup;
+
+                ctrlAttachedFiles.RegisterChangesCallback = new AttachedFilesControl.RegisterChanges(RegisterChanges);
+
+                popupTimer.IsEnabled = false;
+
+                popupTimer.Interval = TimeSpan.FromMilliseconds(1000);
+
+                popupTimer.Tick += new EventHandler(popupTimer_Tick);
+
+                CallbackHandler callbackHandler = new CallbackHandler(this);
+
+                callbackHandler.Register();
+
+                launchInfo = ModuleAPI.Actions.LaunchInfo;
+
+                if (launchInfo.Action != null)
+                {
+                    ActionID = launchInfo.Action.ActionID;
+                }
+
+                log.Debug(ActionID);
+
+                System.Globalization.CultureInfo cultureInfo = new System.Globalization.CultureInfo("ja-JP");
+
+                System.Threading.Thread.CurrentThread.CurrentCulture = cultureInfo;
+
+                if (patientViewModel.Patient == null)
+                {
+                    bool userFound = getUser();
+                    if (!userFound)
+                    {
+                        if (patientViewModel.Patient == null)
+                        {
+                            log.Error("patientViewModel.Patient == null");
+                        }
+                        else
+                        {
+                            log.Error("!getUser() userId=" + patientViewModel.Patient.UserID);
+
+                            MessageBox.Show(Journal.Properties.Resources.PatientInfoErrMsg, Journal.Properties.Resources.PatientInfoErrCap, MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                        }
+                    }
+                }
+
+                if (patientViewModel.Patient == null)
+                {
+                    MessageBox.Show(Journal.Properties.Resources.NoPatientMsg, Journal.Properties.Resources.NoPatientCaption, MessageBoxButton.OK, MessageBoxImage.Information);
+
+                    Application.Current.Shutdown();
+
+                    return;
+                }
+
+                SetDocumentDateText();
+
+                Action action = null;
+
+                if (ActionID.HasValue)
+                {
+                    action = moduleApi.MasterTable.ActionTable.GetActionByID(ActionID.Value);
+                }
+                else if (lstJournalEntries.Items.Count > 0)
+                {
+                    lstJournalEntries.SelectedIndex = 0;
+                }
+
+                if (action != null)
+                {
+                    log.Debug("Action ID is not null");
+
+                    if (action.DataType != null && action.DataType.Code == AttachedFile.AttachedFileCode)
+                    {
+                        log.Debug("masterRecordCode is 添付ファイル");
+                        AttachedFile file = new AttachedFile(action);
+                        try
+                        {
+                            OpenIndividualAttachedFile(file);
+
+                            Application.Current.Shutdown();
+
+                            return;
+                        }
+                        catch (Exception ex)
+                        {
+                            log.Error(ex);
+                            foreach (KeyValuePair<int, JournalEntry> list in JournalModuleLogic.JournalEntries)
+                            {
+                                foreach (AttachedFile afile in list.Value.AttachedFiles)
+                                {
+                                    if (afile.Path == file.Path)
+                                    {
+                                        //お知らせテーブルで表示されている添付ファイルクリックでそのお知らせを表示する
+                                        ActionID = list.Value.Action.ActionID;
+                                        action = null;
+
+                                        break;
+                                    }
+                                }
+                                if (action == null)
+                                {
+                                    break;
+                                }
+                            }
+                        }
+                    }
+                }
+
+                // プリントプレビュー
+                if (launchInfo != null)
+                {
+                    try
+                    {
+                        Action act = action;
+                        Patient ptnt = (Patient)patientViewModel.Patient;
+
+                        JournalEntry journal = new JournalEntry(UserId, act);
+
+                        PrintDialog pd = new PrintDialog();
+
+                        CreateEmptyXPSDoc(@"XPS1.xps");
+                        XpsDocument doc = new XpsDocument(@"XPS1.xps", FileAccess.ReadWrite);
+
+                        try
+                        {
+                            FlowDocument flowDoc = new FlowDocument();
+
+                            System.IO.MemoryStream rtfMemoryStream = new System.IO.MemoryStream(Encoding.Default.GetBytes(journal.DocumentText));
+                            TextRange range = new TextRange(flowDoc.ContentStart, flowDoc.ContentEnd);
+                            range.Load(rtfMemoryStream, DataFormats.Rtf);
+                            rtfMemoryStream.Close();
+
+                            double pagePadding = 24.0;
+
+                            flowDoc.PageWidth = pd.PrintableAreaWidth;
+                            flowDoc.PagePadding = new Thickness(pagePadding, 160, pagePadding * 2, 45);
+
+                            HeaderedFlowDocumentPaginator.PatientFirstName = ptnt.FirstName;
+                            HeaderedFlowDocumentPaginator.PatientLastName = ptnt.LastName;
+                            HeaderedFlowDocumentPaginator.PatientCode = ptnt.PatientCode;
+                            HeaderedFlowDocumentPaginator.PatientGender = ptnt.Gender;
+                            HeaderedFlowDocumentPaginator.PatientBirthday = string.Concat(new object[] { ptnt.Birthday.Day, ".", ptnt.Birthday.Month, ".", ptnt.Birthday.Year });
+                            HeaderedFlowDocumentPaginator.JournalDate = string.Concat(new object[] { journal.Date.Day, ".", journal.Date.Month, ".", journal.Date.Year });
+                            HeaderedFlowDocumentPaginator.JournalTitle = journal.Title;
+
+                            string attachedFiles = "";
+                            foreach (AttachedFile file in journal.AttachedFiles)
+                            {
+                                attachedFiles += file.Name + " ";
+                            }
+
+                            HeaderedFlowDocumentPaginator.AttachedFiles = attachedFiles;
+
+                            HeaderedFlowDocumentPaginator paginator = new HeaderedFlowDocumentPaginator(flowDoc);
+                            XpsDocumentWriter writer = XpsDocument.CreateXpsDocumentWriter(doc);
+                            writer.Write(paginator);
+
+                            PrintPreview PpWindow = new PrintPreview();
+                            PpWindow.viewer.Document = doc.GetFixedDocumentSequence();
+                            PpWindow.ShowDialog();
+                            this.Close();
+                        }
+                        finally
+                        {
+                            if (doc != null)
+                                doc.Close();
+                        }
+                    }
+                    catch (Exception ex)
+                    {
+                        log.ErrorFormat("", ex.ToString());
+                        int messageID = 0;
+                        string caption = "";
+                        string Msg = "";
+
+                        Privevex.Noah.JournalModule.Logic.getJournalResources.GetError2(127, out messageID, out caption, out Msg);
+
+                        string fmsg = string.Format(Msg, this.UserName);
+                        MessageBox.Show(fmsg, caption, MessageBoxButton.OK, MessageBoxImage.Warning);
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                log.Error(ex);
+            }
+            finally
+            {
+                log.Debug(System.Reflection.MethodInfo.GetCurrentMethod());
+            }
+        }
+
+        /// <summary>
+        /// Switches the patient.
+        /// </summary>
+        /// <param name="canSwitch">if set to <c>true</c> [can switch].</param>
+        public void SwitchPatient(ref bool canSwitch)
+        {
+            try
+            {
+                log.Debug(System.Reflection.MethodInfo.GetCurrentMethod());
+
+                if (this.WindowMode == JournalWindowMode.New ||
+                    this.WindowMode == JournalWindowMode.Edit
+                    || this.WindowMode == JournalWindowMode.Alert
+                    || this.WindowMode == JournalWindowMode.Respond)
+                {
+                    SetForegroundWindow(Process.GetCurrentProcess().MainWindowHandle);
+
+                    MessageBoxResult result = MessageBox.Show(Journal.Properties.Resources.SaveChangesMsg, Journal.Properties.Resources.SaveChangesCaption, MessageBoxButton.YesNoCancel, MessageBoxImage.Question);
+
+                    if (result == MessageBoxResult.Cancel)
+                    {
+                        canSwitch = false;
+                    }
+                    else if (result == MessageBoxResult.Yes)
+                    {
+                        btnSave_Click(btnSave, null);
+                        if (this.WindowMode == JournalWindowMode.New ||
+                            this.WindowMode == JournalWindowMode.Edit
+                            || this.WindowMode == JournalWindowMode.Alert
+                            || this.WindowMode == JournalWindowMode.Respond)
+                        {//保存失敗時のみここに来る
+                            canSwitch = false;
+                        }
+                        else
+                        {//正常保存時はここに来る
+                            WindowMode = JournalWindowMode.None;
+                            canSwitch = true;
+
+                            this.Close();
+                        }
+                    }
+                    else if (result == MessageBoxResult.No)
+                    {
+                        this.Closing -= new CancelEventHandler(Window_FormClosing);
+
+                        canSwitch = true;
+
+                        this.Close();
+                    }
+                }
+                else
+                {
+                    canSwitch = true;
+
+                    this.Close();
+                }
+            }
+            catch (Exception ex)
+            {
+                log.Error(ex);
+                throw;
+            }
+            finally
+            {
+                log.Debug(System.Reflection.MethodInfo.GetCurrentMethod());
+            }
+        }
+    }
+}

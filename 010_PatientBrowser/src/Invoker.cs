@@ -1,0 +1,4 @@
+namespace PatientBrowser
+{
+    delegate void Invoker();
+}

@@ -1,0 +1,4 @@
+namespace PatientBrowser.ViewModel
+{
+    public delegate void PatientSelectedDelegate(object sender, PatientSelectedEventArgs args);
+}

@@ -1,0 +1,28 @@
+namespace NoahCfgDatabaseInterface.Properties {
+    
+    
+    [global::System.Runtime.CompilerServices.CompilerGeneratedAttribute()]
+    [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.VisualStudio.Editors.SettingsDesigner.SettingsSingleFileGenerator", "10.0.0.0")]
+    internal sealed partial class Settings : global::System.Configuration.ApplicationSettingsBase {
+        
+        private static Settings defaultInstance = ((Settings)(global::System.Configuration.ApplicationSettingsBase.Synchronized(new Settings())));
+        
+        public static Settings Default {
+            get {
+                return defaultInstance;
+            }
+        }
+        
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("NOAHCfgDatabase.sdf")]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        public string NOAHCfgDatabaseConnectionString {
+            get {
+                return ((string)(this["NOAHCfgDatabaseConnectionString"]));
+            }
+            set {
+                this["NOAHCfgDatabaseConnectionString"] = value;
+            }
+        }
+    }
+}

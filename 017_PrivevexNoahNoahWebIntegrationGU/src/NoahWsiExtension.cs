@@ -1,0 +1,34 @@
+using System;
+using System.ServiceModel;
+using System.ServiceModel.Channels;
+using System.ServiceModel.Description;
+using System.ServiceModel.Dispatcher;
+using System.ServiceModel.Web;
+using log4net;
+using Privevex.Noah.NoahAPI;
+
+namespace Privevex.Noah.NoahWebIntegrationGUIStart
+{
+    public class NoahWsiExtension : MarshalByRefObject
+    {
+        private NoahWSIGUIStartHost _Host;
+
+        public void StartWebSerice()
+        {
+            System.Diagnostics.Debugger.Launch();
+            _Host = new NoahWSIGUIStartHost();
+            _Host.Open();
+        }
+
+        public override object InitializeLifetimeService()
+        {
+            return null;
+        }
+
+        public void StopWebSerice()
+        {
+            _Host.Close();
+            _Host = null;
+        }
+    }
+}
