@@ -1,0 +1,22 @@
+using System;
+
+namespace Examples
+{
+    /// <summary>
+    /// mono Examples.exe &lt;part&gt; [arguments]: runs the short example of that part.
+    /// </summary>
+    public static class Program
+    {
+        public static int Main(string[] args)
+        {
+            switch (args.Length > 0 ? args[0] : "")
+            {
+                case "009": JournalResourcesExample.Run(); return 0;
+                case "014": NetworkVerificationExample.Run(args.Length > 1 ? args[1] : "127.0.0.1"); return 0;
+                default:
+                    Console.WriteLine("usage: Examples.exe 009 | 014 [server]");
+                    return 1;
+            }
+        }
+    }
+}
