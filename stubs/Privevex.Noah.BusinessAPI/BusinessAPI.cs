@@ -5,9 +5,18 @@ namespace Privevex.Noah.BusinessAPI
 {
     using System;
     using System.Net.Sockets;
+    using NoahSystemCS_SharedLib;
 
     public partial class BusinessAPI
     {
+        /// <summary>
+        /// Sends a Noah4SystemCommand to the business server; data comes back as the server's reply.
+        /// </summary>
+        public void HandleNoahDataWrapper(ref object data)
+        {
+            data = NoahServer.Instance.Handle(data as Noah4SystemCommand);
+        }
+
         /// <summary>
         /// True when something accepts a TCP connection at server:port within timeout milliseconds.
         /// </summary>
