@@ -16,21 +16,21 @@ namespace Privevex.Noah.BusinessAPI
         private readonly Dictionary<Noah4SystemCommandEnum, Func<object, object>> handlers = new Dictionary<Noah4SystemCommandEnum, Func<object, object>>();
         private int lastId;
 
-        internal readonly List<Noah4Patient> Patients = new List<Noah4Patient>();
-        internal readonly List<Noah4Session> Sessions = new List<Noah4Session>();
-        internal readonly List<Noah4Action> Actions = new List<Noah4Action>();
-        internal readonly List<Noah4ActionRefs> ActionRefs = new List<Noah4ActionRefs>();
-        internal readonly List<Noah4PatientComment> Comments = new List<Noah4PatientComment>();
-        internal readonly List<Noah4PatientIdentification> Identifications = new List<Noah4PatientIdentification>();
-        internal readonly List<Noah4PatientModuleSetupData> ModuleSetupData = new List<Noah4PatientModuleSetupData>();
-        internal readonly List<Noah4Category> Categories = new List<Noah4Category>();
-        internal readonly List<Noah4CategoryReference> CategoryReferences = new List<Noah4CategoryReference>();
-        internal readonly List<Noah4User> Users = new List<Noah4User>();
-        internal readonly List<Noah4UserRole> Roles = new List<Noah4UserRole>();
-        internal readonly List<Noah4ConfigData> ConfigData = new List<Noah4ConfigData>();
-        internal readonly List<Noah4Message> Messages = new List<Noah4Message>();
-        internal Noah4LoginSystemInf LoginSystemInf = new Noah4LoginSystemInf();
-        internal bool AutomaticPatientNumbering;
+        public readonly List<Noah4Patient> Patients = new List<Noah4Patient>();
+        public readonly List<Noah4Session> Sessions = new List<Noah4Session>();
+        public readonly List<Noah4Action> Actions = new List<Noah4Action>();
+        public readonly List<Noah4ActionRefs> ActionRefs = new List<Noah4ActionRefs>();
+        public readonly List<Noah4PatientComment> Comments = new List<Noah4PatientComment>();
+        public readonly List<Noah4PatientIdentification> Identifications = new List<Noah4PatientIdentification>();
+        public readonly List<Noah4PatientModuleSetupData> ModuleSetupData = new List<Noah4PatientModuleSetupData>();
+        public readonly List<Noah4Category> Categories = new List<Noah4Category>();
+        public readonly List<Noah4CategoryReference> CategoryReferences = new List<Noah4CategoryReference>();
+        public readonly List<Noah4User> Users = new List<Noah4User>();
+        public readonly List<Noah4UserRole> Roles = new List<Noah4UserRole>();
+        public readonly List<Noah4ConfigData> ConfigData = new List<Noah4ConfigData>();
+        public readonly List<Noah4Message> Messages = new List<Noah4Message>();
+        public Noah4LoginSystemInf LoginSystemInf = new Noah4LoginSystemInf();
+        public bool AutomaticPatientNumbering;
 
         public NoahServer()
         {
@@ -48,7 +48,7 @@ namespace Privevex.Noah.BusinessAPI
         partial void AddClientCommands();
 
         /// <summary>A new id, unique among all the server's records.</summary>
-        internal int NextId()
+        public int NextId()
         {
             return ++lastId;
         }
