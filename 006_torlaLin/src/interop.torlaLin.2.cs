@@ -941,11 +941,11 @@ namespace torlaLin {
         }
         
         /// <summary>
-        /// Runs the provider's Finalize directly, then suppresses finalization so the garbage
-        /// collector does not run it again for this object.
+        /// Runs the provider's finalizer work (UnadviseAll) directly, then suppresses finalization
+        /// so the garbage collector does not run it again for this object.
         /// </summary>
         public void Dispose() {
-            this.Finalize();
+            this.UnadviseAll();
             GC.SuppressFinalize(this);
         }
     }
