@@ -14,8 +14,9 @@ namespace Examples
                 case "006": TorlaLinExample.Run(); return 0;
                 case "009": JournalResourcesExample.Run(); return 0;
                 case "014": NetworkVerificationExample.Run(args.Length > 1 ? args[1] : "127.0.0.1"); return 0;
+                case "017": WebIntegrationExample.Run(); return 0;
                 default:
-                    Console.WriteLine("usage: Examples.exe 006 | 009 | 014 [server]");
+                    Console.WriteLine("usage: Examples.exe <part> [arguments], the parts and their arguments in README.md");
                     return 1;
             }
         }
