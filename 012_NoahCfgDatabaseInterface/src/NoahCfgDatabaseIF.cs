@@ -620,7 +620,7 @@ namespace NoahCfgDatabaseInterface
                 {
                     switch (c.Command)
                     {
-                        case Noah4EngineCommandEnum.DELETE_CFG_DATABASE_BY_PROPERTY_VALUE:
+                        case Noah4EngineCommandEnum.DeleteConfigurationDatabyScope:
                             Noah4ConfigurationDataByPropertyValue noah4ConfigurationDataByPropertyValue = c.Data as Noah4ConfigurationDataByPropertyValue;
 
                             if (noah4ConfigurationDataByPropertyValue != null)
@@ -629,7 +629,7 @@ namespace NoahCfgDatabaseInterface
                             }
                             noahEngineDataObject = null;
                             break;
-                        case Noah4EngineCommandEnum.DELETE_CFG_DATABASE:
+                        case Noah4EngineCommandEnum.DeleteConfigurationData:
                             Noah4ConfigData dataDeleteCfgDatabase = c.Data as Noah4ConfigData;
 
                             if (dataDeleteCfgDatabase != null)
@@ -641,7 +641,7 @@ namespace NoahCfgDatabaseInterface
 
                             break;
 
-                        case Noah4EngineCommandEnum.GET_CFG_DATABASE_DATA:
+                        case Noah4EngineCommandEnum.GetConfigurationData:
                             Noah4ConfigData getData = c.Data as Noah4ConfigData;
 
                             if (getData != null)
@@ -655,7 +655,7 @@ namespace NoahCfgDatabaseInterface
 
                             }
                             break;
-                        case Noah4EngineCommandEnum.PUT_CFG_DATABASE_DATA:
+                        case Noah4EngineCommandEnum.PutConfigurationData:
                             Noah4ConfigData putData = c.Data as Noah4ConfigData;
 
                             if (putData != null)
@@ -668,13 +668,13 @@ namespace NoahCfgDatabaseInterface
                             }
                             noahEngineDataObject = null;
                             break;
-                        case Noah4EngineCommandEnum.DELETE_CFG_DATABASE_BY_ID:
+                        case Noah4EngineCommandEnum.DeleteConfigurationById:
                             int id = Convert.ToInt32(c.Data);
                             DeleteConfigurationDatabyId(id);
                             noahEngineDataObject = null;
                             break;
 
-                        case Noah4EngineCommandEnum.GET_CFG_DATABASE_ALL_BY_SCOPE:
+                        case Noah4EngineCommandEnum.GetAllConfigurationDataByScope:
                             CfgScopeValues dataDeleteAllByScope = c.Data as CfgScopeValues;
 
                             if (dataDeleteAllByScope != null)
@@ -686,7 +686,7 @@ namespace NoahCfgDatabaseInterface
                                 noahEngineDataObject = null;
 
                             break;
-                        case Noah4EngineCommandEnum.PUT_CFG_DATABASE_ALL_BY_SCOPE:
+                        case Noah4EngineCommandEnum.PutConfigurationdataByScope:
                             CfgScopeValues dataPutAllByScope = c.Data as CfgScopeValues;
 
                             if (dataPutAllByScope != null)
@@ -700,7 +700,7 @@ namespace NoahCfgDatabaseInterface
                             noahEngineDataObject = null;
                             break;
 
-                        case Noah4EngineCommandEnum.UPDATE_CFG_DATABASE_BY_ID:
+                        case Noah4EngineCommandEnum.UpdateConfigurrationDataById:
                             Noah4ConfigData config = c.Data as Noah4ConfigData;
 
                             if (config != null)
@@ -712,7 +712,7 @@ namespace NoahCfgDatabaseInterface
                             noahEngineDataObject = null;
                             break;
 
-                        case Noah4EngineCommandEnum.GET_CFG_DATABASE_PROPERTYNAME_BY_NAME:
+                        case Noah4EngineCommandEnum.GetConfigurationDataObjects:
                             Noah4ConfigurationDataByPropertyValue c4 = c.Data as Noah4ConfigurationDataByPropertyValue;
 
                             if (c4 != null)
@@ -740,7 +740,7 @@ namespace NoahCfgDatabaseInterface
 
 
                             break;
-                        case Noah4EngineCommandEnum.PUT_CFG_DATABASE_BY_PROPERTY_VALUE:
+                        case Noah4EngineCommandEnum.PutConfigurationDataByPropertyValue:
                             Noah4ConfigurationDataByPropertyValue noah4ConfigurationDataByPropertyValue1 = c.Data as Noah4ConfigurationDataByPropertyValue;
 
                             if (noah4ConfigurationDataByPropertyValue1 != null)
@@ -752,7 +752,7 @@ namespace NoahCfgDatabaseInterface
                             noahEngineDataObject = null;
                             break;
 
-                        case Noah4EngineCommandEnum.GET_NOAH_CLIENT_LOG_CHUNK_NO_OF_CHUNKS:
+                        case Noah4EngineCommandEnum.GetNumberOfChuncksFromFile:
 
                             string logChunkPathNoOfChunks = c.Data as string;
                             
@@ -768,7 +768,7 @@ namespace NoahCfgDatabaseInterface
                                 noahEngineDataObject = null;
                             break;
 
-                        case Noah4EngineCommandEnum.GET_NOAH_CLIENT_LOG_CHUNK_BY_INDEX:
+                        case Noah4EngineCommandEnum.GetChunckFromFile:
                           string logChunkIndexAndPath = c.Data as string;
 
                             if (logChunkIndexAndPath != null)
@@ -792,7 +792,7 @@ namespace NoahCfgDatabaseInterface
                                 noahEngineDataObject = null;
                             break;
 
-                        case Noah4EngineCommandEnum.COLLECT_NOAH_CLIENT_IMAGE_CHUNK_NO_OF_CHUNKS:
+                        case Noah4EngineCommandEnum.GetCollectComand:
 
                           string logImageChunkPathNoOfChunks = c.Data as string;
 
@@ -808,7 +808,7 @@ namespace NoahCfgDatabaseInterface
                             noahEngineDataObject = null;
                           break;
 
-                        case Noah4EngineCommandEnum.DBBACKUPREQUEST:
+                        case Noah4EngineCommandEnum.CreateCFGBackup:
                             string backUpPath = c.Data as string;
                             if (backUpPath != null)
                                 CreateBackUp(backUpPath);
