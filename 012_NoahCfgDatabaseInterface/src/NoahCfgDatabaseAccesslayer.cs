@@ -61,7 +61,7 @@ namespace NoahCfgDatabaseInterface
             if (log.IsDebugEnabled)
                 log.DebugFormat("NoahCfgDatabaseAccesslayer.NoahCfgDatabaseAccesslayer:");
 
-            DatabaseName = ServerSettings.Instance.GetNoahDatabaseFolder() + @"\" +
+            DatabaseName = ServerSettings.Instance.GetNoahDatabaseFolder() + Path.DirectorySeparatorChar +
                                    NoahCfgDatabaseInterface.Properties.Settings.Default.NOAHCfgDatabaseConnectionString;
 
             ConnectionString = string.Format("Data Source='{0}'", DatabaseName);
@@ -164,7 +164,7 @@ namespace NoahCfgDatabaseInterface
 
                 if (sqlCeConnection == null)
                 {
-                    DatabaseName = ServerSettings.Instance.GetNoahDatabaseFolder() + @"\" +
+                    DatabaseName = ServerSettings.Instance.GetNoahDatabaseFolder() + Path.DirectorySeparatorChar +
                                    NoahCfgDatabaseInterface.Properties.Settings.Default.NOAHCfgDatabaseConnectionString;
                     ConnectionString = string.Format("Data Source='{0}'", DatabaseName);
                     ConnectionString += string.Format(";Max Buffer Size = {0}; Max Database Size = {1}", MaxBufferSize,
@@ -215,7 +215,7 @@ namespace NoahCfgDatabaseInterface
                     {
                         if (sqlCeConnection == null)
                         {
-                            DatabaseName = ServerSettings.Instance.GetNoahDatabaseFolder() + @"\" +
+                            DatabaseName = ServerSettings.Instance.GetNoahDatabaseFolder() + Path.DirectorySeparatorChar +
                                            NoahCfgDatabaseInterface.Properties.Settings.Default.
                                                NOAHCfgDatabaseConnectionString;
                             ConnectionString = string.Format("Data Source='{0}'", DatabaseName);

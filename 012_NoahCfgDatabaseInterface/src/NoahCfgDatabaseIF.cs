@@ -1202,7 +1202,7 @@ namespace NoahCfgDatabaseInterface
                             XmlAttributeCollection collection = cn.Attributes;
                             foreach (XmlAttribute child in collection)
                             {
-                                if (child.Value == property)
+                                if (child.Name == property)
                                 {
                                     XmlHelper.Update(scopeNode.OwnerDocument, "Property", property, values[0]);
                                     return doc;

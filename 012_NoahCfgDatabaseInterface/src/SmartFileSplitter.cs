@@ -43,8 +43,8 @@ namespace NoahCfgDatabaseInterface
 	{
 		string strCmd = string.Empty;       
 		SplitFile(fileName);
-		string filePath = fileName.Substring(0,fileName.LastIndexOf("\\"));
-		string fNameOpy = fileName.Substring(fileName.LastIndexOf("\\")+1);
+		string filePath = fileName.Substring(0,fileName.LastIndexOf(Path.DirectorySeparatorChar));
+		string fNameOpy = fileName.Substring(fileName.LastIndexOf(Path.DirectorySeparatorChar)+1);
 		StringBuilder strBuild = new StringBuilder();
 		strBuild.Append("Copy /b ");
 		strBuild.Append(_Tempfilenames + " \""  + fNameOpy + "\"");		
@@ -63,8 +63,8 @@ namespace NoahCfgDatabaseInterface
 			if(restData>0) {nPackages++;}
 			byte[] data = null;
 			string dir;
-			string fName = fileName.Substring(fileName.LastIndexOf("\\")+1);
-			dir = fileName.Substring(0,fileName.LastIndexOf("\\"));
+			string fName = fileName.Substring(fileName.LastIndexOf(Path.DirectorySeparatorChar)+1);
+			dir = fileName.Substring(0,fileName.LastIndexOf(Path.DirectorySeparatorChar));
 			_ListOfFileStreamObjects = new List<byte[]>(nPackages);
 			for(int i=0;i<nPackages;i++)
 			{
