@@ -12,9 +12,10 @@ namespace Examples
             switch (args.Length > 0 ? args[0] : "")
             {
                 case "009": JournalResourcesExample.Run(); return 0;
+                case "012": ConfigDatabaseExample.Run(args.Length > 1 ? args[1] : System.IO.Path.Combine(System.IO.Path.GetTempPath(), "NoahCfgDatabase")); return 0;
                 case "014": NetworkVerificationExample.Run(args.Length > 1 ? args[1] : "127.0.0.1"); return 0;
                 default:
-                    Console.WriteLine("usage: Examples.exe 009 | 014 [server]");
+                    Console.WriteLine("usage: Examples.exe 009 | 012 [folder] | 014 [server]");
                     return 1;
             }
         }
