@@ -399,7 +399,8 @@ namespace NoahSystemCS_SharedLib
         DeleteCategory= 108,
         DeleteCategoryReference= 109,
         ResetBespid = 110,
-        GetCategoryReferenceByCategoryId = 111
+        GetCategoryReferenceByCategoryId = 111,
+        GetConfigurationDataByPropertyValue = 112
     }
 
     public enum NoahMessageGroupEnum

@@ -23,16 +23,16 @@ namespace CommonControlsLibrary.Converters
 				string iconURI = string.Empty;
 				NoahMessageSeverityEnum severity = (NoahMessageSeverityEnum)valueAsInt;
 				switch (severity) {
-					case NoahMessageSeverityEnum.CriticalOrFatal:
+					case NoahMessageSeverityEnum.Critical:
 						iconURI ="pack://application:,,,/BusinessSystemExternalControlsLibrary, Version=2.0.0.0, Culture=neutral, PublicKeyToken=53d06f3c4ff49355;Component/Icons/critical_or_fatal_small.png";
 						break;
-					case NoahMessageSeverityEnum.Warning:
+					case NoahMessageSeverityEnum.Severe:
 						iconURI ="pack://application:,,,/BusinessSystemExternalControlsLibrary, Version=2.0.0.0, Culture=neutral, PublicKeyToken=53d06f3c4ff49355;Component/Icons/severe_or_warning.png";
 						break;
 					case NoahMessageSeverityEnum.Info:
 						iconURI ="pack://application:,,,/BusinessSystemExternalControlsLibrary, Version=2.0.0.0, Culture=neutral, PublicKeyToken=53d06f3c4ff49355;Component/Icons/info.png";
 						break;
-					case NoahMessageSeverityEnum.NotSet:
+					case NoahMessageSeverityEnum.None:
 						iconURI ="";
 						break;
 				}

@@ -73,7 +73,7 @@ namespace CommonControlsLibrary.Implementation
 				{
 					return;
 				}
-				_isAutomaticNumbering = (bool)DatabaseCommandHandler(new Noah4SystemCommand { Command = Noah4SystemCommandEnum.AUTO_PATIENT_NUMBER_IS_VALID }, businessServer);
+				_isAutomaticNumbering = (bool)DatabaseCommandHandler(new Noah4SystemCommand { Command = Noah4SystemCommandEnum.GetPatientNumbering }, businessServer);
 				InitCollections(bytes);
 				ImageToSave = new Image();
 			}
@@ -272,7 +272,7 @@ namespace CommonControlsLibrary.Implementation
 				if(field.IsCustomizable)
 				{
 					Noah4SystemCommand cmd = new Noah4SystemCommand();
-					cmd.Command = Noah4SystemCommandEnum.GET_PROPERTYLABELS;
+					cmd.Command = Noah4SystemCommandEnum.GetConfigurationDataByPropertyValue;
 
 					Noah4ConfigurationDataByPropertyValue query = new Noah4ConfigurationDataByPropertyValue();
 					query.Scope = "CustomLabels_" + field.ID;
@@ -707,7 +707,7 @@ namespace CommonControlsLibrary.Implementation
 					int dataType = 1;
 					DatabaseCommandHandler(new Noah4SystemCommand
 						{
-							Command = Noah4SystemCommandEnum.DELETE_PATIENTDATA,
+							Command = Noah4SystemCommandEnum.PutPatientData,
 							Data = new Noah4PatientData
 								{
 									PatientID = ((Privevex.Noah.Common.Patient)currentPatient).ID,

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Xml;
 using BusinessSystemExternalControlsLibrary.Implementation;
 using BusinessSystemExternalControlsLibrary.Model;
+using CommonControlsLibrary.Model;
 using Privevex.Noah.BusinessAPI;
 using NoahSystemCS_SharedLib;
 

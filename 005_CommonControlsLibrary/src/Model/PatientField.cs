@@ -15,6 +15,7 @@ namespace CommonControlsLibrary.Model
 		private Boolean _isSorted;
 		private String _sortValue;
 		private int _index;
+		private bool _isCustomizable;
 
 		public String ID
 		{
@@ -149,6 +150,19 @@ namespace CommonControlsLibrary.Model
 				{
 					_index = value;
 					OnPropertyChanged("Index");
+				}
+			}
+		}
+
+		public bool IsCustomizable
+		{
+			get { return _isCustomizable; }
+			set
+			{
+				if (_isCustomizable != value)
+				{
+					_isCustomizable = value;
+					OnPropertyChanged("IsCustomizable");
 				}
 			}
 		}
