@@ -70,7 +70,7 @@ namespace BusinessSystemExternalControlsLibrary
 
     public static class WPFControlThreadingExtensions
     {
-        public static void InvokeIfRequired(this Dispatcher disp, Action dotIt, DispatcherPriority priority)
+        public static void InvokeIfRequired(this Dispatcher disp, Action dotIt, DispatcherPriority priority = DispatcherPriority.Normal)
         {
             if (disp.Thread != System.Threading.Thread.CurrentThread)
                 disp.Invoke(priority, dotIt);

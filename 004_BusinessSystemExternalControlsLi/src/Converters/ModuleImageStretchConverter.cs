@@ -1,4 +1,3 @@
-using ExtractBitmap;
 using System;
 using System.Drawing;
 using System.Globalization;
@@ -29,7 +28,7 @@ namespace BusinessSystemExternalControlsLibrary.Converters
 
                     if (path != null && (path.EndsWith(".dll") || path.EndsWith(".DLL")))
                     {
-                        Bitmap bitmap = BitmapExtractor.GetBitmap(path, new[] { "LOGO004" });
+                        Bitmap bitmap = BitmapExtractor.BitmapExtractorClass.GetBitmap(path, new[] { "LOGO004" });
 
                         if (bitmap == null)
                             stretch = Stretch.Uniform;

@@ -216,7 +216,7 @@ namespace BusinessSystemExternalControlsLibrary.ViewModel
                 }
 
                 ModuleOrderType orderType = IsUserDefined ? 
-                    ModuleOrderType.USER_DEFINED : ModuleOrderType.DEFAULT;
+                    ModuleOrderType.UserDefined : ModuleOrderType.ByInstalledDate;
 
                 // save modules position...
 

@@ -14,7 +14,6 @@ namespace BusinessSystemExternalControlsLibrary.ViewModel
   using log4net;
   using System.Threading;
   using System.Windows.Forms;
-  using Shortcut = Privevex.Noah.BusinessAPI.Shortcut;
   using CultureInfo = System.Globalization.CultureInfo;
   using LocalizeDictionary = WPFLocalizeExtension.Engine.LocalizeDictionary;
   using Module = Privevex.Noah.BusinessAPI.Module;

@@ -1,5 +1,4 @@
 using BusinessSystemExternalControlsLibrary.Implementation;
-using BusinessSystemExternalControlsLibrary.ViewModel.Helpers;
 using Privevex.Noah.BusinessAPI;
 using log4net;
 using System;
@@ -168,7 +167,7 @@ namespace BusinessSystemExternalControlsLibrary.ViewModel
         {
             try
             {
-                Patient p = _businessServer.CurrentPatient;
+                Privevex.Noah.BusinessAPI.Patient p = _businessServer.CurrentPatient;
                 List<Session> result = new List<Session>();
                 List<Action> actionresult = new List<Action>();
 
