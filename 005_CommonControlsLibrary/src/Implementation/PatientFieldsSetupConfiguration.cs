@@ -16,7 +16,6 @@ using BusinessSystemExternalControlsLibrary;
 using BusinessSystemExternalControlsLibrary.Controls;
 using BusinessSystemExternalControlsLibrary.Implementation;
 using BusinessSystemExternalControlsLibrary.Model;
-using BusinessSystemExternalControlsLibrary.Validation;
 using CommonControlsLibrary.Controls;
 using CommonControlsLibrary.Model;
 using Privevex.Noah.Common;

@@ -1,0 +1,83 @@
+using System;
+using System.Linq;
+using System.Text;
+using CommonControlsLibrary.Implementation;
+using CommonControlsLibrary.Model;
+using NoahSystemCS_SharedLib;
+using Privevex.Noah.BusinessAPI;
+using Xunit;
+
+public class CommonControlsTests
+{
+    // The field setups below carry no TranslatedName attribute: its text comes through WPF's
+    // dispatcher (DefaultConfigurationData.GetResourceByName), which Mono doesn't have.
+    private static BusinessAPI LoggedInClientWithListSetup(string fields)
+    {
+        NoahServer.Instance = new NoahServer();
+        NoahServer.Instance.Users.Add(new Noah4User { ID = 7, Name = "Anna Berg", Initials = "AB" });
+        string setup = "<Patients><Patient><Fields>" + fields + "</Fields></Patient></Patients>";
+        NoahServer.Instance.ConfigData.Add(new Noah4ConfigData { DataType = "PLFS", Key1 = 7, Key2 = 0, Data = Encoding.ASCII.GetBytes(setup) });
+        BusinessAPI client = new BusinessAPI();
+        client.SetCurrentUserID(7);
+        return client;
+    }
+
+    [Fact]
+    public void PatientListFieldChangeIsSavedThroughTheServerAndReadBack()
+    {
+        BusinessAPI client = LoggedInClientWithListSetup(
+            "<Field ID='FirstName' Active='True' Visible='True' IsSorted='False' SortValue='' Index='0' Customizable='False'/>"
+            + "<Field ID='LastName' Active='True' Visible='True' IsSorted='False' SortValue='' Index='1' Customizable='False'/>"
+            + "<Field ID='City' Active='True' Visible='False' IsSorted='False' SortValue='' Index='50' Customizable='False'/>"
+            + "<Field ID='Other1' Active='True' Visible='False' IsSorted='False' SortValue='' Index='50' Customizable='True'/>");
+        NoahServer.Instance.ConfigPropertyValues.Add(new Noah4ConfigurationDataByPropertyValue { Scope = "CustomLabels_Other1", Property = "Other1", Value = "Hearing aid brand" });
+
+        PatientListFieldsSetupConfiguration settings = new PatientListFieldsSetupConfiguration(client);
+        PatientField city = settings.PatientFields.Single(f => f.ID == "City");
+        city.IsVisble = true;
+        city.IsSorted = true;
+        city.SortValue = "Descending";
+        city.Index = 2;
+        settings.UpdateField(city);
+
+        PatientListFieldsSetupConfiguration readBack = new PatientListFieldsSetupConfiguration(client);
+        PatientField sorted = readBack.GetSortedField();
+        Assert.Equal("City", sorted.ID);
+        Assert.Equal("Descending", sorted.SortValue);
+        Assert.Equal(new[] { "FirstName", "LastName", "City" }, readBack.GetActiveFields().Where(f => f.IsVisble).Select(f => f.ID));
+        Assert.Equal("Hearing aid brand", readBack.PatientFields.Single(f => f.ID == "Other1").TranslatedName);
+    }
+
+    [Fact]
+    public void OldPatientListSettingsGetTheCustomizableOtherFields()
+    {
+        BusinessAPI client = LoggedInClientWithListSetup(
+            "<Field ID='LastName' Active='True' Visible='True' IsSorted='False' SortValue='' Index='1'/>"
+            + "<Field ID='Other1' Active='False' Visible='False' IsSorted='False' SortValue='' Index='50'/>");
+
+        PatientListFieldsSetupConfiguration settings = new PatientListFieldsSetupConfiguration(client);
+
+        PatientField other = settings.PatientFields.Single(f => f.ID == "Other1");
+        Assert.True(other.IsCustomizable);
+        Assert.True(other.IsActive);
+        Assert.False(settings.PatientFields.Single(f => f.ID == "LastName").IsCustomizable);
+        Assert.Contains("Customizable=\"True\"", Encoding.ASCII.GetString(NoahServer.Instance.ConfigData.Single().Data));
+    }
+
+    [Fact]
+    public void AgeCountsOnlyTheBirthdaysPassed()
+    {
+        DateTime birthDate = DateTime.Today.AddYears(-40);
+
+        Assert.Equal(40, Helper.CalculateAge(birthDate));
+        Assert.Equal(39, Helper.CalculateAge(birthDate.AddDays(1)));
+    }
+
+    [Fact]
+    public void OnlyAnAddressIsAValidEmail()
+    {
+        Assert.True(Helper.IsValidEmail("anna.berg@clinic.example"));
+        Assert.False(Helper.IsValidEmail("anna.berg at clinic"));
+        Assert.False(Helper.IsValidEmail(""));
+    }
+}
