@@ -43,6 +43,12 @@ namespace Privevex.Noah.BusinessAPI
                 ConfigPropertyValues.Add(new Noah4ConfigurationDataByPropertyValue { Scope = put.Scope, Property = put.Property, Value = put.Value });
                 return null;
             });
+            Add(Noah4SystemCommandEnum.DeleteConfigurationDatabyScope, data =>
+            {
+                string scope = ((Noah4ConfigurationDataByPropertyValue)data).Scope;
+                ConfigPropertyValues.RemoveAll(p => p.Scope == scope);
+                return null;
+            });
             Add(Noah4SystemCommandEnum.GetConfigurationDataByPropertyValue, data =>
             {
                 string scope = ((Noah4ConfigurationDataByPropertyValue)data).Scope;
