@@ -177,7 +177,7 @@ namespace PatientManagerServer
                     DatabaseCommandHandler(
                         new Noah4SystemCommand()
                         {
-                            Command = Noah4SystemCommandEnum.GetIsAutomaticPatientNumbering
+                            Command = Noah4SystemCommandEnum.GetPatientNumbering
                         }
                     );
             }
@@ -205,7 +205,7 @@ namespace PatientManagerServer
             while (true)
             {
                 Noah4SystemCommand nsCommand = new Noah4SystemCommand();
-                nsCommand.Command = Noah4SystemCommandEnum.SearchPatients;
+                nsCommand.Command = Noah4SystemCommandEnum.GetPatients;
                 nsCommand.Data = new Noah4GetPatients() {Page = page++, PageSize = pageSize };
                 page_patients = DatabaseCommandHandler(nsCommand) as Noah4Patient[];
 
@@ -259,7 +259,7 @@ namespace PatientManagerServer
                 Noah4Patient[] noah4patients;
 
                 Noah4SystemCommand nsCommand = new Noah4SystemCommand();
-                nsCommand.Command = Noah4SystemCommandEnum.SearchPatients;
+                nsCommand.Command = Noah4SystemCommandEnum.GetPatients;
                 nsCommand.Data = new Noah4GetPatients() 
                                     { Page = page, PageSize = pageSize, 
                                     Columns = columns.Split(','), SortColumns = columns_emun, 
@@ -333,7 +333,7 @@ namespace PatientManagerServer
                         while (uindexed_patients > 0)
                         {
                             Noah4SystemCommand nsCommand = new Noah4SystemCommand();
-                            nsCommand.Command = Noah4SystemCommandEnum.SearchPatients;
+                            nsCommand.Command = Noah4SystemCommandEnum.GetPatients;
                             nsCommand.Data = new Noah4GetPatients() { Page = page, PageSize = pageSize, Columns = visibleColumns.Split(','), InIDs = inIDs, SortByRecentActionActivity = true, UserID = sortRecentActionUserID };
                             page_patients = DatabaseCommandHandler(nsCommand) as Noah4Patient[];
 
@@ -366,7 +366,7 @@ namespace PatientManagerServer
 
                             SortColumn[] sortColumns = MakeSortColumn(sortInf);
                             Noah4SystemCommand nsCommand = new Noah4SystemCommand();
-                            nsCommand.Command = Noah4SystemCommandEnum.SearchPatients;
+                            nsCommand.Command = Noah4SystemCommandEnum.GetPatients;
                             nsCommand.Data = new Noah4GetPatients() 
                                 {   Page = 0, 
                                     PageSize = 0, 
@@ -390,7 +390,7 @@ namespace PatientManagerServer
                 {
                     SortColumn[] sortColumns = MakeSortColumn(sortInf);
                     Noah4SystemCommand nsCommand = new Noah4SystemCommand();
-                    nsCommand.Command = Noah4SystemCommandEnum.SearchPatients;
+                    nsCommand.Command = Noah4SystemCommandEnum.GetPatients;
                     nsCommand.Data = new Noah4GetPatients() 
                         {   Page = 0, 
                             PageSize = 0, 
@@ -467,7 +467,7 @@ namespace PatientManagerServer
 
                 object result;
                 Noah4SystemCommand nsCommand = new Noah4SystemCommand();
-                nsCommand.Command = Noah4SystemCommandEnum.SetPatient;
+                nsCommand.Command = Noah4SystemCommandEnum.PutPatient;
                 nsCommand.Data = this.CreateFromPatient(patient);
                 result = DatabaseCommandHandler(nsCommand);
                 if (result != DBNull.Value)
@@ -477,7 +477,7 @@ namespace PatientManagerServer
                     {
                         patient.PatientNo = patient.ID.ToString("D7");
                         Noah4SystemCommand nsPutPatientCommand = new Noah4SystemCommand();
-                        nsPutPatientCommand.Command = Noah4SystemCommandEnum.SetPatient;
+                        nsPutPatientCommand.Command = Noah4SystemCommandEnum.PutPatient;
                         nsPutPatientCommand.Data = this.CreateFromPatient(patient);
                         DatabaseCommandHandler(nsPutPatientCommand);
                     }
@@ -534,7 +534,7 @@ namespace PatientManagerServer
             Noah4PatientComment result = DatabaseCommandHandler(
                 new Noah4SystemCommand()
                     {
-                        Command = Noah4SystemCommandEnum.GetPatientNotes,
+                        Command = Noah4SystemCommandEnum.GetPatientComment,
                         Data = new Noah4PatientComment() {PatientID = patientID, Format = format} 
                     }
                 ) as Noah4PatientComment;
@@ -557,7 +557,7 @@ namespace PatientManagerServer
             result = DatabaseCommandHandler(
                 new Noah4SystemCommand() 
                     { 
-                        Command = Noah4SystemCommandEnum.SetPatientNotes,
+                        Command = Noah4SystemCommandEnum.PutPatientComment,
                         Data = new Noah4PatientComment() {PatientID = patientID, Format = format, Comment = comments} 
                     });
 
@@ -577,7 +577,7 @@ namespace PatientManagerServer
                 object result;
 
                 Noah4SystemCommand nsCommand = new Noah4SystemCommand();
-                nsCommand.Command = Noah4SystemCommandEnum.IdentityPatientsCountFirstLastName;
+                nsCommand.Command = Noah4SystemCommandEnum.CheckDuplicatePatient;
                 nsCommand.Data = new Noah4Patient() {FirstName = firstName, LastName = lastName };
                 result = DatabaseCommandHandler(nsCommand);
 
@@ -602,7 +602,7 @@ namespace PatientManagerServer
             DateTime start = DateTime.Now;
 
             Noah4PatientData pd = DatabaseCommandHandler(new Noah4SystemCommand() {
-                Command = Noah4SystemCommandEnum.GetNoahData,
+                Command = Noah4SystemCommandEnum.GetPatientData,
                 Data = new Noah4PatientData() { 
                     PatientID = patientID, 
                     DataType = dt 
@@ -626,7 +626,7 @@ namespace PatientManagerServer
             DatabaseCommandHandler(
                 new Noah4SystemCommand()
                 {
-                    Command = Noah4SystemCommandEnum.SetNoahData,
+                    Command = Noah4SystemCommandEnum.PutPatientData,
                     Data = new Noah4PatientData()
                     {
                         PatientID = patientID,

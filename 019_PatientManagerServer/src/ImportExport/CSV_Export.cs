@@ -76,7 +76,7 @@ namespace PatientManagerServer.ImportExport
             Noah4User userobject;
               object cmd = new Noah4SystemCommand()
             {
-                Command = Noah4SystemCommandEnum.GetUserById,
+                Command = Noah4SystemCommandEnum.GetUser,
                 Data = userid
             };
             userobject = DatabaseCommandHandler(cmd) as Noah4User;
@@ -266,7 +266,7 @@ namespace PatientManagerServer.ImportExport
 
             object cmd = new Noah4SystemCommand()
             {
-                Command = Noah4SystemCommandEnum.LoadPatientData,
+                Command = Noah4SystemCommandEnum.GetPatient,
                 Data = patientid
             };
             patient = DatabaseCommandHandler(cmd) as Noah4Patient;

@@ -101,10 +101,7 @@ namespace PatientManagerServer.ImportExport
 
                 }
                 // add the last one
-                if (noah4PD.Count != noah4PD.Capacity)
-                {
-                    noah4PD.Add(tmpData);
-                }
+                noah4PD.Add(tmpData);
             }
             catch (Exception)
             {
@@ -119,7 +116,7 @@ namespace PatientManagerServer.ImportExport
         public void CSV_ImportFinalize(bool SendEventDone = true)
         {
             DatabaseCommandHandler(
-                new Noah4SystemCommand() { Command = Noah4SystemCommandEnum.EXPORT_PATIENTS_DONE, Data = new Noah4Notification() { NotificationType = Noah4NotificationTypeEnum.SearchNotification } });
+                new Noah4SystemCommand() { Command = Noah4SystemCommandEnum.SendNotificationToAll, Data = new Noah4Notification() { NotificationType = Noah4NotificationTypeEnum.UpdatePatientList } });
         }
 
         /// <summary>
@@ -240,7 +237,7 @@ namespace PatientManagerServer.ImportExport
             int retval;
             object cmd = new Noah4SystemCommand()
             {
-                Command = Noah4SystemCommandEnum.UserByInitialsId,
+                Command = Noah4SystemCommandEnum.GetUserIdFromUserInitials,
                 Data = initials
             };
             object retObj = DatabaseCommandHandler(cmd);
@@ -261,7 +258,7 @@ namespace PatientManagerServer.ImportExport
             np.ActivePatient = pd.ActivePatient;
             np.Address1 = pd.Address1;
             np.Address2 = pd.Address2;
-            np.Address3 = pd.Address2;
+            np.Address3 = pd.Address3;
             np.BirthDate = pd.BirthDate;
             np.City = pd.City;
             np.Country = pd.Country;
@@ -322,7 +319,7 @@ namespace PatientManagerServer.ImportExport
                 }
 
                 np.ID = (int)DatabaseCommandHandler(
-                    new Noah4SystemCommand() { Command = Noah4SystemCommandEnum.SaveNoahPatientData, SkipSendEvent=true, Data = np });
+                    new Noah4SystemCommand() { Command = Noah4SystemCommandEnum.PutPatient, SkipSendEvent=true, Data = np });
 
                 if (_IsAutoNumbering)
                 {
@@ -333,7 +330,7 @@ namespace PatientManagerServer.ImportExport
                         np.PatientNo = patno;
                         // save the changes to db
                         DatabaseCommandHandler(
-                               new Noah4SystemCommand() { Command = Noah4SystemCommandEnum.SaveNoahPatientData, SkipSendEvent=true, Data = np });
+                               new Noah4SystemCommand() { Command = Noah4SystemCommandEnum.PutPatient, SkipSendEvent=true, Data = np });
                     }
                     
                 }

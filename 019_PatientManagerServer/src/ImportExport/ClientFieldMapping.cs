@@ -157,8 +157,7 @@ namespace PatientManagerServer.ImportExport
 
         private void LoadMapFile()
         {
-            String modName = Path.GetDirectoryName(Assembly.GetExecutingAssembly().CodeBase);
-            modName = modName.Remove(0, 6);
+            String modName = Path.GetDirectoryName(new Uri(Assembly.GetExecutingAssembly().CodeBase).LocalPath);
             StreamReader xmlFile = new StreamReader(Path.Combine(modName,"ClientFieldMapper.xml"));
 
             XmlSerializer xmlworker = new XmlSerializer(typeof(ClientFieldMapping));

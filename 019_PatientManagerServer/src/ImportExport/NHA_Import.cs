@@ -444,12 +444,12 @@ namespace PatientManagerServer.ImportExport
                     if (newActionIDsThisImport.Count > 0)
                     {
                         Noah4SystemCommand clearcmd = new Noah4SystemCommand();
-                        clearcmd.Command = Noah4SystemCommandEnum.savePrivateActionRefs;
+                        clearcmd.Command = Noah4SystemCommandEnum.PutActionRefsForAction;
                         clearcmd.Data = new Noah4ActionRefs() { ActionID = olId, ActionRefs = new int[] { } };
                         DatabaseCommandHandler(clearcmd);
 
                         Noah4SystemCommand cmd = new Noah4SystemCommand();
-                        cmd.Command = Noah4SystemCommandEnum.savePrivateActionRefs;
+                        cmd.Command = Noah4SystemCommandEnum.PutActionRefsForAction;
 
 
                         cmd.Data = new Noah4ActionRefs() { ActionID = olId, ActionRefs = newActionIDsThisImport.ToArray() };
@@ -538,7 +538,7 @@ namespace PatientManagerServer.ImportExport
             if (actionIfAllreadyHaveIt == null)
             {
                 Noah4SystemCommand cmd = new Noah4SystemCommand();
-                cmd.Command = Noah4SystemCommandEnum.WriteAction;
+                cmd.Command = Noah4SystemCommandEnum.PutNoah4Action;
                 cmd.Data = action;
                 actionIfAllreadyHaveIt = DatabaseCommandHandler(cmd) as Noah4Action;
             }
@@ -624,7 +624,7 @@ namespace PatientManagerServer.ImportExport
         private void importActions(XmlNode objNode, int SessionID, DateTime defaultcreatedate)
         {
             Noah4SystemCommand cmdwanted = new Noah4SystemCommand();
-            cmdwanted.Command = Noah4SystemCommandEnum.GetSimpleActionFromSessionID;
+            cmdwanted.Command = Noah4SystemCommandEnum.GetNoah4ActionsForSession;
             cmdwanted.Data = SessionID;
             SnapshootOfActionsForSession = DatabaseCommandHandler(cmdwanted) as Noah4Action[];
             try
@@ -674,7 +674,7 @@ namespace PatientManagerServer.ImportExport
             }
 
             Noah4SystemCommand cmd = new Noah4SystemCommand();
-            cmd.Command = Noah4SystemCommandEnum.CreateSession;
+            cmd.Command = Noah4SystemCommandEnum.GetPutNoah4Session;
             cmd.Data = new Noah4Session() { CreateDate = dt, PatientID = PatientID };
             Noah4Session session = DatabaseCommandHandler(cmd) as Noah4Session;
             if (session != null)
@@ -758,7 +758,7 @@ namespace PatientManagerServer.ImportExport
                 //check if patient already exists here
 
                 Noah4SystemCommand cmd = new Noah4SystemCommand();
-                cmd.Command = Noah4SystemCommandEnum.GetPatientFromPatientCode;
+                cmd.Command = Noah4SystemCommandEnum.GetPatient;
                 cmd.Data = m_ForcedPatientID;
                 patient = DatabaseCommandHandler(cmd) as Noah4Patient;
 
@@ -819,14 +819,14 @@ namespace PatientManagerServer.ImportExport
                     patient.PatientNo = ForcedPatientNo;
                 }
 
-                patient.ID = (int)DatabaseCommandHandler(new Noah4SystemCommand() { Command = Noah4SystemCommandEnum.SavePatient, SkipSendEvent = true, Data = patient });
+                patient.ID = (int)DatabaseCommandHandler(new Noah4SystemCommand() { Command = Noah4SystemCommandEnum.PutPatient, SkipSendEvent = true, Data = patient });
                 if (bUseAutoNumbering)
                 {
                     String patno = patient.ID.ToString("D7");
                     if (String.IsNullOrEmpty(patient.PatientNo) || patient.PatientNo != patno)
                     {
                         patient.PatientNo = patno;
-                        DatabaseCommandHandler(new Noah4SystemCommand() { Command = Noah4SystemCommandEnum.SavePatient, SkipSendEvent = true, Data = patient });
+                        DatabaseCommandHandler(new Noah4SystemCommand() { Command = Noah4SystemCommandEnum.PutPatient, SkipSendEvent = true, Data = patient });
                     }
                 }
             }
@@ -1252,7 +1252,7 @@ namespace PatientManagerServer.ImportExport
                         user.Password = "";
                         user.CreateDate = DateTime.Now;
                         Noah4SystemCommand cmd = new Noah4SystemCommand();
-                        cmd.Command = Noah4SystemCommandEnum.SetUser;
+                        cmd.Command = Noah4SystemCommandEnum.PutUser;
                         cmd.Data = user;
                         DatabaseCommandHandler(cmd);
                     }
@@ -1263,8 +1263,8 @@ namespace PatientManagerServer.ImportExport
         public void NHA_ImportFinalize(bool SendEventDone = true)
         {
                 Noah4SystemCommand cmd2 = new Noah4SystemCommand();
-                cmd2.Command = Noah4SystemCommandEnum.SendEvent;
-                cmd2.Data = new Noah4Notification() { NotificationType = Noah4NotificationTypeEnum.RefreshByNoah };
+                cmd2.Command = Noah4SystemCommandEnum.SendNotificationToAll;
+                cmd2.Data = new Noah4Notification() { NotificationType = Noah4NotificationTypeEnum.UpdatePatientList };
                 DatabaseCommandHandler(cmd2);
         }
 

@@ -51,7 +51,7 @@ namespace PatientManagerServer.ImportExport
 
 		private string GetUserInitials(int userid)
 		{
-			Noah4SystemCommand cmd = new Noah4SystemCommand { Command = Noah4SystemCommandEnum.Noah4GetUserIinitalsCommand, Data = userid };
+			Noah4SystemCommand cmd = new Noah4SystemCommand { Command = Noah4SystemCommandEnum.GetUser, Data = userid };
 
 			Noah4User u = DatabaseCommandHandler(cmd) as Noah4User;
 
@@ -129,7 +129,7 @@ namespace PatientManagerServer.ImportExport
 			{
 				output = new NoahXmlWriter(stream);
 
-				Noah4SystemCommand cmdpat = new Noah4SystemCommand { Command = Noah4SystemCommandEnum.Noah4GetPatientCommand, Data = patientid };
+				Noah4SystemCommand cmdpat = new Noah4SystemCommand { Command = Noah4SystemCommandEnum.GetPatient, Data = patientid };
 				Noah4Patient p = DatabaseCommandHandler(cmdpat) as Noah4Patient;
 				if (p == null) return;
 
@@ -178,7 +178,7 @@ namespace PatientManagerServer.ImportExport
 				PutField(output, CountryCode, p, "Alpha14");
 				PutField(output, CountryCode, p, "Alpha15");
 
-				Noah4SystemCommand cmd = new Noah4SystemCommand { Command = Noah4SystemCommandEnum.Noah4GetPatientSessionListCommand, Data = patientid };
+				Noah4SystemCommand cmd = new Noah4SystemCommand { Command = Noah4SystemCommandEnum.GetNoah4SessionsForPatient, Data = patientid };
 				Noah4Session[] sessions = DatabaseCommandHandler(cmd) as Noah4Session[];
 
 				if (sessions != null)
@@ -191,7 +191,7 @@ namespace PatientManagerServer.ImportExport
 
 						output.WriteAttributeString("CreateDate", s.CreateDate, false, true);
 
-						Noah4SystemCommand cmdactionlist = new Noah4SystemCommand { Command = Noah4SystemCommandEnum.Noah4GetSessionActionListCommand, Data = s.ID };
+						Noah4SystemCommand cmdactionlist = new Noah4SystemCommand { Command = Noah4SystemCommandEnum.GetNoah4ActionsForSession, Data = s.ID };
 						Noah4Action[] actions = DatabaseCommandHandler(cmdactionlist) as Noah4Action[];
 
 						if (actions != null)
@@ -237,7 +237,7 @@ namespace PatientManagerServer.ImportExport
 								}
 
 
-								Noah4SystemCommand cmdactioninit = new Noah4SystemCommand { Command = Noah4SystemCommandEnum.Noah4GetSessionActionLinkListCommand, Data = a.ID };
+								Noah4SystemCommand cmdactioninit = new Noah4SystemCommand { Command = Noah4SystemCommandEnum.GetActionRefsForAction, Data = a.ID };
 								int[] linkactions = DatabaseCommandHandler(cmdactioninit) as int[];
 
 								output.WriteElementString("UNIQUEID", a.ID.ToString());

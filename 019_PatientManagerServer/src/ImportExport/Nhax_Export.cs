@@ -124,7 +124,7 @@ namespace PatientManagerServer.ImportExport
                 StreamPatientInfo(output, patient);
                 
                 Noah4SystemCommand cmd = new Noah4SystemCommand();
-                cmd.Command = Noah4SystemCommandEnum.GetSessionsForPatient;
+                cmd.Command = Noah4SystemCommandEnum.GetNoah4SessionsForPatient;
                 cmd.Data = patientid;
 
                 Noah4Session[] sessions = DatabaseCommandHandler(cmd) as Noah4Session[];
@@ -137,7 +137,7 @@ namespace PatientManagerServer.ImportExport
                         output.WriteAttributeString("CreateDate", singlesession.CreateDate, false, false);
 
                         Noah4SystemCommand cmd2 = new Noah4SystemCommand();
-                        cmd2.Command = Noah4SystemCommandEnum.GetActionsForSession;
+                        cmd2.Command = Noah4SystemCommandEnum.GetNoah4ActionsForSession;
                         cmd2.Data = singlesession.ID;
                         Noah4Action[] actions = DatabaseCommandHandler(cmd2) as Noah4Action[];
                         if (actions != null)
@@ -177,7 +177,7 @@ namespace PatientManagerServer.ImportExport
                                 }
 
                                 Noah4SystemCommand getlinkrefcommand = new Noah4SystemCommand();
-                                getlinkrefcommand.Command = Noah4SystemCommandEnum.GetLinkRefsForAction;
+                                getlinkrefcommand.Command = Noah4SystemCommandEnum.GetActionRefsForAction;
                                 getlinkrefcommand.Data = singleaction.ID;
 
                                 int[] linkrefs = DatabaseCommandHandler(getlinkrefcommand) as int[];
@@ -214,7 +214,7 @@ namespace PatientManagerServer.ImportExport
 
 
                 Noah4SystemCommand getpatientcommentscommand = new Noah4SystemCommand();
-                getpatientcommentscommand.Command = Noah4SystemCommandEnum.GetPatientCommentsForPatient;
+                getpatientcommentscommand.Command = Noah4SystemCommandEnum.GetPatientComments;
                 getpatientcommentscommand.Data = patientid;
 
                 Noah4PatientComment[] patientcomments = DatabaseCommandHandler(getpatientcommentscommand) as Noah4PatientComment[];
@@ -231,7 +231,7 @@ namespace PatientManagerServer.ImportExport
                     }
 
                 Noah4SystemCommand getpatientcategoriesforpatientcommand = new Noah4SystemCommand();
-                getpatientcategoriesforpatientcommand.Command = Noah4SystemCommandEnum.GetPatientCategoriesForPatient;
+                getpatientcategoriesforpatientcommand.Command = Noah4SystemCommandEnum.GetCategoryReferenceBypatientId;
                 getpatientcategoriesforpatientcommand.Data = patientid;
 
                 Noah4CategoryReference[] patientCategoryReference = DatabaseCommandHandler(getpatientcategoriesforpatientcommand) as Noah4CategoryReference[];
@@ -239,7 +239,7 @@ namespace PatientManagerServer.ImportExport
                     foreach (Noah4CategoryReference patientCategory in patientCategoryReference)
                     {
                         Noah4SystemCommand getpatientcategorycommand = new Noah4SystemCommand();
-                        getpatientcategorycommand.Command = Noah4SystemCommandEnum.GetPatientCategory;
+                        getpatientcategorycommand.Command = Noah4SystemCommandEnum.GetCategoryByID;
                         getpatientcategorycommand.Data = patientCategory.CategoryId;
 
                         Noah4Category category = DatabaseCommandHandler(getpatientcategorycommand) as Noah4Category;
@@ -274,7 +274,7 @@ namespace PatientManagerServer.ImportExport
                 }
 
                 Noah4SystemCommand getpatientidentificationscommand = new Noah4SystemCommand();
-                getpatientidentificationscommand.Command = Noah4SystemCommandEnum.GetPatientIdentificationsForPatient;
+                getpatientidentificationscommand.Command = Noah4SystemCommandEnum.GetPatientIdentifications;
                 getpatientidentificationscommand.Data = patientid;
 
                 Noah4PatientIdentification[] patientidentifications = DatabaseCommandHandler(getpatientidentificationscommand) as Noah4PatientIdentification[];

@@ -128,7 +128,7 @@ namespace PatientManagerServer.ImportExport
                             u.Password = "";
                             u.CreateDate = DateTime.Now;
                             Noah4SystemCommand cmd = new Noah4SystemCommand();
-                            cmd.Command = Noah4SystemCommandEnum.CreateUser;
+                            cmd.Command = Noah4SystemCommandEnum.PutUser;
                             cmd.Data = u;
                             DatabaseCommandHandler(cmd);
                         }
@@ -139,7 +139,7 @@ namespace PatientManagerServer.ImportExport
 
         public void NHAx_ImportFinalize(bool SendEventDone = true)
         {
-            DatabaseCommandHandler(new Noah4SystemCommand { Command = Noah4SystemCommandEnum.SendNotification, Data = new Noah4Notification { NotificationType = Noah4NotificationTypeEnum.SystemNotification } });
+            DatabaseCommandHandler(new Noah4SystemCommand { Command = Noah4SystemCommandEnum.SendNotificationToAll, Data = new Noah4Notification { NotificationType = Noah4NotificationTypeEnum.UpdatePatientList } });
         }
 
         private int GetUserFromUserInitials(string s)
@@ -407,14 +407,14 @@ namespace PatientManagerServer.ImportExport
                         DatabaseCommandHandler(
                             new Noah4SystemCommand
                             {
-                                Command = Noah4SystemCommandEnum.SetActionRefs,
+                                Command = Noah4SystemCommandEnum.PutActionRefsForAction,
                                 Data = new Noah4ActionRefs { ActionID = ActionID, ActionRefs = new int[] { } }
                             });
 
                         DatabaseCommandHandler(
                             new Noah4SystemCommand
                             {
-                                Command = Noah4SystemCommandEnum.SetActionRefs,
+                                Command = Noah4SystemCommandEnum.PutActionRefsForAction,
                                 Data = new Noah4ActionRefs { ActionID = ActionID, ActionRefs = Refs.ToArray() }
                             });
                     }
@@ -624,13 +624,13 @@ namespace PatientManagerServer.ImportExport
                                 p.PatientGUID = Guid.NewGuid();
                             if (patientsectioninfo.ForceUseThisPatientNo)
                                 p.PatientNo = patientsectioninfo.PatientNo;
-                            p.ID = (int)DatabaseCommandHandler(new Noah4SystemCommand { Command = Noah4SystemCommandEnum.InsertPatient, SkipSendEvent = true, Data = p });
+                            p.ID = (int)DatabaseCommandHandler(new Noah4SystemCommand { Command = Noah4SystemCommandEnum.PutPatient, SkipSendEvent = true, Data = p });
                             break;
 
                         case NativeImportOptions.Replace:
                             if (patientsectioninfo.forcedid != 0)
                             {
-                                DatabaseCommandHandler(new Noah4SystemCommand { Command = Noah4SystemCommandEnum.RemovePatient, SkipSendEvent = true, Data = patientsectioninfo.forcedid });
+                                DatabaseCommandHandler(new Noah4SystemCommand { Command = Noah4SystemCommandEnum.DeletePatient, SkipSendEvent = true, Data = patientsectioninfo.forcedid });
                                 p = new Noah4Patient();
                                 GetNoah4Patient(patient, ref p);
                                 if (patientsectioninfo.ForceUseThisPatientNo)
@@ -638,7 +638,7 @@ namespace PatientManagerServer.ImportExport
                                 p.ActivePatient = 1;
                                 if (p.PatientGUID == Guid.Empty)
                                     p.PatientGUID = Guid.NewGuid();
-                                p.ID = (int)DatabaseCommandHandler(new Noah4SystemCommand { Command = Noah4SystemCommandEnum.InsertPatient, SkipSendEvent = true, Data = p });
+                                p.ID = (int)DatabaseCommandHandler(new Noah4SystemCommand { Command = Noah4SystemCommandEnum.PutPatient, SkipSendEvent = true, Data = p });
                             }
 
                             break;
@@ -657,7 +657,7 @@ namespace PatientManagerServer.ImportExport
                         if (string.IsNullOrEmpty(p.PatientNo) || (p.PatientNo != pn))
                         {
                             p.PatientNo = pn;
-                            DatabaseCommandHandler(new Noah4SystemCommand { Command = Noah4SystemCommandEnum.InsertPatient, SkipSendEvent = true, Data = p });
+                            DatabaseCommandHandler(new Noah4SystemCommand { Command = Noah4SystemCommandEnum.PutPatient, SkipSendEvent = true, Data = p });
                         }
                     }
 
@@ -668,7 +668,7 @@ namespace PatientManagerServer.ImportExport
                         {
                             Noah4Session session = DatabaseCommandHandler(new Noah4SystemCommand
                             {
-                                Command = Noah4SystemCommandEnum.GetSession,
+                                Command = Noah4SystemCommandEnum.GetPutNoah4Session,
                                 Data =
                                     new Noah4Session
                                     {
@@ -681,7 +681,7 @@ namespace PatientManagerServer.ImportExport
                             {
                                 this.SnapshootOfActionsForSession = DatabaseCommandHandler(new Noah4SystemCommand
                                     {
-                                        Command = Noah4SystemCommandEnum.GetSessionActions,
+                                        Command = Noah4SystemCommandEnum.GetNoah4ActionsForSession,
                                         Data = session.ID
                                     }) as Noah4Action[];
                                 try
@@ -733,7 +733,7 @@ namespace PatientManagerServer.ImportExport
                                                 else
                                                 {
                                                     CreatedAction =
-                                                            DatabaseCommandHandler(new Noah4SystemCommand { Command = Noah4SystemCommandEnum.CreateNhaxAction, Data = a }) as
+                                                            DatabaseCommandHandler(new Noah4SystemCommand { Command = Noah4SystemCommandEnum.PutNoah4Action, Data = a }) as
                                                             Noah4Action;
                                                 }
 
@@ -779,7 +779,7 @@ namespace PatientManagerServer.ImportExport
                                         x.SetupData = GetBlobDataAttribute(bs, "SetupData");
                                     DatabaseCommandHandler(new Noah4SystemCommand
                                     {
-                                        Command = Noah4SystemCommandEnum.ImportPatientModuleSetupData,
+                                        Command = Noah4SystemCommandEnum.PutPatientModuleSetupData,
                                         Data = x
                                     });
                                 }
@@ -799,7 +799,7 @@ namespace PatientManagerServer.ImportExport
                                         x.Comment = GetBlobDataAttribute(bs, "Comment");
                                     DatabaseCommandHandler(new Noah4SystemCommand
                                     {
-                                        Command = Noah4SystemCommandEnum.SetPatientComments,
+                                        Command = Noah4SystemCommandEnum.PutPatientComment,
                                         Data = x
                                     });
                                 }
@@ -817,7 +817,7 @@ namespace PatientManagerServer.ImportExport
                                     x.Order = getInt(bs, "Order", 0);
                                     int id = (int)DatabaseCommandHandler(new Noah4SystemCommand
                                         {
-                                            Command = Noah4SystemCommandEnum.AddCategory,
+                                            Command = Noah4SystemCommandEnum.PutCategory,
                                             Data = x
                                         });
                                     if (id > 0)
@@ -825,7 +825,7 @@ namespace PatientManagerServer.ImportExport
                                         var r = new Noah4CategoryReference { CategoryId = id, PatientId = p.ID};
                                         DatabaseCommandHandler(new Noah4SystemCommand
                                         {
-                                            Command = Noah4SystemCommandEnum.AddPatientCategoryReference,
+                                            Command = Noah4SystemCommandEnum.PutCategoryRefeence,
                                             Data = r
                                         });
                                     }
@@ -845,7 +845,7 @@ namespace PatientManagerServer.ImportExport
                                                     var r = new Noah4CategoryReference { CategoryId = c.id, PatientId = p.ID };
                                                     DatabaseCommandHandler(new Noah4SystemCommand
                                                     {
-                                                        Command = Noah4SystemCommandEnum.AddPatientCategoryReference,
+                                                        Command = Noah4SystemCommandEnum.PutCategoryRefeence,
                                                         Data = r
                                                     });
                                                     break;
@@ -869,7 +869,7 @@ namespace PatientManagerServer.ImportExport
                                   
                                     DatabaseCommandHandler(new Noah4SystemCommand
                                         {
-                                            Command = Noah4SystemCommandEnum.SetPatientData,
+                                            Command = Noah4SystemCommandEnum.PutPatientData,
                                             Data = x
                                         });
                                 }
@@ -886,7 +886,7 @@ namespace PatientManagerServer.ImportExport
                                     x.IdentificationData = getAttributeData(bs, "IdentificationData");
                                     DatabaseCommandHandler(new Noah4SystemCommand
                                         {
-                                            Command = Noah4SystemCommandEnum.SetPatientIdentification,
+                                            Command = Noah4SystemCommandEnum.PutPatientIdentification,
                                             Data = x
                                         });
                                 }

@@ -211,6 +211,8 @@ namespace PatientManagerServer.ImportExport
 
     internal class Nha_utils
     {
+        internal class log : log4net.log { }
+
         internal static object RawDeserialize(byte[] rawdatas, Type anytype)
         {
             int rawsize = Marshal.SizeOf(anytype);

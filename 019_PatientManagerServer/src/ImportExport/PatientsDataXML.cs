@@ -178,7 +178,7 @@ namespace PatientManagerServer.ImportExport
             patienActions.PatientID = p.ID;
             patienActions.DataTypes = _Datatypes;
 
-            var cmd = new Noah4SystemCommand { Command = Noah4SystemCommandEnum.GetPatientActionsLight, Data = patienActions };
+            var cmd = new Noah4SystemCommand { Command = Noah4SystemCommandEnum.GetActionsForPatient, Data = patienActions };
             Noah4SystemCommand responseCmd = DatabaseCommandHandler(cmd) as Noah4SystemCommand;
 
             if (responseCmd == null)
