@@ -5,6 +5,7 @@ using Privevex.Noah.BusinessAPI;
 using BusinessSystemExternalControlsLibrary;
 using NoahSystemCS_SharedLib;
 using CommonControlsLibrary.Model;
+using Patient = BusinessSystemExternalControlsLibrary.Patient;
 
 namespace PatientManagerServer
 {

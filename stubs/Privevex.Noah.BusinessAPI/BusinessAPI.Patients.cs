@@ -58,18 +58,3 @@ namespace Privevex.Noah.BusinessAPI
         }
     }
 }
-
-namespace Privevex.Noah.Common
-{
-    using System.Collections.Generic;
-
-    /// <summary>A category of actions: a data type code.</summary>
-    public class ActionCategory
-    {
-        public short Code { get; set; }
-    }
-
-    public class ActionCategories : List<ActionCategory>
-    {
-    }
-}

@@ -1,8 +1,7 @@
 // Stand-in for the business server, which is not in the files: its patient commands. Patients, their
 // sessions and actions (public and private data, references between actions), comments, identifications,
-// module setup data, patient data, categories and the patient-numbering setting are kept in the server's
-// store and stored, found, counted, sorted and paged in memory. Records go in and out as copies, as they
-// would over the wire.
+// module setup data, patient data and categories are kept in the server's store and stored, found,
+// counted, sorted and paged in memory. Records go in and out as copies, as they would over the wire.
 namespace Privevex.Noah.BusinessAPI
 {
     using System;
@@ -19,7 +18,6 @@ namespace Privevex.Noah.BusinessAPI
         partial void AddPatientCommands()
         {
             Add(Noah4SystemCommandEnum.GetDatabaseProperties, data => new Dictionary<string, object>());
-            Add(Noah4SystemCommandEnum.GetPatientNumbering, data => AutomaticPatientNumbering);
 
             Add(Noah4SystemCommandEnum.GetPatientsCount, data => FindPatients(data as Noah4GetPatients ?? new Noah4GetPatients()).Count());
             Add(Noah4SystemCommandEnum.GetPatients, data => GetPatients((Noah4GetPatients)data));
