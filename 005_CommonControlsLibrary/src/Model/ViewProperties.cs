@@ -172,6 +172,14 @@ namespace CommonControlsLibrary.Model
         }
 
         /// <summary>
+        /// True when the program was started to import a file (-import); the patient list's import
+        /// then takes FileNameToImport instead of asking for a file.
+        /// </summary>
+        public bool IsImportLaunchMode { get; set; }
+
+        public string FileNameToImport { get; set; }
+
+        /// <summary>
         /// The list, mixed and detail views are one choice: checking one unchecks the others.
         /// </summary>
         private void SetViewChecked(ref bool field, bool value, string propertyName)

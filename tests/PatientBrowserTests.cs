@@ -1,0 +1,63 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using CommonControlsLibrary.Implementation;
+using NoahSystemCS_SharedLib;
+using PatientManagerControlsLibrary.ViewModel;
+using PatientManagerServer;
+using Privevex.Noah.BusinessAPI;
+using Xunit;
+using Patient = BusinessSystemExternalControlsLibrary.Patient;
+
+public class PatientBrowserTests : IDisposable
+{
+    private readonly string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+
+    public PatientBrowserTests()
+    {
+        Directory.CreateDirectory(folder);
+    }
+
+    public void Dispose()
+    {
+        Directory.Delete(folder, true);
+    }
+
+    // The patient list as 010 joins it: the list view model on a logged in client's patient manager.
+    private static PatientListControlViewModel NewPatientList(BusinessAPI client)
+    {
+        NoahServer.Instance.Users.Add(new Noah4User { ID = 7, Name = "Anna Berg", Initials = "AB", UserName = "AB" });
+        client.SetCurrentUserID(7);
+        // Fields with no TranslatedName attribute: that text comes through WPF's dispatcher, which Mono doesn't have.
+        string fields = string.Join("", new[] { "PatientNo", "LastName", "FirstName", "BirthDate" }.Select((id, index) => "<Field ID='" + id + "' Active='True' Visible='True' IsSorted='False' SortValue='' Index='" + index + "' Customizable='False'/>"));
+        NoahServer.Instance.ConfigData.Add(new Noah4ConfigData { DataType = "PLFS", Key1 = 7, Key2 = 0, Data = System.Text.Encoding.ASCII.GetBytes("<Patients><Patient><Fields>" + fields + "</Fields></Patient></Patients>") });
+        PatientManager patientManager = new PatientManager();
+        patientManager.Init(client, new Dictionary<int, string> { { 7, "AB" } });
+        PatientListControlViewModel patientList = new PatientListControlViewModel(client, new PatientListFieldsSetupConfiguration(client));
+        patientList.Init(patientManager);
+        return patientList;
+    }
+
+    [Fact]
+    public void ImportOfAFileMadeByTheExportFillsTheStore()
+    {
+        foreach (string extension in new[] { ".nhax", ".nha" })
+        {
+            NoahServer.Instance = new NoahServer();
+            BusinessAPI client = new BusinessAPI();
+            PatientListControlViewModel patientList = NewPatientList(client);
+            patientList.SavePatient(new Patient { FirstName = "Ann", LastName = "Baker", BirthDate = new DateTime(1960, 5, 1) });
+            patientList.SavePatient(new Patient { FirstName = "Bo", LastName = "Cole", BirthDate = new DateTime(1971, 2, 3) });
+            string file = Path.Combine(folder, "patients" + extension);
+            patientList.ExportFile(file, patientList.Patients);
+
+            NoahServer.Instance = new NoahServer();
+            patientList = NewPatientList(client);
+            Assert.Equal(2, patientList.ImportFile(file));
+
+            Assert.Equal(new[] { "Ann Baker 1960-05-01", "Bo Cole 1971-02-03" }, NoahServer.Instance.Patients.OrderBy(p => p.LastName).Select(p => p.FirstName + " " + p.LastName + " " + p.BirthDate.ToString("yyyy-MM-dd")));
+            Assert.Equal(new[] { "Baker", "Cole" }, patientList.Patients.Select(p => p.LastName));
+        }
+    }
+}
