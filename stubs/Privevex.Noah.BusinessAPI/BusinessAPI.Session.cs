@@ -33,7 +33,7 @@ namespace Privevex.Noah.BusinessAPI
         public string LastName { get; set; }
         public string Company { get; set; }
         public string SerialNumber { get; set; }
-        public int LicenseType { get; set; }
+        public short LicenseType { get; set; }
         public int DaysLeft { get; set; }
         public bool Blacklisted { get; set; }
     }

@@ -70,6 +70,15 @@ namespace Privevex.Noah.BusinessAPI
 
         /// <summary>The actions this one refers to; null when it refers to none.</summary>
         public Actions ReferencedActions { get; set; }
+
+        /// <summary>
+        /// The action with its public data in another format: itself in its own format; null where no
+        /// installed module converts it (the converters' code lives in the modules, not run here).
+        /// </summary>
+        public void ConvertData(int format, out Action converted)
+        {
+            converted = DataType != null && DataType.Format == format ? this : null;
+        }
     }
 
     /// <summary>An earlier version of an action.</summary>

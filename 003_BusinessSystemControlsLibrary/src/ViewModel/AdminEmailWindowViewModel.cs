@@ -148,13 +148,15 @@ namespace BusinessSystemControlsLibrary.ViewModel
             {
                 object obj = new object();
                 Noah4SystemCommand cmd = new Noah4SystemCommand();
-                cmd.Command = Noah4SystemCommandEnum.ReadConfigValues;
+                cmd.Command = Noah4SystemCommandEnum.GetConfigurationDataByPropertyValue;
                 Noah4ConfigurationDataByPropertyValue param = new Noah4ConfigurationDataByPropertyValue();
                 param.Scope = scope;
                 cmd.Data = param;
                 obj = cmd;
                 _businessAPI.HandleNoahDataWrapper(ref obj);
                 var values = (Noah4ConfigurationDataByPropertyValue[])obj;
+                if (values == null)
+                    return null;
 
                 foreach (var value in values)
                 {
@@ -183,7 +185,7 @@ namespace BusinessSystemControlsLibrary.ViewModel
             {
                 object obj = new object();
                 Noah4SystemCommand cmd = new Noah4SystemCommand();
-                cmd.Command = Noah4SystemCommandEnum.AddConfigValue;
+                cmd.Command = Noah4SystemCommandEnum.PutConfigurationDataByPropertyValue;
                 Noah4ConfigurationDataByPropertyValue param = new Noah4ConfigurationDataByPropertyValue();
                 param.Scope = scope;
                 param.Property = property;

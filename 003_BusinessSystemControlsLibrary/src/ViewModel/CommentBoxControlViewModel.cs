@@ -10,6 +10,7 @@ using System;
 using System.Text;
 using System.Windows;
 using System.Windows.Input;
+using Patient = Privevex.Noah.BusinessAPI.Patient;
 
 namespace BusinessSystemControlsLibrary.ViewModel
 {
