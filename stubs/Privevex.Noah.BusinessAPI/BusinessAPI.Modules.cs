@@ -36,6 +36,7 @@ namespace Privevex.Noah.BusinessAPI
     {
         public Module()
         {
+            Show = true;
             CanShow = new List<DataType>();
             RunningModules = new RunningModules();
         }
