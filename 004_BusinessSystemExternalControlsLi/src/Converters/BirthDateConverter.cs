@@ -1,12 +1,10 @@
 using System;
 using System.Globalization;
-using System.Windows.Data;
 
 namespace BusinessSystemExternalControlsLibrary.Converters
 {
     /// <summary>A patient's birth date as the short date of the current culture.</summary>
-    [ValueConversion(typeof(DateTime), typeof(String))]
-    public class BirthDateConverter : IValueConverter
+    public class BirthDateConverter
     {
         public Object Convert(Object value, Type targetType, Object parameter, CultureInfo culture)
         {
@@ -14,11 +12,6 @@ namespace BusinessSystemExternalControlsLibrary.Converters
                 return null;
 
             return ((DateTime)value).ToShortDateString();
-        }
-
-        public Object ConvertBack(Object value, Type targetType, Object parameter, CultureInfo culture)
-        {
-            throw new NotImplementedException();
         }
     }
 }
