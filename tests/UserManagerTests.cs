@@ -1,6 +1,9 @@
 using System;
+using System.Linq;
+using NoahDataInterfaces;
 using NoahSystemCS_SharedLib;
 using Privevex.Noah.BusinessAPI;
+using Privevex.Noah.UserAdministration.ViewModel;
 using Xunit;
 
 public class UserManagerTests
@@ -76,5 +79,64 @@ public class UserManagerTests
         _userManager.SetLoginSystemInf(policy);
         Assert.True(_userManager.GetLoginSystemInf().LoginSystemEnabled);
         Assert.Equal(30, _userManager.GetLoginSystemInf().PasswordExpiresAfter);
+    }
+
+    [Fact]
+    public void LoginStopsAtTheLicenceRefusal()
+    {
+        // 021's OK command connects first; the licence server refuses, and the login shows that code.
+        NoahException refusal = Assert.Throws<NoahException>(() => new BusinessAPI().Initialize("localhost", null, null, NoahAppType.NoahClient));
+        Assert.Equal(NoahExceptionType.NOAH_E_NS_INVALID_LICENCE, refusal.Error);
+    }
+
+    [Fact]
+    public void PasswordChangeNeedsTheOldPasswordMatchingAndStrongNewOne()
+    {
+        UserManager.User user = AddUser("JD", "Secret12", RoleID.Level1);
+        Assert.Equal(user.CreateDate, user.LastChangedPswd);
+        CoreUtil.LoginSystemInf policy = _userManager.GetLoginSystemInf();
+        policy.ForceStrongPassword = true;
+        _userManager.SetLoginSystemInf(policy);
+
+        UserManager.ChangePasswordWindowViewModel change = new UserManager.ChangePasswordWindowViewModel(new BusinessAPI(), user.Id) { OldPassword = "wrong", NewPassword = "Better34", ConfirmPassword = "Better34" };
+        Assert.False(change.ChangePassword());
+        change.OldPassword = "Secret12";
+        change.ConfirmPassword = "Better35";
+        Assert.False(change.ChangePassword());
+        change.NewPassword = change.ConfirmPassword = "weak";
+        Assert.False(change.ChangePassword());
+        change.NewPassword = change.ConfirmPassword = "Better34";
+        Assert.True(change.ChangePassword());
+
+        UserManager.User changed = _userManager.ValidateUser("JD", "Better34", true);
+        Assert.True(changed.LastChangedPswd > changed.CreateDate);
+    }
+
+    [Fact]
+    public void AdministrationListsActiveUsersAndSavesRightsAndLogonPolicy()
+    {
+        UserManager.User admin = AddUser("AD", "Admin123", RoleID.Administrator);
+        UserManager.User deleted = AddUser("GO", "Gone1234", RoleID.Level2);
+        deleted.UserActive = false;
+        _userManager.PutUser(deleted);
+        BusinessAPI api = new BusinessAPI();
+        api.SetCurrentUserID(admin.Id);
+
+        AdminCtrlViewModel administration = new AdminCtrlViewModel(api);
+        Assert.Equal("AD", administration.Users.Single().Initials);
+        Assert.Equal("GO", administration.InactiveUsers.Single().Initials);
+
+        administration.DeleteData2 = true;
+        administration.DisableLoginSystem = false;
+        administration.BadLogonAttempts = "3";
+        administration.OkCommand.Execute(null);
+        Assert.True(_userManager.GetUserRoles()[2].HasRight(UserRights.DeleteData));
+        Assert.True(_userManager.GetLoginSystemInf().LoginSystemEnabled);
+        Assert.Equal(3, _userManager.GetLoginSystemInf().LockAccountAfterBadAtempts);
+        Assert.False(administration.UnsavedData());
+
+        administration.DefaultCommand.Execute(null);
+        administration.ApplyCommand.Execute(null);
+        Assert.False(_userManager.GetUserRoles()[2].HasRight(UserRights.DeleteData));
     }
 }

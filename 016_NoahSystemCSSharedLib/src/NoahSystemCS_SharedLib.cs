@@ -264,6 +264,14 @@ namespace NoahSystemCS_SharedLib
             return n4lsi;
         }
 
+        /// <summary>
+        /// The licence upgrade utility, installed beside the Noah programs.
+        /// </summary>
+        public static string GetNoahLicenseUpgradePath()
+        {
+            return System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "NoahLicenseUpgradeUtility.exe");
+        }
+
     }//end of class Util
 
     public enum Noah4SystemCommandEnum

@@ -63,7 +63,7 @@ namespace Privevex.Noah.UserAdministration.ViewModel
 
             UserLevels = new List<CommonControlsLibrary.Model.UserLevel>();
             CommonControlsLibrary.Model.UserLevel ul = new CommonControlsLibrary.Model.UserLevel();
-            ul.ID = (int)RoleID.Admin;
+            ul.ID = (int)RoleID.Administrator;
             ul.TranslatedName = Text.Get("UserAdministrationRes:tbAdministrator");
             UserLevels.Add(ul);
             ul = new CommonControlsLibrary.Model.UserLevel();
@@ -99,11 +99,11 @@ namespace Privevex.Noah.UserAdministration.ViewModel
                 IsOkEnabled = false;
                 UserID = selectedUser.Id;
             }
-            if (_currentUser.Role.RoleID != RoleID.Admin)
+            if (_currentUser.Role.RoleID != RoleID.Administrator)
             {
                 if (selectedUser != null)
                 {
-                    if (!_currentUser.Role.HasRight(UserRights.Rights))
+                    if (!_currentUser.Role.HasRight(UserRights.SetUserPassword))
                     {
                         IsPasswordsEnabled = false;
                     }

@@ -5,6 +5,7 @@ using System.Windows.Input;
 using Privevex.Noah.BusinessAPI;
 using UserManager;
 using PRIVEVEX.Noah.CommonUtil;
+using CoreUtil;
 using BusinessSystemExternalControlsLibrary;
 using NoahSystemCS_SharedLib;
 using log4net;
@@ -1286,34 +1287,34 @@ namespace Privevex.Noah.UserAdministration.ViewModel
         {
             NoahSystemCS_SharedLib.UserRights bit5 = 0;
             bit5 = 0;
-            bit5 = bit5 | ToBit(false, NoahSystemCS_SharedLib.UserRights.ActiveUser);
+            bit5 = bit5 | ToBit(false, NoahSystemCS_SharedLib.UserRights.SetUserCnfOptions);
             bit5 = bit5 | ToBit(SetUserPassword1, NoahSystemCS_SharedLib.UserRights.SetUserPassword);
-            bit5 = bit5 | ToBit(ImportExportNative1, NoahSystemCS_SharedLib.UserRights.ImportExportNative);
-            bit5 = bit5 | ToBit(ImportExportOther1, NoahSystemCS_SharedLib.UserRights.ImportExportOtherFormats);
-            bit5 = bit5 | ToBit(DeleteData1, NoahSystemCS_SharedLib.UserRights.Delete);
-            bit5 = bit5 | ToBit(PrintPatientDemoData1, NoahSystemCS_SharedLib.UserRights.DemoDataPrint);
-            bit5 = bit5 | ToBit(ViewNoahRelatedActions1, NoahSystemCS_SharedLib.UserRights.View);
-            bit5 = bit5 | ToBit(PrintNoahRelatedActions1, NoahSystemCS_SharedLib.UserRights.Print);
-            bit5 = bit5 | ToBit(InstUinstModules1, NoahSystemCS_SharedLib.UserRights.InstallUpdates);
-            bit5 = bit5 | ToBit(DbAdm1, NoahSystemCS_SharedLib.UserRights.DbAdm);
-            bit5 = bit5 | ToBit(SetupPatientDemoData1, NoahSystemCS_SharedLib.UserRights.DemoDataSetup);
-            bit5 = bit5 | ToBit(ViewActivityFile1, NoahSystemCS_SharedLib.UserRights.ViewActivityFile);
+            bit5 = bit5 | ToBit(ImportExportNative1, NoahSystemCS_SharedLib.UserRights.ImpExpNativeNoahFormat);
+            bit5 = bit5 | ToBit(ImportExportOther1, NoahSystemCS_SharedLib.UserRights.ImpExpOtherFormat);
+            bit5 = bit5 | ToBit(DeleteData1, NoahSystemCS_SharedLib.UserRights.DeleteData);
+            bit5 = bit5 | ToBit(PrintPatientDemoData1, NoahSystemCS_SharedLib.UserRights.PrintClientDemographicData);
+            bit5 = bit5 | ToBit(ViewNoahRelatedActions1, NoahSystemCS_SharedLib.UserRights.ViewNoahRelatedActions);
+            bit5 = bit5 | ToBit(PrintNoahRelatedActions1, NoahSystemCS_SharedLib.UserRights.PrintNoahRelatedActions);
+            bit5 = bit5 | ToBit(InstUinstModules1, NoahSystemCS_SharedLib.UserRights.InstUInstModules);
+            bit5 = bit5 | ToBit(DbAdm1, NoahSystemCS_SharedLib.UserRights.DBAdm);
+            bit5 = bit5 | ToBit(SetupPatientDemoData1, NoahSystemCS_SharedLib.UserRights.SetupClientDemographicData);
+            bit5 = bit5 | ToBit(ViewActivityFile1, NoahSystemCS_SharedLib.UserRights.ViewActivityLogFile);
             _userRoles[1].Rights = bit5;
 
             NoahSystemCS_SharedLib.UserRights bit16 = 0;
             bit16 = 0;
-            bit16 = bit16 | ToBit(false, NoahSystemCS_SharedLib.UserRights.ActiveUser);
+            bit16 = bit16 | ToBit(false, NoahSystemCS_SharedLib.UserRights.SetUserCnfOptions);
             bit16 = bit16 | ToBit(SetUserPassword2, NoahSystemCS_SharedLib.UserRights.SetUserPassword);
-            bit16 = bit16 | ToBit(ImportExportNative2, NoahSystemCS_SharedLib.UserRights.ImportExportNative);
-            bit16 = bit16 | ToBit(ImportExportOther2, NoahSystemCS_SharedLib.UserRights.ImportExportOtherFormats);
-            bit16 = bit16 | ToBit(DeleteData2, NoahSystemCS_SharedLib.UserRights.Delete);
-            bit16 = bit16 | ToBit(PrintPatientDemoData2, NoahSystemCS_SharedLib.UserRights.DemoDataPrint);
-            bit16 = bit16 | ToBit(ViewNoahRelatedActions2, NoahSystemCS_SharedLib.UserRights.View);
-            bit16 = bit16 | ToBit(PrintNoahRelatedActions2, NoahSystemCS_SharedLib.UserRights.Print);
-            bit16 = bit16 | ToBit(InstUinstModules2, NoahSystemCS_SharedLib.UserRights.InstallUpdates);
-            bit16 = bit16 | ToBit(DbAdm2, NoahSystemCS_SharedLib.UserRights.DbAdm);
-            bit16 = bit16 | ToBit(SetupPatientDemoData2, NoahSystemCS_SharedLib.UserRights.DemoDataSetup);
-            bit16 = bit16 | ToBit(ViewActivityFile2, NoahSystemCS_SharedLib.UserRights.ViewActivityFile);
+            bit16 = bit16 | ToBit(ImportExportNative2, NoahSystemCS_SharedLib.UserRights.ImpExpNativeNoahFormat);
+            bit16 = bit16 | ToBit(ImportExportOther2, NoahSystemCS_SharedLib.UserRights.ImpExpOtherFormat);
+            bit16 = bit16 | ToBit(DeleteData2, NoahSystemCS_SharedLib.UserRights.DeleteData);
+            bit16 = bit16 | ToBit(PrintPatientDemoData2, NoahSystemCS_SharedLib.UserRights.PrintClientDemographicData);
+            bit16 = bit16 | ToBit(ViewNoahRelatedActions2, NoahSystemCS_SharedLib.UserRights.ViewNoahRelatedActions);
+            bit16 = bit16 | ToBit(PrintNoahRelatedActions2, NoahSystemCS_SharedLib.UserRights.PrintNoahRelatedActions);
+            bit16 = bit16 | ToBit(InstUinstModules2, NoahSystemCS_SharedLib.UserRights.InstUInstModules);
+            bit16 = bit16 | ToBit(DbAdm2, NoahSystemCS_SharedLib.UserRights.DBAdm);
+            bit16 = bit16 | ToBit(SetupPatientDemoData2, NoahSystemCS_SharedLib.UserRights.SetupClientDemographicData);
+            bit16 = bit16 | ToBit(ViewActivityFile2, NoahSystemCS_SharedLib.UserRights.ViewActivityLogFile);
             _userRoles[2].Rights = bit16;
 
             return _userRoles;
@@ -1329,29 +1330,29 @@ namespace Privevex.Noah.UserAdministration.ViewModel
             {
                 NoahSystemCS_SharedLib.UserRights bit5 = ur[1].Rights;
                 SetUserPassword1 = ToBool(bit5, NoahSystemCS_SharedLib.UserRights.SetUserPassword);
-                ImportExportNative1 = ToBool(bit5, NoahSystemCS_SharedLib.UserRights.ImportExportNative);
-                ImportExportOther1 = ToBool(bit5, NoahSystemCS_SharedLib.UserRights.ImportExportOtherFormats);
-                DeleteData1 = ToBool(bit5, NoahSystemCS_SharedLib.UserRights.Delete);
-                PrintPatientDemoData1 = ToBool(bit5, NoahSystemCS_SharedLib.UserRights.DemoDataPrint);
-                ViewNoahRelatedActions1 = ToBool(bit5, NoahSystemCS_SharedLib.UserRights.View);
-                PrintNoahRelatedActions1 = ToBool(bit5, NoahSystemCS_SharedLib.UserRights.Print);
-                InstUinstModules1 = ToBool(bit5, NoahSystemCS_SharedLib.UserRights.InstallUpdates);
-                DbAdm1 = ToBool(bit5, NoahSystemCS_SharedLib.UserRights.DbAdm);
-                SetupPatientDemoData1 = ToBool(bit5, NoahSystemCS_SharedLib.UserRights.DemoDataSetup);
-                ViewActivityFile1 = ToBool(bit5, NoahSystemCS_SharedLib.UserRights.ViewActivityFile);
+                ImportExportNative1 = ToBool(bit5, NoahSystemCS_SharedLib.UserRights.ImpExpNativeNoahFormat);
+                ImportExportOther1 = ToBool(bit5, NoahSystemCS_SharedLib.UserRights.ImpExpOtherFormat);
+                DeleteData1 = ToBool(bit5, NoahSystemCS_SharedLib.UserRights.DeleteData);
+                PrintPatientDemoData1 = ToBool(bit5, NoahSystemCS_SharedLib.UserRights.PrintClientDemographicData);
+                ViewNoahRelatedActions1 = ToBool(bit5, NoahSystemCS_SharedLib.UserRights.ViewNoahRelatedActions);
+                PrintNoahRelatedActions1 = ToBool(bit5, NoahSystemCS_SharedLib.UserRights.PrintNoahRelatedActions);
+                InstUinstModules1 = ToBool(bit5, NoahSystemCS_SharedLib.UserRights.InstUInstModules);
+                DbAdm1 = ToBool(bit5, NoahSystemCS_SharedLib.UserRights.DBAdm);
+                SetupPatientDemoData1 = ToBool(bit5, NoahSystemCS_SharedLib.UserRights.SetupClientDemographicData);
+                ViewActivityFile1 = ToBool(bit5, NoahSystemCS_SharedLib.UserRights.ViewActivityLogFile);
 
                 NoahSystemCS_SharedLib.UserRights bit16 = ur[2].Rights;
                 SetUserPassword2 = ToBool(bit16, NoahSystemCS_SharedLib.UserRights.SetUserPassword);
-                ImportExportNative2 = ToBool(bit16, NoahSystemCS_SharedLib.UserRights.ImportExportNative);
-                ImportExportOther2 = ToBool(bit16, NoahSystemCS_SharedLib.UserRights.ImportExportOtherFormats);
-                DeleteData2 = ToBool(bit16, NoahSystemCS_SharedLib.UserRights.Delete);
-                PrintPatientDemoData2 = ToBool(bit16, NoahSystemCS_SharedLib.UserRights.DemoDataPrint);
-                ViewNoahRelatedActions2 = ToBool(bit16, NoahSystemCS_SharedLib.UserRights.View);
-                PrintNoahRelatedActions2 = ToBool(bit16, NoahSystemCS_SharedLib.UserRights.Print);
-                InstUinstModules2 = ToBool(bit16, NoahSystemCS_SharedLib.UserRights.InstallUpdates);
-                DbAdm2 = ToBool(bit16, NoahSystemCS_SharedLib.UserRights.DbAdm);
-                SetupPatientDemoData2 = ToBool(bit16, NoahSystemCS_SharedLib.UserRights.DemoDataSetup);
-                ViewActivityFile2 = ToBool(bit16, NoahSystemCS_SharedLib.UserRights.ViewActivityFile);
+                ImportExportNative2 = ToBool(bit16, NoahSystemCS_SharedLib.UserRights.ImpExpNativeNoahFormat);
+                ImportExportOther2 = ToBool(bit16, NoahSystemCS_SharedLib.UserRights.ImpExpOtherFormat);
+                DeleteData2 = ToBool(bit16, NoahSystemCS_SharedLib.UserRights.DeleteData);
+                PrintPatientDemoData2 = ToBool(bit16, NoahSystemCS_SharedLib.UserRights.PrintClientDemographicData);
+                ViewNoahRelatedActions2 = ToBool(bit16, NoahSystemCS_SharedLib.UserRights.ViewNoahRelatedActions);
+                PrintNoahRelatedActions2 = ToBool(bit16, NoahSystemCS_SharedLib.UserRights.PrintNoahRelatedActions);
+                InstUinstModules2 = ToBool(bit16, NoahSystemCS_SharedLib.UserRights.InstUInstModules);
+                DbAdm2 = ToBool(bit16, NoahSystemCS_SharedLib.UserRights.DBAdm);
+                SetupPatientDemoData2 = ToBool(bit16, NoahSystemCS_SharedLib.UserRights.SetupClientDemographicData);
+                ViewActivityFile2 = ToBool(bit16, NoahSystemCS_SharedLib.UserRights.ViewActivityLogFile);
 
                 _userRoles = ur;
             }
@@ -1445,6 +1446,7 @@ namespace Privevex.Noah.UserAdministration.ViewModel
 
         void OnOkCommand(object sender)
         {
+            SaveData();
         }
 
         void OnApplyCommand(object sender)
@@ -1479,7 +1481,7 @@ namespace Privevex.Noah.UserAdministration.ViewModel
                 if(_CurrentUser.Role != null)
                 { 
                     NoahSystemCS_SharedLib.UserRights CurrentUserRights = _CurrentUser.Role.Rights;
-                    bool DisableAll = ToBool(CurrentUserRights, NoahSystemCS_SharedLib.UserRights.ActiveUser);
+                    bool DisableAll = ToBool(CurrentUserRights, NoahSystemCS_SharedLib.UserRights.SetUserCnfOptions);
                     switch (_CurrentUser.Role.RoleID)
                     {
                         case RoleID.Administrator:

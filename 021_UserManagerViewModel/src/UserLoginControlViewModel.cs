@@ -12,6 +12,7 @@ using NoahDataInterfaces;
 using log4net;
 using Privevex.Noah.BusinessAPI;
 using PRIVEVEX.Noah.CommonUtil;
+using CoreUtil;
 using NoahSystemCS_SharedLib;
 using CommonControlsLibrary;
 using CommonControlsLibrary.ViewModel;
@@ -555,9 +556,9 @@ namespace UserManager.ViewModel
             User tmpUserInf = _userManager.GetUser(UserID);
             if (tmpUserInf.Role.RoleID == RoleID.Administrator)
                 tmpEQATEClog = Privevex.Noah.EQATECLog.DataCollectorFeatureLog.NOAH_LOGIN_Admin;
-            else if (tmpUserInf.Role.RoleID == RoleID.Doctor)
+            else if (tmpUserInf.Role.RoleID == RoleID.Level1)
                 tmpEQATEClog = Privevex.Noah.EQATECLog.DataCollectorFeatureLog.NOAH_LOGIN_Doctor;
-            else if (tmpUserInf.Role.RoleID == RoleID.Recept)
+            else if (tmpUserInf.Role.RoleID == RoleID.Level2)
                 tmpEQATEClog = Privevex.Noah.EQATECLog.DataCollectorFeatureLog.NOAH_LOGIN_Operator;
             else
             {
@@ -1072,7 +1073,7 @@ namespace UserManager.ViewModel
             noahConfigValProp.Scope = "Downloaded_Modules";
             object obj = DatabaseCommandHandler(new NoahSystemCS_SharedLib.Noah4SystemCommand
             {
-                Command = NoahSystemCS_SharedLib.Noah4SystemCommandEnum.ReadConfigurationData,
+                Command = NoahSystemCS_SharedLib.Noah4SystemCommandEnum.GetConfigurationDataByPropertyValue,
                 Data = noahConfigValProp
             });
             List<Noah4Module> availableModules = new List<Noah4Module>();

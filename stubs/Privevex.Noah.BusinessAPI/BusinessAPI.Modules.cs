@@ -44,6 +44,9 @@ namespace Privevex.Noah.BusinessAPI
 
         public string Name { get; set; }
 
+        /// <summary>The installed module's version, e.g. "4.1.2.30".</summary>
+        public string ModuleVersionNumber { get; set; }
+
         public Manufacturer Manufacturer { get; set; }
 
         /// <summary>False for a module hidden from the module bar.</summary>
