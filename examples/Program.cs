@@ -13,8 +13,9 @@ namespace Examples
             {
                 case "009": JournalResourcesExample.Run(); return 0;
                 case "014": NetworkVerificationExample.Run(args.Length > 1 ? args[1] : "127.0.0.1"); return 0;
+                case "020": UserAdministrationExample.Run(); return 0;
                 default:
-                    Console.WriteLine("usage: Examples.exe 009 | 014 [server]");
+                    Console.WriteLine("usage: Examples.exe 009 | 014 [server] | 020");
                     return 1;
             }
         }
