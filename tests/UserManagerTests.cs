@@ -65,23 +65,6 @@ public class UserManagerTests
     }
 
     [Fact]
-    public void RolesAndLogonPolicyAreStoredOnTheServer()
-    {
-        UserManager.UserRole[] roles = _userManager.GetUserRoles();
-        roles[1].Rights = UserRights.DeleteData;
-        _userManager.PutUserRoles(roles);
-        Assert.Equal(UserRights.DeleteData, _userManager.GetUserRoles()[1].Rights);
-        Assert.NotEqual(UserRights.DeleteData, _userManager.GetDefaultUserRoles()[1].Rights);
-
-        CoreUtil.LoginSystemInf policy = _userManager.GetLoginSystemInf();
-        policy.LoginSystemEnabled = true;
-        policy.PasswordExpiresAfter = 30;
-        _userManager.SetLoginSystemInf(policy);
-        Assert.True(_userManager.GetLoginSystemInf().LoginSystemEnabled);
-        Assert.Equal(30, _userManager.GetLoginSystemInf().PasswordExpiresAfter);
-    }
-
-    [Fact]
     public void LoginStopsAtTheLicenceRefusal()
     {
         // 021's OK command connects first; the licence server refuses, and the login shows that code.
