@@ -40,8 +40,9 @@ namespace PatientManagerControlsLibrary.ViewModel
         private readonly PatientListFieldsSetupConfiguration _patientListFieldsSetupConfiguration;
         private PatientManager _patientManager;
         private int _clientID;
-        // Kept as object so that the list's plain logic loads where WPF is missing (Mono).
+        // Kept as objects so that the list's plain logic loads where WPF is missing (Mono).
         private object _window;
+        private object _view;
 
         private ObservableCollection<Patient> _patients = new ObservableCollection<Patient>();
         private Patient _activePatient;
@@ -74,7 +75,11 @@ namespace PatientManagerControlsLibrary.ViewModel
 
         #region Properties
 
-        public ViewProperties View { get; set; }
+        public ViewProperties View
+        {
+            get { return _view as ViewProperties; }
+            set { _view = value; }
+        }
 
         public PatientManagerStyleProperties StyleProperties { get; set; }
 
@@ -230,7 +235,7 @@ namespace PatientManagerControlsLibrary.ViewModel
             {
                 List<Patient> patients = new List<Patient>();
                 bool isSearching = !string.IsNullOrWhiteSpace(SearchText);
-                if (isSearching || inIDs != null || View == null || View.IsShowAllPatientsChecked)
+                if (isSearching || inIDs != null || _view == null || IsShowAllPatientsChecked())
                 {
                     _patientManager.GetPatientBySearchField(GetVisibleColumns(), null, isSearching ? SearchText.Trim() : null, GetSortInfo(), out patients, false, 0, inIDs);
                 }
@@ -616,6 +621,11 @@ namespace PatientManagerControlsLibrary.ViewModel
         #endregion // Command handlers
 
         #region Private methods
+
+        private bool IsShowAllPatientsChecked()
+        {
+            return View.IsShowAllPatientsChecked;
+        }
 
         private void SetShowAllPatients(bool showAll)
         {
