@@ -8,6 +8,7 @@ using Audiogram100;
 using BusinessSystemControlsLibrary.Implementation;
 using BusinessSystemControlsLibrary.ViewModel;
 using CommonControlsLibrary.Model;
+using NoahDataInterfaces;
 using NoahSystemCS_SharedLib;
 using PatientManagerServer;
 using Privevex.Noah.BusinessAPI;
@@ -36,8 +37,8 @@ public class BusinessSystemControlsTests
         return patient;
     }
 
-    // The OK command's refusal of an invalid address (005's Helper.IsValidEmail, tested there) and its
-    // message need WPF (the window, the localised texts), which Mono lacks: this follows the save it hands on.
+    // The OK command needs WPF (the window, the texts of GetResourceByName), which Mono lacks: under Mono
+    // this follows the save it hands on; its refusal of an invalid address runs on .NET Framework below.
     [Fact]
     public void AdminEmailIsSavedAndReadBack()
     {
@@ -52,6 +53,28 @@ public class BusinessSystemControlsTests
         AdminEmailWindowViewModel reopened = new AdminEmailWindowViewModel(api);
         Assert.Equal("admin@clinic.example", reopened.AdminEmail);
         Assert.False(reopened.IsOkButtonEnabled);
+    }
+
+    [NotUnderMonoFact("the OK command needs WPF's Window and texts, which Mono lacks")]
+    public void AdminEmailRefusesAnInvalidAddress()
+    {
+        AdminEmailWindowViewModel viewModel = new AdminEmailWindowViewModel(api);
+        viewModel.AdminEmail = "no address";
+        viewModel.OkCommand.Execute(null);
+        Assert.NotNull(viewModel.Message);
+        Assert.Empty(server.ConfigPropertyValues);
+    }
+
+    [NotUnderMonoFact("the texts come through WPF's Application, which Mono lacks")]
+    public void AboutShowsTheRefusedLicence()
+    {
+        NoahException refusal = Assert.Throws<NoahException>(() => api.Initialize(null, NoahAppType.NoahClient));
+        Assert.Equal(NoahExceptionType.NOAH_E_NS_INVALID_LICENCE, refusal.Error);
+
+        AboutNoahWindowViewModel viewModel = new AboutNoahWindowViewModel(api.LicenseInfo);
+        Assert.EndsWith(": Demo", viewModel.LicenseType);
+        Assert.EndsWith(":  ", viewModel.Name);
+        Assert.Null(viewModel.DaysLeft);
     }
 
     [Fact]
@@ -155,6 +178,7 @@ public class BusinessSystemControlsTests
         listener.Start();
         string page = "<html>" + NoahNewsIdentifierConstants.PRIVEVEX_NEWS_IDENTIFIER + "</html>";
         listener.BeginGetContext(result => Answer(listener.EndGetContext(result), page), null);
+        string configuredUrl = BusinessSystemControlsLibrary.Properties.Settings.Default.NoahNewsUrl;
         BusinessSystemControlsLibrary.Properties.Settings.Default["NoahNewsUrl"] = "http://127.0.0.1:18471/news/";
         try
         {
@@ -171,7 +195,7 @@ public class BusinessSystemControlsTests
         finally
         {
             listener.Close();
-            BusinessSystemControlsLibrary.Properties.Settings.Default.Reset();
+            BusinessSystemControlsLibrary.Properties.Settings.Default["NoahNewsUrl"] = configuredUrl;
         }
     }
 
