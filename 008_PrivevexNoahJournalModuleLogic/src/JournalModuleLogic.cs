@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Privevex.Noah.Modules;
 using Privevex.Noah.JournalModule.Logic.Enums;
+using Privevex.Noah.JournalModule.Logic.Properties;
 using System.ComponentModel;
 using System.Diagnostics;
 using System.Configuration;
@@ -363,7 +364,7 @@ namespace Privevex.Noah.JournalModule.Logic
                                                     foreach (AttachedFile journalEntryAttachedFile in journalEntry.AttachedFiles)
                                                     {
                                                         //same file id, visible action with the same file name.
-                                                        if (journalEntryAttachedFile.ID == attachedFile.ID &&
+                                                        if (journalEntryAttachedFile.ID == attachedFile.ID && guid == attachedFile.ID &&
                                                             !action.Hidden &&
                                                             action.Description == attachedFile.FileName)
                                                         {
@@ -618,7 +619,7 @@ namespace Privevex.Noah.JournalModule.Logic
 			{
 				if (log.IsDebugEnabled) { log.DebugFormat("Enter SaveJournalEntry. ThreadID is {0}", MethodBase.GetCurrentMethod().Name); }
 
-				journalEntry.UpdateAction();
+				journalEntry.SaveEntry();
 
 			}
 			catch (Exception ex)
@@ -807,6 +808,16 @@ namespace Privevex.Noah.JournalModule.Logic
             get { return mvarManufacturerModuleId; }
 		}
 
+
+		/// <summary>
+		/// Returns the name of the Journal module, which is the name of its dll
+		/// </summary>
+		public static string ModuleName
+		{
+            [MethodImpl(MethodImplOptions.NoInlining)]
+
+            get { return typeof(JournalModuleLogic).Assembly.GetName().Name; }
+		}
 
 		/// <summary>
 		/// Each Action which is a Journal Entry contains a Data Type

@@ -1,6 +1,6 @@
 using System.Runtime.CompilerServices;
 
-namespace JournalModuleLogic.Runtime
+namespace Privevex.Noah.JournalModule.Logic.Runtime
 {
 	internal partial class ModuleBootstrap
 	{
