@@ -200,6 +200,26 @@ namespace Privevex.Noah.JournalModule.Logic
 		public bool IsArchived { get; set; }
 
 		/// <summary>
+		/// Gets and sets the initials of the user who wrote the note
+		/// </summary>
+		public string UserInitials { get; set; } = string.Empty;
+
+		/// <summary>
+		/// Gets and sets whether the note's chart is approved
+		/// </summary>
+		public bool IsChartApproved { get; set; }
+
+		/// <summary>
+		/// Gets and sets whether the note shows its first attached file (a video) when selected
+		/// </summary>
+		public bool InsertVideo { get; set; }
+
+		/// <summary>
+		/// Gets and sets data of the window that shows the note
+		/// </summary>
+		public object Tag { get; set; }
+
+		/// <summary>
 		/// List of attached files for this note
 		/// </summary>
 		public IEnumerable<AttachedFile> AttachedFiles

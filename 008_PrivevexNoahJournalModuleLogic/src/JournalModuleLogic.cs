@@ -830,6 +830,11 @@ namespace Privevex.Noah.JournalModule.Logic
 		public const int JournalEntryFormat = 100;
 
 		/// <summary>
+		/// Code of the host's callback telling that the journal items are committed
+		/// </summary>
+		public const int JournalItemCommitted = 1;
+
+		/// <summary>
 		/// List of Journal Entries in Dictionary format
 		/// </summary>
 		public static IEnumerable<KeyValuePair<int, JournalEntry>> JournalEntries

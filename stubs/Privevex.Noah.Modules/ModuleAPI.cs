@@ -167,6 +167,26 @@ namespace Privevex.Noah.Modules
         {
             return Host.LaunchInfo;
         }
+
+        public ModuleHelper ModuleHelper
+        {
+            get { return new ModuleHelper(); }
+        }
+    }
+
+    public class ModuleHelper
+    {
+        /// <summary>The folder the host keeps reports in.</summary>
+        public string GetReportsFolder()
+        {
+            return ModuleHost.Instance.ReportsFolder;
+        }
+    }
+
+    /// <summary>A message of the host to the module, told by its code.</summary>
+    public class Callback
+    {
+        public int Code { get; set; }
     }
 
     /// <summary>What the module was started with.</summary>
@@ -193,6 +213,11 @@ namespace Privevex.Noah.Modules
         public string SSNumber { get; set; }
         public DateTime BirthDate { get; set; }
         public short Gender { get; set; }
+
+        public string PatientName
+        {
+            get { return FirstName + " " + LastName; }
+        }
         public Sessions Sessions { get; private set; }
 
         /// <summary>Adds an action to the session of the given day (made when missing), dated as given.</summary>
@@ -320,6 +345,12 @@ namespace Privevex.Noah.Modules
         public DataType DataType { get; set; }
         public string Description { get; set; }
         public bool Hidden { get; set; }
+
+        /// <summary>The host the action belongs to.</summary>
+        public ModuleAPI ModuleAPI
+        {
+            get { return new ModuleAPI(); }
+        }
 
         public byte[] GetPublicData()
         {

@@ -1,7 +1,7 @@
 using System.Windows;
 using System.Security;
-using Privevex.Velnelin.JournalModule;
-using Privevex.Velnelin.JournalModule.Logic;
+using Privevex.Noah.JournalModule;
+using Privevex.Noah.JournalModule.Logic;
 using BusinessSystemExternalControlsLibrary.Controls;
 using BusinessSystemExternalControlsLibrary.Implementation;
 using log4net;

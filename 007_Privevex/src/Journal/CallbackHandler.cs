@@ -2,11 +2,11 @@ using System;
 using System.Windows;
 using System.Windows.Threading;
 using BusinessSystemExternalControlsLibrary.Controls;
-using Privevex.Velnelin.JournalModule;
-using Privevex.Velnelin.JournalModule.Logic;
-using Privevex.Velnelin.JournalModule.UI;
-using Privevex.Velnelin.JournalModule.UI.ExternalMeetingHandler;
-using Privevex.Velnelin.Modules;
+using Privevex.Noah.JournalModule;
+using Privevex.Noah.JournalModule.Logic;
+using Privevex.Noah.JournalModule.UI;
+using Privevex.Noah.Modules;
+using Action = System.Action;
 
 namespace Journal
 {
@@ -18,6 +18,11 @@ namespace Journal
         readonly JournalWindow journalWindow;
 
         public CallbackHandler(JournalWindow journalWindow) => this.journalWindow = journalWindow;
+
+        /// <summary>
+        /// Connects the journal to the module host with this handler.
+        /// </summary>
+        public void Register() => JournalModuleLogic.ConnectNoah(this);
 
         /// <inheritdoc />
         public bool AcceptToDisconnect() => CustomMessageBox.Show(getJournalResources.GetResourceByName("Journal_AcceptDisconnectMessage"),

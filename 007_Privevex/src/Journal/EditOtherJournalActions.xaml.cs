@@ -1,4 +1,3 @@
-using ModuleAPI;
 using System.Windows;
 using System.Windows.Controls;
 

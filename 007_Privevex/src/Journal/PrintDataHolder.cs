@@ -1,6 +1,6 @@
-using Privevex.Velnelin.JournalModule;
-using Privevex.Velnelin.JournalModule.Logic;
-using Privevex.Velnelin.JournalModule.UI;
+using Privevex.Noah.JournalModule;
+using Privevex.Noah.JournalModule.Logic;
+using Privevex.Noah.JournalModule.UI;
 using System.Windows;
 
 namespace Journal
@@ -22,5 +22,7 @@ namespace Journal
         public static string Subject { get; set; }
 
         public static string Attachements { get; set; }
+
+        public static short Gender { get; set; }
     }
 }

@@ -40,7 +40,29 @@ namespace Privevex.Noah.JournalModule.Logic.Enums
         //
         // summary:
         //     نمایش روزنامه های موجود در بایگانی
-        ArchiveView
+        ArchiveView,
+        New,
+        Edit,
+        AddNew,
+        View,
+        Normal,
+        Select,
+        Refresh,
+        ReadOnly,
+        None,
+        Alert,
+        Respond,
+        Empty,
+        NewChanged,
+        EditChanged,
+        CopyChanged,
+        Browse,
+        Active,
+        NewInvoiceDispute,
+        ModeChartApproving,
+        ModeChartCancellingApproval,
+        ModeChartApproved,
+        ModeChartApprovable
     }
 
     //

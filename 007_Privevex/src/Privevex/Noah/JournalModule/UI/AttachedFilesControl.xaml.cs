@@ -35,6 +35,8 @@ namespace Privevex.Noah.JournalModule.UI
                 btnRemove.IsEnabled = _Enabled && (lstAttachedFiles.SelectedItem != null);
             }
         }
+        public bool IsModified { get; set; }
+
         public bool ShowDialog
         {
             get

@@ -1,11 +1,7 @@
 using System;
 using System.Linq;
-using Privevex.Noah.Util;
-using Privevex.Noah.DataBinding;
 using Privevex.Noah.JournalModule.Logic;
-using Privevex.Noah.JournalModule.Entities;
 using Privevex.Noah.JournalModule.UI.Helper;
-using Privevex.Noah.JournalModule.UI.XAML.Fragments;
 using System.Windows.Threading;
 using Privevex.Noah.Modules;
 using Privevex.Noah.JournalModule.Logic.Enums;
@@ -16,6 +12,7 @@ using Microsoft.Win32;
 using System.Reflection;
 using Privevex.Noah.WPF.Util;
 using WPFLocalizeExtension.Engine;
+using Action = System.Action;
 
 namespace Privevex.Noah.JournalModule.UI
 {
@@ -60,7 +57,7 @@ namespace Privevex.Noah.JournalModule.UI
             log.DebugFormat(System.Globalization.CultureInfo.InvariantCulture, "{0}: Entering the method.", MethodBase.GetCurrentMethod().Name);
             try
             {
-                if (WindowMode == JournalWindowMode.NewEntry && lstJournalEntries.Items.Count > 0)
+                if (WindowMode == JournalWindowMode.Add && lstJournalEntries.Items.Count > 0)
                 {
                     lstJournalEntries.SelectedIndex = 0;
                 }

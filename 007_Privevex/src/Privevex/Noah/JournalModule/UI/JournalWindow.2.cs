@@ -19,6 +19,7 @@ using Microsoft.Windows.Controls;
 using System.Windows.Resources;
 using System.Windows.Controls.Primitives;
 using Journal = Privevex.Noah.JournalModule.UI;
+using DispatchData = global::Journal.DispatchData;
 
 namespace Privevex.Noah.JournalModule.UI
 {
@@ -36,9 +37,9 @@ namespace Privevex.Noah.JournalModule.UI
                 return;
             }
 
-            if (LCEKMDCOBBELGEFIKJJHOAMNNKHJMOPECMPK.HasValue)
+            if (ActionID.HasValue)
             {
-                Privevex.Noah.Modules.Action action = JournalModuleLogic.GetAction(LCEKMDCOBBELGEFIKJJHOAMNNKHJMOPECMPK.Value);
+                Privevex.Noah.Modules.Action action = JournalModuleLogic.GetActionByID(ActionID.Value);
 
                 if (log.IsDebugEnabled)
                 {
@@ -48,7 +49,7 @@ namespace Privevex.Noah.JournalModule.UI
                     }
                     else
                     {
-                        log.DebugFormat(Localize.GetString(4742), action.ActionID);
+                        log.DebugFormat(Localize.GetString(4742), action.Id);
                     }
                 }
 
@@ -60,15 +61,15 @@ namespace Privevex.Noah.JournalModule.UI
                 if (log.IsDebugEnabled)
                 {
                     log.DebugFormat(Localize.GetString(4950));
-                    log.DebugFormat(Localize.GetString(5050), action.TypeID, (JournalModuleLogic.ManufacturerCode << 16) + JournalModuleLogic.ModuleCode);
+                    log.DebugFormat(Localize.GetString(5050), action.ModuleId, (JournalModuleLogic.ManufacturerId << 16) + JournalModuleLogic.ManufacturerModuleId);
                 }
 
-                if (action.DataType == null || action.DataType.DataFmtStd != 256)
+                if (action.DataType == null || action.DataType.Code != 256)
                 {
                     return;
                 }
 
-                AKJJGNBMKBHMEJNLCOMCFLDDDONFLFAJHIFN = action.TypeID;
+                AKJJGNBMKBHMEJNLCOMCFLDDDONFLFAJHIFN = action.ModuleId;
 
                 if (log.IsDebugEnabled)
                 {
@@ -82,14 +83,14 @@ namespace Privevex.Noah.JournalModule.UI
                         continue;
                     }
 
-                    if (entry.Value.Action.ActionID == LCEKMDCOBBELGEFIKJJHOAMNNKHJMOPECMPK)
+                    if (entry.Value.Action.Id == ActionID)
                     {
                         if (log.IsDebugEnabled)
                         {
                             log.DebugFormat(Localize.GetString(5326), lstJournalEntries.Items.IndexOf(entry));
                         }
                         lstJournalEntries.SelectedIndex = lstJournalEntries.Items.IndexOf(entry);
-                        LCEKMDCOBBELGEFIKJJHOAMNNKHJMOPECMPK = null;
+                        ActionID = null;
                         break;
                     }
                 }
@@ -106,14 +107,14 @@ namespace Privevex.Noah.JournalModule.UI
 
         private void RefreshView()
         {
-            UpdateView();
+            LoadJournalEntries();
         }
 
         private void SelectJournalEntry(object sender, DependencyPropertyChangedEventArgs e)
         {
             DispatchData data = (DispatchData)sender;
-            JournalEntry selectedEntry = data.Entry;
-            SelectionChangedEventArgs args = data.Args;
+            JournalEntry selectedEntry = data.journalEntry;
+            SelectionChangedEventArgs args = (SelectionChangedEventArgs)data.eToSend;
 
             MessageBoxResult result = MessageBox.Show(Localize.GetText(Localize.GetString(5510)), Localize.GetText(Localize.GetString(5576)), MessageBoxButton.OKCancel, MessageBoxImage.Question);
 
@@ -124,7 +125,7 @@ namespace Privevex.Noah.JournalModule.UI
 
             if (result == MessageBoxResult.OK)
             {
-                if (data.Mode == JournalWindowMode.ModeCreating || data.Mode == JournalWindowMode.ModeEditing)
+                if (data.WindowMode == JournalWindowMode.Add || data.WindowMode == JournalWindowMode.Edit)
                 {
                     selectedEntry.Action = null;
                 }
@@ -136,7 +137,7 @@ namespace Privevex.Noah.JournalModule.UI
 
                 JournalModuleLogic.SaveJournalEntry(selectedEntry);
                 DGPBGJPOCKLKMEALEEIMDKDMDFFLOBHLPHGM = false;
-                GetJournalEntries();
+                LoadJournalEntries();
                 SetSaveButtonContent();
             }
             else
@@ -149,12 +150,12 @@ namespace Privevex.Noah.JournalModule.UI
                 if (args.AddedItems.Count != 0)
                 {
                     KeyValuePair<int, JournalEntry> addedEntry = (KeyValuePair<int, JournalEntry>)args.AddedItems[0];
-                    JournalModuleLogic.DiscardJournalEntry(addedEntry.Value);
+                    addedEntry.Value.ResetText();
                 }
                 else
                 {
                     KeyValuePair<int, JournalEntry> removedEntry = (KeyValuePair<int, JournalEntry>)args.RemovedItems[0];
-                    JournalModuleLogic.DiscardJournalEntry(removedEntry.Value);
+                    removedEntry.Value.ResetText();
                 }
             }
         }
@@ -190,21 +191,21 @@ namespace Privevex.Noah.JournalModule.UI
                         }
                         else
                         {
-                            selectedEntry = new JournalEntry((KeyValuePair<int, JournalEntry>)ev.AddedItems[0]);
+                            selectedEntry = ((KeyValuePair<int, JournalEntry>)ev.AddedItems[0]).Value;
                         }
 
                         if (log.IsDebugEnabled)
                         {
                             log.DebugFormat(Localize.GetString(5950), WindowMode);
                         }
-                        if (WindowMode == JournalWindowMode.ModeCreating || WindowMode == JournalWindowMode.ModeChartApproving
-                            || WindowMode == JournalWindowMode.ModeEditing || WindowMode == JournalWindowMode.ModeChartCancellingApproval)
+                        if (WindowMode == JournalWindowMode.Add || WindowMode == JournalWindowMode.ModeChartApproving
+                            || WindowMode == JournalWindowMode.Edit || WindowMode == JournalWindowMode.ModeChartCancellingApproval)
                         {
 
                             DispatchData data = new DispatchData();
-                            data.Args = ev;
-                            data.Entry = selectedEntry;
-                            data.Mode = WindowMode;
+                            data.eToSend = ev;
+                            data.journalEntry = selectedEntry;
+                            data.WindowMode = WindowMode;
                             Application.Current.Dispatcher.Invoke(DispatcherPriority.Send, new DependencyPropertyChangedEventHandler(SelectJournalEntry), data, null);
                         }
                     }
@@ -214,7 +215,7 @@ namespace Privevex.Noah.JournalModule.UI
 
                 if (lstJournalEntries.SelectedItem != null)
                 {
-                    JournalModuleLogic.LoadJournalEntryDetails(((KeyValuePair<int, JournalEntry>)lstJournalEntries.SelectedItem).Value);
+                    ((KeyValuePair<int, JournalEntry>)lstJournalEntries.SelectedItem).Value.SetOldBody();
                     JournalEntry entry = ((KeyValuePair<int, JournalEntry>)lstJournalEntries.SelectedItem).Value;
 
                     bool isEnabled = txtSubject.IsEnabled;
@@ -231,13 +232,13 @@ namespace Privevex.Noah.JournalModule.UI
                         ctrlAttachedFiles.AttachedFiles = null;
                     }
 
-                    dtDatePicker.SelectedDate = entry.JournalDate;
-                    lblDate.Content = entry.JournalDate.ToShortDateString();
+                    dtDatePicker.SelectedDate = entry.Date;
+                    lblDate.Content = entry.Date.ToShortDateString();
                     rtbBody.SelectAll();
 
                     if (entry.Action != null)
                     {
-                        AKJJGNBMKBHMEJNLCOMCFLDDDONFLFAJHIFN = entry.Action.TypeID;
+                        AKJJGNBMKBHMEJNLCOMCFLDDDONFLFAJHIFN = entry.Action.ModuleId;
                     }
 
                     bool isReadOnly = rtbBody.IsReadOnly;
@@ -253,36 +254,36 @@ namespace Privevex.Noah.JournalModule.UI
                     rtbBody.ScrollToVerticalOffset(0);
                     rtbBody.IsReadOnly = isReadOnly;
 
-                    JournalModuleLogic.SetCurrentJournalEntry(entry);
+                    JournalModuleLogic.SelectedEntryToPrint = entry;
 
-                    if (entry.JournalDate.Date == DateTime.Today)
+                    if (entry.Date.Date == DateTime.Today)
                     {
-                        WindowMode = JournalWindowMode.ModeViewing;
+                        WindowMode = JournalWindowMode.View;
                     }
                     else if (entry.IsChartApproved)
                     {
                         WindowMode = JournalWindowMode.ModeChartApproved;
                     }
-                    else if (JournalModuleLogic.CanApproveChart)
+                    else if (JournalModuleLogic.CanEditOldEntries)
                     {
                         WindowMode = JournalWindowMode.ModeChartApprovable;
                     }
                     else
                     {
-                        WindowMode = JournalWindowMode.ModeViewingOnly;
+                        WindowMode = JournalWindowMode.PastView;
                     }
 
                     btnChangeFont.IsEnabled = !rtbBody.IsReadOnly;
                 }
                 else
                 {
-                    JournalModuleLogic.SetCurrentJournalEntry(null);
-                    if (WindowMode != JournalWindowMode.ModeNone && WindowMode != JournalWindowMode.ModeCreating
+                    JournalModuleLogic.SelectedEntryToPrint = null;
+                    if (WindowMode != JournalWindowMode.None && WindowMode != JournalWindowMode.Add
                         && WindowMode != JournalWindowMode.ModeChartApprovable && WindowMode != JournalWindowMode.ModeChartApproving
-                        && WindowMode != JournalWindowMode.ModeViewing && WindowMode != JournalWindowMode.ModeChartCancellingApproval
-                        && WindowMode != JournalWindowMode.ModeEditing)
+                        && WindowMode != JournalWindowMode.View && WindowMode != JournalWindowMode.ModeChartCancellingApproval
+                        && WindowMode != JournalWindowMode.Edit)
                     {
-                        WindowMode = JournalWindowMode.ModeNone;
+                        WindowMode = JournalWindowMode.None;
                     }
                 }
             }
@@ -304,7 +305,7 @@ namespace Privevex.Noah.JournalModule.UI
         {
             LGEBNPOJLAJCEGFMNLPFIEAAKNCNIKAGPMDJ = true;
             ENOHJMNAPAAHKPNGCAEGHNELICBNCLAFPGOI = null;
-            WindowMode = JournalWindowMode.ModeNone;
+            WindowMode = JournalWindowMode.None;
         }
 
         private void Window_Closing(object sender, CancelEventArgs e)
@@ -316,7 +317,7 @@ namespace Privevex.Noah.JournalModule.UI
                     log.DebugFormat(Localize.GetString(6050), System.Threading.Thread.CurrentThread.ManagedThreadId);
                 }
 
-                if (WindowMode == JournalWindowMode.ModeCreating || WindowMode == JournalWindowMode.ModeEditing
+                if (WindowMode == JournalWindowMode.Add || WindowMode == JournalWindowMode.Edit
                     || WindowMode == JournalWindowMode.ModeChartApproving || WindowMode == JournalWindowMode.ModeChartCancellingApproval)
                 {
                     MessageBoxResult result = MessageBox.Show(Localize.GetText(Localize.GetString(6074)), Localize.GetText(Localize.GetString(6140)), MessageBoxButton.YesNoCancel, MessageBoxImage.Question);
@@ -327,7 +328,7 @@ namespace Privevex.Noah.JournalModule.UI
                     else if (result == MessageBoxResult.Yes)
                     {
                         btnSave_Click(btnSave, null);
-                        if (WindowMode == JournalWindowMode.ModeCreating || WindowMode == JournalWindowMode.ModeEditing
+                        if (WindowMode == JournalWindowMode.Add || WindowMode == JournalWindowMode.Edit
                             || WindowMode == JournalWindowMode.ModeChartApproving || WindowMode == JournalWindowMode.ModeChartCancellingApproval)
                         {
                             e.Cancel = true;

@@ -36,12 +36,12 @@ namespace Privevex.Noah.JournalModule.UI
                     }
                     if (JournalModuleLogic.ModuleAPI != null)
                     {
-                        JournalModuleLogic.LoadJournalEntries();
+                        JournalModuleLogic.LoadJournalForCurrentPatient();
                         if (JournalModuleLogic.ModuleAPI.CurrentPatient != null)
                         {
                             OFFIGDHBPFKPIEJAOFPEOBLNEBMJCDNKLGPG.FirstName = JournalModuleLogic.ModuleAPI.CurrentPatient.FirstName;
                             OFFIGDHBPFKPIEJAOFPEOBLNEBMJCDNKLGPG.LastName = JournalModuleLogic.ModuleAPI.CurrentPatient.LastName;
-                            OFFIGDHBPFKPIEJAOFPEOBLNEBMJCDNKLGPG.PatientNo = JournalModuleLogic.ModuleAPI.CurrentPatient.PatientNo;
+                            OFFIGDHBPFKPIEJAOFPEOBLNEBMJCDNKLGPG.PatientNo = JournalModuleLogic.ModuleAPI.CurrentPatient.Number;
                             OFFIGDHBPFKPIEJAOFPEOBLNEBMJCDNKLGPG.Gender = JournalModuleLogic.ModuleAPI.CurrentPatient.Gender.ToString();
                             OFFIGDHBPFKPIEJAOFPEOBLNEBMJCDNKLGPG.BirthDate = JournalModuleLogic.ModuleAPI.CurrentPatient.BirthDate;
                             OFFIGDHBPFKPIEJAOFPEOBLNEBMJCDNKLGPG.Id = JournalModuleLogic.ModuleAPI.CurrentPatient.Id;
@@ -126,11 +126,11 @@ namespace Privevex.Noah.JournalModule.UI
                 index = 1;
             }
             IntPtr handle = processes[index].MainWindowHandle;
-            if (MGPIDNCKKFDMPKEAGNHEHFHEGOCCMMEJPPOC(handle))
+            if (IsIconic(handle))
             {
-                BCAFGNFBJHLMOPLCEMOIPINFLBBHJHBKKBIH(handle, 9);
+                ShowWindow(handle, 9);
             }
-            LHDDBHMLECGDDNICJGEGGELDLNEFFDCOMKLN(handle);
+            SetForegroundWindow(handle);
             Application.Current.ShutdownMode = ShutdownMode.OnExplicitShutdown;
             Application.Current.Shutdown();
             return true;
@@ -242,7 +242,7 @@ namespace Privevex.Noah.JournalModule.UI
                     {
                         log.DebugFormat("Entering {0}", MethodBase.GetCurrentMethod().Name);
                     }
-                    if (WindowMode == JournalWindowMode.Copy)
+                    if (WindowMode == JournalWindowMode.AddBasedOn)
                     {
                         WindowMode = JournalWindowMode.CopyChanged;
                         DGPBGJPOCKLKMEALEEIMDKDMDFFLOBHLPHGM = true;
@@ -288,20 +288,20 @@ namespace Privevex.Noah.JournalModule.UI
                 }
                 if (string.IsNullOrEmpty(txtSubject.Text))
                 {
-                    MessageBox.Show(Properties.Resources.ResourceManager.GetString("SubjectMissingText"), Properties.Resources.ResourceManager.GetString("SubjectMissingCaption"), MessageBoxButton.OK, MessageBoxImage.Asterisk);
+                    MessageBox.Show(Journal.Properties.Resources.ResourceManager.GetString("SubjectMissingText"), Journal.Properties.Resources.ResourceManager.GetString("SubjectMissingCaption"), MessageBoxButton.OK, MessageBoxImage.Asterisk);
                     txtSubject.Focus();
                     return false;
                 }
                 DateTime? selectedDate = dtDatePicker.SelectedDate;
                 if (!selectedDate.HasValue)
                 {
-                    MessageBox.Show(Properties.Resources.ResourceManager.GetString("DateMissingText"), Properties.Resources.ResourceManager.GetString("DateMissingCaption"), MessageBoxButton.OK, MessageBoxImage.Asterisk);
+                    MessageBox.Show(Journal.Properties.Resources.ResourceManager.GetString("DateMissingText"), Journal.Properties.Resources.ResourceManager.GetString("DateMissingCaption"), MessageBoxButton.OK, MessageBoxImage.Asterisk);
                     dtDatePicker.Focus();
                     return false;
                 }
                 if (selectedDate.Value.Date > DateTime.Today)
                 {
-                    MessageBox.Show(Properties.Resources.ResourceManager.GetString("DateInFutureText"), Properties.Resources.ResourceManager.GetString("DateInFutureCaption"), MessageBoxButton.OK, MessageBoxImage.Asterisk);
+                    MessageBox.Show(Journal.Properties.Resources.ResourceManager.GetString("DateInFutureText"), Journal.Properties.Resources.ResourceManager.GetString("DateInFutureCaption"), MessageBoxButton.OK, MessageBoxImage.Asterisk);
                     dtDatePicker.Focus();
                     return false;
                 }

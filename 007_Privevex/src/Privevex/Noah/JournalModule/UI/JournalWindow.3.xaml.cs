@@ -16,11 +16,11 @@ namespace Privevex.Noah.JournalModule.UI
         {
             get
             {
-                return windowMode;
+                return _mode;
             }
             set
             {
-                if (windowMode != value)
+                if (_mode != value)
                 {
                     if (!savedSelectedIndex.HasValue)
                     {
@@ -30,11 +30,11 @@ namespace Privevex.Noah.JournalModule.UI
                     {
                         SaveSelectedIndex();
                     }
-                    previousWindowMode = windowMode;
+                    previousWindowMode = _mode;
                 }
-                windowMode = value;
+                _mode = value;
 
-                switch (windowMode)
+                switch (_mode)
                 {
                     case JournalWindowMode.New:
                         {
@@ -58,7 +58,7 @@ namespace Privevex.Noah.JournalModule.UI
                             rtbBody.IsReadOnly = false;
 
                             btnSave.IsEnabled = false;
-                            ctrlAttachedFiles.IsEditable = true;
+                            ctrlAttachedFiles.IsEnabled = true;
 
                             lstJournalEntries.SelectedIndex = -1;
 
@@ -98,7 +98,7 @@ namespace Privevex.Noah.JournalModule.UI
                             rtbBody.IsReadOnly = false;
 
                             btnSave.IsEnabled = true;
-                            ctrlAttachedFiles.IsEditable = true;
+                            ctrlAttachedFiles.IsEnabled = true;
 
                             lstJournalEntries.SelectedIndex = -1;
 
@@ -134,7 +134,7 @@ namespace Privevex.Noah.JournalModule.UI
                             rtbBody.IsReadOnly = false;
 
                             btnSave.IsEnabled = false;
-                            ctrlAttachedFiles.IsEditable = true;
+                            ctrlAttachedFiles.IsEnabled = true;
 
                             lstJournalEntries.SelectedIndex = -1;
 
@@ -167,7 +167,7 @@ namespace Privevex.Noah.JournalModule.UI
                             rtbBody.IsReadOnly = false;
 
                             btnSave.IsEnabled = false;
-                            ctrlAttachedFiles.IsEditable = true;
+                            ctrlAttachedFiles.IsEnabled = true;
 
                             btnPrint.IsEnabled = true;
                             txtSearch.IsEnabled = true;
@@ -263,7 +263,7 @@ namespace Privevex.Noah.JournalModule.UI
                                 rtbBody.IsReadOnly = false;
 
                                 btnSave.IsEnabled = true;
-                                ctrlAttachedFiles.IsEditable = true;
+                                ctrlAttachedFiles.IsEnabled = true;
 
                                 txtSearch.Text = string.Empty;
                                 ApplySearchFilter(string.Empty);
@@ -291,13 +291,13 @@ namespace Privevex.Noah.JournalModule.UI
                             rtbBody.IsReadOnly = true;
 
                             btnSave.IsEnabled = false;
-                            ctrlAttachedFiles.IsEditable = false;
+                            ctrlAttachedFiles.IsEnabled = false;
 
                             btnPrint.IsEnabled = true;
                             txtSearch.IsEnabled = true;
                             break;
                         }
-                    case JournalWindowMode.Archived:
+                    case JournalWindowMode.ArchiveView:
                         {
                             lstJournalEntries.IsEnabled = true;
                             btnShowArchived.IsEnabled = true;
@@ -312,7 +312,7 @@ namespace Privevex.Noah.JournalModule.UI
                             rtbBody.IsReadOnly = true;
 
                             btnSave.IsEnabled = false;
-                            ctrlAttachedFiles.IsEditable = false;
+                            ctrlAttachedFiles.IsEnabled = false;
 
                             btnPrint.IsEnabled = true;
                             txtSearch.IsEnabled = true;

@@ -110,17 +110,17 @@ namespace Privevex.Noah.JournalModule.UI
                         Point center = new Point(margin, printDialog.PrintableAreaHeight - (margin + 300));
 
                         //患者情報の印刷
-                        osDoc.Tag = pinfo.PatientNo;            //患者番号
+                        osDoc.Tag = pinfo.Number;            //患者番号
                         osDoc.Tag += "\t";
                         osDoc.Tag += pinfo.PatientName;        //患者名 氏名の間にスペース入るかも
                         osDoc.Tag += "\t";
 
-                        osDoc.Tag += pinfo.Birthday;            //患者生年月日
+                        osDoc.Tag += pinfo.BirthDate.ToString();            //患者生年月日
                         osDoc.Tag += "\t";
-                        osDoc.Tag += pinfo.Birthday.ToShortDateString();
+                        osDoc.Tag += pinfo.BirthDate.ToShortDateString();
                         osDoc.Tag += "\t";
 
-                        osDoc.Tag += entries[i].PreTime.ToShortDateString();
+                        osDoc.Tag += entries[i].Date.ToShortDateString();
                         osDoc.Tag += "\t";
 
                         string where = "";
@@ -128,7 +128,7 @@ namespace Privevex.Noah.JournalModule.UI
                         {
                             foreach (AttachedFile attachedFile in entries[i].AttachedFiles)
                             {
-                                where += attachedFile.Name;    //撮影部位
+                                where += attachedFile.FileNameForList;    //撮影部位
                             }
                         }
                         osDoc.Tag += where;                //撮影部位
@@ -238,24 +238,24 @@ namespace Privevex.Noah.JournalModule.UI
                         osDoc.PagePadding = new System.Windows.Thickness(margin, 180, margin * 2, 45);
 
                         //患者情報の印刷
-                        osDoc.Tag += pinfo.PatientNo;
+                        osDoc.Tag += pinfo.Number;
                         osDoc.Tag += "\t";
                         osDoc.Tag += pinfo.PatientName;
                         osDoc.Tag += "\t";
 
-                        osDoc.Tag += pinfo.Birthday;
+                        osDoc.Tag += pinfo.BirthDate.ToString();
                         osDoc.Tag += "\t";
-                        if (pinfo.Birthday == DateTime.MinValue)
+                        if (pinfo.BirthDate == DateTime.MinValue)
                         {
                             osDoc.Tag += string.Empty;
                         }
                         else
                         {
-                            osDoc.Tag += pinfo.Birthday.ToShortDateString();
+                            osDoc.Tag += pinfo.BirthDate.ToShortDateString();
                         }
                         osDoc.Tag += "\t";
 
-                        osDoc.Tag += currentEntry.PreTime.ToShortDateString();
+                        osDoc.Tag += currentEntry.Date.ToShortDateString();
                         osDoc.Tag += "\t";
 
 
@@ -264,7 +264,7 @@ namespace Privevex.Noah.JournalModule.UI
                         {
                             foreach (AttachedFile attachedFile in currentEntry.AttachedFiles)
                             {
-                                where += attachedFile.Name;
+                                where += attachedFile.FileNameForList;
                             }
                         }
                         osDoc.Tag += where;

@@ -22,19 +22,12 @@ namespace Privevex.Noah.JournalModule.UI
     public partial class JournalWindow : Window, Modules.ICallbackHandler
     {
         static ILog logger = LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
-        Modules.Action selectedAction = Logic.JournalModuleLogic.ModuleAPI.Launch.Action;
+        Modules.Action selectedAction = Logic.JournalModuleLogic.GetLaunchInfo().Action;
 
         FlowDocument flowDocumentToPrint;
         
         //Behaviour
         bool openingMessageShown = false;
-
-        public JournalWindow()
-        {
-
-
-            InitializeComponent();
-        }
 
         private void journalWindow_Closing(object sender, System.ComponentModel.CancelEventArgs e)
         {
@@ -84,15 +77,15 @@ namespace Privevex.Noah.JournalModule.UI
             }
 
             // set the current patient
-            patientBanner.FirstName = Logic.JournalModuleLogic.ModuleAPI.CurrentPatient.FirstName;
-            patientBanner.LastName = Logic.JournalModuleLogic.ModuleAPI.CurrentPatient.LastName;
-            patientBanner.DateOfBirth = Logic.JournalModuleLogic.ModuleAPI.CurrentPatient.BirthDate;
-            patientBanner.Gender = JournalHelper.GetGender(Logic.JournalModuleLogic.ModuleAPI.CurrentPatient.Gender);
-            patientBanner.Title = Logic.JournalModuleLogic.ModuleAPI.CurrentPatient.Title;
-            patientBanner.PIN = Logic.JournalModuleLogic.ModuleAPI.CurrentPatient.SSNumber;
+            _patientBannerViewModel.FirstName = Logic.JournalModuleLogic.ModuleAPI.CurrentPatient.FirstName;
+            _patientBannerViewModel.LastName = Logic.JournalModuleLogic.ModuleAPI.CurrentPatient.LastName;
+            _patientBannerViewModel.DateOfBirth = Logic.JournalModuleLogic.ModuleAPI.CurrentPatient.BirthDate;
+            _patientBannerViewModel.Gender = JournalHelper.GetGender(Logic.JournalModuleLogic.ModuleAPI.CurrentPatient.Gender);
+            _patientBannerViewModel.Title = Logic.JournalModuleLogic.ModuleAPI.CurrentPatient.Title;
+            _patientBannerViewModel.PIN = Logic.JournalModuleLogic.ModuleAPI.CurrentPatient.SSNumber;
 
-            if (patientBanner.DateOfBirth != DateTime.MinValue)
-                patientBanner.Age = JournalHelper.CalculateAge(Logic.JournalModuleLogic.ModuleAPI.CurrentPatient.BirthDate).ToString();
+            if (_patientBannerViewModel.DateOfBirth != DateTime.MinValue)
+                _patientBannerViewModel.Age = JournalHelper.CalculateAge(Logic.JournalModuleLogic.ModuleAPI.CurrentPatient.BirthDate).ToString();
 
             this.DataContext = Logic.JournalModuleLogic.ModuleAPI.CurrentPatient;
 
@@ -168,14 +161,14 @@ namespace Privevex.Noah.JournalModule.UI
 
                     if ((selectedItem.InsertVideo) && ((selectedItem.Body != null) && (selectedItem.Body != "")))
                     {
-                        selectedItem.Attachments[0].Launch();
+                        selectedItem.AttachedFiles.First().Launch();
 
                         return;
                     }
 
                     else if ((selectedItem.InsertVideo) && ((selectedItem.Body == null) || (selectedItem.Body == "")))
                     {
-                        selectedItem.Attachments[0].Launch();
+                        selectedItem.AttachedFiles.First().Launch();
 
                         return;
                     }
@@ -214,7 +207,7 @@ namespace Privevex.Noah.JournalModule.UI
                     foreach (var control in lstOldNotes.Items.OfType<Control>().ToArray())
                     {
                         // remove the previously saved non-committed notes
-                        if (!((JournalEntry)control.DataContext).JournalItemCommitted)
+                        if (((JournalEntry)control.DataContext).IsNew)
                             lstOldNotes.Items.Remove(control);
                     }
 
@@ -305,7 +298,7 @@ namespace Privevex.Noah.JournalModule.UI
             string attachements = "";
             foreach (JournalEntry journalItem in journalEntries)
             {
-                foreach (Logic.AttachedFile attachment in journalItem.Attachments)
+                foreach (Logic.AttachedFile attachment in journalItem.AttachedFiles)
                     attachements += attachment.FileName;
             }
             Journal.PrintDataHolder.Attachements = attachements;

@@ -31,19 +31,19 @@ namespace Privevex.Noah.JournalModule.UI
         {
             popupTimer = new DispatcherTimer();
 
-            patientViewModel = new BusinessSystemExternalControlsLibrary.ViewModel.PatientBannerControlViewModel();
+            _patientBannerViewModel = new BusinessSystemExternalControlsLibrary.ViewModel.PatientBannerControlViewModel();
 
-            moduleApi = new ModuleAPI();
+            context = new ModuleAPI();
 
-            JournalList = new List<JournalEntry>();
+            _entryList = new List<JournalEntry>();
 
             try
             {
                 log.Debug(System.Reflection.MethodInfo.GetCurrentMethod());
 
-                LaunchInfo launchInfo = ModuleAPI.Actions.LaunchInfo;
+                LaunchInfo launchInfo = JournalModuleLogic.GetLaunchInfo();
 
-                if (launchInfo == null && ActivateExistingWindow())
+                if (launchInfo == null && ActivateExistingInstance())
                 {
                     return;
                 }
@@ -59,9 +59,9 @@ namespace Privevex.Noah.JournalModule.UI
                 }
                 LoadResourceText();
                 InitializeWindowTitle();
-                popup = this.Resources["pop"] as Popup;
+                _srchBarPopup = this.Resources["pop"] as Popup;
 
-                ctrlAttachedFiles.RegisterChangesCallback = new AttachedFilesControl.RegisterChanges(RegisterChanges);
+                ctrlAttachedFiles.RegisterChangesCallback = new AttachedFilesControl.RegisterChanges(MarkAsChanged);
 
                 popupTimer.IsEnabled = false;
 
@@ -73,11 +73,11 @@ namespace Privevex.Noah.JournalModule.UI
 
                 callbackHandler.Register();
 
-                launchInfo = ModuleAPI.Actions.LaunchInfo;
+                launchInfo = JournalModuleLogic.GetLaunchInfo();
 
                 if (launchInfo.Action != null)
                 {
-                    ActionID = launchInfo.Action.ActionID;
+                    ActionID = launchInfo.Action.Id;
                 }
 
                 log.Debug(ActionID);
@@ -86,25 +86,25 @@ namespace Privevex.Noah.JournalModule.UI
 
                 System.Threading.Thread.CurrentThread.CurrentCulture = cultureInfo;
 
-                if (patientViewModel.Patient == null)
+                if (JournalModuleLogic.ModuleAPI.CurrentPatient == null)
                 {
                     bool userFound = getUser();
                     if (!userFound)
                     {
-                        if (patientViewModel.Patient == null)
+                        if (JournalModuleLogic.ModuleAPI.CurrentPatient == null)
                         {
-                            log.Error("patientViewModel.Patient == null");
+                            log.Error("_patientBannerViewModel.Patient == null");
                         }
                         else
                         {
-                            log.Error("!getUser() userId=" + patientViewModel.Patient.UserID);
+                            log.Error("!getUser() userId=" + JournalModuleLogic.ModuleAPI.CurrentPatient.Id);
 
                             MessageBox.Show(Journal.Properties.Resources.PatientInfoErrMsg, Journal.Properties.Resources.PatientInfoErrCap, MessageBoxButton.OK, MessageBoxImage.Exclamation);
                         }
                     }
                 }
 
-                if (patientViewModel.Patient == null)
+                if (JournalModuleLogic.ModuleAPI.CurrentPatient == null)
                 {
                     MessageBox.Show(Journal.Properties.Resources.NoPatientMsg, Journal.Properties.Resources.NoPatientCaption, MessageBoxButton.OK, MessageBoxImage.Information);
 
@@ -119,7 +119,7 @@ namespace Privevex.Noah.JournalModule.UI
 
                 if (ActionID.HasValue)
                 {
-                    action = moduleApi.MasterTable.ActionTable.GetActionByID(ActionID.Value);
+                    action = JournalModuleLogic.GetActionByID(ActionID.Value);
                 }
                 else if (lstJournalEntries.Items.Count > 0)
                 {
@@ -149,10 +149,10 @@ namespace Privevex.Noah.JournalModule.UI
                             {
                                 foreach (AttachedFile afile in list.Value.AttachedFiles)
                                 {
-                                    if (afile.Path == file.Path)
+                                    if (afile.FileName == file.FileName)
                                     {
                                         //お知らせテーブルで表示されている添付ファイルクリックでそのお知らせを表示する
-                                        ActionID = list.Value.Action.ActionID;
+                                        ActionID = list.Value.Action.Id;
                                         action = null;
 
                                         break;
@@ -173,9 +173,9 @@ namespace Privevex.Noah.JournalModule.UI
                     try
                     {
                         Action act = action;
-                        Patient ptnt = (Patient)patientViewModel.Patient;
+                        Patient ptnt = JournalModuleLogic.ModuleAPI.CurrentPatient;
 
-                        JournalEntry journal = new JournalEntry(UserId, act);
+                        JournalEntry journal = new JournalEntry(JournalModuleLogic.ModuleID, act);
 
                         PrintDialog pd = new PrintDialog();
 
@@ -186,7 +186,7 @@ namespace Privevex.Noah.JournalModule.UI
                         {
                             FlowDocument flowDoc = new FlowDocument();
 
-                            System.IO.MemoryStream rtfMemoryStream = new System.IO.MemoryStream(Encoding.Default.GetBytes(journal.DocumentText));
+                            System.IO.MemoryStream rtfMemoryStream = new System.IO.MemoryStream(Encoding.Default.GetBytes(journal.Body));
                             TextRange range = new TextRange(flowDoc.ContentStart, flowDoc.ContentEnd);
                             range.Load(rtfMemoryStream, DataFormats.Rtf);
                             rtfMemoryStream.Close();
@@ -196,21 +196,21 @@ namespace Privevex.Noah.JournalModule.UI
                             flowDoc.PageWidth = pd.PrintableAreaWidth;
                             flowDoc.PagePadding = new Thickness(pagePadding, 160, pagePadding * 2, 45);
 
-                            HeaderedFlowDocumentPaginator.PatientFirstName = ptnt.FirstName;
-                            HeaderedFlowDocumentPaginator.PatientLastName = ptnt.LastName;
-                            HeaderedFlowDocumentPaginator.PatientCode = ptnt.PatientCode;
-                            HeaderedFlowDocumentPaginator.PatientGender = ptnt.Gender;
-                            HeaderedFlowDocumentPaginator.PatientBirthday = string.Concat(new object[] { ptnt.Birthday.Day, ".", ptnt.Birthday.Month, ".", ptnt.Birthday.Year });
-                            HeaderedFlowDocumentPaginator.JournalDate = string.Concat(new object[] { journal.Date.Day, ".", journal.Date.Month, ".", journal.Date.Year });
-                            HeaderedFlowDocumentPaginator.JournalTitle = journal.Title;
+                            PrintDataHolder.FirstName = ptnt.FirstName;
+                            PrintDataHolder.LastName = ptnt.LastName;
+                            PrintDataHolder.PatientNo = ptnt.Number;
+                            PrintDataHolder.Gender = ptnt.Gender;
+                            PrintDataHolder.DOB = string.Concat(new object[] { ptnt.BirthDate.Day, ".", ptnt.BirthDate.Month, ".", ptnt.BirthDate.Year });
+                            PrintDataHolder.DOE = string.Concat(new object[] { journal.Date.Day, ".", journal.Date.Month, ".", journal.Date.Year });
+                            PrintDataHolder.Subject = journal.Subject;
 
                             string attachedFiles = "";
                             foreach (AttachedFile file in journal.AttachedFiles)
                             {
-                                attachedFiles += file.Name + " ";
+                                attachedFiles += file.FileNameForList + " ";
                             }
 
-                            HeaderedFlowDocumentPaginator.AttachedFiles = attachedFiles;
+                            PrintDataHolder.Attachements = attachedFiles;
 
                             HeaderedFlowDocumentPaginator paginator = new HeaderedFlowDocumentPaginator(flowDoc);
                             XpsDocumentWriter writer = XpsDocument.CreateXpsDocumentWriter(doc);
@@ -234,7 +234,7 @@ namespace Privevex.Noah.JournalModule.UI
                         string caption = "";
                         string Msg = "";
 
-                        Privevex.Noah.JournalModule.Logic.getJournalResources.GetError2(127, out messageID, out caption, out Msg);
+                        Privevex.Noah.JournalModule.Logic.getJournalResources.GetError2("127", out messageID, out caption, out Msg);
 
                         string fmsg = string.Format(Msg, this.UserName);
                         MessageBox.Show(fmsg, caption, MessageBoxButton.OK, MessageBoxImage.Warning);
@@ -294,7 +294,7 @@ namespace Privevex.Noah.JournalModule.UI
                     }
                     else if (result == MessageBoxResult.No)
                     {
-                        this.Closing -= new CancelEventHandler(Window_FormClosing);
+                        this.Closing -= new CancelEventHandler(Window_Closing);
 
                         canSwitch = true;
 

@@ -14,6 +14,7 @@ using Privevex.Noah.JournalModule.Logic;
 using Privevex.Noah.JournalModule.Logic.Enums;
 using Privevex.Noah.Modules;
 using Microsoft.Windows.Controls;
+using JournalEntry = Privevex.Noah.JournalModule.Logic.JournalEntry;
 
 namespace Privevex.Noah.JournalModule.UI
 {
@@ -51,8 +52,8 @@ namespace Privevex.Noah.JournalModule.UI
 		#endregion
 
 		#region Fields
-		private Enums.JournalWindowMode? _currentMode;
-		private Enums.JournalWindowMode _mode;
+		private JournalWindowMode? _currentMode;
+		private JournalWindowMode _mode;
 		private int? _patID;
 		private double _RTBHolderHeight = 0;
 		private double _ctrlAttachedFilesWidth = 0;
@@ -69,36 +70,5 @@ namespace Privevex.Noah.JournalModule.UI
 		private List<JournalEntry> _entryList;
 		#endregion
 
-		#region Controls
-		internal JournalWindow JournalModuleWindow;
-		internal Grid patientBannerGrid;
-		internal PatientBannerControl pBanner;
-		internal Button btnAdd;
-		internal Button btnDelete;
-		internal Button btnEdit;
-		internal Button btnPrint;
-		internal Button btnShowArchived;
-		internal ContextMenu ArchivedContextmenu;
-		internal MenuItem chkShowArchivedActions;
-		internal TextBox txtSearch;
-		internal Button btnAdvSearch;
-		internal Button btnReset;
-		internal ListView lstJournalEntries;
-		internal GridView gvJournalEntries;
-		internal Button btnShowColumnsManagement;
-		internal Label label2;
-		internal Microsoft.Windows.Controls.DatePicker dtDatePicker;
-		internal TextBox txtSubject;
-		internal Label label3;
-		internal StackPanel RTBHolder;
-		internal ToolBar tlbRTBToolbar;
-		internal Button btnChangeFont;
-		internal RichTextBox rtbBody;
-		internal AttachedFilesControl ctrlAttachedFiles;
-		internal Label lblDate;
-		internal Button btnHelp;
-		internal Button btnSave;
-		internal Button btnClose;
-		#endregion
 	}
 }

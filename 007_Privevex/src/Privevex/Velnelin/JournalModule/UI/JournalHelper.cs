@@ -1,8 +1,8 @@
 using System;
-using Privevex.Velnelin.JournalModule.Logic;
+using Privevex.Noah.JournalModule.Logic;
 using BusinessSystemExternalControlsLibrary.Implementation;
 
-namespace Privevex.Velnelin.JournalModule.UI
+namespace Privevex.Noah.JournalModule.UI
 {
     public class JournalHelper
     {

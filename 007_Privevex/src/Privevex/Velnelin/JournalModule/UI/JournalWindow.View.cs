@@ -7,17 +7,13 @@ using System.Printing;
 using log4net;
 using System.Windows.Threading;
 using System.Windows.Controls.Primitives;
-using Privevex.Velnelin.JournalModule.Logic;
-using Privevex.Velnelin.JournalModule.Logic.ExtensionMethods;
-using Privevex.Velnelin.JournalModule.Logic.Entities;
+using Privevex.Noah.JournalModule.Logic;
 using System.ComponentModel;
-using Privevex.Velnelin.JournalModule.Logic.Enums;
-using Privevex.Velnelin.Modules;
+using Privevex.Noah.JournalModule.Logic.Enums;
+using Privevex.Noah.Modules;
 using log4net.Util;
-using Privevex.Velnelin.CommonUtil.ExtensionMethods;
-using Privevex.Velnelin.CommonUtil;
 
-namespace Privevex.Velnelin.JournalModule.UI
+namespace Privevex.Noah.JournalModule.UI
 {
     /// <summary>
     /// Interaction logic for JournalWindow.xaml
@@ -46,34 +42,34 @@ namespace Privevex.Velnelin.JournalModule.UI
             try
             {
                 ListSortDirection _direction;
-                Privevex.Velnelin.JournalModule.Logic.Enums.SortField? _sortingColumn = null;
+                Privevex.Noah.JournalModule.Logic.Enums.SortField? _sortingColumn = null;
 
                 GridViewColumnHeader column = sender as GridViewColumnHeader;
 
-                if (lastGVCHeaderMouseDown != null)
+                if (_mCurSortColumn != null)
                 {
-                    AdornerLayer.GetAdornerLayer(lastGVCHeaderMouseDown).Remove(sortAdorner);
+                    AdornerLayer.GetAdornerLayer(_mCurSortColumn).Remove(sortAdorner);
                 }
 
                 _direction = ListSortDirection.Ascending;
-                if (lastGVCHeaderMouseDown == column && sortAdorner.Direction == _direction)
+                if (_mCurSortColumn == column && sortAdorner.Direction == _direction)
                 {
                     _direction = ListSortDirection.Descending;
                 }
 
-                lastGVCHeaderMouseDown = column;
-                sortAdorner = new SortAdorner(lastGVCHeaderMouseDown, _direction);
-                AdornerLayer.GetAdornerLayer(lastGVCHeaderMouseDown).Add(sortAdorner);
+                _mCurSortColumn = column;
+                sortAdorner = new SortAdorner(_mCurSortColumn, _direction);
+                AdornerLayer.GetAdornerLayer(_mCurSortColumn).Add(sortAdorner);
 
-                if (lastGVCHeaderMouseDown != null)
+                if (_mCurSortColumn != null)
                 {
-                    if ((lastGVCHeaderMouseDown.Tag as string) == "PatientModule.StationName")
+                    if ((_mCurSortColumn.Tag as string) == "PatientModule.StationName")
                     {
-                        JournalModuleLogic.SortingColumn = Privevex.Velnelin.JournalModule.Logic.Enums.SortField.StationName;
+                        JournalModuleLogic.SortingColumn = Privevex.Noah.JournalModule.Logic.Enums.SortField.Subject;
                     }
-                    else if ((lastGVCHeaderMouseDown.Tag as string) == "Common.Datetime")
+                    else if ((_mCurSortColumn.Tag as string) == "Common.Datetime")
                     {
-                        JournalModuleLogic.SortingColumn = Privevex.Velnelin.JournalModule.Logic.Enums.SortField.DateTime;
+                        JournalModuleLogic.SortingColumn = Privevex.Noah.JournalModule.Logic.Enums.SortField.Date;
                     }
                 }
                 else
@@ -81,7 +77,7 @@ namespace Privevex.Velnelin.JournalModule.UI
                     JournalModuleLogic.SortingColumn = _sortingColumn;
                 }
 
-                RefreshJournalEntries();
+                LoadJournalEntries();
 
                 if (lstJournalEntries.Items.Count > 0)
                 {
@@ -97,19 +93,19 @@ namespace Privevex.Velnelin.JournalModule.UI
 
             if ((string)cb.Tag == "EMR")
             {
-                if (this.gridView.Columns[0].ActualWidth > 0)
+                if (this.gvJournalEntries.Columns[0].ActualWidth > 0)
                 {
-                    this.emrColumnWidthIfItHasWidth = this.gridView.Columns[0].ActualWidth;
+                    this.emrColumnWidthIfItHasWidth = this.gvJournalEntries.Columns[0].ActualWidth;
                 }
 
                 if (cb.IsChecked == true)
                 {
                     //restore the orginal width
-                    this.gridView.Columns[0].Width = this.emrColumnWidthIfItHasWidth;
+                    this.gvJournalEntries.Columns[0].Width = this.emrColumnWidthIfItHasWidth;
                 }
-                else if (this.gridView.Columns[1].ActualWidth > 0)
+                else if (this.gvJournalEntries.Columns[1].ActualWidth > 0)
                 {
-                    this.gridView.Columns[0].Width = 0;
+                    this.gvJournalEntries.Columns[0].Width = 0;
                 }
                 else
                 {
@@ -118,19 +114,19 @@ namespace Privevex.Velnelin.JournalModule.UI
             }
             else if ((string)cb.Tag == "SettingStation")
             {
-                if (this.gridView.Columns[1].ActualWidth > 0)
+                if (this.gvJournalEntries.Columns[1].ActualWidth > 0)
                 {
-                    this.settingStationColumnWidthIfItHasWidth = this.gridView.Columns[1].ActualWidth;
+                    this.settingStationColumnWidthIfItHasWidth = this.gvJournalEntries.Columns[1].ActualWidth;
                 }
 
                 if (cb.IsChecked == true)
                 {
                     //restore the orginal width
-                    this.gridView.Columns[1].Width = this.settingStationColumnWidthIfItHasWidth;
+                    this.gvJournalEntries.Columns[1].Width = this.settingStationColumnWidthIfItHasWidth;
                 }
-                else if (this.gridView.Columns[0].ActualWidth > 0)
+                else if (this.gvJournalEntries.Columns[0].ActualWidth > 0)
                 {
-                    this.gridView.Columns[1].Width = 0;
+                    this.gvJournalEntries.Columns[1].Width = 0;
                 }
                 else
                 {
@@ -152,7 +148,7 @@ namespace Privevex.Velnelin.JournalModule.UI
                 return;
             }
 
-            RefreshJournalEntries();
+            LoadJournalEntries();
 
             if (lstJournalEntries.Items.Count > 0)
             {

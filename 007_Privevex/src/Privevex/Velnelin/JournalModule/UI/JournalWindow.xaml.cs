@@ -6,14 +6,14 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Drawing.Text;
 using System.Globalization;
-using PRIVEVEX.Velnelin.CommonUtil;
-using Privevex.Velnelin.JournalModule.Logic;
-using Privevex.Velnelin.JournalModule.Logic.Enums;
+using PRIVEVEX.Noah.CommonUtil;
+using Privevex.Noah.JournalModule.Logic;
+using Privevex.Noah.JournalModule.Logic.Enums;
 
 
-namespace Privevex.Velnelin.JournalModule.UI
+namespace Privevex.Noah.JournalModule.UI
 {
-    public partial class JournalWindow : Window, Privevex.Velnelin.Modules.ICallbackHandler
+    public partial class JournalWindow : Window, Privevex.Noah.Modules.ICallbackHandler
     {
         private void ComposeMode()
         {
@@ -97,65 +97,6 @@ namespace Privevex.Velnelin.JournalModule.UI
             }
         }
 
-        private void btnAdvSearch_Click(object sender, RoutedEventArgs e)
-        {
-            try
-            {
-                if (JournalWindow.log.IsDebugEnabled)
-                {
-                    JournalWindow.log.DebugFormat(StringTable.Get(6342), System.Threading.Thread.CurrentThread.ManagedThreadId);
-                }
-
-                if (WindowMode == JournalWindowMode.NewEntry ||
-                    WindowMode == JournalWindowMode.NewInvoiceDispute ||
-                    WindowMode == JournalWindowMode.Archived ||
-                    WindowMode == JournalWindowMode.Active)
-                {
-                    if (MessageBox.Show(getJournalResources.GetString(StringTable.Get(6366)), getJournalResources.GetString(StringTable.Get(6430)), MessageBoxButton.OKCancel, MessageBoxImage.Question) != MessageBoxResult.OK)
-                    {
-                        return;
-                    }
-                }
-
-                txtSearch.Text = string.Empty;
-                CurrentFilterText = string.Empty;
-                LoadJournalEntriesWithCurrentSettings();
-
-                FillListBox();
-                // Initialize selection if there are items
-                if (lstJournalEntries.Items.Count > 0 && lstJournalEntries.SelectedIndex < 0)
-                {
-                    lstJournalEntries.SelectedIndex = 0;
-                }
-
-                if (lstJournalEntries.Items.Count == 0)
-                {
-                    ClearEntryView();
-                }
-            }
-            catch (Exception ex)
-            {
-                JournalWindow.log.Error(StringTable.Get(6492), ex);
-                int JournalWindowErrorNo;
-                string JournalWindowErrorName;
-                string JournalWindowErrorSuperior;
-
-                getJournalResources.GetError2(StringTable.Get(6530), out JournalWindowErrorNo, out JournalWindowErrorName, out JournalWindowErrorSuperior);
-
-                string JournalWindowErrorMsg = String.Format(StringTable.Get(6560), JournalWindowErrorNo, JournalWindowErrorSuperior);
-
-                string CaptionMsgJournalWindowError = String.Format(StringTable.Get(6578), this.Title);
-                MessageBox.Show(JournalWindowErrorMsg, CaptionMsgJournalWindowError, MessageBoxButton.OK, MessageBoxImage.Error);
-            }
-            finally
-            {
-                if (JournalWindow.log.IsDebugEnabled)
-                {
-                    JournalWindow.log.DebugFormat(StringTable.Get(6630), System.Threading.Thread.CurrentThread.ManagedThreadId);
-                }
-            }
-        }
-
         private void btnHelp_Click(object sender, RoutedEventArgs e)
         {
             try
@@ -165,13 +106,13 @@ namespace Privevex.Velnelin.JournalModule.UI
 
                 if (!HelpUtil.ShowHelp(HelpTextID.Journal, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, culture.Name), StringTable.Get(6714)))
                 {
-                    MessageBox.Show(getJournalResources.GetString(StringTable.Get(6748)), getJournalResources.GetString(StringTable.Get(6812)), MessageBoxButton.OK, MessageBoxImage.Error);
+                    MessageBox.Show(getJournalResources.GetResourceByName(StringTable.Get(6748)), getJournalResources.GetResourceByName(StringTable.Get(6812)), MessageBoxButton.OK, MessageBoxImage.Error);
                     HelpUtil.ShowHelp(HelpTextID.Journal, AppDomain.CurrentDomain.BaseDirectory, StringTable.Get(6858));
                 }
             }
             catch (System.Exception)
             {
-                MessageBox.Show(getJournalResources.GetString(StringTable.Get(6896)), getJournalResources.GetString(StringTable.Get(6954)), MessageBoxButton.OK, MessageBoxImage.Error);
+                MessageBox.Show(getJournalResources.GetResourceByName(StringTable.Get(6896)), getJournalResources.GetResourceByName(StringTable.Get(6954)), MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }
 
@@ -184,13 +125,13 @@ namespace Privevex.Velnelin.JournalModule.UI
                     JournalWindow.log.DebugFormat(StringTable.Get(7000), System.Threading.Thread.CurrentThread.ManagedThreadId);
                 }
 
-                if (ValidateEntry())
+                if (ValidateInput())
                 {
-                    JournalEntry newEntry = CreateJournalEntryFromInput();
-                    newEntry.Save();
+                    JournalEntry newEntry = GetJournalEntry();
+                    JournalModuleLogic.SaveJournalEntry(newEntry);
                     DGPBGJPOCKLKMEALEEIMDKDMDFFLOBHLPHGM = false;
-                    LoadJournalEntriesWithCurrentSettings();
-                    FillListBox();
+                    LoadJournalEntries();
+                    LoadJournalEntries();
                 }
             }
             catch (ArgumentException ex)
@@ -243,11 +184,11 @@ namespace Privevex.Velnelin.JournalModule.UI
                 {
                     JournalEntry selectedEntry = ((KeyValuePair<int, JournalEntry>)lstJournalEntries.SelectedItem).Value;
 
-                    if (MessageBox.Show(this, String.Format(getJournalResources.GetString(StringTable.Get(7416)), selectedEntry.Subject, selectedEntry.DateTime), getJournalResources.GetString(StringTable.Get(7476)), MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.Yes)
+                    if (MessageBox.Show(this, String.Format(getJournalResources.GetResourceByName(StringTable.Get(7416)), selectedEntry.Subject, selectedEntry.Date), getJournalResources.GetResourceByName(StringTable.Get(7476)), MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.Yes)
                     {
-                        selectedEntry.Delete();
+                        JournalModuleLogic.DeleteJournalEntry(selectedEntry);
                         int intSelectedIndex = lstJournalEntries.SelectedIndex;
-                        LoadJournalEntriesWithCurrentSettings();
+                        LoadJournalEntries();
 
                         if (intSelectedIndex >= lstJournalEntries.Items.Count)
                         {
@@ -302,13 +243,22 @@ namespace Privevex.Velnelin.JournalModule.UI
 
         private void PrintButton_Click(object sender, RoutedEventArgs e)
         {
+            if (global::Journal.PrintOrPrintAll.ShowBox() == LocalizableStrings.GetString(45))
+            {
+                lnkPrintCurrent_Click(sender, e);
+            }
+            else
+            {
+                lstJournalEntries.SelectAll();
+                lnkPrintList_Click(sender, e);
+            }
         }
 
         private void btnReset_Click(object sender, RoutedEventArgs e)
         {
             txtSearch.Text = string.Empty;
             CurrentFilterText = string.Empty;
-            LoadJournalEntriesWithCurrentSettings();
+            LoadJournalEntries();
             if (lstJournalEntries.Items.Count > 0)
             {
                 lstJournalEntries.SelectedIndex = 0;
@@ -324,9 +274,9 @@ namespace Privevex.Velnelin.JournalModule.UI
                     JournalWindow.log.DebugFormat(StringTable.Get(7936), System.Threading.Thread.CurrentThread.ManagedThreadId);
                 }
 
-                JournalSettings.ShowArchivedActions = chkShowArchivedActions.IsChecked;
+                JournalModuleLogic.ShowArchivedEntries = chkShowArchivedActions.IsChecked;
 
-                LoadJournalEntriesWithCurrentSettings();
+                LoadJournalEntries();
                 if (lstJournalEntries.Items.Count > 0)
                 {
                     lstJournalEntries.SelectedIndex = 0;
