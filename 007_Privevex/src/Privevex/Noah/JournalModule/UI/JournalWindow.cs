@@ -168,7 +168,7 @@ namespace Privevex.Noah.JournalModule.UI
                 }
 
                 // プリントプレビュー
-                if (launchInfo != null)
+                if (action != null)
                 {
                     try
                     {
