@@ -22,11 +22,11 @@ using System.Windows.Xps;
 using System.Windows.Xps.Packaging;
 using System.Xml.XPath;
 using BusinessSystemExternalControlsLibrary;
-using BusinessSystemExternalControlsLibrary.Dialog_and_MessageBox;
 using CommonUtil;
 using Privevex.Noah.JournalModule.Logic;
 using Privevex.Noah.JournalModule.UI;
 using Privevex.Noah.Modules;
+using Patient = Privevex.Noah.Modules.Patient;
 using Journal;
 using log4net;
 

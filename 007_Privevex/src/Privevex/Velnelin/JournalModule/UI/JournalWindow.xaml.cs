@@ -101,7 +101,7 @@ namespace Privevex.Noah.JournalModule.UI
         {
             try
             {
-                CultureInfo culture = new CultureInfo(LanguageSettings.Current.Iso3166LanguageCode);
+                CultureInfo culture = new CultureInfo(JournalModuleLogic.getLanguageOfNoah());
                 WPFLocalizeExtension.Engine.LocalizeDictionary.Instance.Culture = culture;
 
                 if (!HelpUtil.ShowHelp(HelpTextID.Journal, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, culture.Name), StringTable.Get(6714)))
