@@ -41,7 +41,6 @@ namespace Privevex.Noah.JournalModule.Logic.Enums
         // summary:
         //     نمایش روزنامه های موجود در بایگانی
         ArchiveView,
-        New,
         Edit,
         AddNew,
         View,

@@ -247,7 +247,7 @@ namespace Privevex.Noah.JournalModule.UI
                         WindowMode = JournalWindowMode.CopyChanged;
                         DGPBGJPOCKLKMEALEEIMDKDMDFFLOBHLPHGM = true;
                     }
-                    else if (WindowMode == JournalWindowMode.New)
+                    else if (WindowMode == JournalWindowMode.Add)
                     {
                         WindowMode = JournalWindowMode.NewChanged;
                         DGPBGJPOCKLKMEALEEIMDKDMDFFLOBHLPHGM = true;

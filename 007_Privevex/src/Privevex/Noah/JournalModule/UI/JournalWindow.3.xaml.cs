@@ -36,7 +36,7 @@ namespace Privevex.Noah.JournalModule.UI
 
                 switch (_mode)
                 {
-                    case JournalWindowMode.New:
+                    case JournalWindowMode.Add:
                         {
                             btnShowArchived.IsEnabled = false;
                             btnAdd.IsEnabled = false;

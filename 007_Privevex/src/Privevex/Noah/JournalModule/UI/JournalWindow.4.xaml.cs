@@ -133,6 +133,7 @@ namespace Privevex.Noah.JournalModule.UI
                         }
                         osDoc.Tag += where;                //撮影部位
                         osDoc.Tag += "\r\n";
+                        SetPrintData(entries[i]);
 
                         HeaderedFlowDocumentPaginator paginator = new HeaderedFlowDocumentPaginator(osDoc);
 
@@ -269,6 +270,7 @@ namespace Privevex.Noah.JournalModule.UI
                         }
                         osDoc.Tag += where;
                         osDoc.Tag += "\r\n";
+                        SetPrintData(currentEntry);
 
 
                         HeaderedFlowDocumentPaginator paginator = new HeaderedFlowDocumentPaginator(osDoc);

@@ -45,6 +45,9 @@ namespace Privevex.Noah.JournalModule.UI
         private SortAdorner sortAdorner;
         private readonly JournalResourceReader rsc = new JournalResourceReader();
 
+        /// <summary>The list item whose entry is being edited</summary>
+        private object editedItem;
+
         /// <summary>Id of the action the journal was launched with, selected once the list is shown</summary>
         private int? ActionID;
 
@@ -227,7 +230,9 @@ namespace Privevex.Noah.JournalModule.UI
             {
                 return;
             }
-            JournalModuleLogic.SaveJournalEntry(GetJournalEntry());
+            bool editing = WindowMode == JournalWindowMode.Edit || WindowMode == JournalWindowMode.EditChanged;
+            JournalModuleLogic.SaveJournalEntry(editing && editedItem != null ? GetJournalEntry(editedItem) : GetJournalEntry());
+            editedItem = null;
             DGPBGJPOCKLKMEALEEIMDKDMDFFLOBHLPHGM = false;
             LoadJournalEntries();
             WindowMode = JournalWindowMode.View;
@@ -236,11 +241,12 @@ namespace Privevex.Noah.JournalModule.UI
         private void btnAdd_Click(object sender, RoutedEventArgs e)
         {
             focusSubject = true;
-            WindowMode = JournalWindowMode.New;
+            WindowMode = JournalWindowMode.Add;
         }
 
         private void btnEdit_Click(object sender, RoutedEventArgs e)
         {
+            editedItem = lstJournalEntries.SelectedItem;
             WindowMode = JournalWindowMode.Edit;
         }
 
@@ -255,6 +261,22 @@ namespace Privevex.Noah.JournalModule.UI
             }
             InitializePatientBanner();
             return true;
+        }
+
+        /// <summary>
+        /// Hands the header data of the entry's report to the paginator
+        /// </summary>
+        private static void SetPrintData(JournalEntry entry)
+        {
+            JournalEntryReportObject report = new JournalEntryReportObject(entry);
+            global::Journal.PrintDataHolder.FirstName = JournalModuleLogic.ModuleAPI.CurrentPatient.FirstName;
+            global::Journal.PrintDataHolder.LastName = JournalModuleLogic.ModuleAPI.CurrentPatient.LastName;
+            global::Journal.PrintDataHolder.Address = report.PatientAddress;
+            global::Journal.PrintDataHolder.PatientNo = report.PatientNo;
+            global::Journal.PrintDataHolder.DOB = report.PatientDOB;
+            global::Journal.PrintDataHolder.DOE = report.Date.ToShortDateString();
+            global::Journal.PrintDataHolder.Subject = report.Subject;
+            global::Journal.PrintDataHolder.Attachements = report.AttachedFiles;
         }
 
         private void OpenIndividualAttachedFile(AttachedFile file)

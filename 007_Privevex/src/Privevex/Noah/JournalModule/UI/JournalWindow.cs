@@ -261,7 +261,7 @@ namespace Privevex.Noah.JournalModule.UI
             {
                 log.Debug(System.Reflection.MethodInfo.GetCurrentMethod());
 
-                if (this.WindowMode == JournalWindowMode.New ||
+                if (this.WindowMode == JournalWindowMode.Add ||
                     this.WindowMode == JournalWindowMode.Edit
                     || this.WindowMode == JournalWindowMode.Alert
                     || this.WindowMode == JournalWindowMode.Respond)
@@ -277,7 +277,7 @@ namespace Privevex.Noah.JournalModule.UI
                     else if (result == MessageBoxResult.Yes)
                     {
                         btnSave_Click(btnSave, null);
-                        if (this.WindowMode == JournalWindowMode.New ||
+                        if (this.WindowMode == JournalWindowMode.Add ||
                             this.WindowMode == JournalWindowMode.Edit
                             || this.WindowMode == JournalWindowMode.Alert
                             || this.WindowMode == JournalWindowMode.Respond)

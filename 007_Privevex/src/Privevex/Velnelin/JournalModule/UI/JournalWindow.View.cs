@@ -76,6 +76,7 @@ namespace Privevex.Noah.JournalModule.UI
                 {
                     JournalModuleLogic.SortingColumn = _sortingColumn;
                 }
+                JournalModuleLogic.SortingDirection = _direction;
 
                 LoadJournalEntries();
 
@@ -148,7 +149,7 @@ namespace Privevex.Noah.JournalModule.UI
                 return;
             }
 
-            LoadJournalEntries();
+            ApplySearchFilter(txtSearch.Text);
 
             if (lstJournalEntries.Items.Count > 0)
             {
