@@ -93,7 +93,7 @@ namespace Privevex.Noah.JournalModule.UI
                     {
                         if (JournalModuleLogic.ModuleAPI.CurrentPatient == null)
                         {
-                            log.Error("_patientBannerViewModel.Patient == null");
+                            log.Error("patientViewModel.Patient == null");
                         }
                         else
                         {
