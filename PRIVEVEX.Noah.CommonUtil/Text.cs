@@ -1,5 +1,7 @@
 using System;
+using System.Globalization;
 using System.Resources;
+using System.Threading;
 
 namespace PRIVEVEX.Noah.CommonUtil
 {
@@ -17,6 +19,14 @@ namespace PRIVEVEX.Noah.CommonUtil
         public static string Get(string name)
         {
             return texts.GetString(name) ?? name;
+        }
+
+        /// <summary>
+        /// Reads the texts from now on in the language with that LCID (the thread's UI culture).
+        /// </summary>
+        public static void SetLanguage(int languageID)
+        {
+            Thread.CurrentThread.CurrentUICulture = new CultureInfo(languageID);
         }
 
         /// <summary>

@@ -456,7 +456,7 @@ namespace NoahServerAdministration
 
 
             /// <summary>
-            /// Sends a GetPatientByIDSearch command with the id and joins first and last name with
+            /// Sends a GetPatient command with the id and joins first and last name with
             /// a space, e.g. "Ann Berg". The "as" cast yields null for no answer or another type,
             /// which returns an empty string.
             /// </summary>
@@ -465,7 +465,7 @@ namespace NoahServerAdministration
                 string PatientName=string.Empty;
 
                 Noah4Patient Noah4Pat = (DatabaseCommandHandler(
-                    new Noah4SystemCommand { Command = Noah4SystemCommandEnum.GetPatientByIDSearch, Data = id }) as Noah4Patient);
+                    new Noah4SystemCommand { Command = Noah4SystemCommandEnum.GetPatient, Data = id }) as Noah4Patient);
 
                 if (Noah4Pat != null)
                 {

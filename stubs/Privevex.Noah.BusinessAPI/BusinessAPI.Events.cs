@@ -57,7 +57,8 @@ namespace Privevex.Noah.BusinessAPI
             MODULE_REMOVED,
             MODULE_UPDATED,
             LANGUAGE_CHANGED,
-            NoahEvtActionAdded
+            NoahEvtActionAdded,
+            GPDP_SENDEVENT
         }
 
         private static BusinessAPIEventDelegate _listeners;

@@ -16,7 +16,7 @@ namespace NoahMessagePlugin.DatabaseAccessLayer
         {
             var cmd = new Noah4SystemCommand
             {
-                Command = Noah4SystemCommandEnum.GET_MESSAGE
+                Command = Noah4SystemCommandEnum.GetAllMessages
             };
            return DatabaseCommandHandler(cmd) as List<Noah4Message>;
         }
@@ -25,7 +25,7 @@ namespace NoahMessagePlugin.DatabaseAccessLayer
         {
             var cmd = new Noah4SystemCommand
             {
-                Command = Noah4SystemCommandEnum.DELETE_MESSAGE,
+                Command = Noah4SystemCommandEnum.DeleteMessage,
                 Data = id,
                 SkipSendEvent = false
             };

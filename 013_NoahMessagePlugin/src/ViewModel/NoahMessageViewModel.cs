@@ -252,31 +252,31 @@ namespace NoahMessagePlugin.ViewModel
 
         private void OnMessageGroupSelectionChangedAction(object obj)
         {
-            if (SelectedMessageGroup == NoahMessageGroupEnum.NONE
-                && SelectedSeverity == NoahMessageSeverityEnum.NONE)
+            if (SelectedMessageGroup == NoahMessageGroupEnum.None
+                && SelectedSeverity == NoahMessageSeverityEnum.None)
             {
                 MessagesCollection.Filter = null;
             }
-            else if (SelectedMessageGroup != NoahMessageGroupEnum.NONE
-                     && SelectedSeverity != NoahMessageSeverityEnum.NONE)
+            else if (SelectedMessageGroup != NoahMessageGroupEnum.None
+                     && SelectedSeverity != NoahMessageSeverityEnum.None)
             {
-                MessagesCollection.Filter = item => SelectedSeverity == NoahMessageSeverityEnum.Warning
-                ? (((Noah4MessageModel)item).MessageGroup == (int)SelectedMessageGroup && (((Noah4MessageModel)item).Severity == (int)NoahMessageSeverityEnum.Warning || ((Noah4MessageModel)item).Severity == (int)NoahMessageSeverityEnum.Critical))
+                MessagesCollection.Filter = item => SelectedSeverity == NoahMessageSeverityEnum.Severe
+                ? (((Noah4MessageModel)item).MessageGroup == (int)SelectedMessageGroup && (((Noah4MessageModel)item).Severity == (int)NoahMessageSeverityEnum.Severe || ((Noah4MessageModel)item).Severity == (int)NoahMessageSeverityEnum.Critical))
                 : SelectedSeverity == NoahMessageSeverityEnum.Info
-                ? (((Noah4MessageModel)item).MessageGroup == (int)SelectedMessageGroup && (((Noah4MessageModel)item).Severity == (int)NoahMessageSeverityEnum.Warning || ((Noah4MessageModel)item).Severity == (int)NoahMessageSeverityEnum.Critical || ((Noah4MessageModel)item).Severity == (int)NoahMessageSeverityEnum.Info))
+                ? (((Noah4MessageModel)item).MessageGroup == (int)SelectedMessageGroup && (((Noah4MessageModel)item).Severity == (int)NoahMessageSeverityEnum.Severe || ((Noah4MessageModel)item).Severity == (int)NoahMessageSeverityEnum.Critical || ((Noah4MessageModel)item).Severity == (int)NoahMessageSeverityEnum.Info))
                 : (((Noah4MessageModel)item).MessageGroup == (int)SelectedMessageGroup && ((Noah4MessageModel)item).Severity == (int)NoahMessageSeverityEnum.Critical);
             }
-            else if (SelectedMessageGroup == NoahMessageGroupEnum.NONE
-                     && SelectedSeverity != NoahMessageSeverityEnum.NONE)
+            else if (SelectedMessageGroup == NoahMessageGroupEnum.None
+                     && SelectedSeverity != NoahMessageSeverityEnum.None)
             {
-                MessagesCollection.Filter = item => SelectedSeverity == NoahMessageSeverityEnum.Warning
-                ? (((Noah4MessageModel)item).Severity == (int)NoahMessageSeverityEnum.Warning || ((Noah4MessageModel)item).Severity == (int)NoahMessageSeverityEnum.Critical)
+                MessagesCollection.Filter = item => SelectedSeverity == NoahMessageSeverityEnum.Severe
+                ? (((Noah4MessageModel)item).Severity == (int)NoahMessageSeverityEnum.Severe || ((Noah4MessageModel)item).Severity == (int)NoahMessageSeverityEnum.Critical)
                 : SelectedSeverity == NoahMessageSeverityEnum.Info
-                ? (((Noah4MessageModel)item).Severity == (int)NoahMessageSeverityEnum.Warning || ((Noah4MessageModel)item).Severity == (int)NoahMessageSeverityEnum.Critical || ((Noah4MessageModel)item).Severity == (int)NoahMessageSeverityEnum.Info)
+                ? (((Noah4MessageModel)item).Severity == (int)NoahMessageSeverityEnum.Severe || ((Noah4MessageModel)item).Severity == (int)NoahMessageSeverityEnum.Critical || ((Noah4MessageModel)item).Severity == (int)NoahMessageSeverityEnum.Info)
                 : (((Noah4MessageModel)item).Severity == (int)NoahMessageSeverityEnum.Critical);
             }
-            else if (SelectedMessageGroup != NoahMessageGroupEnum.NONE
-                     && SelectedSeverity == NoahMessageSeverityEnum.NONE)
+            else if (SelectedMessageGroup != NoahMessageGroupEnum.None
+                     && SelectedSeverity == NoahMessageSeverityEnum.None)
             {
                 MessagesCollection.Filter = item => ((Noah4MessageModel)item).MessageGroup == (int)SelectedMessageGroup;
             }
@@ -301,13 +301,13 @@ namespace NoahMessagePlugin.ViewModel
                 {                   
                     switch (data.NotificationType)
                     {
-                        case Noah4NotificationTypeEnum.RecoverMessage:
+                        case Noah4NotificationTypeEnum.MessageIssueResolved:
                             CustomMessageBox.Show(string.Format("Message with ID:{0}  resolved ", data.MessageID));
                             break;
-                        case Noah4NotificationTypeEnum.ReportMessage:
+                        case Noah4NotificationTypeEnum.MessageAdded:
                             CustomMessageBox.Show(string.Format("Message with ID:{0}  added", data.MessageID));
                             break;
-                        case Noah4NotificationTypeEnum.DeleteMessage:
+                        case Noah4NotificationTypeEnum.MessageDeleted:
                             CustomMessageBox.Show(string.Format("Message with ID:{0}  deleted", data.MessageID));
                             break;
                     }
@@ -335,7 +335,7 @@ namespace NoahMessagePlugin.ViewModel
             foreach (NoahMessageGroupEnum value in Enum.GetValues(typeof(NoahMessageGroupEnum)))
             {
                 var group = Messages.Where(m => m.MessageGroup == (int)value).FirstOrDefault();
-                if (group != null || value == NoahMessageGroupEnum.NONE)
+                if (group != null || value == NoahMessageGroupEnum.None)
                 {
                     MessageGroups.Add(value);
                 }

@@ -89,13 +89,13 @@ namespace NoahServerAdministration.ViewModel
         public void updateRadioButton()
         {
 
-                    if ((bool)DatabaseCommandHandler(new Noah4SystemCommand { Command = Noah4SystemCommandEnum.PatientNumberingSelected }))
+                    if ((bool)DatabaseCommandHandler(new Noah4SystemCommand { Command = Noah4SystemCommandEnum.GetPatientNumbering }))
                     {
                         PatientNumberingAutoSelected = true;
                         PatientNumberingManuallySelected = false;
 
                     }
-                    else if (!(bool)DatabaseCommandHandler(new Noah4SystemCommand { Command = Noah4SystemCommandEnum.PatientNumberingSelected }))
+                    else if (!(bool)DatabaseCommandHandler(new Noah4SystemCommand { Command = Noah4SystemCommandEnum.GetPatientNumbering }))
                     {
                         PatientNumberingManuallySelected = true;
                         PatientNumberingAutoSelected = false;
@@ -108,7 +108,7 @@ namespace NoahServerAdministration.ViewModel
 
         public Boolean getDBValue()
         {
-            bool getBoolDB = (bool)DatabaseCommandHandler(new Noah4SystemCommand { Command = Noah4SystemCommandEnum.PatientNumberingSelected });
+            bool getBoolDB = (bool)DatabaseCommandHandler(new Noah4SystemCommand { Command = Noah4SystemCommandEnum.GetPatientNumbering });
             return getBoolDB;
         }
 
@@ -120,11 +120,11 @@ namespace NoahServerAdministration.ViewModel
         {
             if (value == true)
             {
-                DatabaseCommandHandler(new Noah4SystemCommand { Command = Noah4SystemCommandEnum.ChangePatientNumbering, Data = true });
+                DatabaseCommandHandler(new Noah4SystemCommand { Command = Noah4SystemCommandEnum.PutPatientNumbering, Data = true });
             }
             else
             {
-                DatabaseCommandHandler(new Noah4SystemCommand { Command = Noah4SystemCommandEnum.ChangePatientNumbering, Data = false });
+                DatabaseCommandHandler(new Noah4SystemCommand { Command = Noah4SystemCommandEnum.PutPatientNumbering, Data = false });
             }
         }
 

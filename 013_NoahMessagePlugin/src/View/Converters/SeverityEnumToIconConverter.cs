@@ -26,13 +26,13 @@ namespace NoahMessagePlugin.View.Converters
                 case NoahMessageSeverityEnum.Critical:
                     convertedValue = "Icons/critical_or_fatal_small.png";
                     break;
-                case NoahMessageSeverityEnum.Warning:
+                case NoahMessageSeverityEnum.Severe:
                     convertedValue = "Icons/severe_or_warning.png";
                     break;
                 case NoahMessageSeverityEnum.Info:
                     convertedValue = "Icons/info.png";
                     break;
-                case NoahMessageSeverityEnum.NONE:
+                case NoahMessageSeverityEnum.None:
                     convertedValue = "";
                     break;
             }
