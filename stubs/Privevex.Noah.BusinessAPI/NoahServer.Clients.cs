@@ -1,5 +1,5 @@
-// Stand-in for the business server: the clients connected to it and the patient-numbering setting
-// (AutomaticPatientNumbering: true numbers new patients automatically, false lets the user number them).
+// Stand-in for the business server: the clients connected to it, and the change of the patient-numbering
+// setting (AutomaticPatientNumbering: true numbers new patients automatically; read in NoahServer.Configuration.cs).
 namespace Privevex.Noah.BusinessAPI
 {
     using System.Collections.Generic;
@@ -12,7 +12,6 @@ namespace Privevex.Noah.BusinessAPI
 
         partial void AddClientCommands()
         {
-            Add(Noah4SystemCommandEnum.GetPatientNumbering, data => AutomaticPatientNumbering);
             Add(Noah4SystemCommandEnum.PutPatientNumbering, data => AutomaticPatientNumbering = (bool)data);
         }
     }
