@@ -334,6 +334,8 @@ namespace NoahMessagePlugin
             {
                 l.log.ErrorFormat("NoahMessageCtrl.Init: Exception caught: {0}", e.ToString());
                 ShowErrorMsg("PluginFailedToConnectToNoah");
+                viewModel = new NoahMessageViewModel();
+                this.DataContext = viewModel;
                 NoDataInView();
             }
         }
