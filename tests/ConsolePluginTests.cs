@@ -94,6 +94,7 @@ public class ConsolePluginTests
         string folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "PRIVEVEX", "Noah", "ConfigFiles");
         string config = Path.Combine(folder, "NoahServerService.exe.config");
         Directory.CreateDirectory(folder);
+        byte[] before = File.Exists(config) ? File.ReadAllBytes(config) : null;
         File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "NoahServerService.exe.config"), config, true);
         try
         {
@@ -105,7 +106,10 @@ public class ConsolePluginTests
         }
         finally
         {
-            File.Delete(config);
+            if (before == null)
+                File.Delete(config);
+            else
+                File.WriteAllBytes(config, before);
         }
     }
 
