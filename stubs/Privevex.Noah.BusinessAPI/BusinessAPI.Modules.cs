@@ -36,6 +36,7 @@ namespace Privevex.Noah.BusinessAPI
     {
         public Module()
         {
+            Show = true;
             CanShow = new List<DataType>();
             RunningModules = new RunningModules();
         }
@@ -43,6 +44,9 @@ namespace Privevex.Noah.BusinessAPI
         public int ModuleID { get; set; }
 
         public string Name { get; set; }
+
+        /// <summary>The installed module's version, e.g. "4.1.2.30".</summary>
+        public string ModuleVersionNumber { get; set; }
 
         public Manufacturer Manufacturer { get; set; }
 
