@@ -226,7 +226,7 @@ public class PatientManagerServerTests : IDisposable
     }
 
     [Fact]
-    public void ImportOfAFileThatIsNoNhaOrNhaxFileIsRefused()
+    public void ImportOfAFileThatIsNotNhaOrNhaxIsRefused()
     {
         File.WriteAllText(file + "x", "no");
         Assert.Equal("ErrorMessagesRes:tbInvalidImportFile", Assert.Throws<ArgumentException>(() => new NHA_Import(file + "x", api, false)).Message);
@@ -240,7 +240,7 @@ public class PatientManagerServerTests : IDisposable
     }
 
     [Fact]
-    public void CsvImportTakesEveryRowOfAFileWithFewColumns()
+    public void CsvImportOfAFileWithMissingColumnsTakesEveryRow()
     {
         File.WriteAllLines(file, new[] { "LastName,FirstName", "A,a", "B,b", "C,c", "D,d", "E,e" });
         CSV_Import import = new CSV_Import(file, api, false);
