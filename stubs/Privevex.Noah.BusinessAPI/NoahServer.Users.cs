@@ -14,6 +14,7 @@ namespace Privevex.Noah.BusinessAPI
             Add(Noah4SystemCommandEnum.ValidateUser, data => ValidateUser((Noah4ValidateUser)data));
             Add(Noah4SystemCommandEnum.GetUsers, data => Users.Select(Copy).ToArray());
             Add(Noah4SystemCommandEnum.GetUser, data => Users.Where(u => u.ID == (int)data).Select(Copy).FirstOrDefault());
+            Add(Noah4SystemCommandEnum.GetUserIdFromUserInitials, data => Users.Where(u => u.Initials == (string)data).Select(u => u.ID).FirstOrDefault());
             Add(Noah4SystemCommandEnum.PutUser, data => PutUser((Noah4User)data));
             Add(Noah4SystemCommandEnum.GetRoles, data => StoredRoles().OrderBy(r => r.RoleID).Select(Copy).ToArray());
             Add(Noah4SystemCommandEnum.GetDefaultRoles, data => Util.DefaultUserRoles.Select(Copy).ToArray());
