@@ -20,6 +20,11 @@ namespace CoreUtil
         /// </summary>
         public string NoahDatabaseFolder { get; set; }
 
+        /// <summary>
+        /// True when the server answers the clients' discovery broadcast (a standalone installation).
+        /// </summary>
+        public bool BroadCastEnabled { get; set; }
+
         private ServerSettings()
         {
             NoahDatabaseFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData),

@@ -8,7 +8,8 @@ namespace PRIVEVEX.Noah.CommonUtil
     /// </summary>
     public enum HelpTextID
     {
-        Journal
+        Journal,
+        Noah_4_Business
     }
 
     /// <summary>

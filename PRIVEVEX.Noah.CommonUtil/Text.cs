@@ -30,6 +30,14 @@ namespace PRIVEVEX.Noah.CommonUtil
         }
 
         /// <summary>
+        /// Opens the help of the topic, the file named after it (topic.chm) beside the program.
+        /// </summary>
+        public static void LoadHelpText(HelpTextID topic)
+        {
+            HelpUtil.ShowHelp(topic, AppDomain.CurrentDomain.BaseDirectory, topic + ".chm");
+        }
+
+        /// <summary>
         /// The error called name: its id, type and text (null when there is none); the id is
         /// handed to errorLog.
         /// </summary>

@@ -17,7 +17,7 @@ namespace BusinessSystemExternalControlsLibrary
             Message = message;
         }
 
-        public Patient ActivePatient { get; private set; }
+        public Patient ActivePatient { get; set; }
 
         public string Message { get; private set; }
     }

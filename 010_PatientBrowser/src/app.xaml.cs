@@ -24,6 +24,7 @@ using PatientBrowser.ViewModel;
 using PatientBrowser.Base;
 using PatientManagerControlsLibrary.ViewModel;
 using PatientManagerServer;
+using PatientManagerGUI;
 using WPFLocalizeExtension.Engine;
 using BusinessSystemExternalControlsLibrary.Controls;
 
@@ -382,7 +383,7 @@ namespace PatientBrowser
 
                                         Noah4Notification noah4Notification = new Noah4Notification();
 
-                                        noah4Notification.NotificationType = NoahSystemCS_SharedLib.Noah4NotificationTypeEnum.NewConfigurationAvailable;
+                                        noah4Notification.NotificationType = NoahSystemCS_SharedLib.Noah4NotificationTypeEnum.LaunchConfigWizard;
 
                                         businessAPI.SendNotification(noah4Notification);
 
@@ -434,7 +435,7 @@ namespace PatientBrowser
 
                                                 Noah4Notification noah4Notification = new Noah4Notification();
 
-                                                noah4Notification.NotificationType = NoahSystemCS_SharedLib.Noah4NotificationTypeEnum.NewImportFileAvailable;
+                                                noah4Notification.NotificationType = NoahSystemCS_SharedLib.Noah4NotificationTypeEnum.InitiateImport;
 
                                                 noah4Notification.Command = fileToImport;
 

@@ -203,7 +203,10 @@ namespace NoahSystemCS_SharedLib
         LaunchConfigWizard,
         MessageAdded,
         MessageDeleted,
-        MessageIssueResolved
+        MessageIssueResolved,
+        ActionUpdated,
+        DatabaseChanged,
+        MessageNotResolved
     }
     /// <summary>
     /// NoahSystemCS v4 next generation Noah
@@ -262,6 +265,32 @@ namespace NoahSystemCS_SharedLib
             n4lsi.PasswordReminder = lsi.PasswordReminder;
             n4lsi.ForceStrongPassword = lsi.ForceStrongPassword;
             return n4lsi;
+        }
+
+        /// <summary>
+        /// The folder the Noah programs are installed in.
+        /// </summary>
+        public static string GetNoah4InstallationPath()
+        {
+            return AppDomain.CurrentDomain.BaseDirectory;
+        }
+
+        /// <summary>
+        /// The lines that a program logs at its start: the product, the program, its version and folder,
+        /// the operating system, the runtime and the machine.
+        /// </summary>
+        public static string[] GetSystemInfo(string productName)
+        {
+            System.Reflection.Assembly entry = System.Reflection.Assembly.GetEntryAssembly() ?? System.Reflection.Assembly.GetExecutingAssembly();
+            return new[]
+            {
+                productName,
+                "Program: " + entry.GetName().Name + " " + entry.GetName().Version,
+                "Folder: " + GetNoah4InstallationPath(),
+                "Operating system: " + Environment.OSVersion + (Environment.Is64BitOperatingSystem ? " (64 bit)" : " (32 bit)"),
+                "Runtime: " + Environment.Version,
+                "Machine: " + Environment.MachineName + ", processors: " + Environment.ProcessorCount + ", user: " + Environment.UserName
+            };
         }
 
         /// <summary>

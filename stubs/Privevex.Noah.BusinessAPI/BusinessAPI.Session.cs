@@ -52,6 +52,7 @@ namespace Privevex.Noah.BusinessAPI
         /// </summary>
         public void Initialize(string serverName, int? portNo, IBSCallBack bsCallBack, NoahAppType appType)
         {
+            ServerLocation = string.IsNullOrEmpty(serverName) ? "localhost" : serverName;
             throw new NoahException(NoahExceptionType.NOAH_E_NS_INVALID_LICENCE, "The licence server refused the licence of this Noah system.");
         }
 

@@ -17,7 +17,6 @@ using BusinessSystemExternalControlsLibrary.ViewModel;
 using CommonControlsLibrary.Implementation;
 using CommonControlsLibrary.Model;
 using CommonControlsLibrary.ViewModel;
-using CommonControlsLibrary.Interfaces;
 using Privevex.Noah.BusinessAPI;
 using Privevex.Noah.Common;
 using Privevex.Noah.EQATECLog;
@@ -27,6 +26,8 @@ using Microsoft.Practices.Unity;
 using PatientManagerControlsLibrary;
 using PatientManagerControlsLibrary.ViewModel;
 using PatientManagerServer;
+using NoahMessagePlugin.Model;
+using PatientManagerGUI.ViewModel;
 using System.Collections.ObjectModel;
 using NoahSystemCS_SharedLib;
 using PatientBrowser.ViewModel;
@@ -322,7 +323,7 @@ namespace PatientBrowser.ViewModel
                 Noah4GetPatients getPatients = new Noah4GetPatients();
                 int numberOfPatients = Convert.ToInt32(DatabaseCommandHandler(new Noah4SystemCommand
                 {
-                    Command = Noah4SystemCommandEnum.GetNumberOfPatients,
+                    Command = Noah4SystemCommandEnum.GetPatientsCount,
                     Data = getPatients,
                     SkipSendEvent = true
                 }));
@@ -683,7 +684,7 @@ namespace PatientBrowser.ViewModel
                                     DateTime startTime = DateTime.Now;
                                     string jobId = DatabaseCommandHandler(new Noah4SystemCommand
                                     {
-                                        Command = Noah4SystemCommandEnum.WebExportNoah4Actions,
+                                        Command = Noah4SystemCommandEnum.WebExportNoah4Action,
                                         Data = new Noah4WebExportNoah4Action
                                         {
                                             PatientID = _businessServer.CurrentPatient.ID,
@@ -699,13 +700,13 @@ namespace PatientBrowser.ViewModel
                                         int progress = 0;
                                         while (progress < 100)
                                         {
-                                            progress = (int)DatabaseCommandHandler(new Noah4SystemCommand { Command = Noah4SystemCommandEnum.GetWebExportJobProgress, Data = jobId });
+                                            progress = (int)DatabaseCommandHandler(new Noah4SystemCommand { Command = Noah4SystemCommandEnum.JobStatus, Data = jobId });
                                             if (progress < 100)
                                             {
                                                 Thread.Sleep(1000);
                                             }
                                         }
-                                        DatabaseCommandHandler(new Noah4SystemCommand { Command = Noah4SystemCommandEnum.FinishWebExportJob, Data = jobId });
+                                        DatabaseCommandHandler(new Noah4SystemCommand { Command = Noah4SystemCommandEnum.FinishJob, Data = jobId });
 
                                         if (startTime.Add(new TimeSpan(0, 0, 0, 2)) > DateTime.Now)
                                         {
@@ -771,7 +772,7 @@ namespace PatientBrowser.ViewModel
         {
             try
             {
-                List<Noah4WSIPatientActions> patientsToResolve = DatabaseCommandHandler(new Noah4SystemCommand { Command = Noah4SystemCommandEnum.GetWSIPatientsToResolve, SkipSendEvent = true }) as List<Noah4WSIPatientActions>;
+                List<Noah4WSIPatientActions> patientsToResolve = DatabaseCommandHandler(new Noah4SystemCommand { Command = Noah4SystemCommandEnum.GetPatientsToResolve, SkipSendEvent = true }) as List<Noah4WSIPatientActions>;
                 if (patientsToResolve != null)
                 {
                     return patientsToResolve;
@@ -819,13 +820,13 @@ namespace PatientBrowser.ViewModel
         {
             switch (viewType)
             {
-                case ViewTypeEnum.Mixed:
+                case ViewTypeEnum.MixedView:
                     OnMixedViewCommand(null);
                     break;
-                case ViewTypeEnum.List:
+                case ViewTypeEnum.ListView:
                     OnListViewCommand(null);
                     break;
-                case ViewTypeEnum.Detail:
+                case ViewTypeEnum.DetailView:
                     OnDetailViewCommand(null);
                     break;
             }
@@ -835,17 +836,17 @@ namespace PatientBrowser.ViewModel
         {
             try
             {
-                _noahUserRights.SetUserPassword = user.Role.HasRight(UserRights.USER_MNGMNT_7_SETPASSWORD);
-                _noahUserRights.ImpExpNativeNoahFormat = user.Role.HasRight(UserRights.USER_MNGMNT_9_IMPORTEXPORT);
-                _noahUserRights.ImpExpOtherFormat = user.Role.HasRight(UserRights.USER_MNGMNT_10_IMPORTEXPORTOTH);
-                _noahUserRights.DeleteData = user.Role.HasRight(UserRights.USER_MNGMNT_1_DELETEDATA) ? Visibility.Visible : Visibility.Collapsed;
-                _noahUserRights.PrintClientDemographicData = user.Role.HasRight(UserRights.USER_MNGMNT_3_PRINTCLIENTDATA) ? Visibility.Visible : Visibility.Collapsed;
-                _noahUserRights.ViewNoahRelatedActions = user.Role.HasRight(UserRights.USER_MNGMNT_11_VIEWNOAHACTIONS);
-                _noahUserRights.PrintNoahRelatedActions = user.Role.HasRight(UserRights.USER_MNGMNT_12_VIEWPRINTNOAHACTIONS) ? Visibility.Visible : Visibility.Collapsed;
-                _noahUserRights.InstUInstModules = user.Role.HasRight(UserRights.USER_MNGMNT_13_INSTALLUNITSTALLMODULES) ? Visibility.Visible : Visibility.Collapsed;
-                _noahUserRights.DBAdm = user.Role.HasRight(UserRights.USER_MNGMNT_14_DBADM) ? Visibility.Visible : Visibility.Collapsed;
-                _noahUserRights.SetupClientDemographicData = user.Role.HasRight(UserRights.USER_MNGMNT_15_SETUPCLIENTDATA) ? Visibility.Visible : Visibility.Collapsed;
-                _noahUserRights.ViewActivityLogFile = user.Role.HasRight(UserRights.USER_MNGMNT_16_VIEWACTIIVITYLOG) ? Visibility.Visible : Visibility.Collapsed;
+                _noahUserRights.SetUserPassword = user.Role.HasRight(UserRights.SetUserPassword);
+                _noahUserRights.ImpExpNativeNoahFormat = user.Role.HasRight(UserRights.ImpExpNativeNoahFormat);
+                _noahUserRights.ImpExpOtherFormat = user.Role.HasRight(UserRights.ImpExpOtherFormat);
+                _noahUserRights.DeleteData = user.Role.HasRight(UserRights.DeleteData) ? Visibility.Visible : Visibility.Collapsed;
+                _noahUserRights.PrintClientDemographicData = user.Role.HasRight(UserRights.PrintClientDemographicData) ? Visibility.Visible : Visibility.Collapsed;
+                _noahUserRights.ViewNoahRelatedActions = user.Role.HasRight(UserRights.ViewNoahRelatedActions);
+                _noahUserRights.PrintNoahRelatedActions = user.Role.HasRight(UserRights.PrintNoahRelatedActions) ? Visibility.Visible : Visibility.Collapsed;
+                _noahUserRights.InstUInstModules = user.Role.HasRight(UserRights.InstUInstModules) ? Visibility.Visible : Visibility.Collapsed;
+                _noahUserRights.DBAdm = user.Role.HasRight(UserRights.DBAdm) ? Visibility.Visible : Visibility.Collapsed;
+                _noahUserRights.SetupClientDemographicData = user.Role.HasRight(UserRights.SetupClientDemographicData) ? Visibility.Visible : Visibility.Collapsed;
+                _noahUserRights.ViewActivityLogFile = user.Role.HasRight(UserRights.ViewActivityLogFile) ? Visibility.Visible : Visibility.Collapsed;
 
              }
             catch (Exception ex)
@@ -1460,7 +1461,7 @@ namespace PatientBrowser.ViewModel
 
             if (_businessSystemSettings.IsProfileAlreadyExists(serverName))
             {
-                _businessSystemSettings.UpdateServerProfile(serverName, serverName, serverAddress, isDefaultServer: true);
+                _businessSystemSettings.UpdateServerProfile(serverName, serverName, serverAddress, lastUsedProfile: true, isLoginSystemEnabled: null);
             }
             else
             {
@@ -1486,7 +1487,7 @@ namespace PatientBrowser.ViewModel
                 this.Dispatcher.InvokeIfRequired(() =>
                 {
                     Noah4SystemCommand command = new Noah4SystemCommand();
-                    command.Command = Noah4SystemCommandEnum.DeleteConfigurationDataByPropertyValue;
+                    command.Command = Noah4SystemCommandEnum.DeleteConfigurationDatabyScope;
                     Noah4ConfigurationDataByPropertyValue data = new Noah4ConfigurationDataByPropertyValue();
                     data.Scope = scope + "_" + property;
                     command.Data = data;
@@ -1509,7 +1510,7 @@ namespace PatientBrowser.ViewModel
                 this.Dispatcher.InvokeIfRequired(() =>
                 {
                     Noah4SystemCommand command = new Noah4SystemCommand();
-                    command.Command = Noah4SystemCommandEnum.InsertConfigurationDataByPropertyValue;
+                    command.Command = Noah4SystemCommandEnum.PutConfigurationDataByPropertyValue;
                     Noah4ConfigurationDataByPropertyValue data = new Noah4ConfigurationDataByPropertyValue();
                     data.Scope = scope + "_" + property;
                     data.Property = property;
@@ -1558,7 +1559,7 @@ namespace PatientBrowser.ViewModel
         {
             switch (arg.EventType)
             {
-                case NOAHEventType.EventTypeActionAdded:
+                case NOAHEventType.NoahEvtActionAdded:
                     OnActionAdded(arg);
                     break;
                 case NOAHEventType.EventTypeActionRemoved:
@@ -1576,7 +1577,7 @@ namespace PatientBrowser.ViewModel
                 case NOAHEventType.EventTypePatientDeleted:
                     OnActionRemoved(arg);
                     break;
-                case NOAHEventType.EventTypeCustom:
+                case NOAHEventType.GPDP_SENDEVENT:
                     OnGPDPEventReceived(arg);
                     break;
                 case NOAHEventType.EventTypeNone:
@@ -1869,7 +1870,7 @@ namespace PatientBrowser.ViewModel
 
                     switch (theEvent.NotificationType)
                     {
-                        case Noah4NotificationTypeEnum.PatientListUpdated:
+                        case Noah4NotificationTypeEnum.UpdatePatientList:
                         case Noah4NotificationTypeEnum.PatientUpdated:
                         case Noah4NotificationTypeEnum.ActionUpdated:
                             lock (bPatientListShouldUpdateLock)
@@ -1893,7 +1894,7 @@ namespace PatientBrowser.ViewModel
                             this.Dispatcher.InvokeIfRequired(() => OnMenuNoahConfigWizardCommand(null), DispatcherPriority.Normal);
                             break;
                         case Noah4NotificationTypeEnum.MessageAdded:
-                        case Noah4NotificationTypeEnum.MessageResolved:
+                        case Noah4NotificationTypeEnum.MessageIssueResolved:
                         case Noah4NotificationTypeEnum.MessageNotResolved:
                             log.DebugFormat("Message event received: {0}", theEvent.NotificationType);
                             this.Dispatcher.InvokeIfRequired(() => { _StatusBarControlViewModel.Messages = GetLastUnresolvedCriticalAndSevereMessages(); }, DispatcherPriority.Normal);
@@ -2350,7 +2351,7 @@ namespace PatientBrowser.ViewModel
             try
             {
                 int messageFilter = 0;
-                List<Noah4Message> messages = DatabaseCommandHandler(new Noah4SystemCommand { Command = Noah4SystemCommandEnum.GetMessages, Data = messageFilter }) as List<Noah4Message>;
+                List<Noah4Message> messages = DatabaseCommandHandler(new Noah4SystemCommand { Command = Noah4SystemCommandEnum.GetAllMessages, Data = messageFilter }) as List<Noah4Message>;
                 List<Noah4Message> criticalOrSevereMessages = messages.Where(m => m.Severity == 1 || m.Severity == 2).ToList();
                 return ConvertToNoah4MessageModelCollection(criticalOrSevereMessages);
             }

@@ -1,3 +1,5 @@
+using PatientManagerGUI.ViewModel;
+
 namespace PatientBrowser.ViewModel
 {
     public delegate void PatientSelectedDelegate(object sender, PatientSelectedEventArgs args);
