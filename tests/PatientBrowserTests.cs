@@ -6,6 +6,7 @@ using CommonControlsLibrary.Implementation;
 using NoahSystemCS_SharedLib;
 using PatientManagerControlsLibrary.ViewModel;
 using PatientManagerServer;
+using PRIVEVEX.Noah.CommonUtil;
 using Privevex.Noah.BusinessAPI;
 using Xunit;
 using Patient = BusinessSystemExternalControlsLibrary.Patient;
@@ -59,5 +60,45 @@ public class PatientBrowserTests : IDisposable
             Assert.Equal(new[] { "Ann Baker 1960-05-01", "Bo Cole 1971-02-03" }, NoahServer.Instance.Patients.OrderBy(p => p.LastName).Select(p => p.FirstName + " " + p.LastName + " " + p.BirthDate.ToString("yyyy-MM-dd")));
             Assert.Equal(new[] { "Baker", "Cole" }, patientList.Patients.Select(p => p.LastName));
         }
+    }
+
+    [Fact]
+    public void SearchAndSelectSetTheCurrentPatientUnlessAnotherClientHoldsIt()
+    {
+        NoahServer.Instance = new NoahServer();
+        BusinessAPI client = new BusinessAPI();
+        PatientListControlViewModel patientList = NewPatientList(client);
+        patientList.SavePatient(new Patient { FirstName = "Ann", LastName = "Baker" });
+        patientList.SavePatient(new Patient { FirstName = "Bo", LastName = "Cole" });
+        // As 010's main window view model does: the patient chosen in the list becomes the server's current one.
+        bool isSet = false;
+        int holderID = -1;
+        patientList.ActivePatientChanged += (sender, args) => isSet = client.SetCurrentPatientID(args.ActivePatient.ID, out holderID);
+
+        patientList.SearchText = "co";
+        Assert.Equal(new[] { "Cole" }, patientList.Patients.Select(p => p.LastName));
+        patientList.SelectedPatient = patientList.Patients[0];
+        Assert.True(isSet);
+        Assert.Equal("Cole", client.CurrentPatient.LastName);
+
+        NoahServer.Instance.Users.Add(new Noah4User { ID = 8, Name = "Carl Dahl", Initials = "CD", UserName = "CD" });
+        BusinessAPI otherClient = new BusinessAPI();
+        otherClient.SetCurrentUserID(8);
+        otherClient.AddConnectedClient();
+        int userID;
+        Assert.True(otherClient.SetCurrentPatientID(NoahServer.Instance.Patients.Single(p => p.LastName == "Baker").ID, out userID));
+
+        patientList.SearchText = "ba";
+        patientList.SelectedPatient = patientList.Patients[0];
+        Assert.False(isSet);
+        Assert.Equal(8, holderID);
+        Assert.Equal("Cole", client.CurrentPatient.LastName);
+        int textID;
+        string header, text;
+        Text.GetError("tbPatientLockedByUser", out textID, out header, out text, null);
+        Assert.Equal("The patient is in use by CD.", string.Format(text, new UserManager.UserManager(client).GetUser(holderID).UserName));
+        patientList.RaiseRollbackPatientSelectionEvent();
+        Assert.Equal("Cole", patientList.ActivePatient.LastName);
+        Assert.Null(patientList.SelectedPatient);
     }
 }

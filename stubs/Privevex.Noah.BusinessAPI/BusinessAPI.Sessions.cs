@@ -261,8 +261,8 @@ namespace Privevex.Noah.BusinessAPI
         }
 
         /// <summary>
-        /// Makes the patient with that id the current one; false when the server has no such patient.
-        /// userID is the user who holds the patient, this client's user.
+        /// Makes the patient with that id the current one; false when the server has no such patient or
+        /// another client holds it. userID is the user who holds the patient (this client's user when it is set).
         /// </summary>
         public bool SetCurrentPatientID(int patientID, out int userID)
         {
@@ -271,6 +271,13 @@ namespace Privevex.Noah.BusinessAPI
             {
                 if (!NoahServer.Instance.Patients.Any(p => p.ID == patientID))
                 {
+                    return false;
+                }
+                // Another client holding the patient locks it; userID is that client's user (0: none known).
+                ConnectedPcClientInfo holder = NoahServer.Instance.ConnectedClients.FirstOrDefault(c => c.Client != this && c.PatientId == patientID);
+                if (holder != null)
+                {
+                    userID = (holder.Client == null || holder.Client.CurrentUser == null) ? 0 : holder.Client.CurrentUser.UserID;
                     return false;
                 }
             }

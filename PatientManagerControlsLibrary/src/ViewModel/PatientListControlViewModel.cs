@@ -46,6 +46,7 @@ namespace PatientManagerControlsLibrary.ViewModel
 
         private ObservableCollection<Patient> _patients = new ObservableCollection<Patient>();
         private Patient _activePatient;
+        private Patient _previousActivePatient;
         private Patient _highlightedPatient;
         private string _searchText;
 
@@ -266,6 +267,7 @@ namespace PatientManagerControlsLibrary.ViewModel
         /// <summary>Makes the patient the active one and tells the listeners, who set it on the server.</summary>
         public void SelectPatient(Patient patient)
         {
+            _previousActivePatient = _activePatient;
             ActivePatient = patient;
             PMActivePatientChanged handler = ActivePatientChanged;
             if (handler != null)
@@ -285,9 +287,10 @@ namespace PatientManagerControlsLibrary.ViewModel
             SelectPatient(new Patient { ID = 0 });
         }
 
-        /// <summary>The server refused the selection: the list goes back to the active patient.</summary>
+        /// <summary>The server refused the selection: the list goes back to the patient active before it.</summary>
         public void RaiseRollbackPatientSelectionEvent()
         {
+            ActivePatient = _previousActivePatient;
             SetHighlightedPatient(ActivePatient != null && ActivePatient.ID != 0 ? ActivePatient : null);
             RollbackPatientSelection handler = RollbackPatientSelectionEvent;
             if (handler != null)
