@@ -265,6 +265,19 @@ namespace PatientBrowser
             e.CanExecute = true;
         }
 
+        /// <summary>
+        /// A module bar button: the module bar launches the button's module.
+        /// </summary>
+        private void OnModuleButtonClick(object sender, RoutedEventArgs e)
+        {
+            BusinessSystemExternalControlsLibrary.NoahModule module = ((FrameworkElement)sender).DataContext as BusinessSystemExternalControlsLibrary.NoahModule;
+
+            if ((module != null) && (module.ModuleBarButtonClickAction != null))
+            {
+                module.ModuleBarButtonClickAction(module);
+            }
+        }
+
         #endregion // UI event handlers
 
         #endregion // Event handlers
