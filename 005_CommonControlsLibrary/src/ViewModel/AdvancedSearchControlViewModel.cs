@@ -11,7 +11,6 @@ namespace CommonControlsLibrary.ViewModel
     /// </summary>
     public class AdvancedSearchControlViewModel : ViewModelBase
     {
-        private readonly Privevex.Noah.BusinessAPI.BusinessAPI _businessServer;
         private NoahUser _selectedUser;
         private SessionDateType _selectedSessionDateType;
         private string _selectedTab = "PatientData";
@@ -21,7 +20,6 @@ namespace CommonControlsLibrary.ViewModel
 
         public AdvancedSearchControlViewModel(Privevex.Noah.BusinessAPI.BusinessAPI businessServer, Dictionary<int, string> users)
         {
-            _businessServer = businessServer;
             Users = users.Select(u => new NoahUser { ID = u.Key, UserName = u.Value }).ToList();
             SessionDateTypes = new List<SessionDateType>
             {
