@@ -5,26 +5,29 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using Privevex.Noah.JournalModule.Logic;
+using NoahSystemCS_SharedLib;
 using Privevex.Noah.JournalModule.Logic.Enums;
 using Privevex.Noah.Modules;
 using WPFLocalizeExtension.Engine;
 using Xunit;
-using Action = Privevex.Noah.Modules.Action;
+using BusinessAPI = Privevex.Noah.BusinessAPI.BusinessAPI;
+using ModuleHost = Privevex.Noah.BusinessAPI.ModuleHost;
+using NoahServer = Privevex.Noah.BusinessAPI.NoahServer;
 
-// The journal logic (008) on the module-host stand-in; the test class is the journal's callback handler.
+// The journal logic (008) on the module-host stand-in, whose client's current patient is seeded in the
+// business server's store; the test class is the journal's callback handler.
 public class JournalTests : ICallbackHandler, IDisposable
 {
     private const int JournalModuleId = (1 << 16) + 40;
-    private readonly Patient patient = new Patient { Id = 1, FirstName = "Anna", LastName = "Berg", Address1 = "Main St 1", Address2 = "Oslo", Number = "P-7", BirthDate = new DateTime(1950, 3, 4) };
+    private readonly BusinessAPI client = new BusinessAPI();
     private readonly string folder = Path.Combine(Path.GetTempPath(), "JournalTests" + Guid.NewGuid());
-    private bool canSwitch = true;
-    private bool acceptDisconnect = true;
 
     public JournalTests()
     {
-        ModuleHost.Instance = new ModuleHost();
-        ModuleHost.Instance.Patients.Add(patient);
-        ModuleHost.Instance.CurrentPatient = patient;
+        NoahServer.Instance = new NoahServer();
+        SelectPatient(new Noah4Patient { FirstName = "Anna", LastName = "Berg", Address1 = "Main St 1", Address2 = "Oslo", PatientNo = "P-7", BirthDate = new DateTime(1950, 3, 4) });
+        ModuleHost.Client = client;
+        ModuleHost.EditOldActionsAllowed = false;
         JournalModuleLogic.SortingColumn = null;
         JournalModuleLogic.SortingDirection = ListSortDirection.Descending;
         JournalModuleLogic.FilterString = string.Empty;
@@ -35,17 +38,32 @@ public class JournalTests : ICallbackHandler, IDisposable
 
     public void Dispose()
     {
+        JournalModuleLogic.DisconnectNoah();
+        ModuleHost.Client = null;
         Directory.Delete(folder, true);
     }
 
     public bool CanSwitchPatient()
     {
-        return canSwitch;
+        return true;
     }
 
     public bool AcceptToDisconnect()
     {
-        return acceptDisconnect;
+        return true;
+    }
+
+    private static Patient Current
+    {
+        get { return JournalModuleLogic.ModuleAPI.CurrentPatient; }
+    }
+
+    private void SelectPatient(Noah4Patient stored)
+    {
+        int userID;
+        stored.ID = NoahServer.Instance.NextId();
+        NoahServer.Instance.Patients.Add(stored);
+        client.SetCurrentPatientID(stored.ID, out userID);
     }
 
     private static JournalEntry Save(string subject, string body, DateTime date, params string[] files)
@@ -82,18 +100,16 @@ public class JournalTests : ICallbackHandler, IDisposable
     {
         Save("Fitting", "first fitting", DateTime.Today.AddDays(-10));
         Save("Control", "all fine", DateTime.Today);
-        Action other = new Action { DataType = new DataType { Code = 1, Format = 100 }, Description = "Audiogram" };
-        other.SetPublicData(new byte[0]);
-        ModuleHost.Instance.CurrentPatient.Sessions[0].Actions.Add(other);
+        NoahServer.Instance.Actions.Add(new Noah4Action { ID = NoahServer.Instance.NextId(), SessionID = NoahServer.Instance.Sessions[0].ID, DataTypeCode = 1, DataFmtStd = 100, Description = "Audiogram", PublicBlob = new byte[0] });
 
         List<JournalEntry> entries = Load();
         Assert.Equal(new[] { "Control", "Fitting" }, entries.Select(entry => entry.Subject).ToArray());
         Assert.Equal("first fitting", entries[1].Body);
         Assert.Equal(DateTime.Today.AddDays(-10), entries[1].Date);
 
-        ModuleHost.Instance.CurrentPatient = new Patient { Id = 2 };
+        SelectPatient(new Noah4Patient());
         Assert.Empty(Load());
-        ModuleHost.Instance.CurrentPatient = null;
+        ModuleHost.Client = new BusinessAPI();
         Assert.Throws<Exception>(() => JournalModuleLogic.LoadJournalForCurrentPatient());
     }
 
@@ -109,8 +125,8 @@ public class JournalTests : ICallbackHandler, IDisposable
         Assert.Equal(JournalModuleLogic.JournalEntryCode, today.Action.DataType.Code);
         Assert.Equal(JournalModuleLogic.JournalEntryFormat, today.Action.DataType.Format);
         Assert.Equal(past, earlier.Action.CreateDate);
-        Assert.Equal(new[] { DateTime.Today.AddDays(-3), DateTime.Today }, patient.Sessions.Select(session => session.Date).ToArray());
-        Assert.Same(patient.Sessions[0].Actions[0], earlier.Action);
+        Assert.Equal(new[] { DateTime.Today.AddDays(-3), DateTime.Today }, Current.Sessions.Select(session => session.Date).ToArray());
+        Assert.Same(Current.Sessions[0].Actions[0], earlier.Action);
     }
 
     [Fact]
@@ -122,12 +138,12 @@ public class JournalTests : ICallbackHandler, IDisposable
         JournalModuleLogic.SaveJournalEntry(entry);
         Assert.Equal(new[] { "Fitting" }, Subjects());
 
-        ModuleHost.Instance.EditOldActionsAllowed = true;
+        ModuleHost.EditOldActionsAllowed = true;
         entry = Load()[0];
         entry.Subject = "Fitting, changed";
         JournalModuleLogic.SaveJournalEntry(entry);
         Assert.Equal(new[] { "Fitting, changed" }, Subjects());
-        Assert.Single(patient.Sessions[0].Actions);
+        Assert.Single(Current.Sessions[0].Actions);
 
         JournalModuleLogic.ShowArchivedEntries = true;
         List<JournalEntry> entries = Load();
@@ -141,17 +157,17 @@ public class JournalTests : ICallbackHandler, IDisposable
         Save("Report", "see file", DateTime.Today, File("report.txt", "hearing report"));
         Save("Other", "stays", DateTime.Today);
         JournalEntry entry = Load().Single(e => e.Subject == "Report");
-        Assert.Equal(3, patient.Sessions[0].Actions.Count);
+        Assert.Equal(3, Current.Sessions[0].Actions.Count);
 
         JournalModuleLogic.DeleteJournalEntry(entry);
 
-        Assert.Equal(new[] { "Other" }, patient.Sessions[0].Actions.Select(action => action.Description).ToArray());
+        Assert.Equal(new[] { "Other" }, Current.Sessions[0].Actions.Select(action => action.Description).ToArray());
     }
 
     [Fact]
     public void AttachedFileIsStoredSavedAsAndRemovedFromItsOwnEntryOnly()
     {
-        ModuleHost.Instance.EditOldActionsAllowed = true;
+        ModuleHost.EditOldActionsAllowed = true;
         Save("First", "body", DateTime.Today, File("scan.txt", "scan one"));
         Save("Second", "body", DateTime.Today, File("scan.txt", "scan two"));
         JournalEntry first = Load().Single(e => e.Subject == "First");
@@ -207,27 +223,12 @@ public class JournalTests : ICallbackHandler, IDisposable
     }
 
     [Fact]
-    public void HostAsksTheJournalBeforeSwitchingPatientOrDisconnecting()
+    public void JournalFollowsTheClientsLanguageAndDisconnectsWhenTheHostExits()
     {
-        Patient next = new Patient { Id = 2 };
-        ModuleHost.Instance.Patients.Add(next);
-        Save("Anna's entry", "body", DateTime.Today);
-
-        canSwitch = false;
-        Assert.False(ModuleHost.Instance.SwitchPatient(next));
-        Assert.Equal(new[] { "Anna's entry" }, Subjects());
-        canSwitch = true;
-        Assert.True(ModuleHost.Instance.SwitchPatient(next));
-        Assert.Empty(Load());
-
-        ModuleHost.Instance.ChangeLanguage(1031);
+        client.LanguageID = 1031;
         Assert.Equal(new CultureInfo(1031), LocalizeDictionary.Instance.Culture);
 
-        acceptDisconnect = false;
-        Assert.False(ModuleHost.Instance.Exit());
-        Assert.NotNull(JournalModuleLogic.ModuleAPI);
-        acceptDisconnect = true;
-        Assert.True(ModuleHost.Instance.Exit());
+        JournalModuleLogic.EventPublisher_Notify(null, new NotifyEventArgs(NotificationType.NOTIFY_NOAH_EXIT));
         Assert.Null(JournalModuleLogic.ModuleAPI);
     }
 }

@@ -1,7 +1,8 @@
 // Stand-in for the product's client API of the business server (Privevex.Noah.BusinessAPI): the
-// modules installed on this PC. The module host that runs them is not in the files: ModuleHost
-// holds what it would report (modules, manufacturers, aliases), and launching a module only
-// records a running instance of it.
+// modules installed on this PC. The module host that runs them is part of the client and not in
+// the files: ModuleHost holds what it would report (modules, manufacturers, aliases) and the client
+// it belongs to, and launching a module only records a running instance of it. The host's API for
+// the modules is the stand-in Privevex.Noah.Modules, on this ModuleHost and the server's store.
 namespace Privevex.Noah.BusinessAPI
 {
     using System;
@@ -93,12 +94,18 @@ namespace Privevex.Noah.BusinessAPI
         }
     }
 
-    /// <summary>What the module host reports about the modules installed on this PC.</summary>
+    /// <summary>The module host of this PC's client: the modules installed on this PC, and the client it is part of.</summary>
     public static class ModuleHost
     {
         public static readonly List<Module> Modules = new List<Module>();
         public static readonly List<Manufacturer> Manufacturers = new List<Manufacturer>();
         public static readonly List<ModuleAlias> ModuleAliases = new List<ModuleAlias>();
+
+        /// <summary>The client the host is part of: its current patient and language are the modules'; null before the client starts.</summary>
+        public static BusinessAPI Client;
+
+        /// <summary>Whether the modules may change actions of earlier sessions.</summary>
+        public static bool EditOldActionsAllowed;
     }
 
     public partial class BusinessAPI

@@ -1,8 +1,10 @@
 // Stand-in for the module host's API (Privevex.Noah.Modules; Privevex.Velnelin.Modules is the same
 // API): the host program that runs the modules is not in the files. Only the members the journal
-// calls. One in-process host (ModuleHost.Instance) keeps the patients with their sessions and
-// actions in memory, knows the connected module and its callback handler, asks that handler before
-// it switches the patient or closes, and raises the host's notifications.
+// calls. The host is part of the client (Privevex.Noah.BusinessAPI.ModuleHost, with the client it
+// belongs to) and keeps no data of its own: the current patient is its client's, and the patient's
+// sessions and actions are read from and written to the business server's store
+// (NoahServer.Instance); an updated action leaves its former version there as an archived copy.
+// The client's language changes reach the connected module as the host's notifications.
 namespace Privevex.Noah.Modules
 {
     using System;
@@ -10,6 +12,10 @@ namespace Privevex.Noah.Modules
     using System.Collections.Generic;
     using System.Globalization;
     using System.IO;
+    using System.Linq;
+    using System.Runtime.CompilerServices;
+    using NoahSystemCS_SharedLib;
+    using Server = Privevex.Noah.BusinessAPI;
 
     /// <summary>The module's answers to the host.</summary>
     public interface ICallbackHandler
@@ -42,130 +48,112 @@ namespace Privevex.Noah.Modules
     {
         public event EventHandler Notify;
 
-        internal void Raise(NotificationType notification)
+        /// <summary>Hands the client's events on to the connected module.</summary>
+        internal void OnClientEvent(Server.IBusinessAPIEventArg arg)
         {
             EventHandler notify = Notify;
-            if (notify != null)
+            if (notify != null && arg.EventType == Server.BusinessAPI.NOAHEventType.LANGUAGE_CHANGED)
             {
-                notify(this, new NotifyEventArgs(notification));
+                notify(this, new NotifyEventArgs(NotificationType.NOTIFY_LANGUAGE_CHANGED));
             }
-        }
-    }
-
-    /// <summary>The host itself, in process: its patients, the current one, the connected module.</summary>
-    public class ModuleHost
-    {
-        /// <summary>The host the process talks to; a new one starts empty.</summary>
-        public static ModuleHost Instance = new ModuleHost();
-
-        public readonly List<Patient> Patients = new List<Patient>();
-        public readonly List<RegistrationData> Modules = new List<RegistrationData>();
-        public readonly EventPublisher EventPublisher = new EventPublisher();
-        public readonly LaunchInfo LaunchInfo = new LaunchInfo();
-        public Patient CurrentPatient;
-        public bool EditOldActionsAllowed;
-        public int LanguageId = CultureInfo.CurrentUICulture.LCID;
-        public string ReportsFolder = Path.Combine(Path.GetTempPath(), "NoahReports");
-        public int ConnectedModuleId;
-        public ICallbackHandler CallbackHandler;
-        private int lastId;
-
-        internal int NextId()
-        {
-            return ++lastId;
-        }
-
-        /// <summary>The host selects another patient, if the connected module lets it.</summary>
-        public bool SwitchPatient(Patient patient)
-        {
-            if (CallbackHandler != null && !CallbackHandler.CanSwitchPatient())
-            {
-                return false;
-            }
-            CurrentPatient = patient;
-            EventPublisher.Raise(NotificationType.NOTIFY_PATIENT_CHANGED);
-            return true;
-        }
-
-        /// <summary>The host's language changes.</summary>
-        public void ChangeLanguage(int languageId)
-        {
-            LanguageId = languageId;
-            EventPublisher.Raise(NotificationType.NOTIFY_LANGUAGE_CHANGED);
-        }
-
-        /// <summary>The host closes, if the connected module accepts to be disconnected.</summary>
-        public bool Exit()
-        {
-            if (CallbackHandler != null && !CallbackHandler.AcceptToDisconnect())
-            {
-                return false;
-            }
-            EventPublisher.Raise(NotificationType.NOTIFY_NOAH_EXIT);
-            CallbackHandler = null;
-            ConnectedModuleId = 0;
-            return true;
         }
     }
 
     /// <summary>A module's handle on the host.</summary>
     public class ModuleAPI
     {
-        private static ModuleHost Host
-        {
-            get { return ModuleHost.Instance; }
-        }
+        private static readonly EventPublisher eventPublisher = new EventPublisher();
+        private static int connectedModuleId;
 
         public static EventPublisher EventPublisher
         {
-            get { return Host.EventPublisher; }
+            get { return eventPublisher; }
         }
 
-        /// <summary>Connects the module with the given id ((manufacturer &lt;&lt; 16) + module); the actions it adds carry that id.</summary>
+        /// <summary>The id of the connected module; the actions it adds carry it.</summary>
+        internal static int ConnectedModuleId
+        {
+            get { return connectedModuleId; }
+        }
+
+        /// <summary>Connects the module with the given id ((manufacturer &lt;&lt; 16) + module); it hears the client's events until it disconnects.</summary>
         public static void Connect(int moduleId, ICallbackHandler callbackHandler)
         {
-            Host.ConnectedModuleId = moduleId;
-            Host.CallbackHandler = callbackHandler;
+            connectedModuleId = moduleId;
+            // Every BusinessAPI of the process hears every event of the client.
+            Server.BusinessAPI events = new Server.BusinessAPI();
+            events.BusinessAPIEvent -= eventPublisher.OnClientEvent;
+            events.BusinessAPIEvent += eventPublisher.OnClientEvent;
         }
 
         /// <summary>Selects the patient whose id is given; with null the host keeps its current patient (it has no chooser dialog).</summary>
         public static bool SetPatientByInfo(object pidParams, out int patientId)
         {
-            Patient patient = pidParams == null ? Host.CurrentPatient : Host.Patients.Find(p => p.Id == Convert.ToInt32(pidParams));
+            int userID;
+            Server.BusinessAPI client = Server.ModuleHost.Client;
+            bool selected = client != null && (pidParams == null || client.SetCurrentPatientID(Convert.ToInt32(pidParams), out userID));
+            Patient patient = selected ? new ModuleAPI().CurrentPatient : null;
             patientId = patient == null ? 0 : patient.Id;
-            return patient != null && (patient == Host.CurrentPatient || Host.SwitchPatient(patient));
+            return patient != null;
         }
 
         public void Disconnect()
         {
-            Host.CallbackHandler = null;
-            Host.ConnectedModuleId = 0;
+            new Server.BusinessAPI().BusinessAPIEvent -= eventPublisher.OnClientEvent;
+            connectedModuleId = 0;
         }
 
+        /// <summary>The client's current patient; null when it has none.</summary>
         public Patient CurrentPatient
         {
-            get { return Host.CurrentPatient; }
+            get
+            {
+                Server.Patient current = Server.ModuleHost.Client == null ? null : Server.ModuleHost.Client.CurrentPatient;
+                lock (Server.NoahServer.Instance)
+                {
+                    Noah4Patient stored = current == null ? null : Server.NoahServer.Instance.Patients.FirstOrDefault(p => p.ID == current.ID);
+                    return stored == null ? null : new Patient(stored);
+                }
+            }
         }
 
-        /// <summary>Today's session of the current patient.</summary>
+        /// <summary>Today's session of the current patient, started on the server when there is none yet.</summary>
         public Session CurrentSession
         {
-            get { return CurrentPatient == null ? null : CurrentPatient.SessionOf(DateTime.Today); }
+            get
+            {
+                Server.Session current = Server.ModuleHost.Client == null ? null : Server.ModuleHost.Client.CurrentSession;
+                lock (Server.NoahServer.Instance)
+                {
+                    return current == null ? null : new Session(Server.NoahServer.Instance.Sessions.First(s => s.ID == current.ID));
+                }
+            }
         }
 
         public bool EditOldActionsAllowed
         {
-            get { return Host.EditOldActionsAllowed; }
+            get { return Server.ModuleHost.EditOldActionsAllowed; }
         }
 
+        /// <summary>The client's language (an LCID).</summary>
         public int LanguageId
         {
-            get { return Host.LanguageId; }
+            get { return Server.ModuleHost.Client == null ? CultureInfo.CurrentUICulture.LCID : Server.ModuleHost.Client.LanguageID; }
         }
 
+        /// <summary>The action the client launched the connected module with, if any.</summary>
         public LaunchInfo GetLaunchInfo()
         {
-            return Host.LaunchInfo;
+            Server.Action launched;
+            lock (Server.ModuleHost.Modules)
+            {
+                launched = Server.ModuleHost.Modules.Where(m => m.ModuleID == connectedModuleId).SelectMany(m => m.RunningModules).FirstOrDefault(a => a != null);
+            }
+            lock (Server.NoahServer.Instance)
+            {
+                Noah4Action stored = launched == null ? null : Server.NoahServer.Instance.Actions.FirstOrDefault(a => a.ID == launched.ID && !a.IsArchived);
+                return new LaunchInfo { Action = stored == null ? null : Action.Of(stored) };
+            }
         }
 
         public ModuleHelper ModuleHelper
@@ -179,7 +167,7 @@ namespace Privevex.Noah.Modules
         /// <summary>The folder the host keeps reports in.</summary>
         public string GetReportsFolder()
         {
-            return ModuleHost.Instance.ReportsFolder;
+            return Path.Combine(Path.GetTempPath(), "NoahReports");
         }
     }
 
@@ -196,55 +184,109 @@ namespace Privevex.Noah.Modules
         public Action Action { get; set; }
     }
 
+    /// <summary>A patient of the server's store.</summary>
     public class Patient
     {
-        public Patient()
+        private readonly Noah4Patient stored;
+
+        internal Patient(Noah4Patient stored)
         {
-            Sessions = new Sessions();
+            this.stored = stored;
         }
 
-        public int Id { get; set; }
-        public string FirstName { get; set; }
-        public string LastName { get; set; }
-        public string Title { get; set; }
-        public string Address1 { get; set; }
-        public string Address2 { get; set; }
-        public string Number { get; set; }
-        public string SSNumber { get; set; }
-        public DateTime BirthDate { get; set; }
-        public short Gender { get; set; }
+        public int Id
+        {
+            get { return stored.ID; }
+        }
+
+        public string FirstName
+        {
+            get { return stored.FirstName; }
+        }
+
+        public string LastName
+        {
+            get { return stored.LastName; }
+        }
+
+        public string Title
+        {
+            get { return stored.Title; }
+        }
+
+        public string Address1
+        {
+            get { return stored.Address1; }
+        }
+
+        public string Address2
+        {
+            get { return stored.Address2; }
+        }
+
+        public string Number
+        {
+            get { return stored.PatientNo; }
+        }
+
+        public string SSNumber
+        {
+            get { return stored.SSNumber; }
+        }
+
+        public DateTime BirthDate
+        {
+            get { return stored.BirthDate; }
+        }
+
+        public short Gender
+        {
+            get { return stored.Gender; }
+        }
 
         public string PatientName
         {
             get { return FirstName + " " + LastName; }
         }
-        public Sessions Sessions { get; private set; }
 
-        /// <summary>Adds an action to the session of the given day (made when missing), dated as given.</summary>
-        public void AddNonCurrentAction(DateTime date, Action action)
+        /// <summary>The patient's sessions on the server now, oldest first.</summary>
+        public Sessions Sessions
         {
-            SessionOf(date).Actions.Add(action, date);
+            get
+            {
+                lock (Server.NoahServer.Instance)
+                {
+                    return new Sessions(Server.NoahServer.Instance.Sessions.Where(s => s.PatientID == stored.ID).OrderBy(s => s.CreateDate).Select(s => new Session(s)).ToList());
+                }
+            }
         }
 
-        internal Session SessionOf(DateTime date)
+        /// <summary>Adds an action to the session of the given day (started when missing), dated as given.</summary>
+        public void AddNonCurrentAction(DateTime date, Action action)
         {
-            int i = 0;
-            while (i < Sessions.Count && Sessions[i].Date < date.Date)
+            Noah4Session session;
+            lock (Server.NoahServer.Instance)
             {
-                i++;
+                session = Server.NoahServer.Instance.Sessions.FirstOrDefault(s => s.PatientID == stored.ID && s.CreateDate.Date == date.Date);
+                if (session == null)
+                {
+                    session = new Noah4Session { ID = Server.NoahServer.Instance.NextId(), PatientID = stored.ID, CreateDate = date.Date };
+                    Server.NoahServer.Instance.Sessions.Add(session);
+                }
             }
-            if (i == Sessions.Count || Sessions[i].Date != date.Date)
-            {
-                Sessions.Insert(i, new Session(date.Date));
-            }
-            return Sessions[i];
+            new Session(session).Actions.Add(action, date);
         }
     }
 
     /// <summary>A patient's sessions, oldest first.</summary>
     public class Sessions : IEnumerable<Session>
     {
-        private readonly List<Session> sessions = new List<Session>();
+        private readonly List<Session> sessions;
+
+        internal Sessions(List<Session> sessions)
+        {
+            this.sessions = sessions;
+        }
 
         public int Count
         {
@@ -254,11 +296,6 @@ namespace Privevex.Noah.Modules
         public Session this[int index]
         {
             get { return sessions[index]; }
-        }
-
-        internal void Insert(int index, Session session)
-        {
-            sessions.Insert(index, session);
         }
 
         public IEnumerator<Session> GetEnumerator()
@@ -272,31 +309,56 @@ namespace Privevex.Noah.Modules
         }
     }
 
+    /// <summary>A session of the server's store.</summary>
     public class Session
     {
-        public Session(DateTime date)
+        private readonly Noah4Session stored;
+
+        internal Session(Noah4Session stored)
         {
-            Date = date;
-            Actions = new Actions();
+            this.stored = stored;
         }
 
-        public DateTime Date { get; private set; }
-        public Actions Actions { get; private set; }
+        public DateTime Date
+        {
+            get { return stored.CreateDate.Date; }
+        }
+
+        public Actions Actions
+        {
+            get { return new Actions(stored.ID); }
+        }
     }
 
-    /// <summary>The actions of one session.</summary>
+    /// <summary>The actions of one session on the server now, neither archived nor removed.</summary>
     public class Actions : IEnumerable<Action>
     {
-        private readonly List<Action> actions = new List<Action>();
+        private readonly int sessionID;
+
+        internal Actions(int sessionID)
+        {
+            this.sessionID = sessionID;
+        }
+
+        private List<Action> Current
+        {
+            get
+            {
+                lock (Server.NoahServer.Instance)
+                {
+                    return Server.NoahServer.Instance.Actions.Where(a => a.SessionID == sessionID && !a.IsArchived && !a.Removed).Select(Action.Of).ToList();
+                }
+            }
+        }
 
         public int Count
         {
-            get { return actions.Count; }
+            get { return Current.Count; }
         }
 
         public Action this[int index]
         {
-            get { return actions[index]; }
+            get { return Current[index]; }
         }
 
         /// <summary>Stores the action now, for the connected module.</summary>
@@ -307,22 +369,25 @@ namespace Privevex.Noah.Modules
 
         internal void Add(Action action, DateTime createDate)
         {
-            action.Id = ModuleHost.Instance.NextId();
-            action.ModuleId = ModuleHost.Instance.ConnectedModuleId;
-            action.CreateDate = createDate;
-            action.Parent = this;
-            actions.Add(action);
+            lock (Server.NoahServer.Instance)
+            {
+                action.Store(Server.NoahServer.Instance.NextId(), sessionID, createDate);
+                Server.NoahServer.Instance.Actions.Add(action.Stored);
+            }
         }
 
-        /// <summary>Deletes the action with the given id.</summary>
+        /// <summary>Removes the action with the given id, with its archived versions, as the server removes one.</summary>
         public void Remove(int actionId)
         {
-            actions.RemoveAll(action => action.Id == actionId);
+            lock (Server.NoahServer.Instance)
+            {
+                Server.NoahServer.Instance.Actions.Where(a => a.ID == actionId).ToList().ForEach(a => a.Removed = true);
+            }
         }
 
         public IEnumerator<Action> GetEnumerator()
         {
-            return actions.GetEnumerator();
+            return Current.GetEnumerator();
         }
 
         IEnumerator IEnumerable.GetEnumerator()
@@ -331,20 +396,81 @@ namespace Privevex.Noah.Modules
         }
     }
 
-    /// <summary>A stored action: its data type, description and data; an update keeps the former version archived.</summary>
+    /// <summary>An action: its data type, description and data, kept in the server's store once added; an update keeps the former version archived.</summary>
     public class Action
     {
-        private readonly List<Action> archivedActions = new List<Action>();
-        private byte[] publicData;
-        private byte[] privateData;
+        // One Action for each stored action, as long as it is in use.
+        private static readonly ConditionalWeakTable<Noah4Action, Action> actions = new ConditionalWeakTable<Noah4Action, Action>();
+        internal readonly Noah4Action Stored;
 
-        public int Id { get; internal set; }
-        public int ModuleId { get; internal set; }
-        public DateTime CreateDate { get; internal set; }
-        public Actions Parent { get; internal set; }
-        public DataType DataType { get; set; }
-        public string Description { get; set; }
-        public bool Hidden { get; set; }
+        public Action()
+            : this(new Noah4Action())
+        {
+        }
+
+        private Action(Noah4Action stored)
+        {
+            Stored = stored;
+        }
+
+        internal static Action Of(Noah4Action stored)
+        {
+            return actions.GetValue(stored, s => new Action(s));
+        }
+
+        internal void Store(int id, int sessionID, DateTime createDate)
+        {
+            Stored.ID = id;
+            Stored.SessionID = sessionID;
+            Stored.ModuleID = ModuleAPI.ConnectedModuleId;
+            Stored.CreateDate = createDate;
+            Stored.LastModifiedDate = createDate;
+            actions.Add(Stored, this);
+        }
+
+        public int Id
+        {
+            get { return Stored.ID; }
+        }
+
+        public int ModuleId
+        {
+            get { return Stored.ModuleID; }
+        }
+
+        public DateTime CreateDate
+        {
+            get { return Stored.CreateDate; }
+        }
+
+        /// <summary>The actions of its session; null for an archived version.</summary>
+        public Actions Parent
+        {
+            get { return Stored.IsArchived ? null : new Actions(Stored.SessionID); }
+        }
+
+        public DataType DataType
+        {
+            get { return new DataType { Code = Stored.DataTypeCode, Format = Stored.DataFmtStd, FormatExt = Stored.DataFmtExt }; }
+            set
+            {
+                Stored.DataTypeCode = (short)value.Code;
+                Stored.DataFmtStd = (short)value.Format;
+                Stored.DataFmtExt = (short)value.FormatExt;
+            }
+        }
+
+        public string Description
+        {
+            get { return Stored.Description; }
+            set { Stored.Description = value; }
+        }
+
+        public bool Hidden
+        {
+            get { return Stored.Hidden; }
+            set { Stored.Hidden = value; }
+        }
 
         /// <summary>The host the action belongs to.</summary>
         public ModuleAPI ModuleAPI
@@ -354,44 +480,58 @@ namespace Privevex.Noah.Modules
 
         public byte[] GetPublicData()
         {
-            return publicData;
+            return Stored.PublicBlob;
         }
 
         public void SetPublicData(byte[] data)
         {
-            publicData = data;
+            Stored.PublicBlob = data;
         }
 
         public byte[] GetPrivateData()
         {
-            return privateData;
+            return Stored.PrivateBlob;
         }
 
         public void SetPrivateData(byte[] data)
         {
-            privateData = data;
+            Stored.PrivateBlob = data;
         }
 
-        /// <summary>Takes the contents of the given action; the former contents stay as an archived action.</summary>
+        /// <summary>Takes the contents of the given action; the former contents stay on the server as an archived copy.</summary>
         public void Update(Action action)
         {
-            archivedActions.Add(new Action { Id = Id, ModuleId = ModuleId, CreateDate = CreateDate, DataType = DataType, Description = Description, Hidden = Hidden, publicData = publicData, privateData = privateData });
-            DataType = action.DataType;
-            Description = action.Description;
-            Hidden = action.Hidden;
-            publicData = action.publicData;
-            privateData = action.privateData;
+            lock (Server.NoahServer.Instance)
+            {
+                Noah4Action archived = new Noah4Action
+                {
+                    ID = Stored.ID, CreateDate = Stored.CreateDate, SessionID = Stored.SessionID, UserID = Stored.UserID, UserInitials = Stored.UserInitials,
+                    ModuleID = Stored.ModuleID, Description = Stored.Description, DeviceType = Stored.DeviceType, DataTypeCode = Stored.DataTypeCode,
+                    DataFmtStd = Stored.DataFmtStd, DataFmtExt = Stored.DataFmtExt, LastModifiedDate = Stored.LastModifiedDate, PublicBlob = Stored.PublicBlob,
+                    PrivateBlob = Stored.PrivateBlob, Removed = Stored.Removed, Hidden = Stored.Hidden, ActionGroup = Stored.ActionGroup, IsArchived = true
+                };
+                Server.NoahServer.Instance.Actions.Add(archived);
+                DataType = action.DataType;
+                Description = action.Description;
+                Hidden = action.Hidden;
+                Stored.PublicBlob = action.Stored.PublicBlob;
+                Stored.PrivateBlob = action.Stored.PrivateBlob;
+                Stored.LastModifiedDate = DateTime.Now;
+            }
         }
 
         /// <summary>The former versions, oldest first.</summary>
         public List<Action> GetArchivedActions()
         {
-            return new List<Action>(archivedActions);
+            lock (Server.NoahServer.Instance)
+            {
+                return Server.NoahServer.Instance.Actions.Where(a => a.IsArchived && a.ID == Stored.ID).Select(Of).ToList();
+            }
         }
 
         public int GetArchivedActionsCount()
         {
-            return archivedActions.Count;
+            return GetArchivedActions().Count;
         }
     }
 

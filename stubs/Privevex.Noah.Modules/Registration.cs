@@ -1,9 +1,11 @@
 // Stand-in for the module host's registration API (Privevex.Noah.Modules): a registered module is
-// kept in the in-process host's list of modules (ModuleHost.Instance.Modules).
+// one of the modules installed on this PC (Privevex.Noah.BusinessAPI.ModuleHost.Modules, with its aliases).
 namespace Privevex.Noah.Modules
 {
     using System;
     using System.Collections.Generic;
+    using System.Linq;
+    using Server = Privevex.Noah.BusinessAPI;
 
     public class RegistrationData : IDisposable
     {
@@ -47,13 +49,35 @@ namespace Privevex.Noah.Modules
         public bool RegisterModule(RegistrationData data)
         {
             UnRegisterModule(data.ManufacturerId, data.ManufacturerModuleId);
-            ModuleHost.Instance.Modules.Add(data);
+            int moduleID = (data.ManufacturerId << 16) + data.ManufacturerModuleId;
+            Server.Module module = new Server.Module
+            {
+                ModuleID = moduleID,
+                Name = data.ModuleName,
+                ModuleVersionNumber = data.Version,
+                Manufacturer = Server.ModuleHost.Manufacturers.FirstOrDefault(m => m.Code == data.ManufacturerId),
+                Show = data.Show,
+                RegistrationDate = DateTime.Now,
+                CanShow = (data.ActionShow ?? new List<DataType>()).Select(t => new Server.DataType { Code = t.DataTypeCode, Format = t.DataFmtStd }).ToList(),
+                PrintHandler = data.PrintHandler,
+                LogoDLLPath = data.ButtonDLLPath
+            };
+            lock (Server.ModuleHost.Modules)
+            {
+                Server.ModuleHost.Modules.Add(module);
+                Server.ModuleHost.ModuleAliases.AddRange((data.ModuleAlias ?? new List<ModuleAlias>()).Select(a => new Server.ModuleAlias { ModuleID = moduleID, CanReplaceModuleID = (a.ManufacturerId << 16) + a.ModuleId }));
+            }
             return true;
         }
 
         public void UnRegisterModule(int manufacturerId, int moduleId)
         {
-            ModuleHost.Instance.Modules.RemoveAll(m => m.ManufacturerId == manufacturerId && m.ManufacturerModuleId == moduleId);
+            int moduleID = (manufacturerId << 16) + moduleId;
+            lock (Server.ModuleHost.Modules)
+            {
+                Server.ModuleHost.Modules.RemoveAll(m => m.ModuleID == moduleID);
+                Server.ModuleHost.ModuleAliases.RemoveAll(a => a.ModuleID == moduleID);
+            }
         }
 
         public void Dispose()
