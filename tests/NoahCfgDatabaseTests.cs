@@ -99,6 +99,8 @@ public class NoahCfgDatabaseTests
         string backup = NewFolder("backup");
         string zip = Path.Combine(backup, "NOAHCfgDatabase.sdf.zip");
         string zipTemp = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), @"PRIVEVEX\Noah\NoahBackupTemp2\");
+        if (Directory.Exists(zipTemp))
+            Directory.Delete(zipTemp, true); // left by a backup that was cut short, it would make this one fail
 
         Send(Noah4EngineCommandEnum.CreateCFGBackup, backup);
         Stopwatch watch = Stopwatch.StartNew();
