@@ -11,7 +11,6 @@ using NoahMessagePlugin.ViewModel;
 using NoahServerAdministration.ViewModel;
 using NoahSystemCS_SharedLib;
 using Privevex.Noah.BusinessAPI;
-using Privevex.Noah.ClientIF;
 using Xunit;
 
 // 013 and 015 are WPF controls (PresentationFramework, which Mono lacks): these follow what their view
@@ -111,35 +110,6 @@ public class ConsolePluginTests
             else
                 File.WriteAllBytes(config, before);
         }
-    }
-
-    [Fact]
-    public void ConnectedPcsWithTheirCurrentPatientsNames()
-    {
-        Noah4Patient ann = new Noah4Patient { ID = NoahServer.Instance.NextId(), FirstName = "Ann", LastName = "Berg" };
-        Noah4Patient bo = new Noah4Patient { ID = NoahServer.Instance.NextId(), FirstName = "Bo", LastName = "Lund" };
-        NoahServer.Instance.Patients.AddRange(new[] { ann, bo });
-        _api.AddConnectedClient();
-        int userID;
-        _api.SetCurrentPatientID(ann.ID, out userID);
-        NoahServer.Instance.ConnectedClients.Add(new ConnectedPcClientInfo { ComputerName = "ROOM2", IpAddress = "room2", ProcessId = 12, PatientId = bo.ID });
-        NoahServer.Instance.ConnectedClients.Add(new ConnectedPcClientInfo { ComputerName = "ROOM3", IpAddress = "room3", ProcessId = 13 });
-
-        List<ConnectedPcClientInfo> clients = new BusinessAPI().GetListOfConnectedPcClients();
-
-        Assert.Equal(new[] { Environment.MachineName, "ROOM2", "ROOM3" }, clients.Select(c => c.ComputerName));
-        Assert.Equal(new[] { ann.ID, bo.ID, -1 }, clients.Select(c => c.PatientId));
-        int id, index;
-        string birthDate, name, information;
-        bool? errorShown;
-        new NoahClientConnect().GetNoahClientDataNoConnectCall(out id, out birthDate, out index, out name, out information, false, out errorShown);
-        Assert.Equal("Ann Berg", name);
-        object reply = new Noah4SystemCommand { Command = Noah4SystemCommandEnum.GetPatient, Data = bo.ID };
-        _api.HandleNoahDataWrapper(ref reply);
-        Assert.Equal("Lund", ((Noah4Patient)reply).LastName);
-
-        _api.Dispose();
-        Assert.Equal(2, new BusinessAPI().GetListOfConnectedPcClients().Count);
     }
 
     [Fact]

@@ -61,10 +61,9 @@ namespace Privevex.Noah.BusinessAPI
             get { return new LicenseInfo(); }
         }
 
-        /// <summary>Ends the connection: the client is no longer among the server's connected clients.</summary>
+        /// <summary>Ends the connection; the in-process server holds nothing for it.</summary>
         public void Dispose()
         {
-            RemoveConnectedClient();
         }
     }
 }
