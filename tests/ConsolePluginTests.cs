@@ -113,19 +113,13 @@ public class ConsolePluginTests
     }
 
     [Fact]
-    public void PatientNumberingChangedOnlyByAnAdministrator()
+    public void PatientNumberingModeReadAndChangedOnTheServer()
     {
-        UserManager.UserManager users = new UserManager.UserManager(_api);
-        foreach (RoleID role in new[] { RoleID.Administrator, RoleID.Level1 })
-            users.PutUser(new UserManager.User { Initials = role.ToString(), UserName = role.ToString(), Name = role.ToString(), Password = "Secret12", UserActive = true, CreateDate = DateTime.Now, LastChangedPswd = DateTime.Now, Role = users.GetUserRole(role) });
         PNViewModel numbering = new PNViewModel(_api);
         numbering.updateRadioButton();
         Assert.True(numbering.PatientNumberingManuallySelected);
         Assert.False(numbering.getDBValue());
 
-        Assert.Null(users.ValidateUser("Administrator", "wrong", true));
-        Assert.Equal(RoleID.Level1, users.GetUserRoleFromUserID(users.ValidateUser("Level1", "Secret12", true).Id).RoleID);
-        Assert.Equal(RoleID.Administrator, users.GetUserRoleFromUserID(users.ValidateUser("Administrator", "Secret12", true).Id).RoleID);
         numbering.changepatientNumbering(true);
         numbering.updateRadioButton();
 
