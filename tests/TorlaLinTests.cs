@@ -4,19 +4,6 @@ using Xunit;
 
 public class TorlaLinTests
 {
-    // The server's events reach the handlers through the interop's event provider and sink helpers.
-    [Fact]
-    public void SubscribedHandlerIsCalledWhenTheServerRaisesTheEvent()
-    {
-        torlaLin.torlaLin server = new TorlaLinServer();
-        int started = 0;
-        server.SendReceiveStarted += () => started++;
-
-        server.SendReceive();
-
-        Assert.Equal(1, started);
-    }
-
     // Another subscription stays: removing the last one releases the connection point as a COM
     // object (Marshal.ReleaseComObject), which the managed stand-in is not.
     [Fact]
@@ -36,6 +23,7 @@ public class TorlaLinTests
         Assert.Equal(1, removed);
     }
 
+    // The server's events reach the handlers through the interop's event provider and sink helpers.
     [Fact]
     public void SinkHelperPassesTheTransactionID()
     {

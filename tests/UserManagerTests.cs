@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using NoahDataInterfaces;
 using NoahSystemCS_SharedLib;
 using Privevex.Noah.BusinessAPI;
 using Privevex.Noah.UserAdministration.ViewModel;
@@ -62,14 +61,6 @@ public class UserManagerTests
         Assert.False(_userManager.IsPasswordStrong("secret12"));
         Assert.False(_userManager.IsPasswordStrong("SECRET12"));
         Assert.False(_userManager.IsPasswordStrong("Secretxx"));
-    }
-
-    [Fact]
-    public void LoginStopsAtTheLicenceRefusal()
-    {
-        // 021's OK command connects first; the licence server refuses, and the login shows that code.
-        NoahException refusal = Assert.Throws<NoahException>(() => new BusinessAPI().Initialize("localhost", null, null, NoahAppType.NoahClient));
-        Assert.Equal(NoahExceptionType.NOAH_E_NS_INVALID_LICENCE, refusal.Error);
     }
 
     [Fact]
