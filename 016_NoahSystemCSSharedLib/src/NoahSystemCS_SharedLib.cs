@@ -407,8 +407,7 @@ namespace NoahSystemCS_SharedLib
         DeleteCategory= 108,
         DeleteCategoryReference= 109,
         ResetBespid = 110,
-        GetCategoryReferenceByCategoryId = 111,
-        GetConfigurationDataByPropertyValue = 112
+        GetCategoryReferenceByCategoryId = 111
     }
 
     public enum NoahMessageGroupEnum

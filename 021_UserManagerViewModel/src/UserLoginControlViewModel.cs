@@ -1073,7 +1073,7 @@ namespace UserManager.ViewModel
             noahConfigValProp.Scope = "Downloaded_Modules";
             object obj = DatabaseCommandHandler(new NoahSystemCS_SharedLib.Noah4SystemCommand
             {
-                Command = NoahSystemCS_SharedLib.Noah4SystemCommandEnum.GetConfigurationDataByPropertyValue,
+                Command = NoahSystemCS_SharedLib.Noah4SystemCommandEnum.GetConfigurationDataObjects,
                 Data = noahConfigValProp
             });
             List<Noah4Module> availableModules = new List<Noah4Module>();

@@ -49,7 +49,7 @@ namespace Privevex.Noah.BusinessAPI
                 ConfigPropertyValues.RemoveAll(p => p.Scope == scope);
                 return null;
             });
-            Add(Noah4SystemCommandEnum.GetConfigurationDataByPropertyValue, data =>
+            Add(Noah4SystemCommandEnum.GetConfigurationDataObjects, data =>
             {
                 string scope = ((Noah4ConfigurationDataByPropertyValue)data).Scope;
                 Noah4ConfigurationDataByPropertyValue[] values = ConfigPropertyValues.Where(p => p.Scope == scope)

@@ -148,7 +148,7 @@ namespace BusinessSystemControlsLibrary.ViewModel
             {
                 object obj = new object();
                 Noah4SystemCommand cmd = new Noah4SystemCommand();
-                cmd.Command = Noah4SystemCommandEnum.GetConfigurationDataByPropertyValue;
+                cmd.Command = Noah4SystemCommandEnum.GetConfigurationDataObjects;
                 Noah4ConfigurationDataByPropertyValue param = new Noah4ConfigurationDataByPropertyValue();
                 param.Scope = scope;
                 cmd.Data = param;

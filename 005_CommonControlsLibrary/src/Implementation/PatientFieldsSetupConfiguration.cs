@@ -271,7 +271,7 @@ namespace CommonControlsLibrary.Implementation
 				if(field.IsCustomizable)
 				{
 					Noah4SystemCommand cmd = new Noah4SystemCommand();
-					cmd.Command = Noah4SystemCommandEnum.GetConfigurationDataByPropertyValue;
+					cmd.Command = Noah4SystemCommandEnum.GetConfigurationDataObjects;
 
 					Noah4ConfigurationDataByPropertyValue query = new Noah4ConfigurationDataByPropertyValue();
 					query.Scope = "CustomLabels_" + field.ID;

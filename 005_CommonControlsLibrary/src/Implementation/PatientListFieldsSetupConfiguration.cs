@@ -89,7 +89,7 @@ namespace CommonControlsLibrary.Implementation
 				if (!customizableField.IsCustomizable) continue;
 
 				var command = new Noah4SystemCommand();
-				command.Command = Noah4SystemCommandEnum.GetConfigurationDataByPropertyValue;
+				command.Command = Noah4SystemCommandEnum.GetConfigurationDataObjects;
 				var data = new Noah4ConfigurationDataByPropertyValue();
 				data.Scope = "CustomLabels_" + customizableField.ID;
 				command.Data = data;
