@@ -22,13 +22,8 @@ namespace Privevex.Noah.BusinessAPI
             Add(Noah4SystemCommandEnum.PutConfigurationData, data =>
             {
                 Noah4ConfigData put = (Noah4ConfigData)data;
-                Noah4ConfigData found = FindConfigData(put);
-                if (found == null)
-                {
-                    found = new Noah4ConfigData { DataType = put.DataType, Key1 = put.Key1, Key2 = put.Key2 };
-                    ConfigData.Add(found);
-                }
-                found.Data = put.Data == null ? null : (byte[])put.Data.Clone();
+                ConfigData.Remove(FindConfigData(put));
+                ConfigData.Add(CopyOf(put));
                 return null;
             });
             Add(Noah4SystemCommandEnum.DeleteConfigurationData, data =>
@@ -40,7 +35,7 @@ namespace Privevex.Noah.BusinessAPI
             {
                 Noah4ConfigurationDataByPropertyValue put = (Noah4ConfigurationDataByPropertyValue)data;
                 ConfigPropertyValues.RemoveAll(p => p.Scope == put.Scope && p.Property == put.Property);
-                ConfigPropertyValues.Add(new Noah4ConfigurationDataByPropertyValue { Scope = put.Scope, Property = put.Property, Value = put.Value });
+                ConfigPropertyValues.Add(CopyOf(put));
                 return null;
             });
             Add(Noah4SystemCommandEnum.DeleteConfigurationDatabyScope, data =>
@@ -52,8 +47,7 @@ namespace Privevex.Noah.BusinessAPI
             Add(Noah4SystemCommandEnum.GetConfigurationDataObjects, data =>
             {
                 string scope = ((Noah4ConfigurationDataByPropertyValue)data).Scope;
-                Noah4ConfigurationDataByPropertyValue[] values = ConfigPropertyValues.Where(p => p.Scope == scope)
-                    .Select(p => new Noah4ConfigurationDataByPropertyValue { Scope = p.Scope, Property = p.Property, Value = p.Value }).ToArray();
+                Noah4ConfigurationDataByPropertyValue[] values = ConfigPropertyValues.Where(p => p.Scope == scope).Select(CopyOf).ToArray();
                 return values.Length == 0 ? null : values;
             });
             Add(Noah4SystemCommandEnum.GetPatientNumbering, data => AutomaticPatientNumbering);

@@ -9,15 +9,7 @@ namespace Privevex.Noah.BusinessAPI
     {
         partial void AddMessageCommands()
         {
-            Add(Noah4SystemCommandEnum.GetAllMessages, data => Messages.Select(m => new Noah4Message
-            {
-                ID = m.ID,
-                ReportDateTime = m.ReportDateTime,
-                MessageID = m.MessageID,
-                ShortMessageID = m.ShortMessageID,
-                MessageGroup = m.MessageGroup,
-                Severity = m.Severity
-            }).ToList());
+            Add(Noah4SystemCommandEnum.GetAllMessages, data => Messages.Select(CopyOf).ToList());
             Add(Noah4SystemCommandEnum.DeleteMessage, data => Messages.RemoveAll(m => m.ID == (int)data));
         }
     }

@@ -272,7 +272,10 @@ namespace Privevex.Noah.BusinessAPI
             return String.Equals((a ?? "").Trim(), (b ?? "").Trim(), StringComparison.CurrentCultureIgnoreCase);
         }
 
-        /// <summary>A copy of the record's public fields and properties; null stays null.</summary>
+        /// <summary>
+        /// A copy of the record's public fields and properties, its arrays (the blobs) copied too, as a reply
+        /// or request crossing the wire would be: client and store never share one; null stays null.
+        /// </summary>
         private static T CopyOf<T>(T record) where T : class, new()
         {
             if (record == null)
@@ -282,7 +285,8 @@ namespace Privevex.Noah.BusinessAPI
             T copy = new T();
             foreach (FieldInfo field in typeof(T).GetFields())
             {
-                field.SetValue(copy, field.GetValue(record));
+                object value = field.GetValue(record);
+                field.SetValue(copy, value is Array ? ((Array)value).Clone() : value);
             }
             foreach (PropertyInfo property in typeof(T).GetProperties().Where(p => p.CanWrite))
             {

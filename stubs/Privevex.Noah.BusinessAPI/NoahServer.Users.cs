@@ -12,15 +12,15 @@ namespace Privevex.Noah.BusinessAPI
         partial void AddUserCommands()
         {
             Add(Noah4SystemCommandEnum.ValidateUser, data => ValidateUser((Noah4ValidateUser)data));
-            Add(Noah4SystemCommandEnum.GetUsers, data => Users.Select(Copy).ToArray());
-            Add(Noah4SystemCommandEnum.GetUser, data => Users.Where(u => u.ID == (int)data).Select(Copy).FirstOrDefault());
+            Add(Noah4SystemCommandEnum.GetUsers, data => Users.Select(CopyOf).ToArray());
+            Add(Noah4SystemCommandEnum.GetUser, data => Users.Where(u => u.ID == (int)data).Select(CopyOf).FirstOrDefault());
             Add(Noah4SystemCommandEnum.GetUserIdFromUserInitials, data => Users.Where(u => u.Initials == (string)data).Select(u => u.ID).FirstOrDefault());
             Add(Noah4SystemCommandEnum.PutUser, data => PutUser((Noah4User)data));
-            Add(Noah4SystemCommandEnum.GetRoles, data => StoredRoles().OrderBy(r => r.RoleID).Select(Copy).ToArray());
-            Add(Noah4SystemCommandEnum.GetDefaultRoles, data => Util.DefaultUserRoles.Select(Copy).ToArray());
+            Add(Noah4SystemCommandEnum.GetRoles, data => StoredRoles().OrderBy(r => r.RoleID).Select(CopyOf).ToArray());
+            Add(Noah4SystemCommandEnum.GetDefaultRoles, data => Util.DefaultUserRoles.Select(CopyOf).ToArray());
             Add(Noah4SystemCommandEnum.PutRole, data => PutRole((Noah4UserRole)data));
-            Add(Noah4SystemCommandEnum.GetLoginSystemInf, data => Copy(LoginSystemInf));
-            Add(Noah4SystemCommandEnum.SetLoginSystemInf, data => LoginSystemInf = Copy((Noah4LoginSystemInf)data));
+            Add(Noah4SystemCommandEnum.GetLoginSystemInf, data => CopyOf(LoginSystemInf));
+            Add(Noah4SystemCommandEnum.SetLoginSystemInf, data => LoginSystemInf = CopyOf((Noah4LoginSystemInf)data));
         }
 
         /// <summary>
@@ -34,7 +34,7 @@ namespace Privevex.Noah.BusinessAPI
             {
                 return null;
             }
-            return Copy(user);
+            return CopyOf(user);
         }
 
         /// <summary>
@@ -43,7 +43,7 @@ namespace Privevex.Noah.BusinessAPI
         /// </summary>
         private int PutUser(Noah4User user)
         {
-            Noah4User stored = Copy(user);
+            Noah4User stored = CopyOf(user);
             int index = Users.FindIndex(u => u.ID == user.ID);
             if (index >= 0 && (user.Password == null || user.Password == Users[index].Password))
             {
@@ -69,7 +69,7 @@ namespace Privevex.Noah.BusinessAPI
         {
             List<Noah4UserRole> roles = StoredRoles();
             roles.RemoveAll(r => r.RoleID == role.RoleID);
-            roles.Add(Copy(role));
+            roles.Add(CopyOf(role));
             return null;
         }
 
@@ -78,18 +78,9 @@ namespace Privevex.Noah.BusinessAPI
         {
             if (Roles.Count == 0)
             {
-                Roles.AddRange(Util.DefaultUserRoles.Select(Copy));
+                Roles.AddRange(Util.DefaultUserRoles.Select(CopyOf));
             }
             return Roles;
-        }
-
-        /// <summary>
-        /// A copy of a record, as a reply or request crossing the wire would be: client and
-        /// store never share one object.
-        /// </summary>
-        private static T Copy<T>(T data) where T : class
-        {
-            return data == null ? null : (T)typeof(object).GetMethod("MemberwiseClone", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(data, null);
         }
     }
 }
