@@ -56,8 +56,6 @@ namespace Privevex.Noah.JournalModule.Logic.Enums
         EditChanged,
         CopyChanged,
         Browse,
-        Active,
-        NewInvoiceDispute,
         ModeChartApproving,
         ModeChartCancellingApproval,
         ModeChartApproved,
