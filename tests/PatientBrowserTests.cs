@@ -63,7 +63,7 @@ public class PatientBrowserTests : IDisposable
     }
 
     [Fact]
-    public void SearchAndSelectSetTheCurrentPatientUnlessAnotherClientHoldsIt()
+    public void SearchAndSelectSetTheCurrentPatientUnlessAConnectedClientHoldsIt()
     {
         NoahServer.Instance = new NoahServer();
         BusinessAPI client = new BusinessAPI();
@@ -81,22 +81,18 @@ public class PatientBrowserTests : IDisposable
         Assert.True(isSet);
         Assert.Equal("Cole", client.CurrentPatient.LastName);
 
-        NoahServer.Instance.Users.Add(new Noah4User { ID = 8, Name = "Carl Dahl", Initials = "CD", UserName = "CD" });
-        BusinessAPI otherClient = new BusinessAPI();
-        otherClient.SetCurrentUserID(8);
-        otherClient.AddConnectedClient();
-        int userID;
-        Assert.True(otherClient.SetCurrentPatientID(NoahServer.Instance.Patients.Single(p => p.LastName == "Baker").ID, out userID));
+        int bakerID = NoahServer.Instance.Patients.Single(p => p.LastName == "Baker").ID;
+        NoahServer.Instance.ConnectedClients.Add(new ConnectedPcClientInfo { ComputerName = "ROOM2", PatientId = bakerID });
 
         patientList.SearchText = "ba";
         patientList.SelectedPatient = patientList.Patients[0];
         Assert.False(isSet);
-        Assert.Equal(8, holderID);
+        Assert.Equal(0, holderID);
         Assert.Equal("Cole", client.CurrentPatient.LastName);
         int textID;
         string header, text;
-        Text.GetError("tbPatientLockedByUser", out textID, out header, out text, null);
-        Assert.Equal("The patient is in use by CD.", string.Format(text, new UserManager.UserManager(client).GetUser(holderID).UserName));
+        Text.GetError("tbPatientLockedByModule", out textID, out header, out text, null);
+        Assert.Equal("The patient is in use by a module.", text);
         patientList.RaiseRollbackPatientSelectionEvent();
         Assert.Equal("Cole", patientList.ActivePatient.LastName);
         Assert.Null(patientList.SelectedPatient);

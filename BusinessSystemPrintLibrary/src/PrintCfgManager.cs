@@ -18,7 +18,7 @@ namespace BusinessSystemPrintLibrary
         public PrintCfgManager(BusinessAPI businessServer)
         {
             _businessServer = businessServer;
-            object command = new Noah4SystemCommand { Command = Noah4SystemCommandEnum.GetConfigurationDataByPropertyValue, Data = new Noah4ConfigurationDataByPropertyValue { Scope = Scope } };
+            object command = new Noah4SystemCommand { Command = Noah4SystemCommandEnum.GetConfigurationDataObjects, Data = new Noah4ConfigurationDataByPropertyValue { Scope = Scope } };
             _businessServer.HandleNoahDataWrapper(ref command);
             Noah4ConfigurationDataByPropertyValue[] values = command as Noah4ConfigurationDataByPropertyValue[];
             Noah4ConfigurationDataByPropertyValue reportText = values == null ? null : values.FirstOrDefault(v => v.Property == ReportTextProperty);

@@ -262,7 +262,7 @@ namespace Privevex.Noah.BusinessAPI
 
         /// <summary>
         /// Makes the patient with that id the current one; false when the server has no such patient or
-        /// another client holds it. userID is the user who holds the patient (this client's user when it is set).
+        /// a connected client holds it. userID is the user who holds the patient (this client's user when it is set).
         /// </summary>
         public bool SetCurrentPatientID(int patientID, out int userID)
         {
@@ -273,11 +273,11 @@ namespace Privevex.Noah.BusinessAPI
                 {
                     return false;
                 }
-                // Another client holding the patient locks it; userID is that client's user (0: none known).
-                ConnectedPcClientInfo holder = NoahServer.Instance.ConnectedClients.FirstOrDefault(c => c.Client != this && c.PatientId == patientID);
-                if (holder != null)
+                // A connected client whose current patient it is holds the patient; the server knows no user
+                // of it (userID 0).
+                if (NoahServer.Instance.ConnectedClients.Any(c => c.PatientId == patientID))
                 {
-                    userID = (holder.Client == null || holder.Client.CurrentUser == null) ? 0 : holder.Client.CurrentUser.UserID;
+                    userID = 0;
                     return false;
                 }
             }
