@@ -4,7 +4,8 @@ namespace NoahDataInterfaces
 {
     /// <summary>
     /// Thrown when a client can't connect to the business server; the message carries the client
-    /// and server versions when they don't match.
+    /// and server versions when they don't match. NoahError tells why the connection can't go on,
+    /// e.g. a client or module update waiting on the server.
     /// </summary>
     [Serializable]
     public class NoahConnectException : Exception
@@ -13,5 +14,13 @@ namespace NoahDataInterfaces
             : base(message)
         {
         }
+
+        public NoahConnectException(NoahExceptionType noahError, string message)
+            : base(message)
+        {
+            NoahError = noahError;
+        }
+
+        public NoahExceptionType NoahError { get; private set; }
     }
 }

@@ -16,6 +16,7 @@ namespace Examples
                 case "012": ConfigDatabaseExample.Run(args.Length > 1 ? args[1] : System.IO.Path.Combine(System.IO.Path.GetTempPath(), "NoahCfgDatabase")); return 0;
                 case "014": NetworkVerificationExample.Run(args.Length > 1 ? args[1] : "127.0.0.1"); return 0;
                 case "017": WebIntegrationExample.Run(); return 0;
+                case "020": UserAdministrationExample.Run(); return 0;
                 default:
                     Console.WriteLine("usage: Examples.exe <part> [arguments], the parts and their arguments in README.md");
                     return 1;
