@@ -31,6 +31,49 @@ public class PatientManagerServerTests : IDisposable
         return manager;
     }
 
+    /// <summary>Two patients in the store, each with a session holding one action, made by user "JD".</summary>
+    private int[] SeedTwoPatients()
+    {
+        Noah4User user = new Noah4User { ID = server.NextId(), Initials = "JD", Name = "J Doe", UserName = "jd" };
+        server.Users.Add(user);
+        return new[] { "Adams", "Baker" }.Select(lastName =>
+        {
+            Noah4Patient patient = new Noah4Patient
+            {
+                ID = server.NextId(), PatientGUID = Guid.NewGuid(), PatientNo = "P-" + lastName, ActivePatient = 1, UserID = user.ID,
+                FirstName = "Ann", LastName = lastName, BirthDate = new DateTime(1950, 3, 4), CreateDate = new DateTime(2020, 1, 2, 9, 30, 0),
+                Address1 = "1 Main St", Address2 = "Suite " + lastName, Address3 = "North"
+            };
+            Noah4Session session = new Noah4Session { ID = server.NextId(), PatientID = patient.ID, CreateDate = new DateTime(2024, 5, 6) };
+            server.Patients.Add(patient);
+            server.Sessions.Add(session);
+            server.Actions.Add(new Noah4Action
+            {
+                ID = server.NextId(), SessionID = session.ID, UserID = user.ID, ModuleID = 7, Description = "Audiogram",
+                DataTypeCode = 1, DataFmtStd = 500, CreateDate = new DateTime(2024, 5, 6, 10, 0, 0), LastModifiedDate = new DateTime(2024, 5, 6, 10, 5, 0),
+                PublicBlob = Encoding.UTF8.GetBytes("<Audiogram>" + lastName + "</Audiogram>"), PrivateBlob = new byte[] { 1, 2, 3 }
+            });
+            return patient.ID;
+        }).ToArray();
+    }
+
+    /// <summary>The patients, their sessions and action data as seeded, checked in a store that imported them.</summary>
+    private void AssertImportedTwoPatients()
+    {
+        Assert.Equal(new[] { "Adams", "Baker" }, server.Patients.Select(p => p.LastName).OrderBy(n => n));
+        foreach (Noah4Patient patient in server.Patients)
+        {
+            Assert.Equal(new DateTime(1950, 3, 4), patient.BirthDate);
+            Assert.Equal("Suite " + patient.LastName, patient.Address2);
+            Noah4Session session = server.Sessions.Single(s => s.PatientID == patient.ID);
+            Assert.Equal(new DateTime(2024, 5, 6), session.CreateDate);
+            Noah4Action action = server.Actions.Single(a => a.SessionID == session.ID);
+            Assert.Equal("<Audiogram>" + patient.LastName + "</Audiogram>", Encoding.UTF8.GetString(action.PublicBlob));
+            Assert.Equal(new byte[] { 1, 2, 3 }, action.PrivateBlob);
+            Assert.Equal("JD", server.Users.Single(u => u.ID == action.UserID).Initials);
+        }
+    }
+
     [Fact]
     public void PatientManagerPutsGetsSearchesPagesCountsAndDeletesPatients()
     {
@@ -78,7 +121,112 @@ public class PatientManagerServerTests : IDisposable
     }
 
     [Fact]
-    public void ImportOfAFileThatIsNoNhaOrNhaxFileIsRefused()
+    public void NhaExportImportsIntoAnEmptyStore()
+    {
+        int[] ids = SeedTwoPatients();
+        using (NHA_Writer writer = new NHA_Writer(file, 1033, 1033, api))
+        {
+            PatientSectionClientInfo[] directory = writer.InitalizeNhaFile(ids.Length);
+            for (int i = 0; i < ids.Length; i++)
+            {
+                directory[i].FileOffset = (int)writer.ExportPatient(ids[i]);
+            }
+            writer.ExportUsers();
+            writer.WriteClientInfo(directory);
+            writer.NHA_Finalize();
+        }
+
+        server = NoahServer.Instance = new NoahServer();
+        using (NHA_Import import = new NHA_Import(file, api, false))
+        {
+            import.NHA_ImportUserSection();
+            foreach (Noah4PatientDirectory patient in import.GetNoah4PatientDirectory(1033, 1033, null))
+            {
+                import.ImportPatient(patient, 1033, 1033);
+            }
+            import.NHA_ImportFinalize();
+        }
+        AssertImportedTwoPatients();
+        Assert.Equal(new[] { "P-Adams", "P-Baker" }, server.Patients.Select(p => p.PatientNo).OrderBy(n => n));
+    }
+
+    [Fact]
+    public void NhaxExportImportsIntoAnEmptyStore()
+    {
+        int[] ids = SeedTwoPatients();
+        server.Comments.Add(new Noah4PatientComment { PatientID = ids[0], Format = 1, Comment = new byte[] { 65, 0 } });
+        server.Categories.Add(new Noah4Category { id = server.NextId(), Name = "VIP", Color = "Red" });
+        server.CategoryReferences.Add(new Noah4CategoryReference { PatientId = ids[1], CategoryId = server.Categories[0].id });
+        using (Nhax_Export export = new Nhax_Export(file, api))
+        {
+            foreach (int id in ids)
+            {
+                export.ExportPatient(id);
+            }
+            export.ExportUsers();
+            export.NHA_Finalize();
+        }
+
+        server = NoahServer.Instance = new NoahServer();
+        using (Nhax_Import import = new Nhax_Import(file, api, false))
+        {
+            import.NHAx_ImportUserSection();
+            foreach (Noah4PatientDirectory patient in import.GetPatientDirectory())
+            {
+                import.ImportPatient(patient);
+            }
+            import.NHAx_ImportFinalize();
+        }
+        AssertImportedTwoPatients();
+        Assert.Equal("Adams", server.Patients.Single(p => p.ID == server.Comments.Single().PatientID).LastName);
+        Assert.Equal("VIP", server.Categories.Single().Name);
+        Assert.Equal("Baker", server.Patients.Single(p => p.ID == server.CategoryReferences.Single().PatientId).LastName);
+    }
+
+    [Fact]
+    public void CsvExportImportsTheSamePatients()
+    {
+        int[] ids = SeedTwoPatients();
+        CSV_Export export = new CSV_Export(api);
+        export.CSV_Initialize(file, false, true);
+        foreach (int id in ids)
+        {
+            export.ExportPatient(id);
+        }
+        export.CSV_Finalize();
+
+        server = NoahServer.Instance = new NoahServer();
+        CSV_Import import = new CSV_Import(file, api, false);
+        foreach (Noah4PatientDirectory patient in import.readCSV())
+        {
+            import.ImportPatient(patient);
+        }
+        import.CSV_ImportFinalize();
+        Assert.Equal(new[] { "Ann Adams 1 Main St Suite Adams North 1950-03-04", "Ann Baker 1 Main St Suite Baker North 1950-03-04" },
+            server.Patients.Select(p => String.Join(" ", p.FirstName, p.LastName, p.Address1, p.Address2, p.Address3, p.BirthDate.ToString("yyyy-MM-dd"))));
+    }
+
+    [Fact]
+    public void XmlExportHoldsThePatientsAndTheirActions()
+    {
+        int[] ids = SeedTwoPatients();
+        api.ActionCategories.Add(new ActionCategory { Code = 1 });
+        api.ActionConverters.Add(new ActionConverter { DataType = 1, FromDataFmt = 100, ToDataFmt = 500 });
+        using (PatientsDataXML export = new PatientsDataXML(file, api))
+        {
+            Assert.True(export.ExportPatient(ids[0]));
+            Assert.True(export.ExportPatient(ids[1]));
+            export.XML_Finalize();
+        }
+        string xml = File.ReadAllText(file);
+        Assert.Contains(">Adams</pt:LastName>", xml);
+        Assert.Contains(">Baker</pt:LastName>", xml);
+        Assert.Contains("<Audiogram>Adams</Audiogram>", xml);
+        Assert.Contains("<Audiogram>Baker</Audiogram>", xml);
+    }
+
+    [Fact]
+    public void ImportOfAFileThatIsNotNhaOrNhaxIsRefused()
     {
         File.WriteAllText(file + "x", "no");
         Assert.Equal("ErrorMessagesRes:tbInvalidImportFile", Assert.Throws<ArgumentException>(() => new NHA_Import(file + "x", api, false)).Message);
@@ -92,7 +240,7 @@ public class PatientManagerServerTests : IDisposable
     }
 
     [Fact]
-    public void CsvImportTakesEveryRowOfAFileWithFewColumns()
+    public void CsvImportOfAFileWithMissingColumnsTakesEveryRow()
     {
         File.WriteAllLines(file, new[] { "LastName,FirstName", "A,a", "B,b", "C,c", "D,d", "E,e" });
         CSV_Import import = new CSV_Import(file, api, false);

@@ -33,7 +33,7 @@ namespace Privevex.Noah.BusinessAPI
         public string LastName { get; set; }
         public string Company { get; set; }
         public string SerialNumber { get; set; }
-        public int LicenseType { get; set; }
+        public short LicenseType { get; set; }
         public int DaysLeft { get; set; }
         public bool Blacklisted { get; set; }
     }
@@ -61,9 +61,10 @@ namespace Privevex.Noah.BusinessAPI
             get { return new LicenseInfo(); }
         }
 
-        /// <summary>Ends the connection; the in-process server holds nothing for it.</summary>
+        /// <summary>Ends the connection: the client is no longer among the server's connected clients.</summary>
         public void Dispose()
         {
+            RemoveConnectedClient();
         }
     }
 }
