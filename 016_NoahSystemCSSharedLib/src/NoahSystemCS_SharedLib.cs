@@ -206,7 +206,12 @@ namespace NoahSystemCS_SharedLib
         MessageIssueResolved,
         ActionUpdated,
         DatabaseChanged,
-        MessageNotResolved
+        MessageNotResolved,
+        HyperlinkUpdate_AddOrDelete,
+        HyperlinkUpdate_Add,
+        NewAcquisitionImported,
+        NewExaminationImported,
+        NewTreatmentImported
     }
     /// <summary>
     /// NoahSystemCS v4 next generation Noah

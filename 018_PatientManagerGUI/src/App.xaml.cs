@@ -276,8 +276,8 @@ namespace PatientManagerGUI
                         UserManager.UserLoginWindow userLoginWindow = new UserManager.UserLoginWindow();
                         userLoginWindow.DataContext = viewModel;
                         // A newly created login window is shown only when the view model reports
-                        // IsWindowVisible as false.
-                        if (viewModel.IsWindowVisible == false)
+                        // the window visible.
+                        if (viewModel.IsWindowVisible == Visibility.Visible)
                         {
                             userLoginWindow.ShowDialog();
                         }

@@ -88,7 +88,7 @@ namespace PatientManagerGUI
             // Only neMustDisconnect is handled; all other event types are ignored.
             switch (eventType)
             {
-                case BusinessAPI.NOAHEventType.neMustDisconnect:
+                case BusinessAPI.NOAHEventType.MustDisconnectNoah:
                     this.OnMustDisconnectNoah();
                     break;
             }

@@ -98,7 +98,11 @@ namespace Privevex.Noah.BusinessAPI
             EventTypeImportUpdateSingle,
             EventTypeImportPatientODBData,
             EventTypeExportPatientODBData,
-            MustDisconnectNoah
+            MustDisconnectNoah,
+            CaseChanged,
+            InstallationChanged,
+            ExaminationChanged,
+            TreatmentChanged
         }
 
         private static BusinessAPIEventDelegate _listeners;

@@ -156,7 +156,7 @@ namespace PatientManagerGUI.ViewModel
 
                 // Get total number of patients
                 Noah4GetPatients patCount = new Noah4GetPatients();
-                int totalNumPatients = Convert.ToInt32(DatabaseCommandHandler(new Noah4SystemCommand { Command = Noah4SystemCommandEnum.GetPatientCount, Data = patCount, SkipSendEvent = true }));
+                int totalNumPatients = Convert.ToInt32(DatabaseCommandHandler(new Noah4SystemCommand { Command = Noah4SystemCommandEnum.GetPatientsCount, Data = patCount, SkipSendEvent = true }));
 
                 _StatusBarControlViewModel = new PatientManagerControlsLibrary.ViewModel.StatusBarControlViewModel
                 {
@@ -283,18 +283,18 @@ namespace PatientManagerGUI.ViewModel
         {
             try
             {
-                _noahUserRights.SetUserPassword = user.Role.HasRight(UserRights.PasswordRight);
-                _noahUserRights.ImpExpNativeNoahFormat = user.Role.HasRight(UserRights.NativeImExRight);
-                _noahUserRights.ImpExpOtherFormat = user.Role.HasRight(UserRights.ForeignImExRight);
-                _noahUserRights.DeleteData = user.Role.HasRight(UserRights.DeleteRight) ? Visibility.Visible : Visibility.Collapsed;
-                _noahUserRights.PrintClientDemographicData = user.Role.HasRight(UserRights.PrintClientDemographicsRight) ? Visibility.Visible : Visibility.Collapsed;
-                _noahUserRights.ViewNoahRelatedActions = user.Role.HasRight(UserRights.ShowActionsRight);
-                _noahUserRights.PrintNoahRelatedActions = user.Role.HasRight(UserRights.PrintActionsRight) ? Visibility.Visible : Visibility.Collapsed;
-                _noahUserRights.InstUInstModules = user.Role.HasRight(UserRights.ConfigureModulesRight) ? Visibility.Visible : Visibility.Collapsed;
-                _noahUserRights.DBAdm = user.Role.HasRight(UserRights.PurgeDataRight) ? Visibility.Visible : Visibility.Collapsed;
-                _noahUserRights.SetupClientDemographicData = user.Role.HasRight(UserRights.SetupClientDemographicsRight) ? Visibility.Visible : Visibility.Collapsed;
-                _noahUserRights.ViewActivityLogFile = user.Role.HasRight(UserRights.ViewLogRight) ? Visibility.Visible : Visibility.Collapsed;
-                _noahUserRights.SetupClientDemographicData = user.Role.HasRight(UserRights.SetupClientDemographicsRight) ? Visibility.Visible : Visibility.Collapsed;
+                _noahUserRights.SetUserPassword = user.Role.HasRight(UserRights.SetUserPassword);
+                _noahUserRights.ImpExpNativeNoahFormat = user.Role.HasRight(UserRights.ImpExpNativeNoahFormat);
+                _noahUserRights.ImpExpOtherFormat = user.Role.HasRight(UserRights.ImpExpOtherFormat);
+                _noahUserRights.DeleteData = user.Role.HasRight(UserRights.DeleteData) ? Visibility.Visible : Visibility.Collapsed;
+                _noahUserRights.PrintClientDemographicData = user.Role.HasRight(UserRights.PrintClientDemographicData) ? Visibility.Visible : Visibility.Collapsed;
+                _noahUserRights.ViewNoahRelatedActions = user.Role.HasRight(UserRights.ViewNoahRelatedActions);
+                _noahUserRights.PrintNoahRelatedActions = user.Role.HasRight(UserRights.PrintNoahRelatedActions) ? Visibility.Visible : Visibility.Collapsed;
+                _noahUserRights.InstUInstModules = user.Role.HasRight(UserRights.InstUInstModules) ? Visibility.Visible : Visibility.Collapsed;
+                _noahUserRights.DBAdm = user.Role.HasRight(UserRights.DBAdm) ? Visibility.Visible : Visibility.Collapsed;
+                _noahUserRights.SetupClientDemographicData = user.Role.HasRight(UserRights.SetupClientDemographicData) ? Visibility.Visible : Visibility.Collapsed;
+                _noahUserRights.ViewActivityLogFile = user.Role.HasRight(UserRights.ViewActivityLogFile) ? Visibility.Visible : Visibility.Collapsed;
+                _noahUserRights.SetupClientDemographicData = user.Role.HasRight(UserRights.SetupClientDemographicData) ? Visibility.Visible : Visibility.Collapsed;
             }
             catch (System.Exception e)
             {
@@ -306,12 +306,12 @@ namespace PatientManagerGUI.ViewModel
         {
             switch (arg.EventType)
             {
-                case BusinessAPI.NOAHEventType.PatientChanged:
+                case BusinessAPI.NOAHEventType.EventTypeChangedPatient:
                     // Get the patient and set the current patient to this patient in the patient list if it exists.
                     OnPatientChanged(arg);
                     break;
 
-                case BusinessAPI.NOAHEventType.GPDPEventSent:
+                case BusinessAPI.NOAHEventType.GPDP_SENDEVENT:
                     // Flag for list update
                     OnGPDPEventReceived(arg);
 
@@ -320,8 +320,8 @@ namespace PatientManagerGUI.ViewModel
                 case BusinessAPI.NOAHEventType.CaseChanged:                
                 case BusinessAPI.NOAHEventType.InstallationChanged:
                     //Accept Patient Row Add or Delete
-                case BusinessAPI.NOAHEventType.AddNewPatient:
-                case BusinessAPI.NOAHEventType.Patient_RowDeleting:
+                case BusinessAPI.NOAHEventType.EventTypeNewPatientCreated:
+                case BusinessAPI.NOAHEventType.EventTypeRemovingPatient:
                 case BusinessAPI.NOAHEventType.ExaminationChanged:
                 case BusinessAPI.NOAHEventType.TreatmentChanged:
                     break;
@@ -346,7 +346,7 @@ namespace PatientManagerGUI.ViewModel
                     LogHelper.log.DebugFormat($"PatientManagerGUI.ViewModel.MainWindowViewModel::OnGPDPEventReceived({notification.NotificationType}):");
                     switch (notification.NotificationType)
                     {
-                        case Noah4NotificationTypeEnum.AddOrUpdate:
+                        case Noah4NotificationTypeEnum.PatientUpdated:
                         case Noah4NotificationTypeEnum.HyperlinkUpdate_AddOrDelete:
                         case Noah4NotificationTypeEnum.HyperlinkUpdate_Add:
                             lock (bPatientListShouldUpdateLock)

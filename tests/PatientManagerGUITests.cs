@@ -1,0 +1,95 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using BusinessSystemExternalControlsLibrary.Implementation;
+using CommonControlsLibrary.Implementation;
+using NoahDataInterfaces;
+using NoahSystemCS_SharedLib;
+using PatientManagerControlsLibrary.ViewModel;
+using PatientManagerGUI;
+using PatientManagerServer;
+using Privevex.Noah.BusinessAPI;
+using Xunit;
+
+public class PatientManagerGUITests
+{
+    public PatientManagerGUITests()
+    {
+        NoahServer.Instance = new NoahServer();
+    }
+
+    [NotUnderMonoFact("App is WPF's Application, which Mono lacks")]
+    public void InstallRegistersTheProgramAndUninstallRemovesIt()
+    {
+        // The switches' methods on an App whose constructor didn't run: a constructed one would become
+        // the process's WPF Application, which the other tests' texts go through.
+        App app = (App)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(App));
+        app.Install(true);
+        NoahApp registered = NoahServer.Instance.Apps.Single();
+        Assert.Equal("PatientManagerGUI", registered.AppName);
+        Assert.Equal(NoahAppType.PatientManager, registered.AppType);
+        Assert.True(registered.Preferred);
+
+        app.Uninstall();
+        Assert.Empty(NoahServer.Instance.Apps);
+    }
+
+    [Fact]
+    public void OneCandidateIsTheChoiceAndSeveralFilterThePickersList()
+    {
+        // One id is handed back before any window is touched (the hidden window opened and closed after
+        // it needs a running WPF application, which a test doesn't have).
+        int chosen = 0;
+        try
+        {
+            new BSCallBackImp(new PatientManager()).SetPatientIDByInfo(new[] { 42 }, out chosen);
+        }
+        catch (Exception)
+        {
+        }
+        Assert.Equal(42, chosen);
+
+        // Several: the picker's list (WinHelper sets inIDs and refreshes it) shows only those patients.
+        BusinessAPI client = new BusinessAPI();
+        NoahServer.Instance.Users.Add(new Noah4User { ID = 7, Name = "Anna Berg", Initials = "AB", UserName = "AB" });
+        client.SetCurrentUserID(7);
+        // Fields with no TranslatedName attribute: that text comes through WPF's dispatcher, which Mono lacks.
+        NoahServer.Instance.ConfigData.Add(new Noah4ConfigData { DataType = "PLFS", Key1 = 7, Key2 = 0, Data = System.Text.Encoding.ASCII.GetBytes("<Patients><Patient><Fields><Field ID='LastName' Active='True' Visible='True' IsSorted='False' SortValue='' Index='0' Customizable='False'/></Fields></Patient></Patients>") });
+        foreach (string lastName in new[] { "Baker", "Cole", "Dunn" })
+        {
+            NoahServer.Instance.Patients.Add(new Noah4Patient { ID = NoahServer.Instance.NextId(), LastName = lastName, FirstName = "Ann", ActivePatient = 1 });
+        }
+        PatientManager patientManager = new PatientManager();
+        patientManager.Init(client, new Dictionary<int, string> { { 7, "AB" } });
+        PatientListControlViewModel patientList = new PatientListControlViewModel(client, new PatientListFieldsSetupConfiguration(client));
+        patientList.Init(patientManager, 0);
+        Assert.Equal(3, patientList.Patients.Count);
+
+        patientList.inIDs = NoahServer.Instance.Patients.Where(p => p.LastName != "Cole").Select(p => p.ID).ToArray();
+        patientList.OnRefreshPatientList();
+        Assert.Equal(new[] { "Baker", "Dunn" }, patientList.Patients.Select(p => p.LastName).OrderBy(n => n));
+    }
+
+    [NotUnderMonoFact("AppMutex keeps the server in App, WPF's Application, which Mono lacks")]
+    public void DesktopStartGoesOnPastTheRefusedLicenceWithNoUserLoggedIn()
+    {
+        AppMutex appMutex = new AppMutex(new BusinessSystemSettings());
+        try
+        {
+            // The connect in AppMutex.Initialize ends at the licence refusal, which is only logged.
+            Assert.True(appMutex.Start(new string[0]));
+            Assert.False(GlobalAppSettings.IsLaunchedFromNoah);
+            Assert.Null(App._businessServer.CurrentUser);
+
+            // 021's login (OK) connects again with the same arguments; the licence server refuses again.
+            NoahException refusal = Assert.Throws<NoahException>(() => App._businessServer.Initialize(null, null, App._bsCallback, App.AppType));
+            Assert.Equal(NoahExceptionType.NOAH_E_NS_INVALID_LICENCE, refusal.Error);
+        }
+        finally
+        {
+            appMutex.Dispose();
+            App._businessServer = null;
+            App._patientManager = null;
+        }
+    }
+}
