@@ -11,11 +11,13 @@ namespace CommonControlsLibrary.Model
     /// </summary>
     public class ViewProperties : ViewModelBase
     {
-        private GridLength _commentBoxControlHeight;
-        private GridLength _contactInfoControlHeight;
-        private GridLength _devicesControlHeight;
-        private GridLength _patientListColumnWidth;
-        private GridLength _contentAreaColumnWidth;
+        // The values of WPF types are held boxed, so that the class (and every view model that keeps
+        // one) loads where WPF is missing, as under Mono, which runs the plain logic beside them.
+        private object _commentBoxControlHeight;
+        private object _contactInfoControlHeight;
+        private object _devicesControlHeight;
+        private object _patientListColumnWidth;
+        private object _contentAreaColumnWidth;
         private bool _isBusinessSystemMode;
         private bool _isPatientManagerMode;
         private bool _isCheckedListView;
@@ -28,10 +30,10 @@ namespace CommonControlsLibrary.Model
         private bool _isDevicesControlExpanded;
         private bool _isShowAllPatientsChecked;
         private bool _isProcessing;
-        private Visibility _isContentAreaVisible;
-        private Visibility _isWelcomeScreenVisible;
+        private object _isContentAreaVisible;
+        private object _isWelcomeScreenVisible;
         private Rect _restoreBounds;
-        private WindowState _winState;
+        private object _winState;
         private int _startPageWidth;
 
         /// <summary>
@@ -41,31 +43,31 @@ namespace CommonControlsLibrary.Model
 
         public GridLength CommentBoxControlHeight
         {
-            get { return _commentBoxControlHeight; }
+            get { return (GridLength)(_commentBoxControlHeight ?? new GridLength()); }
             set { SetProperty(ref _commentBoxControlHeight, value, "CommentBoxControlHeight"); }
         }
 
         public GridLength ContactInfoControlHeight
         {
-            get { return _contactInfoControlHeight; }
+            get { return (GridLength)(_contactInfoControlHeight ?? new GridLength()); }
             set { SetProperty(ref _contactInfoControlHeight, value, "ContactInfoControlHeight"); }
         }
 
         public GridLength DevicesControlHeight
         {
-            get { return _devicesControlHeight; }
+            get { return (GridLength)(_devicesControlHeight ?? new GridLength()); }
             set { SetProperty(ref _devicesControlHeight, value, "DevicesControlHeight"); }
         }
 
         public GridLength PatientListColumnWidth
         {
-            get { return _patientListColumnWidth; }
+            get { return (GridLength)(_patientListColumnWidth ?? new GridLength()); }
             set { SetProperty(ref _patientListColumnWidth, value, "PatientListColumnWidth"); }
         }
 
         public GridLength ContentAreaColumnWidth
         {
-            get { return _contentAreaColumnWidth; }
+            get { return (GridLength)(_contentAreaColumnWidth ?? new GridLength()); }
             set { SetProperty(ref _contentAreaColumnWidth, value, "ContentAreaColumnWidth"); }
         }
 
@@ -143,13 +145,13 @@ namespace CommonControlsLibrary.Model
 
         public Visibility IsContentAreaVisible
         {
-            get { return _isContentAreaVisible; }
+            get { return (Visibility)(_isContentAreaVisible ?? new Visibility()); }
             set { SetProperty(ref _isContentAreaVisible, value, "IsContentAreaVisible"); }
         }
 
         public Visibility IsWelcomeScreenVisible
         {
-            get { return _isWelcomeScreenVisible; }
+            get { return (Visibility)(_isWelcomeScreenVisible ?? new Visibility()); }
             set { SetProperty(ref _isWelcomeScreenVisible, value, "IsWelcomeScreenVisible"); }
         }
 
@@ -161,7 +163,7 @@ namespace CommonControlsLibrary.Model
 
         public WindowState WinState
         {
-            get { return _winState; }
+            get { return (WindowState)(_winState ?? new WindowState()); }
             set { SetProperty(ref _winState, value, "WinState"); }
         }
 
