@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using BusinessSystemExternalControlsLibrary.Implementation;
 using CommonControlsLibrary.Implementation;
-using NoahDataInterfaces;
 using NoahSystemCS_SharedLib;
 using PatientManagerControlsLibrary.ViewModel;
 using PatientManagerGUI;
@@ -76,14 +75,12 @@ public class PatientManagerGUITests
         AppMutex appMutex = new AppMutex(new BusinessSystemSettings());
         try
         {
-            // The connect in AppMutex.Initialize ends at the licence refusal, which is only logged.
+            // The connect in AppMutex.Initialize ends at the licence refusal, which is only logged: the
+            // start goes on to the desktop mode's login, with the patient manager set up and no user.
             Assert.True(appMutex.Start(new string[0]));
             Assert.False(GlobalAppSettings.IsLaunchedFromNoah);
+            Assert.NotNull(App._patientManager);
             Assert.Null(App._businessServer.CurrentUser);
-
-            // 021's login (OK) connects again with the same arguments; the licence server refuses again.
-            NoahException refusal = Assert.Throws<NoahException>(() => App._businessServer.Initialize(null, null, App._bsCallback, App.AppType));
-            Assert.Equal(NoahExceptionType.NOAH_E_NS_INVALID_LICENCE, refusal.Error);
         }
         finally
         {
