@@ -11,7 +11,7 @@ namespace BusinessSystemPrintLibrary
         public void Print(int regionID, Patient patient, string userName, Privevex.Noah.BusinessAPI.Action audiogramAction, ref PrintDialog printDialog, string comment, ref PrintCfgManager printCfgManager)
         {
             ReportDocument report = new ReportDocument("Audiogram", printCfgManager.ReportText, patient, userName, comment);
-            report.AddToneThresholds(audiogramAction.PublicData, output => true);
+            report.AddToneThresholds(audiogramAction, output => true);
             report.Print(printDialog, patient.LastName);
         }
     }

@@ -19,7 +19,7 @@ namespace BusinessSystemPrintLibrary
             Canvas graph = new Canvas { Width = GraphSize, Height = GraphSize };
             graph.Children.Add(new Rectangle { Width = GraphSize, Height = GraphSize, Stroke = Brushes.Gray });
             Polyline curve = new Polyline { Stroke = Brushes.Black, StrokeThickness = 1.5 };
-            foreach (var point in report.GetSpeechPoints(audiogramAction.PublicData).OrderBy(p => p.Intensity1))
+            foreach (var point in report.GetSpeechPoints(audiogramAction).OrderBy(p => p.Intensity1))
             {
                 curve.Points.Add(new System.Windows.Point(point.Intensity1 * GraphSize / 120, GraphSize - point.ScorePct * GraphSize / 100));
             }

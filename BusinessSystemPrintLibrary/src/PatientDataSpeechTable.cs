@@ -12,7 +12,7 @@ namespace BusinessSystemPrintLibrary
         public void Print(int regionID, Patient patient, string userName, Privevex.Noah.BusinessAPI.Action audiogramAction, ref PrintDialog printDialog, string comment, ref PrintCfgManager printCfgManager)
         {
             ReportDocument report = new ReportDocument("Speech audiogram", printCfgManager.ReportText, patient, userName, comment);
-            report.AddTable(new[] { "Level", "Score" }, report.GetSpeechPoints(audiogramAction.PublicData).Select(p => new[] { p.Intensity1 + " dB", p.ScorePct + " %" }));
+            report.AddTable(new[] { "Level", "Score" }, report.GetSpeechPoints(audiogramAction).Select(p => new[] { p.Intensity1 + " dB", p.ScorePct + " %" }));
             report.Print(printDialog, patient.LastName);
         }
     }

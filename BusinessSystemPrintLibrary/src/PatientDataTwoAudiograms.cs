@@ -12,8 +12,8 @@ namespace BusinessSystemPrintLibrary
         public void Print(int regionID, Patient patient, string userName, Privevex.Noah.BusinessAPI.Action audiogramAction, ref PrintDialog printDialog, string comment, ref PrintCfgManager printCfgManager)
         {
             ReportDocument report = new ReportDocument("Audiogram", printCfgManager.ReportText, patient, userName, comment);
-            report.AddToneThresholds(audiogramAction.PublicData, output => output == TSignalOutput.so_ACL || output == TSignalOutput.so_BCL);
-            report.AddToneThresholds(audiogramAction.PublicData, output => output == TSignalOutput.so_ACR || output == TSignalOutput.so_BCR);
+            report.AddToneThresholds(audiogramAction, output => output == TSignalOutput.so_ACL || output == TSignalOutput.so_BCL);
+            report.AddToneThresholds(audiogramAction, output => output == TSignalOutput.so_ACR || output == TSignalOutput.so_BCR);
             report.Print(printDialog, patient.LastName);
         }
     }

@@ -56,9 +56,9 @@ namespace BusinessSystemPrintLibrary
         }
 
         /// <summary>The tone thresholds of the audiogram, per signal output (ear), as frequency and level.</summary>
-        internal void AddToneThresholds(byte[] publicData, Func<TSignalOutput, bool> includeOutput)
+        internal void AddToneThresholds(Privevex.Noah.BusinessAPI.Action action, Func<TSignalOutput, bool> includeOutput)
         {
-            TAudioSession200 session = Parse(publicData);
+            TAudioSession200 session = Parse(action);
             if (session == null || session.ToneTHRAudiogram == null)
             {
                 return;
@@ -83,10 +83,10 @@ namespace BusinessSystemPrintLibrary
         }
 
         /// <summary>The speech scores of the audiogram's speech discrimination curves, as level and score.</summary>
-        internal List<TSpeechPoint> GetSpeechPoints(byte[] publicData)
+        internal List<TSpeechPoint> GetSpeechPoints(Privevex.Noah.BusinessAPI.Action action)
         {
             List<TSpeechPoint> points = new List<TSpeechPoint>();
-            TAudioSession200 session = Parse(publicData);
+            TAudioSession200 session = Parse(action);
             if (session != null && session.SpeechDLAudiogram != null)
             {
                 foreach (TSpeechDLAudiogram audiogram in session.SpeechDLAudiogram)
@@ -114,11 +114,11 @@ namespace BusinessSystemPrintLibrary
             printDialog.PrintDocument(((IDocumentPaginatorSource)_document).DocumentPaginator, description);
         }
 
-        private static TAudioSession200 Parse(byte[] publicData)
+        private static TAudioSession200 Parse(Privevex.Noah.BusinessAPI.Action action)
         {
             try
             {
-                return publicData == null ? null : ParseAudiogramActionData200.ParseData(publicData);
+                return action.PublicData == null ? null : Privevex.Noah.ExternalComponents.TAudioSession200.Create(action.DataType.Code, action.DataType.Format, action.PublicData);
             }
             catch (Exception ex)
             {
