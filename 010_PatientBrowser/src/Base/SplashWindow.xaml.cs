@@ -104,43 +104,9 @@ namespace PatientBrowser.Base
                 return;
             }
 
-            NoahConfigurationWizardViewModel wizardViewModel = new NoahConfigurationWizardViewModel(UnitySingleton.Instance.Container.Resolve<LanguageSettings>());
-            NoahWizardDialogBox wizard = new NoahWizardDialogBox(wizardViewModel);
-            NoahConfigurationWizardViewModel wizardData = wizard.WizardData;
+            ViewModel.MainWindowViewModel.ShowNoahConfigWizard(UnitySingleton.Instance.Container.Resolve<Privevex.Noah.BusinessAPI.BusinessAPI>(), UnitySingleton.Instance.Container.Resolve<LanguageSettings>());
 
-            ServerProfile lastUsedProfile = businessSystemSettings.GetLastUsedProfile();
-            wizardData.NoahServerName = (lastUsedProfile == null) ? string.Empty : lastUsedProfile.ServerName;
-            wizardData.SelectedLanguage = wizardData.Languages.Find(x => x.ID == businessSystemSettings.GetLanguageID());
-            wizardData.SelectedRegion = wizardData.Regions.Find(x => x.ID == businessSystemSettings.GetCountryID());
-            wizardData.IsStandalone = businessSystemSettings.GetInstallationType() == 1;
-            wizardData.IsRemoteNoahServer = businessSystemSettings.GetInstallationType() == 2;
-            wizardData.IsLocalOrRemoteNoahServer = businessSystemSettings.GetInstallationType() == 3;
-
-            if ((wizard.ShowDialog() == true) && (wizardData.SelectedLanguage != null) && (wizardData.SelectedRegion != null))
-            {
-                int type = wizardData.IsStandalone ? 1 : (wizardData.IsRemoteNoahServer ? 2 : 3);
-                string serverAddress = ((type == 1) || string.IsNullOrWhiteSpace(wizardData.NoahServerName)) ? Environment.MachineName : wizardData.NoahServerName;
-                string profileName = (lastUsedProfile == null) ? "Noah Server" : lastUsedProfile.ProfileName;
-
-                ViewModel.MainWindowViewModel.SetNoahAudiogramProfile(wizardData.SelectedRegion.ID);
-
-                businessSystemSettings.UpdateLanguageID(wizardData.SelectedLanguage.ID);
-                businessSystemSettings.UpdateCountryID(wizardData.SelectedRegion.ID);
-                businessSystemSettings.UpdateInstallationType(type);
-
-                if (businessSystemSettings.IsProfileAlreadyExists(profileName))
-                {
-                    businessSystemSettings.UpdateServerProfile(profileName, profileName, serverAddress, true, null);
-                }
-                else
-                {
-                    businessSystemSettings.AddServerProfile(profileName, serverAddress, true, false);
-                }
-
-                CoreUtil.ServerSettings.Instance.BroadCastEnabled = (type == 1);
-            }
-
-            businessSystemSettings.UpdateIsNoahConfigWizardAlreadyLaunched(true);
+            new BusinessSystemSettings().UpdateIsNoahConfigWizardAlreadyLaunched(true);
         }
     }
 }

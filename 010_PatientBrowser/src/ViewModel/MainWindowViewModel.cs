@@ -1406,6 +1406,31 @@ namespace PatientBrowser.ViewModel
             }
         }
 
+        /// <summary>
+        /// The configuration wizard of the first start (or -forceconfig), before the login and the main
+        /// window: the settings go in and out as with the menu's wizard.
+        /// </summary>
+        internal static void ShowNoahConfigWizard(Privevex.Noah.BusinessAPI.BusinessAPI businessServer, LanguageSettings languageSettings)
+        {
+            try
+            {
+                MainWindowViewModel viewModel = new MainWindowViewModel { _businessServer = businessServer, _businessSystemSettings = new BusinessSystemSettings() };
+                businessServer.LanguageID = viewModel._businessSystemSettings.GetLanguageID();
+                businessServer.RegionID = viewModel._businessSystemSettings.GetCountryID();
+                BusinessSystemControlsLibrary.Controls.Wizard.NoahWizardDialogBox wizard = new BusinessSystemControlsLibrary.Controls.Wizard.NoahWizardDialogBox(new NoahConfigurationWizardViewModel(languageSettings));
+                viewModel.SetWizardDataFromConfig(wizard.WizardData);
+
+                if (wizard.ShowDialog() == true)
+                {
+                    viewModel.SetConfigDataFromWizard(wizard.WizardData);
+                }
+            }
+            catch (Exception ex)
+            {
+                log.Error("PatientBrowser.ViewModel.MainWindowViewModel.ShowNoahConfigWizard() " + ex);
+            }
+        }
+
         private void OnRegionChanged(int countryID)
         {
             if (countryID != _businessServer.RegionID)
