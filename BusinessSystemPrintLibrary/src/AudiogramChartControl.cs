@@ -4,8 +4,8 @@ namespace BusinessSystemPrintLibrary
 {
     /// <summary>
     /// The regions (LCIDs) for which the speech report is drawn as a table and as a chart. The
-    /// product's list of speech table regions is not in the files: none is named here, so every
-    /// region gets the chart.
+    /// product's lists of regions are not in the files: none is named here, so every region gets
+    /// the chart (the report is a table only for a region in the table's list).
     /// </summary>
     public static class AudiogramChartControl
     {
@@ -21,7 +21,7 @@ namespace BusinessSystemPrintLibrary
 
         public static SpeechReportType SpeechChart
         {
-            get { return new SpeechReportType { SupportedLCIDs = new List<int> { 1030, 1031, 1033, 1034, 1035, 1036, 1038, 1040, 1041, 1043, 1044, 1045, 1046, 1049, 1053, 2052, 2055, 2057, 2070, 3081, 4105, 5129 } }; }
+            get { return new SpeechReportType { SupportedLCIDs = new List<int>() }; }
         }
     }
 }
