@@ -173,17 +173,21 @@ public class BusinessSystemControlsTests
     [Fact]
     public void NewsPageComesFromTheConfiguredServerOnlyWithTheNewsIdentifier()
     {
+        System.Net.Sockets.TcpListener portFinder = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
+        portFinder.Start();
+        string url = "http://127.0.0.1:" + ((IPEndPoint)portFinder.LocalEndpoint).Port + "/news/";
+        portFinder.Stop();
         HttpListener listener = new HttpListener();
-        listener.Prefixes.Add("http://127.0.0.1:18471/news/");
+        listener.Prefixes.Add(url);
         listener.Start();
         string page = "<html>" + NoahNewsIdentifierConstants.PRIVEVEX_NEWS_IDENTIFIER + "</html>";
         listener.BeginGetContext(result => Answer(listener.EndGetContext(result), page), null);
         string configuredUrl = BusinessSystemControlsLibrary.Properties.Settings.Default.NoahNewsUrl;
-        BusinessSystemControlsLibrary.Properties.Settings.Default["NoahNewsUrl"] = "http://127.0.0.1:18471/news/";
+        BusinessSystemControlsLibrary.Properties.Settings.Default["NoahNewsUrl"] = url;
         try
         {
             NoahNewsAddress address = new NoahNewsAddress(1033);
-            Assert.Equal("http://127.0.0.1:18471/news/" + NoahNewsFileNameConstants.ENGLISH_UNITED_STATES, address.LiveNewsUrl);
+            Assert.Equal(url + NoahNewsFileNameConstants.ENGLISH_UNITED_STATES, address.LiveNewsUrl);
             using (StreamReader reader = new StreamReader(new NoahNewsWebRequest().RequestStream(address.LiveNewsUrl, NoahNewsIdentifierConstants.PRIVEVEX_NEWS_IDENTIFIER)))
             {
                 Assert.Equal(page, reader.ReadToEnd());

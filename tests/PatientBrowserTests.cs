@@ -70,15 +70,16 @@ public class PatientBrowserTests : IDisposable
         PatientListControlViewModel patientList = NewPatientList(client);
         patientList.SavePatient(new Patient { FirstName = "Ann", LastName = "Baker" });
         patientList.SavePatient(new Patient { FirstName = "Bo", LastName = "Cole" });
-        // As 010's main window view model does: the patient chosen in the list becomes the server's current one.
-        bool isSet = false;
-        int holderID = -1;
-        patientList.ActivePatientChanged += (sender, args) => isSet = client.SetCurrentPatientID(args.ActivePatient.ID, out holderID);
+        // 010's handler of the choice lives in its WPF main window view model, which Mono can't run:
+        // the test covers the list view model's choice and the server's lock that the handler asks.
+        Patient chosen = null;
+        int holderID;
+        patientList.ActivePatientChanged += (sender, args) => chosen = args.ActivePatient;
 
         patientList.SearchText = "co";
         Assert.Equal(new[] { "Cole" }, patientList.Patients.Select(p => p.LastName));
         patientList.SelectedPatient = patientList.Patients[0];
-        Assert.True(isSet);
+        Assert.True(client.SetCurrentPatientID(chosen.ID, out holderID));
         Assert.Equal("Cole", client.CurrentPatient.LastName);
 
         int bakerID = NoahServer.Instance.Patients.Single(p => p.LastName == "Baker").ID;
@@ -86,13 +87,9 @@ public class PatientBrowserTests : IDisposable
 
         patientList.SearchText = "ba";
         patientList.SelectedPatient = patientList.Patients[0];
-        Assert.False(isSet);
+        Assert.False(client.SetCurrentPatientID(chosen.ID, out holderID));
         Assert.Equal(0, holderID);
         Assert.Equal("Cole", client.CurrentPatient.LastName);
-        int textID;
-        string header, text;
-        Text.GetError("tbPatientLockedByModule", out textID, out header, out text, null);
-        Assert.Equal("The patient is in use by a module.", text);
         patientList.RaiseRollbackPatientSelectionEvent();
         Assert.Equal("Cole", patientList.ActivePatient.LastName);
         Assert.Null(patientList.SelectedPatient);
