@@ -38,7 +38,6 @@ namespace Privevex.Noah.BusinessAPI
         {
             object command = new Noah4SystemCommand { Command = Noah4SystemCommandEnum.SendNotificationToAll, Data = notification };
             HandleNoahDataWrapper(ref command);
-            RaiseEvent(new BusinessAPIEventArg(NOAHEventType.GPDP_SENDEVENT) { PatientId = notification.PatientID, CustomEventData = notification });
         }
 
         /// <summary>Asks the Noah console to show one of its plug-ins.</summary>

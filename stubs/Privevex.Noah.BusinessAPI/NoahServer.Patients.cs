@@ -97,6 +97,7 @@ namespace Privevex.Noah.BusinessAPI
             {
                 Noah4Notification notification = (Noah4Notification)data;
                 log4net.log.InfoFormat("Notification {0} sent to all clients (patient {1})", notification.NotificationType, notification.PatientID);
+                BusinessAPI.RaiseEvent(new BusinessAPIEventArg(BusinessAPI.NOAHEventType.GPDP_SENDEVENT) { PatientId = notification.PatientID, CustomEventData = notification });
                 return null;
             });
         }
