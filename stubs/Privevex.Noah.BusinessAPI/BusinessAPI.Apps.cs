@@ -2,7 +2,7 @@
 // programs registered with the server, and how the Noah client started a program. The Noah client,
 // which launches the registered programs and asks them to connect, is a host program not in the
 // files: nothing here starts a program through it, so a LaunchInfo tells a start from the desktop
-// and the connect request kept by NoahPreInit is never made.
+// and NoahPreInit keeps no connect request (none is ever made).
 namespace Privevex.Noah.BusinessAPI
 {
     using System.Collections.Generic;
@@ -17,10 +17,6 @@ namespace Privevex.Noah.BusinessAPI
         public string CompanyName { get; set; }
         public string AppName { get; set; }
         public NoahAppType AppType { get; set; }
-        public string ExeFullPath { get; set; }
-        public string ExeStartIn { get; set; }
-        public string CmdLineArgs { get; set; }
-        public bool ModulesCanSetPatient { get; set; }
 
         /// <summary>The program the Noah client starts for its type.</summary>
         public bool Preferred { get; set; }
@@ -39,18 +35,14 @@ namespace Privevex.Noah.BusinessAPI
     /// <summary>What a program sets up before it connects to the business server.</summary>
     public static class NoahPreInit
     {
-        private static RequestBSConnectNC _connectRequest;
-
-        /// <summary>Keeps the callback through which the Noah client asks the program to connect.</summary>
+        /// <summary>Takes the callback through which the Noah client asks the program to connect; no Noah client runs here to call it.</summary>
         public static void PreInit(RequestBSConnectNC connectRequest)
         {
-            _connectRequest = connectRequest;
         }
 
-        /// <summary>Drops the callback.</summary>
+        /// <summary>Ends what PreInit set up (nothing here).</summary>
         public static void PreUninit()
         {
-            _connectRequest = null;
         }
     }
 
@@ -71,7 +63,7 @@ namespace Privevex.Noah.BusinessAPI
             lock (NoahServer.Instance)
             {
                 apps.RemoveAll(a => a.CompanyName == companyName && a.AppName == appName);
-                NoahApp app = new NoahApp { CompanyName = companyName, AppName = appName, AppType = appType, ExeFullPath = exeFullPath, ExeStartIn = exeStartIn, CmdLineArgs = cmdLineArgs, ModulesCanSetPatient = modulesCanSetPatient };
+                NoahApp app = new NoahApp { CompanyName = companyName, AppName = appName, AppType = appType };
                 if (!onlySetIfNoPreferredApp || !apps.Any(a => a.AppType == appType && a.Preferred))
                 {
                     apps.Where(a => a.AppType == appType).ToList().ForEach(a => a.Preferred = false);
