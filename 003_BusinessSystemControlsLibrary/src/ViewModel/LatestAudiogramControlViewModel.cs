@@ -21,6 +21,7 @@ using System.Windows.Media.Imaging;
 using BusinessSystemExternalControlsLibrary.Controls;
 using System.Windows.Threading;
 using System.Reflection;
+using BusinessSystemExternalControlsLibrary.Properties;
 using System.Drawing.Imaging;
 using System.Windows.Interop;
 using System.Drawing;

@@ -1,3 +1,4 @@
+using ExtractBitmap;
 using System;
 using System.Drawing;
 using System.Globalization;

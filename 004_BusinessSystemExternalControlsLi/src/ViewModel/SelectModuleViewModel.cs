@@ -1,5 +1,6 @@
 using BusinessSystemExternalControlsLibrary.Controls;
 using BusinessSystemExternalControlsLibrary.Implementation;
+using BusinessSystemExternalControlsLibrary.ViewModel.Helpers;
 using Privevex.Noah.BusinessAPI;
 using Privevex.Noah.Exceptions;
 using log4net;

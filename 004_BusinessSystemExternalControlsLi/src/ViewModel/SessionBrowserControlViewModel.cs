@@ -1,4 +1,5 @@
 using BusinessSystemExternalControlsLibrary.Implementation;
+using BusinessSystemExternalControlsLibrary.ViewModel.Helpers;
 using Privevex.Noah.BusinessAPI;
 using log4net;
 using System;

@@ -2,6 +2,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Windows.Controls;
 using CommonControlsLibrary.Implementation;
+using NoahSystemCS_SharedLib.IO;
 using System.IO;
 using Microsoft.Windows.Controls;
 using System;

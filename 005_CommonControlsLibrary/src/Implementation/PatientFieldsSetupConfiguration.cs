@@ -16,6 +16,7 @@ using BusinessSystemExternalControlsLibrary;
 using BusinessSystemExternalControlsLibrary.Controls;
 using BusinessSystemExternalControlsLibrary.Implementation;
 using BusinessSystemExternalControlsLibrary.Model;
+using BusinessSystemExternalControlsLibrary.Validation;
 using CommonControlsLibrary.Controls;
 using CommonControlsLibrary.Model;
 using Privevex.Noah.Common;

@@ -17,6 +17,7 @@ using BusinessSystemExternalControlsLibrary.ViewModel;
 using CommonControlsLibrary.Implementation;
 using CommonControlsLibrary.Model;
 using CommonControlsLibrary.ViewModel;
+using CommonControlsLibrary.Interfaces;
 using Privevex.Noah.BusinessAPI;
 using Privevex.Noah.Common;
 using Privevex.Noah.EQATECLog;
