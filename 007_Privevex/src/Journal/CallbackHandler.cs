@@ -2,6 +2,7 @@ using System;
 using System.Windows;
 using System.Windows.Threading;
 using BusinessSystemExternalControlsLibrary.Controls;
+using Privevex.Velnelin.JournalModule.UI.ExternalMeetingHandler;
 using Privevex.Noah.JournalModule;
 using Privevex.Noah.JournalModule.Logic;
 using Privevex.Noah.JournalModule.UI;

@@ -1,7 +1,11 @@
 using System;
 using System.Linq;
+using Privevex.Noah.Util;
+using Privevex.Noah.DataBinding;
 using Privevex.Noah.JournalModule.Logic;
+using Privevex.Noah.JournalModule.Entities;
 using Privevex.Noah.JournalModule.UI.Helper;
+using Privevex.Noah.JournalModule.UI.XAML.Fragments;
 using System.Windows.Threading;
 using Privevex.Noah.Modules;
 using Privevex.Noah.JournalModule.Logic.Enums;

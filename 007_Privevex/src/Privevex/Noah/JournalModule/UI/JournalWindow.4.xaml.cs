@@ -22,6 +22,7 @@ using System.Windows.Xps;
 using System.Windows.Xps.Packaging;
 using System.Xml.XPath;
 using BusinessSystemExternalControlsLibrary;
+using BusinessSystemExternalControlsLibrary.Dialog_and_MessageBox;
 using CommonUtil;
 using Privevex.Noah.JournalModule.Logic;
 using Privevex.Noah.JournalModule.UI;

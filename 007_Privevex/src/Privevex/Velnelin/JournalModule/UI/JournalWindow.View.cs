@@ -7,11 +7,15 @@ using System.Printing;
 using log4net;
 using System.Windows.Threading;
 using System.Windows.Controls.Primitives;
+using Privevex.Velnelin.JournalModule.Logic.ExtensionMethods;
+using Privevex.Velnelin.JournalModule.Logic.Entities;
 using Privevex.Noah.JournalModule.Logic;
 using System.ComponentModel;
 using Privevex.Noah.JournalModule.Logic.Enums;
 using Privevex.Noah.Modules;
 using log4net.Util;
+using Privevex.Velnelin.CommonUtil.ExtensionMethods;
+using Privevex.Velnelin.CommonUtil;
 
 namespace Privevex.Noah.JournalModule.UI
 {
