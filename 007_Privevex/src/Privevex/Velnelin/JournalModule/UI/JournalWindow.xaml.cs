@@ -131,7 +131,6 @@ namespace Privevex.Noah.JournalModule.UI
                     JournalModuleLogic.SaveJournalEntry(newEntry);
                     DGPBGJPOCKLKMEALEEIMDKDMDFFLOBHLPHGM = false;
                     LoadJournalEntries();
-                    LoadJournalEntries();
                 }
             }
             catch (ArgumentException ex)
