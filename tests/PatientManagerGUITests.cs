@@ -1,6 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using BusinessSystemExternalControlsLibrary.Implementation;
+using CommonControlsLibrary.Implementation;
+using NoahSystemCS_SharedLib;
+using PatientManagerControlsLibrary.ViewModel;
 using PatientManagerGUI;
 using PatientManagerServer;
 using Privevex.Noah.BusinessAPI;
@@ -42,6 +46,30 @@ public class PatientManagerGUITests
         {
         }
         Assert.Equal(42, chosen);
+    }
+
+    [Fact]
+    public void SeveralCandidatesFilterThePickersList()
+    {
+        // 018's WinHelper (WPF) hands the candidates to the picker's list as its inIDs and refreshes it.
+        BusinessAPI client = new BusinessAPI();
+        NoahServer.Instance.Users.Add(new Noah4User { ID = 7, Name = "Anna Berg", Initials = "AB", UserName = "AB" });
+        client.SetCurrentUserID(7);
+        // Fields with no TranslatedName attribute: that text comes through WPF's dispatcher, which Mono lacks.
+        NoahServer.Instance.ConfigData.Add(new Noah4ConfigData { DataType = "PLFS", Key1 = 7, Key2 = 0, Data = System.Text.Encoding.ASCII.GetBytes("<Patients><Patient><Fields><Field ID='LastName' Active='True' Visible='True' IsSorted='False' SortValue='' Index='0' Customizable='False'/></Fields></Patient></Patients>") });
+        foreach (string lastName in new[] { "Baker", "Cole", "Dunn" })
+        {
+            NoahServer.Instance.Patients.Add(new Noah4Patient { ID = NoahServer.Instance.NextId(), LastName = lastName, FirstName = "Ann", ActivePatient = 1 });
+        }
+        PatientManager patientManager = new PatientManager();
+        patientManager.Init(client, new Dictionary<int, string> { { 7, "AB" } });
+        PatientListControlViewModel patientList = new PatientListControlViewModel(client, new PatientListFieldsSetupConfiguration(client));
+        patientList.Init(patientManager, 0);
+        Assert.Equal(3, patientList.Patients.Count);
+
+        patientList.inIDs = NoahServer.Instance.Patients.Where(p => p.LastName != "Cole").Select(p => p.ID).ToArray();
+        patientList.OnRefreshPatientList();
+        Assert.Equal(new[] { "Baker", "Dunn" }, patientList.Patients.Select(p => p.LastName).OrderBy(n => n));
     }
 
     [NotUnderMonoFact("AppMutex keeps the server in App, WPF's Application, which Mono lacks")]
