@@ -162,6 +162,10 @@ public class BusinessSystemControlsTests
         Assert.True(viewModel.CanShowTop);
         Assert.Equal(1000, viewModel.LatestAudiogramActionTAudioSession200.ToneTHRAudiogram[1].Curve[2].Freq1);
         Assert.Equal(35, viewModel.LatestAudiogramActionTAudioSession200.ToneTHRAudiogram[1].Curve[2].Intensity1);
+        // Only what format 100 holds: six threshold audiograms, no notes, no transducer description.
+        Assert.Equal(6, Array.FindAll(viewModel.LatestAudiogramActionTAudioSession200.ToneTHRAudiogram, a => a != null).Length);
+        Assert.Null(viewModel.LatestAudiogramActionTAudioSession200.ToneNotes);
+        Assert.Null(viewModel.LatestAudiogramActionTAudioSession200.ToneTHRAudiogram[1].MeasCond.TransDescr);
 
         viewModel.LatestAudiogramAction = new Action { DataType = new DataType { Code = 1, Format = 200 }, PublicData = Audiogram200.ParseAudiogramActionData200.EncodeData(session200) };
         Assert.Equal(55, viewModel.LatestAudiogramActionTAudioSession200.ToneTHRAudiogram[7].Curve[3].Intensity1);

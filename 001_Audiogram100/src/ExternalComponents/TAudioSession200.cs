@@ -8,7 +8,9 @@ namespace Privevex.Noah.ExternalComponents
     /// <summary>
     /// The audiogram session of an action's public data in the format 200 layout, decoded with the
     /// parser of the data's own format: a format 100 session is carried over field by field (the
-    /// enum values of both formats agree), the rest of the format 200 layout keeps its defaults.
+    /// enum values of both formats agree); what format 100 hasn't got (threshold audiograms 6-17,
+    /// the notes, the averages, the newer measuring conditions) stays empty (null or zero), not the
+    /// test values the format 200 constructors fill in.
     /// </summary>
     public class TAudioSession200 : Audiogram200.TAudioSession200
     {
@@ -45,12 +47,7 @@ namespace Privevex.Noah.ExternalComponents
             foreach (FieldInfo targetField in target.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
             {
                 FieldInfo sourceField = source.GetType().GetField(targetField.Name, BindingFlags.Public | BindingFlags.Instance);
-                if (sourceField == null)
-                {
-                    continue;
-                }
-
-                object value = sourceField.GetValue(source);
+                object value = sourceField == null ? null : sourceField.GetValue(source);
                 Type type = targetField.FieldType;
                 if (value == null || type.IsAssignableFrom(sourceField.FieldType))
                 {
@@ -64,9 +61,16 @@ namespace Privevex.Noah.ExternalComponents
                 {
                     Array from = (Array)value;
                     Array to = (Array)targetField.GetValue(target);
-                    for (int index = 0; index < Math.Min(from.Length, to.Length); index++)
+                    for (int index = 0; index < to.Length; index++)
                     {
-                        CopyFields(from.GetValue(index), to.GetValue(index));
+                        if (index < from.Length)
+                        {
+                            CopyFields(from.GetValue(index), to.GetValue(index));
+                        }
+                        else
+                        {
+                            to.SetValue(null, index);
+                        }
                     }
                 }
                 else
