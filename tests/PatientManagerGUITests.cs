@@ -51,7 +51,8 @@ public class PatientManagerGUITests
     [Fact]
     public void SeveralCandidatesFilterThePickersList()
     {
-        // 018's WinHelper (WPF) hands the candidates to the picker's list as its inIDs and refreshes it.
+        // 018's WinHelper (WPF) hands the candidates to the picker's list as its inIDs, to the open list
+        // too, with no refresh of its own, and takes them back once a patient is chosen.
         BusinessAPI client = new BusinessAPI();
         NoahServer.Instance.Users.Add(new Noah4User { ID = 7, Name = "Anna Berg", Initials = "AB", UserName = "AB" });
         client.SetCurrentUserID(7);
@@ -68,8 +69,10 @@ public class PatientManagerGUITests
         Assert.Equal(3, patientList.Patients.Count);
 
         patientList.inIDs = NoahServer.Instance.Patients.Where(p => p.LastName != "Cole").Select(p => p.ID).ToArray();
-        patientList.OnRefreshPatientList();
         Assert.Equal(new[] { "Baker", "Dunn" }, patientList.Patients.Select(p => p.LastName).OrderBy(n => n));
+
+        patientList.inIDs = null;
+        Assert.Equal(3, patientList.Patients.Count);
     }
 
     [NotUnderMonoFact("AppMutex keeps the server in App, WPF's Application, which Mono lacks")]

@@ -39,7 +39,7 @@ namespace PatientManagerControlsLibrary.ViewModel
         private readonly Privevex.Noah.BusinessAPI.BusinessAPI _businessServer;
         private readonly PatientListFieldsSetupConfiguration _patientListFieldsSetupConfiguration;
         private PatientManager _patientManager;
-        private int _clientID;
+        private int[] _inIDs;
         // Kept as objects so that the list's plain logic loads where WPF is missing (Mono).
         private object _window;
         private object _view;
@@ -56,8 +56,6 @@ namespace PatientManagerControlsLibrary.ViewModel
         private ICommand _importPatientsCommand;
         private ICommand _exportPatientsCommand;
         private ICommand _showAdvancedCommand;
-        private ICommand _showAllCheckBoxCheckedCommand;
-        private ICommand _showAllCheckBoxUncheckedCommand;
 
         public event PMActivePatientChanged ActivePatientChanged;
         public event ViewChanged ViewChanged;
@@ -97,8 +95,16 @@ namespace PatientManagerControlsLibrary.ViewModel
             set { _window = value; }
         }
 
-        /// <summary>When set, the list shows only the patients with these IDs.</summary>
-        public int[] inIDs { get; set; }
+        /// <summary>When set, the list shows only the patients with these IDs; a change shows the list again.</summary>
+        public int[] inIDs
+        {
+            get { return _inIDs; }
+            set
+            {
+                _inIDs = value;
+                OnListViewCollectionChanged();
+            }
+        }
 
         public ObservableCollection<object> _selectedPatients { get; set; }
 
@@ -195,16 +201,6 @@ namespace PatientManagerControlsLibrary.ViewModel
             get { return _showAdvancedCommand ?? (_showAdvancedCommand = new DelegateCommand<object>(OnShowAdvancedCommand)); }
         }
 
-        public ICommand ShowAllCheckBoxCheckedCommand
-        {
-            get { return _showAllCheckBoxCheckedCommand ?? (_showAllCheckBoxCheckedCommand = new DelegateCommand<object>(ShowAllCheckBoxCheckedAction)); }
-        }
-
-        public ICommand ShowAllCheckBoxUncheckedCommand
-        {
-            get { return _showAllCheckBoxUncheckedCommand ?? (_showAllCheckBoxUncheckedCommand = new DelegateCommand<object>(ShowAllCheckBoxUncheckedAction)); }
-        }
-
         #endregion // Properties
 
         #region Public methods
@@ -217,7 +213,6 @@ namespace PatientManagerControlsLibrary.ViewModel
         public void Init(PatientManager patientManager, int clientID)
         {
             _patientManager = patientManager;
-            _clientID = clientID;
             OnListViewCollectionChanged();
         }
 
