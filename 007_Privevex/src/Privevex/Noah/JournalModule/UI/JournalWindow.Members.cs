@@ -103,10 +103,19 @@ namespace Privevex.Noah.JournalModule.UI
             lstJournalEntries.ItemsSource = JournalModuleLogic.JournalEntries;
         }
 
+        /// <summary>
+        /// Sets the filter, in place of a search the text box has pending, and shows the entries it lets
+        /// through; while an entry is added or edited the list keeps its rows (a new list selects its
+        /// first entry, which would load that entry and leave the mode) and the next load applies it
+        /// </summary>
         private void ApplySearchFilter(string filter)
         {
+            ResetCallbackTimer();
             CurrentFilterText = filter;
-            LoadJournalEntries();
+            if (WindowMode != JournalWindowMode.Add && WindowMode != JournalWindowMode.AddNew && WindowMode != JournalWindowMode.Edit)
+            {
+                LoadJournalEntries();
+            }
         }
 
         private bool isShowingArchivedActions()
