@@ -169,6 +169,7 @@ namespace NoahMessagePlugin.ViewModel
 
                 InitMessageGroups();
                 InitSeverities();
+                EnableDropDown = true;
             }
             catch (Exception e)
             {
