@@ -87,6 +87,7 @@ namespace BusinessSystemExternalControlsLibrary.Implementation
                 {
                     try
                     {
+                        Directory.CreateDirectory(Path.GetDirectoryName(_fullFileName));
                         _document = XDocument.Load(_fullFileName);
                     }
                     catch (System.IO.FileNotFoundException)

@@ -1409,13 +1409,26 @@ namespace PatientBrowser.ViewModel
 
         /// <summary>
         /// The configuration wizard of the first start (or -forceconfig), before the login and the main
-        /// window: the settings go in and out as with the menu's wizard.
+        /// window: the settings go in and out as with the menu's wizard. On the first start there is no
+        /// server profile yet: the wizard starts on one of this computer, which its Finish then updates.
         /// </summary>
         internal static void ShowNoahConfigWizard(Privevex.Noah.BusinessAPI.BusinessAPI businessServer, LanguageSettings languageSettings)
         {
             try
             {
                 MainWindowViewModel viewModel = new MainWindowViewModel { _businessServer = businessServer, _businessSystemSettings = new BusinessSystemSettings() };
+                if (viewModel._businessSystemSettings.GetLastUsedProfile() == null)
+                {
+                    List<ServerProfile> serverProfiles = viewModel._businessSystemSettings.GetServerProfiles();
+                    if (serverProfiles == null)
+                    {
+                        viewModel._businessSystemSettings.AddServerProfile("Noah Server", Environment.MachineName, true, false);
+                    }
+                    else
+                    {
+                        viewModel._businessSystemSettings.UpdateLastUsedProfile(serverProfiles[0]);
+                    }
+                }
                 businessServer.LanguageID = viewModel._businessSystemSettings.GetLanguageID();
                 businessServer.RegionID = viewModel._businessSystemSettings.GetCountryID();
                 BusinessSystemControlsLibrary.Controls.Wizard.NoahWizardDialogBox wizard = new BusinessSystemControlsLibrary.Controls.Wizard.NoahWizardDialogBox(new NoahConfigurationWizardViewModel(languageSettings));
@@ -1423,6 +1436,9 @@ namespace PatientBrowser.ViewModel
 
                 if (wizard.ShowDialog() == true)
                 {
+                    // With no language installed none can be chosen (nor a region the list lacks): the settings' one stays, the computer's on the first start.
+                    wizard.WizardData.SelectedLanguage = wizard.WizardData.SelectedLanguage ?? new Language { ID = businessServer.LanguageID };
+                    wizard.WizardData.SelectedRegion = wizard.WizardData.SelectedRegion ?? new Language { ID = businessServer.RegionID };
                     viewModel.SetConfigDataFromWizard(wizard.WizardData);
                 }
             }
