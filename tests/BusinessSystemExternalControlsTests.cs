@@ -54,6 +54,34 @@ public class BusinessSystemExternalControlsTests : IDisposable
         Assert.Equal(1031, readBack.GetLanguageID());
     }
 
+    // 021's "create new profile" opens the server-profile editor on this view model; the login then reloads the profiles.
+    [Fact]
+    public void ServerProfileEditorAddsEditsAndDeletesProfiles()
+    {
+        UserManager.ServerProfilesControlViewModel editor = new UserManager.ServerProfilesControlViewModel(InFolder(new BusinessSystemSettings()));
+        editor.ProfileName = "Clinic";
+        editor.ServerName = "server1";
+        editor.PortNo = "8200";
+        editor.AddCommand.Execute(null);
+        editor.ProfileName = "Home";
+        editor.AddCommand.Execute(null);
+        editor.ServerName = "server2";
+        editor.AddCommand.Execute(null);
+        Assert.Equal(new[] { "Clinic", "Home" }, editor.ServerProfiles.Select(p => p.ProfileName));
+
+        editor.SelectedServerProfile = editor.ServerProfiles[0];
+        editor.ProfileName = "Clinic A";
+        editor.PortNo = "";
+        editor.IsLoginSystemEnabled = true;
+        editor.SaveCommand.Execute(null);
+        editor.SelectedServerProfile = editor.ServerProfiles[1];
+        editor.DeleteCommand.Execute(null);
+
+        ServerProfile profile = InFolder(new BusinessSystemSettings()).GetServerProfiles().Single();
+        Assert.Equal(new[] { "Clinic A", "server1", "" }, new[] { profile.ProfileName, profile.ServerName, profile.PortNo });
+        Assert.True(profile.IsLoginSystemEnabled);
+    }
+
     // ModuleBarConfigControlViewModel is a WPF DependencyObject (PresentationCore, which Mono lacks): this follows
     // what its save command hands on, the modules' new positions and the user defined order.
     [Fact]
