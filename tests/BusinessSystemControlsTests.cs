@@ -2,11 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Text;
 using Audiogram100;
 using BusinessSystemControlsLibrary.Implementation;
 using BusinessSystemControlsLibrary.ViewModel;
+using BusinessSystemExternalControlsLibrary.Implementation;
 using CommonControlsLibrary.Model;
 using NoahDataInterfaces;
 using NoahSystemCS_SharedLib;
@@ -168,6 +170,21 @@ public class BusinessSystemControlsTests
 
         viewModel.LatestAudiogramAction = new Action { DataType = new DataType { Code = 129, Format = 100 }, PublicData = new byte[10] };
         Assert.Null(viewModel.LatestAudiogramActionTAudioSession200);
+    }
+
+    // 010 sizes the contact info by its control's width and hands it the patient's categories (005's
+    // PatientFieldsSetupControlViewModel, which needs WPF's PresentationFramework, reads them from the server).
+    [Fact]
+    public void ContactInfoSharesItsWidthAmongThePatientsCategoriesAndShowsTheDetailsBelowThem()
+    {
+        ContactInfoControlViewModel viewModel = new ContactInfoControlViewModel(null) { UserControlSize = 420 };
+
+        viewModel.CategoriesSelected = new[] { "VIP", "Tinnitus", "Recall" }.Select(name => new PatientCategory { Name = name, Color = "Red", IsSelected = true }).ToList();
+        Assert.Equal(130, viewModel.RectSize);
+        Assert.Equal(1, viewModel.RowToShowContactDetails);
+
+        viewModel.CategoriesSelected = new List<PatientCategory>();
+        Assert.Equal(0, viewModel.RowToShowContactDetails);
     }
 
     [Fact]
