@@ -10,7 +10,7 @@ namespace BusinessSystemControlsLibrary.Converters
 {
     /// <summary>
     /// The tone thresholds of a decoded audiogram session (LatestAudiogramActionTAudioSession200), one line
-    /// per measured curve: its signal output (the ear) and each point's frequency and level. The session's
+    /// per measured curve (a format 100 session has no audiograms past its six): its signal output (the ear) and each point's frequency and level. The session's
     /// parts are fields, which a binding path can't reach.
     /// </summary>
     [ValueConversion(typeof(TAudioSession200), typeof(List<String>))]
@@ -25,7 +25,7 @@ namespace BusinessSystemControlsLibrary.Converters
 
             List<String> lines = new List<String>();
 
-            foreach (TToneTHRAudiogram audiogram in session.ToneTHRAudiogram)
+            foreach (TToneTHRAudiogram audiogram in session.ToneTHRAudiogram.Where(a => a != null))
             {
                 List<String> points = audiogram.Curve.Where(p => p.Freq1 > 0).Select(p => p.Freq1 + " Hz " + p.Intensity1 + " dB").ToList();
 
