@@ -10,8 +10,8 @@ namespace BusinessSystemControlsLibrary.Converters
 {
     /// <summary>
     /// The tone thresholds of a decoded audiogram session (LatestAudiogramActionTAudioSession200), one line
-    /// per measured curve (a format 100 session has no audiograms past its six): its signal output (the ear) and each point's frequency and level. The session's
-    /// parts are fields, which a binding path can't reach.
+    /// per measured curve: its signal output (the ear) and each point's frequency and level (a format 100
+    /// session has no audiograms past its six). The session's parts are fields, which a binding path can't reach.
     /// </summary>
     [ValueConversion(typeof(TAudioSession200), typeof(List<String>))]
     public class ToneThresholdsConverter : IValueConverter
