@@ -1,9 +1,12 @@
 // Stand-in for WPFLocalizeExtension 1.x (the localisation library; not served here), with only the
 // members the project calls. A text is looked up in the embedded .resources named after its
-// dictionary, in the loaded assemblies (or in the one assembly named), for the dictionary's culture.
+// dictionary, in the loaded assemblies (or in the one assembly named, loaded by its name when it isn't
+// loaded yet), for the dictionary's culture.
 namespace WPFLocalizeExtension.Engine
 {
+    using System.Collections.Generic;
     using System.Globalization;
+    using System.Linq;
     using System.Reflection;
     using System.Resources;
 
@@ -25,7 +28,8 @@ namespace WPFLocalizeExtension.Engine
 
         /// <summary>
         /// The value of resourceKey in the resources "resourceDictionary" of the assembly named
-        /// resourceAssembly (any loaded assembly when it is empty); null when there is none.
+        /// resourceAssembly (any loaded assembly when it is empty; the named one is loaded when it isn't
+        /// yet); null when there is none.
         /// </summary>
         public object GetLocalizedObject(string resourceAssembly, string resourceDictionary, string resourceKey, CultureInfo cultureToUse)
         {
@@ -34,7 +38,12 @@ namespace WPFLocalizeExtension.Engine
                 return null;
             }
             string suffix = "." + resourceDictionary + ".resources";
-            foreach (Assembly assembly in System.AppDomain.CurrentDomain.GetAssemblies())
+            IEnumerable<Assembly> assemblies = System.AppDomain.CurrentDomain.GetAssemblies();
+            if (!string.IsNullOrEmpty(resourceAssembly) && !assemblies.Any(a => a.GetName().Name == resourceAssembly))
+            {
+                assemblies = new[] { Assembly.Load(resourceAssembly) };
+            }
+            foreach (Assembly assembly in assemblies)
             {
                 if (assembly.IsDynamic || (!string.IsNullOrEmpty(resourceAssembly) && assembly.GetName().Name != resourceAssembly))
                 {
