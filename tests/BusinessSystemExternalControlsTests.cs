@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -8,6 +9,8 @@ using BusinessSystemExternalControlsLibrary.Implementation;
 using BusinessSystemExternalControlsLibrary.ViewModel;
 using NoahSystemCS_SharedLib;
 using Privevex.Noah.BusinessAPI;
+using WPFLocalizeExtension.Engine;
+using WPFLocalizeExtension.Extensions;
 using Xunit;
 using Module = Privevex.Noah.BusinessAPI.Module;
 
@@ -116,5 +119,25 @@ public class BusinessSystemExternalControlsTests : IDisposable
         banner.Init(new BusinessSystemExternalControlsLibrary.Patient { FirstName = "Ola", Gender = 1 });
         Assert.Equal("Male", banner.Gender);
         Assert.Equal("", banner.Age);
+    }
+
+    // GetResourceByName hands its lookup to WPF's Application (not in Mono); here the lookup itself runs,
+    // with the key it builds ("Noah4LocaleResource:" + the caller's "<dictionary>:<key>"): the locale
+    // assembly, which no code loads, is loaded by its name and read in its en-US satellite.
+    [Fact]
+    public void LocaleTextsOfEachDictionaryComeFromTheLocaleAssembly()
+    {
+        LocalizeDictionary.Instance.Culture = new CultureInfo("en-US");
+        Func<string, string> text = fieldID =>
+        {
+            string value;
+            new LocTextExtension { ResourceIdentifierKey = "Noah4LocaleResource:" + fieldID }.ResolveLocalizedValue(out value);
+            return value;
+        };
+
+        Assert.Equal("Import the patients of {0}?", text("MiscRes:tbConfirmImport"));
+        Assert.Equal("Wrong user name or password.", text("ErrorMessagesRes:tbInvalidLogin"));
+        Assert.Equal("Last name", text("PatientDataRes:field" + "LastName"));
+        Assert.Equal("English (United States)", text("LanguageRes:tbEnglishUS"));
     }
 }

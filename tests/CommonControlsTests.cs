@@ -80,4 +80,13 @@ public class CommonControlsTests
         Assert.False(Helper.IsValidEmail("anna.berg at clinic"));
         Assert.False(Helper.IsValidEmail(""));
     }
+
+    [Fact]
+    public void InstalledLanguagesAreTheCultureFoldersHoldingTheLocaleSatellite()
+    {
+        // The build puts en-US/Noah4LocaleResource.resources.dll beside the tests, as beside each program;
+        // the other culture folders there (the test packages') hold none. The language's name comes
+        // through WPF's Application, which Mono lacks.
+        Assert.Equal(new[] { 1033 }, new LanguageSettings().Languages.Select(l => l.ID));
+    }
 }

@@ -553,7 +553,7 @@ namespace BusinessSystemExternalControlsLibrary.Implementation
             try
             {
                 // the lookup has to run on the main thread
-                Application.Current.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Send, new System.Threading.ThreadStart(() =>
+                MainDispatcher().Invoke(System.Windows.Threading.DispatcherPriority.Send, new System.Threading.ThreadStart(() =>
                 {
                     // _locText is one static instance shared by all callers, so its key is
                     // overwritten on every call. Setting the key and resolving it must stay
@@ -575,6 +575,16 @@ namespace BusinessSystemExternalControlsLibrary.Implementation
             }
             // Either the resolved text or the initial empty string.
             return resourceID;
+        }
+
+        /// <summary>
+        /// The WPF application's dispatcher, asked in a method of its own: where WPF itself is missing
+        /// (as under Mono) the call fails inside GetResourceByName's try, as with no application running.
+        /// </summary>
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private static System.Windows.Threading.Dispatcher MainDispatcher()
+        {
+            return Application.Current.Dispatcher;
         }
 
         /// <summary>
