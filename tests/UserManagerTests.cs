@@ -74,11 +74,14 @@ public class UserManagerTests
 
         UserManager.ChangePasswordWindowViewModel change = new UserManager.ChangePasswordWindowViewModel(new BusinessAPI(), user.Id) { OldPassword = "wrong", NewPassword = "Better34", ConfirmPassword = "Better34" };
         Assert.False(change.ChangePassword());
+        Assert.Equal("Wrong user name or password.", change.Message);
         change.OldPassword = "Secret12";
         change.ConfirmPassword = "Better35";
         Assert.False(change.ChangePassword());
+        Assert.Equal("The passwords don't match.", change.Message);
         change.NewPassword = change.ConfirmPassword = "weak";
         Assert.False(change.ChangePassword());
+        Assert.StartsWith("The password must have at least 8 characters", change.Message);
         change.NewPassword = change.ConfirmPassword = "Better34";
         Assert.True(change.ChangePassword());
 

@@ -1951,7 +1951,7 @@ namespace PatientBrowser.ViewModel
             catch (Exception ex)
             {
                 log.Debug("PatientBrowser.ViewModel.MainWindowViewModel.OnActionAdded(): " + ex);
-                ShowExceptionErrorMessage(" noah4GuiExceptionReceivedFromBAPI");
+                ShowExceptionErrorMessage("noah4GuiExceptionReceivedFromBAPI");
 
             }
         }
