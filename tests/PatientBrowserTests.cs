@@ -2,7 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
+using BusinessSystemExternalControlsLibrary.Implementation;
 using CommonControlsLibrary.Implementation;
+using CommonControlsLibrary.Model;
 using NoahSystemCS_SharedLib;
 using PatientManagerControlsLibrary.ViewModel;
 using PatientManagerServer;
@@ -93,5 +96,55 @@ public class PatientBrowserTests : IDisposable
         patientList.RaiseRollbackPatientSelectionEvent();
         Assert.Equal("Cole", patientList.ActivePatient.LastName);
         Assert.Null(patientList.SelectedPatient);
+    }
+
+    // The patient window's fields are built by 005's PatientFieldsSetupConfiguration, which holds WPF
+    // controls and doesn't load under Mono: the tests cover the values its fields bind and its check.
+    [Fact]
+    public void PatientWindowValuesCarryThePatientThroughTheFieldsTheSetupNames()
+    {
+        NoahServer.Instance = new NoahServer();
+        PatientListControlViewModel patientList = NewPatientList(new BusinessAPI());
+        NoahServer.Instance.Categories.AddRange(new[] { new Noah4Category { id = 1, Name = "Tinnitus", Order = 1 }, new Noah4Category { id = 2, Name = "Child", Order = 2 } });
+        Patient patient = new Patient { FirstName = "Ann", LastName = "Baker", Gender = 2, ActivePatient = 1, BirthDate = new DateTime(1960, 5, 1), City = "Oslo" };
+        patientList.SavePatient(patient);
+        NoahServer.Instance.CategoryReferences.Add(new Noah4CategoryReference { PatientId = patient.ID, CategoryId = 1 });
+
+        // The builder binds each field by its ID (gender and active patient through their radio buttons).
+        string[] fieldIDs = Regex.Matches(DefaultConfigurationData.PatientFieldsSetupDefaultUnitedStates, "ID='(\\w+)'").Cast<Match>().Select(m => m.Groups[1].Value).ToArray();
+        Assert.Empty(fieldIDs.Except(new[] { "Gender", "ActivePatient" }).Where(id => typeof(BindablePatient).GetProperty(id) == null));
+
+        BindablePatient values = patientList.GetBindablePatient(patient);
+        Assert.True(values.IsFemale && values.IsActive && !values.IsMale && !values.IsNotActive);
+        Assert.Equal(new DateTime(1960, 5, 1), values.BirthDate);
+        Assert.Equal(new[] { "Tinnitus" }, values.Category.Where(c => c.IsSelected).Select(c => c.Name));
+        values.City = "Bergen";
+        values.IsFemale = false;
+        values.IsMale = true;
+        values.IsActive = false;
+        values.IsNotActive = true;
+        values.Comments = "Hears well on the left";
+        values.Category[0].IsSelected = false;
+        values.Category[1].IsSelected = true;
+        patientList.SavePatient(patient, values);
+
+        Noah4Patient stored = NoahServer.Instance.Patients.Single();
+        Assert.Equal(new object[] { "Ann", "Baker", "Bergen", (short)1, (short)0, new DateTime(1960, 5, 1) }, new object[] { stored.FirstName, stored.LastName, stored.City, stored.Gender, stored.ActivePatient, stored.BirthDate });
+        Assert.Equal(2, NoahServer.Instance.CategoryReferences.Single().CategoryId);
+        Assert.Equal("Hears well on the left", patientList.GetBindablePatient(patient).Comments);
+    }
+
+    [Fact]
+    public void PatientWindowRefusesWhileARequiredFieldIsEmpty()
+    {
+        List<PatientField> required = new[] { "LastName", "Gender", "BirthDate", "Category" }.Select(id => new PatientField { ID = id, IsRequired = true }).ToList();
+        BindablePatient values = new BindablePatient { FirstName = "Ann", LastName = " ", Category = new[] { new PatientCategory { Name = "Tinnitus" } } };
+
+        Assert.Equal(new[] { "LastName", "Gender", "BirthDate", "Category" }, PatientListControlViewModel.GetEmptyRequiredFields(required, values).Select(f => f.ID));
+        values.LastName = "Baker";
+        values.IsMale = true;
+        values.BirthDate = new DateTime(1960, 5, 1);
+        values.Category[0].IsSelected = true;
+        Assert.Empty(PatientListControlViewModel.GetEmptyRequiredFields(required, values));
     }
 }

@@ -92,6 +92,11 @@ namespace Privevex.Noah.BusinessAPI
                 Noah4CategoryReference reference = (Noah4CategoryReference)data;
                 return Put(CategoryReferences, reference, r => r.PatientId == reference.PatientId && r.CategoryId == reference.CategoryId);
             });
+            Add(Noah4SystemCommandEnum.DeleteCategoryReference, data =>
+            {
+                Noah4CategoryReference reference = (Noah4CategoryReference)data;
+                return CategoryReferences.RemoveAll(r => r.PatientId == reference.PatientId && r.CategoryId == reference.CategoryId);
+            });
 
             Add(Noah4SystemCommandEnum.SendNotificationToAll, data =>
             {

@@ -632,7 +632,7 @@ namespace CommonControlsLibrary.Implementation
 			{
 				_imageToBind.Name = field.ID;
 				_imageToBind.SetBinding(Image.SourceProperty, binding);
-				_imageToBind.Source = new BitmapImage(new Uri("pack://application:,,,/BusinessSystemExternalControlsLibrary, Version=2.0.0.0, Culture=neutral, PublicKeyToken=53d06f3c4ff49355;Component/Icons/no_image.png"));
+				_imageToBind.Source = new BitmapImage(new Uri("pack://application:,,,/BusinessSystemExternalControlsLibrary;component/Icons/no_image.png"));
 				_imageToBind.Width = 130;
 				Button button = new Button();
 				button.Command = new DelegateCommand<object>(OnImageOpenCommand, false);
@@ -698,7 +698,7 @@ namespace CommonControlsLibrary.Implementation
 				MessageBoxResult result = CustomMessageBox.Show(message, caption, MessageBoxButton.OKCancel, MessageBoxImage.None);
 				if(result == MessageBoxResult.OK)
 				{
-					_imageToBind.Source = new BitmapImage(new Uri("pack://application:,,,/BusinessSystemExternalControlsLibrary, Version=2.0.0.0, Culture=neutral, PublicKeyToken=53d06f3c4ff49355;Component/Icons/no_image.png"));
+					_imageToBind.Source = new BitmapImage(new Uri("pack://application:,,,/BusinessSystemExternalControlsLibrary;component/Icons/no_image.png"));
 					Patient currentPatient = _businessApi.CurrentPatient;
 					if(currentPatient == null)
 						return;

@@ -3,8 +3,10 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows;
 using System.Windows.Input;
+using System.Windows.Media.Imaging;
 using BusinessSystemExternalControlsLibrary;
 using BusinessSystemExternalControlsLibrary.Controls;
 using BusinessSystemExternalControlsLibrary.Implementation;
@@ -344,7 +346,6 @@ namespace PatientManagerControlsLibrary.ViewModel
                 _patientManager.GetPatient(patient.ID, ref thePatient);
                 if (ShowPatientWindow(thePatient))
                 {
-                    SavePatient(thePatient);
                     SelectPatient(thePatient);
                 }
             }
@@ -360,6 +361,90 @@ namespace PatientManagerControlsLibrary.ViewModel
         {
             _patientManager.PutPatient(ref patient, null);
             OnListViewCollectionChanged();
+        }
+
+        /// <summary>
+        /// The patient's values as the fields of the patient window bind them: its fields, gender,
+        /// active state, comments and all categories (those it is put in selected).
+        /// </summary>
+        public BindablePatient GetBindablePatient(Patient patient)
+        {
+            object comments = null;
+            _patientManager.GetPatientComments(patient.ID, 1, ref comments);
+            Noah4CategoryReference[] references = GetCategoryReferences(patient.ID);
+            BindablePatient bindablePatient = new BindablePatient
+            {
+                IsAutomaticNumbering = _patientManager.isAutomaticNumbering,
+                IsMale = patient.Gender == 1,
+                IsFemale = patient.Gender == 2,
+                IsActive = patient.ActivePatient == 1,
+                IsNotActive = patient.ActivePatient == 0,
+                Comments = comments is SimpleTextComment ? ((SimpleTextComment)comments).Comments : null,
+                Category = GetCategories().Select(c => new PatientCategory { Name = c.Name, Color = c.Color, IsSelected = references.Any(r => r.CategoryId == c.id) }).ToArray()
+            };
+            foreach (PropertyInfo property in GetPatientFieldProperties())
+            {
+                property.SetValue(bindablePatient, typeof(Patient).GetProperty(property.Name).GetValue(patient, null), null);
+            }
+            if (patient.BirthDate == DateTime.MinValue)
+            {
+                bindablePatient.BirthDate = null;
+            }
+            return bindablePatient;
+        }
+
+        /// <summary>
+        /// Stores the patient with the values of the patient window (a new one gets its ID), its
+        /// comments and the categories it is put in.
+        /// </summary>
+        public void SavePatient(Patient patient, BindablePatient bindablePatient)
+        {
+            foreach (PropertyInfo property in GetPatientFieldProperties())
+            {
+                typeof(Patient).GetProperty(property.Name).SetValue(patient, property.GetValue(bindablePatient, null), null);
+            }
+            patient.Gender = bindablePatient.IsMale ? (short)1 : bindablePatient.IsFemale ? (short)2 : patient.Gender;
+            patient.ActivePatient = bindablePatient.IsActive ? (short)1 : bindablePatient.IsNotActive ? (short)0 : patient.ActivePatient;
+            SavePatient(patient);
+
+            if (bindablePatient.Comments != null)
+            {
+                int version;
+                _patientManager.PutPatientComments(patient.ID, 1, System.Text.Encoding.Unicode.GetBytes(bindablePatient.Comments), out version);
+            }
+            Noah4CategoryReference[] references = GetCategoryReferences(patient.ID);
+            foreach (Noah4Category category in GetCategories())
+            {
+                Noah4CategoryReference reference = references.FirstOrDefault(r => r.CategoryId == category.id);
+                bool isSelected = bindablePatient.Category != null && bindablePatient.Category.Any(c => c.Name == category.Name && c.IsSelected);
+                if (isSelected && reference == null)
+                {
+                    DatabaseCommandHandler(new Noah4SystemCommand { Command = Noah4SystemCommandEnum.PutCategoryRefeence, Data = new Noah4CategoryReference { PatientId = patient.ID, CategoryId = category.id } });
+                }
+                else if (!isSelected && reference != null)
+                {
+                    DatabaseCommandHandler(new Noah4SystemCommand { Command = Noah4SystemCommandEnum.DeleteCategoryReference, Data = reference });
+                }
+            }
+        }
+
+        /// <summary>The required fields (of the patient field setup) that the patient window leaves empty.</summary>
+        public static List<PatientField> GetEmptyRequiredFields(IEnumerable<PatientField> requiredFields, BindablePatient bindablePatient)
+        {
+            return requiredFields.Where(field =>
+            {
+                switch (field.ID)
+                {
+                    case "Gender":
+                        return !bindablePatient.IsMale && !bindablePatient.IsFemale;
+                    case "ActivePatient":
+                        return !bindablePatient.IsActive && !bindablePatient.IsNotActive;
+                    case "Category":
+                        return bindablePatient.Category == null || !bindablePatient.Category.Any(c => c.IsSelected);
+                }
+                object value = typeof(BindablePatient).GetProperty(field.ID).GetValue(bindablePatient, null);
+                return value == null || value is string && string.IsNullOrWhiteSpace((string)value);
+            }).ToList();
         }
 
         /// <summary>Deletes the patients; the active patient among them is unset.</summary>
@@ -503,7 +588,6 @@ namespace PatientManagerControlsLibrary.ViewModel
                 Patient patient = new Patient { BirthDate = DateTime.Today, CreateDate = DateTime.Now, ActivePatient = 1 };
                 if (ShowPatientWindow(patient))
                 {
-                    SavePatient(patient);
                     SelectPatient(patient);
                     SetHighlightedPatient(patient);
                 }
@@ -644,14 +728,45 @@ namespace PatientManagerControlsLibrary.ViewModel
             OnListViewCollectionChanged();
         }
 
+        /// <summary>
+        /// Shows the patient window with the fields of the patient field setup (normal and advanced
+        /// view); on OK stores the patient with the window's values and the picture chosen.
+        /// </summary>
         private bool ShowPatientWindow(Patient patient)
         {
-            AddEditPatientWindow window = new AddEditPatientWindow { DataContext = patient };
+            PatientFieldsSetupConfiguration setup = new PatientFieldsSetupConfiguration(_businessServer, null, NoahUserRights) { PatientId = patient.ID, IsEdit = patient.ID != 0, ObjButtonBackground = new ButtonBackground() };
+            BindablePatient bindablePatient = GetBindablePatient(patient);
+            AddEditPatientWindow window = new AddEditPatientWindow(setup.GetNormalViewFieldsUI(bindablePatient), setup.GetAdvancedViewFieldsUI(bindablePatient), () =>
+            {
+                List<PatientField> emptyFields = GetEmptyRequiredFields(setup.GetRequiredFields(), bindablePatient);
+                if (emptyFields.Count > 0)
+                {
+                    CustomMessageBox.Show("Fill in the required fields: " + string.Join(", ", emptyFields.Select(f => f.TranslatedName)), "Noah 4", MessageBoxButton.OK, MessageBoxImage.Warning);
+                }
+                return emptyFields.Count == 0;
+            });
+            // Set once the fields are built: the picture's control first shows its 'no image' picture.
+            Noah4PatientData picture = _patientManager.GetPatientData(patient.ID, PatientDataTypesEnum.Picture);
+            if (picture != null && picture.Data != null && picture.Data.Length > 0)
+            {
+                bindablePatient.Image = ImageUtility.GetThumbnail(new MemoryStream(picture.Data));
+            }
             if (_Window != null && _Window.IsLoaded)
             {
                 window.Owner = _Window;
             }
-            return window.ShowDialog() == true;
+            if (window.ShowDialog() != true)
+            {
+                return false;
+            }
+
+            SavePatient(patient, bindablePatient);
+            if (setup.IsImageChanged)
+            {
+                // The chosen picture, as ImageUtility keeps it: decoded from its JPEG stream.
+                _patientManager.PutPatientData(patient.ID, PatientDataTypesEnum.Picture, ((MemoryStream)((BitmapImage)setup.ImageToSave.Source).StreamSource).ToArray());
+            }
+            return true;
         }
 
         private void ShowMessage(string resourceName)
@@ -670,6 +785,22 @@ namespace PatientManagerControlsLibrary.ViewModel
         {
             PatientField sorted = _patientListFieldsSetupConfiguration == null ? null : _patientListFieldsSetupConfiguration.GetSortedField();
             return sorted == null ? "LastName" : sorted.ID + (sorted.SortValue == "Descending" ? " DESC" : "");
+        }
+
+        private Noah4Category[] GetCategories()
+        {
+            return DatabaseCommandHandler(new Noah4SystemCommand { Command = Noah4SystemCommandEnum.GetCategories }) as Noah4Category[] ?? new Noah4Category[0];
+        }
+
+        private Noah4CategoryReference[] GetCategoryReferences(int patientID)
+        {
+            return DatabaseCommandHandler(new Noah4SystemCommand { Command = Noah4SystemCommandEnum.GetCategoryReferenceBypatientId, Data = patientID }) as Noah4CategoryReference[] ?? new Noah4CategoryReference[0];
+        }
+
+        /// <summary>The patient window's fields that are the client patient's own fields, by name.</summary>
+        private static IEnumerable<PropertyInfo> GetPatientFieldProperties()
+        {
+            return typeof(BindablePatient).GetProperties().Where(p => typeof(Patient).GetProperty(p.Name) != null);
         }
 
         private object DatabaseCommandHandler(object cmd)
