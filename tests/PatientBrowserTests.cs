@@ -6,6 +6,7 @@ using System.Text.RegularExpressions;
 using BusinessSystemExternalControlsLibrary.Implementation;
 using CommonControlsLibrary.Implementation;
 using CommonControlsLibrary.Model;
+using CommonControlsLibrary.ViewModel;
 using NoahSystemCS_SharedLib;
 using PatientManagerControlsLibrary.ViewModel;
 using PatientManagerServer;
@@ -146,5 +147,36 @@ public class PatientBrowserTests : IDisposable
         values.BirthDate = new DateTime(1960, 5, 1);
         values.Category[0].IsSelected = true;
         Assert.Empty(PatientListControlViewModel.GetEmptyRequiredFields(required, values));
+    }
+
+    [Fact]
+    public void MoreRecentPatientsListsThePatientsOfTheUsersMostRecentActivityFirst()
+    {
+        NoahServer.Instance = new NoahServer();
+        BusinessAPI client = new BusinessAPI();
+        PatientListControlViewModel patientList = NewPatientList(client);
+        // User 7 (the current one) worked on Cole, then on Adams before; user 8 worked on Baker last of all.
+        foreach (var activity in new[] { new { LastName = "Adams", UserID = 7, Day = 1 }, new { LastName = "Baker", UserID = 8, Day = 3 }, new { LastName = "Cole", UserID = 7, Day = 2 } })
+        {
+            Patient patient = new Patient { FirstName = "Ann", LastName = activity.LastName };
+            patientList.SavePatient(patient);
+            Noah4Session session = new Noah4Session { ID = NoahServer.Instance.NextId(), PatientID = patient.ID, CreateDate = new DateTime(2024, 5, activity.Day) };
+            NoahServer.Instance.Sessions.Add(session);
+            NoahServer.Instance.Actions.Add(new Noah4Action { ID = NoahServer.Instance.NextId(), SessionID = session.ID, UserID = activity.UserID, CreateDate = session.CreateDate });
+        }
+        patientList.AdvancedSearchControlViewModel = new AdvancedSearchControlViewModel(client, new Dictionary<int, string> { { 7, "AB" }, { 8, "CD" } });
+
+        // What 010's MainWindowViewModel.OnMoreRecentPatients does, then the search button.
+        AdvancedSearchControlViewModel search = patientList.AdvancedSearchControlViewModel;
+        search.ClearButtonCommand.Execute("all");
+        patientList.IsComingFromMoreRecentPatient = true;
+        patientList.ShowAdvancedCommand.Execute(null);
+        search.TopNavigationCommand.Execute("UserActivity");
+        search.SelectedUser = search.Users.Find(u => u.ID == client.CurrentUser.UserID);
+        search.SelectedSessionDateType = search.SessionDateTypes[1];
+        search.SearchCommand.Execute(null);
+
+        Assert.True(search.IsVisible);
+        Assert.Equal(new[] { "Cole", "Adams", "Baker" }, patientList.Patients.Select(p => p.LastName));
     }
 }

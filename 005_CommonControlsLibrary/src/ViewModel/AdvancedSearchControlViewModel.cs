@@ -17,6 +17,10 @@ namespace CommonControlsLibrary.ViewModel
         private bool _isVisible;
         private ICommand _clearButtonCommand;
         private ICommand _topNavigationCommand;
+        private ICommand _searchCommand;
+
+        /// <summary>The search is asked for; the patient list runs it with the chosen criteria.</summary>
+        public event PMAdvancedSearch AdvancedSearchEvent;
 
         public AdvancedSearchControlViewModel(Privevex.Noah.BusinessAPI.BusinessAPI businessServer, Dictionary<int, string> users)
         {
@@ -73,6 +77,22 @@ namespace CommonControlsLibrary.ViewModel
                     if ((o as string) == "all")
                     {
                         SelectedTab = "PatientData";
+                    }
+                }));
+            }
+        }
+
+        /// <summary>Searches with the chosen criteria.</summary>
+        public ICommand SearchCommand
+        {
+            get
+            {
+                return _searchCommand ?? (_searchCommand = new DelegateCommand<object>(o =>
+                {
+                    PMAdvancedSearch handler = AdvancedSearchEvent;
+                    if (handler != null)
+                    {
+                        handler(this, new PatientManagerEventArgs(SelectedTab));
                     }
                 }));
             }

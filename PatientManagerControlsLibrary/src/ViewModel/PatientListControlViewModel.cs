@@ -51,6 +51,7 @@ namespace PatientManagerControlsLibrary.ViewModel
         private Patient _previousActivePatient;
         private Patient _highlightedPatient;
         private string _searchText;
+        private AdvancedSearchControlViewModel _advancedSearchControlViewModel;
 
         private ICommand _addPatientCommand;
         private ICommand _editPatientCommand;
@@ -88,7 +89,20 @@ namespace PatientManagerControlsLibrary.ViewModel
 
         public BindableUserRights NoahUserRights { get; set; }
 
-        public AdvancedSearchControlViewModel AdvancedSearchControlViewModel { get; set; }
+        /// <summary>The advanced search shown above the list; its search fills the list.</summary>
+        public AdvancedSearchControlViewModel AdvancedSearchControlViewModel
+        {
+            get { return _advancedSearchControlViewModel; }
+            set
+            {
+                _advancedSearchControlViewModel = value;
+                if (value != null)
+                {
+                    value.AdvancedSearchEvent += OnAdvancedSearch;
+                }
+                OnPropertyChanged("AdvancedSearchControlViewModel");
+            }
+        }
 
         public bool IsComingFromMoreRecentPatient { get; set; }
 
@@ -445,6 +459,22 @@ namespace PatientManagerControlsLibrary.ViewModel
                 object value = typeof(BindablePatient).GetProperty(field.ID).GetValue(bindablePatient, null);
                 return value == null || value is string && string.IsNullOrWhiteSpace((string)value);
             }).ToList();
+        }
+
+        /// <summary>Fills the list with the patients of the advanced search: the most recent activity of the chosen user (of any user when none) first.</summary>
+        public void OnAdvancedSearch(object sender, PatientManagerEventArgs args)
+        {
+            try
+            {
+                List<Patient> patients;
+                NoahUser user = AdvancedSearchControlViewModel.SelectedUser;
+                _patientManager.GetPatientBySearchField(GetVisibleColumns(), null, null, GetSortInfo(), out patients, true, user == null ? 0 : user.ID, inIDs);
+                Patients = new ObservableCollection<Patient>(patients);
+            }
+            catch (Exception ex)
+            {
+                log.Error("PatientManagerControlsLibrary.ViewModel.PatientListControlViewModel.OnAdvancedSearch() " + ex);
+            }
         }
 
         /// <summary>Deletes the patients; the active patient among them is unset.</summary>
