@@ -94,4 +94,23 @@ public class PatientBrowserTests : IDisposable
         Assert.Equal("Cole", patientList.ActivePatient.LastName);
         Assert.Null(patientList.SelectedPatient);
     }
+
+    [Fact]
+    public void ClosingThePatientLeavesNoCurrentPatient()
+    {
+        NoahServer.Instance = new NoahServer();
+        BusinessAPI client = new BusinessAPI();
+        PatientListControlViewModel patientList = NewPatientList(client);
+        patientList.SavePatient(new Patient { FirstName = "Ann", LastName = "Baker" });
+        // As 010's handler does with the list's choice; the banner's close hands it patient 0 (SetNoActivePatient).
+        List<bool> set = new List<bool>();
+        int holderID;
+        patientList.ActivePatientChanged += (sender, args) => set.Add(client.SetCurrentPatientID(args.ActivePatient.ID, out holderID));
+
+        patientList.SelectedPatient = patientList.Patients[0];
+        Assert.Equal("Baker", client.CurrentPatient.LastName);
+        patientList.SetNoActivePatient();
+        Assert.Equal(new[] { true, true }, set);
+        Assert.Null(client.CurrentPatient);
+    }
 }

@@ -72,17 +72,28 @@ public class PatientManagerGUITests
         Assert.Equal(new[] { "Baker", "Dunn" }, patientList.Patients.Select(p => p.LastName).OrderBy(n => n));
     }
 
+    [Fact]
+    public void AClientWhoseLicenceWasRefusedIsAnsweredNothing()
+    {
+        // What 018's AppMutex.Initialize reads past the logged refusal (AppMutex itself keeps the server in
+        // App, WPF's Application, which Mono lacks): the modules, then all user names through UserManager.
+        NoahServer.Instance.Users.Add(new Noah4User { ID = 7, Name = "Anna Berg", Initials = "AB", UserName = "AB" });
+        BusinessAPI client = new BusinessAPI();
+        Assert.Throws<NoahDataInterfaces.NoahException>(() => client.Initialize("", null, null, NoahAppType.PatientManager));
+        Assert.Throws<InvalidOperationException>(() => client.Modules);
+        Assert.Throws<InvalidOperationException>(() => new UserManager.UserManager(client).GetAllUserNames());
+    }
+
     [NotUnderMonoFact("AppMutex keeps the server in App, WPF's Application, which Mono lacks")]
-    public void DesktopStartGoesOnPastTheRefusedLicenceWithNoUserLoggedIn()
+    public void DesktopStartEndsAtTheRefusedLicence()
     {
         AppMutex appMutex = new AppMutex(new BusinessSystemSettings());
         try
         {
-            // The connect in AppMutex.Initialize ends at the licence refusal, which is only logged: the
-            // start goes on to the desktop mode's login, with the patient manager set up and no user.
-            Assert.True(appMutex.Start(new string[0]));
+            // The refusal in AppMutex.Initialize is only logged, but the refused client is answered nothing:
+            // reading the modules fails, so Start releases its lock and rethrows, with no user logged in.
+            Assert.Throws<InvalidOperationException>(() => appMutex.Start(new string[0]));
             Assert.False(GlobalAppSettings.IsLaunchedFromNoah);
-            Assert.NotNull(App._patientManager);
             Assert.Null(App._businessServer.CurrentUser);
         }
         finally

@@ -23,6 +23,7 @@ namespace Privevex.Noah.BusinessAPI
         /// <summary>The clients connected to the server now, with their current patients.</summary>
         public List<ConnectedPcClientInfo> GetListOfConnectedPcClients()
         {
+            CheckConnected();
             lock (NoahServer.Instance)
             {
                 return NoahServer.Instance.ConnectedClients.Select(c => new ConnectedPcClientInfo { ComputerName = c.ComputerName, IpAddress = c.IpAddress, ProcessId = c.ProcessId, PatientId = c.PatientId }).ToList();

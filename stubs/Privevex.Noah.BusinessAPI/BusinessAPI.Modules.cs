@@ -115,6 +115,7 @@ namespace Privevex.Noah.BusinessAPI
         {
             get
             {
+                CheckConnected();
                 Modules modules = new Modules();
                 lock (ModuleHost.Modules)
                 {

@@ -1,6 +1,7 @@
 // Stand-in for the product's client API of the business server (Privevex.Noah.BusinessAPI): the
 // connection of a program to the server and its licence. The licence server is not in the files;
-// its stand-in refuses every licence, so Initialize always ends in the licence refusal.
+// its stand-in refuses every licence, so Initialize always ends in the licence refusal, and a client
+// refused so is not connected: the server answers it nothing afterwards.
 namespace Privevex.Noah.BusinessAPI
 {
     using System;
@@ -40,6 +41,8 @@ namespace Privevex.Noah.BusinessAPI
 
     public partial class BusinessAPI : IDisposable
     {
+        private bool _licenceRefused;
+
         /// <summary>Connects a program that runs beside the server (serverName null: this machine).</summary>
         public void Initialize(string serverName, NoahAppType appType)
         {
@@ -48,11 +51,13 @@ namespace Privevex.Noah.BusinessAPI
 
         /// <summary>
         /// Connects to the business server at serverName:portNo. The licence is checked first;
-        /// the licence server stand-in refuses it, so no connection is made.
+        /// the licence server stand-in refuses it, so no connection is made and the server answers
+        /// this client nothing afterwards.
         /// </summary>
         public void Initialize(string serverName, int? portNo, IBSCallBack bsCallBack, NoahAppType appType)
         {
             ServerLocation = string.IsNullOrEmpty(serverName) ? "localhost" : serverName;
+            _licenceRefused = true;
             throw new NoahException(NoahExceptionType.NOAH_E_NS_INVALID_LICENCE, "The licence server refused the licence of this Noah system.");
         }
 
@@ -60,6 +65,15 @@ namespace Privevex.Noah.BusinessAPI
         public LicenseInfo LicenseInfo
         {
             get { return new LicenseInfo(); }
+        }
+
+        /// <summary>Fails a call to the server from a client whose licence was refused, as for one never connected.</summary>
+        private void CheckConnected()
+        {
+            if (_licenceRefused)
+            {
+                throw new InvalidOperationException("Not connected to the business server: the licence was refused");
+            }
         }
 
         /// <summary>Ends the connection; the in-process server holds nothing for it.</summary>

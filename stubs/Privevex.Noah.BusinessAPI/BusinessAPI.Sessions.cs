@@ -221,6 +221,7 @@ namespace Privevex.Noah.BusinessAPI
         {
             get
             {
+                CheckConnected();
                 lock (NoahServer.Instance)
                 {
                     Noah4Patient stored = NoahServer.Instance.Patients.FirstOrDefault(p => p.ID == _currentPatientID);
@@ -243,6 +244,7 @@ namespace Privevex.Noah.BusinessAPI
         {
             get
             {
+                CheckConnected();
                 lock (NoahServer.Instance)
                 {
                     if (!NoahServer.Instance.Patients.Any(p => p.ID == _currentPatientID))
@@ -261,15 +263,16 @@ namespace Privevex.Noah.BusinessAPI
         }
 
         /// <summary>
-        /// Makes the patient with that id the current one; false when the server has no such patient or
+        /// Makes the patient with that id the current one (0: none); false when the server has no such patient or
         /// a connected client holds it. userID is the user who holds the patient (this client's user when it is set).
         /// </summary>
         public bool SetCurrentPatientID(int patientID, out int userID)
         {
+            CheckConnected();
             userID = CurrentUser == null ? 0 : CurrentUser.UserID;
             lock (NoahServer.Instance)
             {
-                if (!NoahServer.Instance.Patients.Any(p => p.ID == patientID))
+                if (patientID != 0 && !NoahServer.Instance.Patients.Any(p => p.ID == patientID))
                 {
                     return false;
                 }
@@ -288,6 +291,7 @@ namespace Privevex.Noah.BusinessAPI
         /// <summary>The earlier versions of the current patient's actions, by action id.</summary>
         public Dictionary<int, List<ArchivedActionInfo>> GetArchivedActionInfo()
         {
+            CheckConnected();
             Dictionary<int, List<ArchivedActionInfo>> result = new Dictionary<int, List<ArchivedActionInfo>>();
             lock (NoahServer.Instance)
             {

@@ -21,6 +21,7 @@ namespace Privevex.Noah.BusinessAPI
         /// <summary>Logs the server's user with that id in to this client.</summary>
         public void SetCurrentUserID(int userID)
         {
+            CheckConnected();
             Noah4User user = NoahServer.Instance.Users.FirstOrDefault(u => u.ID == userID);
             CurrentUser = user == null ? null : new UserInfo { UserID = user.ID, Name = user.Name, Initials = user.Initials };
         }

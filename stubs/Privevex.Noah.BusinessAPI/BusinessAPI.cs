@@ -14,6 +14,7 @@ namespace Privevex.Noah.BusinessAPI
         /// </summary>
         public void HandleNoahDataWrapper(ref object data)
         {
+            CheckConnected();
             data = NoahServer.Instance.Handle(data as Noah4SystemCommand);
         }
 
