@@ -51,7 +51,8 @@ namespace Privevex.Noah.BusinessAPI
 
         public DateTime ActionGroup { get; set; }
 
-        public DataType DataType { get; set; }
+        /// <summary>The data type; a new action's is set on the one it starts with.</summary>
+        public DataType DataType { get; set; } = new DataType();
 
         public string Description { get; set; }
 
@@ -68,8 +69,8 @@ namespace Privevex.Noah.BusinessAPI
 
         public string UserInitials { get; set; }
 
-        /// <summary>The actions this one refers to; null when it refers to none.</summary>
-        public Actions ReferencedActions { get; set; }
+        /// <summary>The actions this one refers to; a new action adds them to the list it starts with.</summary>
+        public Actions ReferencedActions { get; set; } = new Actions();
 
         /// <summary>
         /// The action with its public data in another format: itself in its own format; null where no
@@ -114,7 +115,7 @@ namespace Privevex.Noah.BusinessAPI
             IsReversed = !IsReversed;
         }
 
-        /// <summary>Adds a new action to the session and stores it on the server.</summary>
+        /// <summary>Adds a new action to the session and stores it, with its references, on the server.</summary>
         public void AddAction(Action action)
         {
             if (_session != null)
@@ -138,6 +139,10 @@ namespace Privevex.Noah.BusinessAPI
                     stored.ID = NoahServer.Instance.NextId();
                     stored.LastModifiedDate = stored.CreateDate;
                     NoahServer.Instance.Actions.Add(stored);
+                    if (action.ReferencedActions.Any())
+                    {
+                        NoahServer.Instance.ActionRefs.Add(new Noah4ActionRefs { ActionID = stored.ID, ActionRefs = action.ReferencedActions.Select(r => r.ID).ToArray() });
+                    }
                     patientID = NoahServer.Instance.Sessions.Where(s => s.ID == _session.ID).Select(s => s.PatientID).FirstOrDefault();
                 }
                 action.ID = stored.ID;

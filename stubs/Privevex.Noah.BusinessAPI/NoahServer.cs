@@ -39,6 +39,7 @@ namespace Privevex.Noah.BusinessAPI
             AddUserCommands();
             AddMessageCommands();
             AddClientCommands();
+            AddWebExportCommands();
         }
 
         partial void AddPatientCommands();
@@ -46,6 +47,7 @@ namespace Privevex.Noah.BusinessAPI
         partial void AddUserCommands();
         partial void AddMessageCommands();
         partial void AddClientCommands();
+        partial void AddWebExportCommands();
 
         /// <summary>A new id, unique among all the server's records.</summary>
         public int NextId()
