@@ -51,7 +51,8 @@ namespace Privevex.Noah.BusinessAPI
 
         public DateTime ActionGroup { get; set; }
 
-        public DataType DataType { get; set; }
+        /// <summary>The data type; a new action's is set on the one it starts with.</summary>
+        public DataType DataType { get; set; } = new DataType();
 
         public string Description { get; set; }
 
@@ -68,8 +69,8 @@ namespace Privevex.Noah.BusinessAPI
 
         public string UserInitials { get; set; }
 
-        /// <summary>The actions this one refers to; null when it refers to none.</summary>
-        public Actions ReferencedActions { get; set; }
+        /// <summary>The actions this one refers to; a new action adds them to the list it starts with.</summary>
+        public Actions ReferencedActions { get; set; } = new Actions();
 
         /// <summary>
         /// The action with its public data in another format: itself in its own format; null where no
@@ -114,7 +115,7 @@ namespace Privevex.Noah.BusinessAPI
             IsReversed = !IsReversed;
         }
 
-        /// <summary>Adds a new action to the session and stores it on the server.</summary>
+        /// <summary>Adds a new action to the session and stores it, with its references, on the server.</summary>
         public void AddAction(Action action)
         {
             if (_session != null)
@@ -138,6 +139,10 @@ namespace Privevex.Noah.BusinessAPI
                     stored.ID = NoahServer.Instance.NextId();
                     stored.LastModifiedDate = stored.CreateDate;
                     NoahServer.Instance.Actions.Add(stored);
+                    if (action.ReferencedActions.Any())
+                    {
+                        NoahServer.Instance.ActionRefs.Add(new Noah4ActionRefs { ActionID = stored.ID, ActionRefs = action.ReferencedActions.Select(r => r.ID).ToArray() });
+                    }
                     patientID = NoahServer.Instance.Sessions.Where(s => s.ID == _session.ID).Select(s => s.PatientID).FirstOrDefault();
                 }
                 action.ID = stored.ID;
@@ -221,6 +226,7 @@ namespace Privevex.Noah.BusinessAPI
         {
             get
             {
+                CheckConnected();
                 lock (NoahServer.Instance)
                 {
                     Noah4Patient stored = NoahServer.Instance.Patients.FirstOrDefault(p => p.ID == _currentPatientID);
@@ -243,6 +249,7 @@ namespace Privevex.Noah.BusinessAPI
         {
             get
             {
+                CheckConnected();
                 lock (NoahServer.Instance)
                 {
                     if (!NoahServer.Instance.Patients.Any(p => p.ID == _currentPatientID))
@@ -261,15 +268,16 @@ namespace Privevex.Noah.BusinessAPI
         }
 
         /// <summary>
-        /// Makes the patient with that id the current one; false when the server has no such patient or
+        /// Makes the patient with that id the current one (0: none); false when the server has no such patient or
         /// a connected client holds it. userID is the user who holds the patient (this client's user when it is set).
         /// </summary>
         public bool SetCurrentPatientID(int patientID, out int userID)
         {
+            CheckConnected();
             userID = CurrentUser == null ? 0 : CurrentUser.UserID;
             lock (NoahServer.Instance)
             {
-                if (!NoahServer.Instance.Patients.Any(p => p.ID == patientID))
+                if (patientID != 0 && !NoahServer.Instance.Patients.Any(p => p.ID == patientID))
                 {
                     return false;
                 }
@@ -288,6 +296,7 @@ namespace Privevex.Noah.BusinessAPI
         /// <summary>The earlier versions of the current patient's actions, by action id.</summary>
         public Dictionary<int, List<ArchivedActionInfo>> GetArchivedActionInfo()
         {
+            CheckConnected();
             Dictionary<int, List<ArchivedActionInfo>> result = new Dictionary<int, List<ArchivedActionInfo>>();
             lock (NoahServer.Instance)
             {
