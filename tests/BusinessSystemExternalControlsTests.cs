@@ -79,6 +79,8 @@ public class BusinessSystemExternalControlsTests : IDisposable
         editor.SaveCommand.Execute(null);
         editor.SelectedServerProfile = editor.ServerProfiles[1];
         editor.DeleteCommand.Execute(null);
+        editor.SelectedServerProfile = editor.ServerProfiles[0];
+        editor.DeleteCommand.Execute(null);
 
         ServerProfile profile = InFolder(new BusinessSystemSettings()).GetServerProfiles().Single();
         Assert.Equal(new[] { "Clinic A", "server1", "" }, new[] { profile.ProfileName, profile.ServerName, profile.PortNo });
@@ -167,5 +169,15 @@ public class BusinessSystemExternalControlsTests : IDisposable
         Assert.Equal("Wrong user name or password.", text("ErrorMessagesRes:tbInvalidLogin"));
         Assert.Equal("Last name", text("PatientDataRes:field" + "LastName"));
         Assert.Equal("English (United States)", text("LanguageRes:tbEnglishUS"));
+    }
+
+    // The module bar's paging buttons and the session browser's journal button take their tooltips
+    // (ModuleBarNextToolTipConverter, JournalModuleToolTipConverter) from 004's own en-US locale texts.
+    [Fact]
+    public void PagingAndJournalTooltipsComeFromTheEmbeddedLocaleTexts()
+    {
+        LocalizeDictionary.Instance.Culture = new CultureInfo("en-US");
+        Assert.Equal(new[] { "Next", "Previous", "View this journal entry", "Add a journal entry" },
+            new[] { "cmdNext", "cmdPrevious", "ViewThisJournalEntry", "AddAJournalEntry" }.Select(key => DefaultConfigurationData.GetEmbeddedResourceByName(key)));
     }
 }

@@ -138,8 +138,10 @@ public class PatientBrowserTests : IDisposable
     [Fact]
     public void PatientWindowRefusesWhileARequiredFieldIsEmpty()
     {
-        List<PatientField> required = new[] { "LastName", "Gender", "BirthDate", "Category" }.Select(id => new PatientField { ID = id, IsRequired = true }).ToList();
-        BindablePatient values = new BindablePatient { FirstName = "Ann", LastName = " ", Category = new[] { new PatientCategory { Name = "Tinnitus" } } };
+        List<PatientField> required = new[] { "LastName", "Gender", "BirthDate", "Category" }.Select(id => new PatientField { ID = id, IsRequired = true, IsActive = true }).ToList();
+        // Made inactive in the setup with Required still ticked: the window doesn't show it.
+        required.Add(new PatientField { ID = "FirstName", IsRequired = true });
+        BindablePatient values = new BindablePatient { LastName = " ", Category = new[] { new PatientCategory { Name = "Tinnitus" } } };
 
         Assert.Equal(new[] { "LastName", "Gender", "BirthDate", "Category" }, PatientListControlViewModel.GetEmptyRequiredFields(required, values).Select(f => f.ID));
         values.LastName = "Baker";

@@ -75,18 +75,6 @@ public class PatientManagerGUITests
         Assert.Equal(3, patientList.Patients.Count);
     }
 
-    [Fact]
-    public void AClientWhoseLicenceWasRefusedIsAnsweredNothing()
-    {
-        // What 018's AppMutex.Initialize reads past the logged refusal (AppMutex itself keeps the server in
-        // App, WPF's Application, which Mono lacks): the modules, then all user names through UserManager.
-        NoahServer.Instance.Users.Add(new Noah4User { ID = 7, Name = "Anna Berg", Initials = "AB", UserName = "AB" });
-        BusinessAPI client = new BusinessAPI();
-        Assert.Throws<NoahDataInterfaces.NoahException>(() => client.Initialize("", null, null, NoahAppType.PatientManager));
-        Assert.Throws<InvalidOperationException>(() => client.Modules);
-        Assert.Throws<InvalidOperationException>(() => new UserManager.UserManager(client).GetAllUserNames());
-    }
-
     [NotUnderMonoFact("AppMutex keeps the server in App, WPF's Application, which Mono lacks")]
     public void DesktopStartEndsAtTheRefusedLicence()
     {

@@ -179,9 +179,10 @@ namespace UserManager
             ServerProfiles = _businessSystemSettings.GetServerProfiles();
         }
 
+        /// <summary>Deletes the chosen profile; the last one stays, since the login needs a profile.</summary>
         private void OnDeleteCommand(object obj)
         {
-            if (SelectedServerProfile == null)
+            if (SelectedServerProfile == null || ServerProfiles.Count <= 1)
                 return;
 
             _businessSystemSettings.DeleteServerProfile(SelectedServerProfile.ProfileName);

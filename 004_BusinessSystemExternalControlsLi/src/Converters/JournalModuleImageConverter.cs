@@ -26,10 +26,10 @@ namespace BusinessSystemExternalControlsLibrary.Converters
                 {
                     Boolean isAccessed = journalActions.First().CreateDate.Date < DateTime.Now.Date;
 
-                    return (isAccessed) ? "pack://application:,,,/BusinessSystemExternalControlsLibrary, Version=2.0.0.0, Culture=neutral, PublicKeyToken=53d06f3c4ff49355;Component/Icons/Noah_journal_view.png" : "pack://application:,,,/BusinessSystemExternalControlsLibrary, Version=2.0.0.0, Culture=neutral, PublicKeyToken=53d06f3c4ff49355;Component/Icons/Noah_journal.png";
+                    return (isAccessed) ? "pack://application:,,,/BusinessSystemExternalControlsLibrary;component/Icons/Noah_journal_view.png" : "pack://application:,,,/BusinessSystemExternalControlsLibrary;component/Icons/Noah_journal.png";
                 }
                 else
-                    return "pack://application:,,,/BusinessSystemExternalControlsLibrary, Version=2.0.0.0, Culture=neutral, PublicKeyToken=53d06f3c4ff49355;Component/Icons/Noah_add-journal-entry.png";
+                    return "pack://application:,,,/BusinessSystemExternalControlsLibrary;component/Icons/Noah_add-journal-entry.png";
             }
             catch (Exception ex)
             {

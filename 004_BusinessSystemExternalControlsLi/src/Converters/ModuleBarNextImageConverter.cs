@@ -17,9 +17,9 @@ namespace BusinessSystemExternalControlsLibrary.Converters
 
                 switch (buttonState)
                 {
-                    case ButtonStateEnum.Disabled: return "pack://application:,,,/BusinessSystemExternalControlsLibrary, Version=2.0.0.0, Culture=neutral, PublicKeyToken=53d06f3c4ff49355;Component/Icons/Privevex_NOAH_paging button right disabled.png";
-                    case ButtonStateEnum.Enabled: return "pack://application:,,,/BusinessSystemExternalControlsLibrary, Version=2.0.0.0, Culture=neutral, PublicKeyToken=53d06f3c4ff49355;Component/Icons/Privevex_NOAH_paging button right enabled.png";
-                    default: return "pack://application:,,,/BusinessSystemExternalControlsLibrary, Version=2.0.0.0, Culture=neutral, PublicKeyToken=53d06f3c4ff49355;Component/Icons/Privevex_NOAH_paging button right enabled.png";
+                    case ButtonStateEnum.Disabled: return "pack://application:,,,/BusinessSystemExternalControlsLibrary;component/Icons/Privevex_NOAH_paging button right disabled.png";
+                    case ButtonStateEnum.Enabled: return "pack://application:,,,/BusinessSystemExternalControlsLibrary;component/Icons/Privevex_NOAH_paging button right enabled.png";
+                    default: return "pack://application:,,,/BusinessSystemExternalControlsLibrary;component/Icons/Privevex_NOAH_paging button right enabled.png";
                 }
             }
             catch (Exception ex)

@@ -16,9 +16,9 @@ namespace BusinessSystemExternalControlsLibrary.Converters
 
                 switch (buttonState)
                 {
-                    case ButtonStateEnum.Disabled: return "pack://application:,,,/BusinessSystemExternalControlsLibrary, Version=2.0.0.0, Culture=neutral, PublicKeyToken=53d06f3c4ff49355;Component/Icons/Privevex_NOAH_paging button left disabled.png";
-                    case ButtonStateEnum.Enabled: return "pack://application:,,,/BusinessSystemExternalControlsLibrary, Version=2.0.0.0, Culture=neutral, PublicKeyToken=53d06f3c4ff49355;Component/Icons/Privevex_NOAH_paging button left enabled.png";
-                    default: return "pack://application:,,,/BusinessSystemExternalControlsLibrary, Version=2.0.0.0, Culture=neutral, PublicKeyToken=53d06f3c4ff49355;Component/Icons/Privevex_NOAH_paging button left enabled.png";
+                    case ButtonStateEnum.Disabled: return "pack://application:,,,/BusinessSystemExternalControlsLibrary;component/Icons/Privevex_NOAH_paging button left disabled.png";
+                    case ButtonStateEnum.Enabled: return "pack://application:,,,/BusinessSystemExternalControlsLibrary;component/Icons/Privevex_NOAH_paging button left enabled.png";
+                    default: return "pack://application:,,,/BusinessSystemExternalControlsLibrary;component/Icons/Privevex_NOAH_paging button left enabled.png";
                 }
             }
             catch (Exception ex)

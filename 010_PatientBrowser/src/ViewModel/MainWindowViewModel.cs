@@ -1259,13 +1259,14 @@ namespace PatientBrowser.ViewModel
             if (theWindow != null)
             {
                 System.Windows.WindowState winState = theWindow.WindowState;
+                System.Windows.WindowState previousState = _winOldState;
                 _winOldState = winState;
 
                 if (winState == WindowState.Minimized)
                 {
                     return;
                 }
-                else if (winState == WindowState.Normal && _winOldState == WindowState.Minimized)
+                else if (winState == WindowState.Normal && previousState == WindowState.Minimized)
                 {
                     return;
                 }

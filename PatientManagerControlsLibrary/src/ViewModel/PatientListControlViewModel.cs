@@ -437,10 +437,10 @@ namespace PatientManagerControlsLibrary.ViewModel
             }
         }
 
-        /// <summary>The required fields (of the patient field setup) that the patient window leaves empty.</summary>
+        /// <summary>The required fields (of the patient field setup) that the patient window shows, being active, and leaves empty.</summary>
         public static List<PatientField> GetEmptyRequiredFields(IEnumerable<PatientField> requiredFields, BindablePatient bindablePatient)
         {
-            return requiredFields.Where(field =>
+            return requiredFields.Where(field => field.IsActive).Where(field =>
             {
                 switch (field.ID)
                 {
