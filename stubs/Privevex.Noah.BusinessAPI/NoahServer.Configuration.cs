@@ -22,9 +22,7 @@ namespace Privevex.Noah.BusinessAPI
             Add(Noah4SystemCommandEnum.PutConfigurationData, data =>
             {
                 Noah4ConfigData put = (Noah4ConfigData)data;
-                ConfigData.Remove(FindConfigData(put));
-                ConfigData.Add(CopyOf(put));
-                return null;
+                return Put(ConfigData, put, c => c.DataType == put.DataType && c.Key1 == put.Key1 && c.Key2 == put.Key2);
             });
             Add(Noah4SystemCommandEnum.DeleteConfigurationData, data =>
             {
@@ -34,9 +32,7 @@ namespace Privevex.Noah.BusinessAPI
             Add(Noah4SystemCommandEnum.PutConfigurationDataByPropertyValue, data =>
             {
                 Noah4ConfigurationDataByPropertyValue put = (Noah4ConfigurationDataByPropertyValue)data;
-                ConfigPropertyValues.RemoveAll(p => p.Scope == put.Scope && p.Property == put.Property);
-                ConfigPropertyValues.Add(CopyOf(put));
-                return null;
+                return Put(ConfigPropertyValues, put, p => p.Scope == put.Scope && p.Property == put.Property);
             });
             Add(Noah4SystemCommandEnum.DeleteConfigurationDatabyScope, data =>
             {

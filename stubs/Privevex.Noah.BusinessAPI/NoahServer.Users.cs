@@ -18,7 +18,7 @@ namespace Privevex.Noah.BusinessAPI
             Add(Noah4SystemCommandEnum.PutUser, data => PutUser((Noah4User)data));
             Add(Noah4SystemCommandEnum.GetRoles, data => StoredRoles().OrderBy(r => r.RoleID).Select(CopyOf).ToArray());
             Add(Noah4SystemCommandEnum.GetDefaultRoles, data => Util.DefaultUserRoles.Select(CopyOf).ToArray());
-            Add(Noah4SystemCommandEnum.PutRole, data => PutRole((Noah4UserRole)data));
+            Add(Noah4SystemCommandEnum.PutRole, data => { Noah4UserRole role = (Noah4UserRole)data; return Put(StoredRoles(), role, r => r.RoleID == role.RoleID); });
             Add(Noah4SystemCommandEnum.GetLoginSystemInf, data => CopyOf(LoginSystemInf));
             Add(Noah4SystemCommandEnum.SetLoginSystemInf, data => LoginSystemInf = CopyOf((Noah4LoginSystemInf)data));
         }
@@ -63,14 +63,6 @@ namespace Privevex.Noah.BusinessAPI
                 Users.Add(stored);
             }
             return stored.ID;
-        }
-
-        private object PutRole(Noah4UserRole role)
-        {
-            List<Noah4UserRole> roles = StoredRoles();
-            roles.RemoveAll(r => r.RoleID == role.RoleID);
-            roles.Add(CopyOf(role));
-            return null;
         }
 
         /// <summary>The roles; a server that has none stored starts from 016's default roles.</summary>

@@ -264,16 +264,7 @@ namespace Privevex.Noah.Modules
         /// <summary>Adds an action to the session of the given day (started when missing), dated as given.</summary>
         public void AddNonCurrentAction(DateTime date, Action action)
         {
-            Noah4Session session;
-            lock (Server.NoahServer.Instance)
-            {
-                session = Server.NoahServer.Instance.Sessions.FirstOrDefault(s => s.PatientID == stored.ID && s.CreateDate.Date == date.Date);
-                if (session == null)
-                {
-                    session = new Noah4Session { ID = Server.NoahServer.Instance.NextId(), PatientID = stored.ID, CreateDate = date.Date };
-                    Server.NoahServer.Instance.Sessions.Add(session);
-                }
-            }
+            Noah4Session session = (Noah4Session)Server.NoahServer.Instance.Handle(new Noah4SystemCommand { Command = Noah4SystemCommandEnum.GetPutNoah4Session, Data = new Noah4Session { PatientID = stored.ID, CreateDate = date.Date } });
             new Session(session).Actions.Add(action, date);
         }
     }

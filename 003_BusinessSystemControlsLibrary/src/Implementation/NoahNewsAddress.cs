@@ -1,8 +1,8 @@
 using System;
 using System.Globalization;
 using System.IO;
-using System.Reflection;
 using BusinessSystemControlsLibrary.Properties;
+using NoahSystemCS_SharedLib;
 
 namespace BusinessSystemControlsLibrary.Implementation
 {
@@ -38,7 +38,7 @@ namespace BusinessSystemControlsLibrary.Implementation
 
         public string OfflineNewsPath
         {
-            get { return Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), _fileName); }
+            get { return Path.Combine(Util.GetNoah4InstallationPath(), _fileName); }
         }
     }
 }

@@ -95,11 +95,6 @@ namespace Privevex.Noah.JournalModule.UI
         private void LoadJournalEntries()
         {
             JournalModuleLogic.LoadJournalForCurrentPatient();
-            _entryList = new List<JournalEntry>();
-            foreach (KeyValuePair<int, JournalEntry> entry in JournalModuleLogic.JournalEntries)
-            {
-                _entryList.Add(entry.Value);
-            }
             lstJournalEntries.ItemsSource = JournalModuleLogic.JournalEntries;
         }
 
