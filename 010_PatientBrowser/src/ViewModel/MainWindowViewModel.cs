@@ -1437,9 +1437,6 @@ namespace PatientBrowser.ViewModel
 
                 if (wizard.ShowDialog() == true)
                 {
-                    // With no language installed none can be chosen (nor a region the list lacks): the settings' one stays, the computer's on the first start.
-                    wizard.WizardData.SelectedLanguage = wizard.WizardData.SelectedLanguage ?? new Language { ID = businessServer.LanguageID };
-                    wizard.WizardData.SelectedRegion = wizard.WizardData.SelectedRegion ?? new Language { ID = businessServer.RegionID };
                     viewModel.SetConfigDataFromWizard(wizard.WizardData);
                 }
             }
@@ -1461,6 +1458,9 @@ namespace PatientBrowser.ViewModel
 
         private void SetConfigDataFromWizard(NoahConfigurationWizardViewModel wizardData)
         {
+            // With no language installed none can be chosen (nor a region the list lacks): the settings' one stays, the computer's on the first start.
+            wizardData.SelectedLanguage = wizardData.SelectedLanguage ?? new Language { ID = _businessServer.LanguageID };
+            wizardData.SelectedRegion = wizardData.SelectedRegion ?? new Language { ID = _businessServer.RegionID };
             int selectedLanguageID = wizardData.SelectedLanguage.ID;
             int selectedRegionID = wizardData.SelectedRegion.ID;
             int type = 0;

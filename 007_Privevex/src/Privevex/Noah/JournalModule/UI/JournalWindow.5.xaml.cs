@@ -86,6 +86,7 @@ namespace Privevex.Noah.JournalModule.UI
 
             if (_patientBannerViewModel.DateOfBirth != DateTime.MinValue)
                 _patientBannerViewModel.Age = JournalHelper.CalculateAge(Logic.JournalModuleLogic.ModuleAPI.CurrentPatient.BirthDate).ToString();
+            pBanner.DataContext = _patientBannerViewModel;
 
             this.DataContext = Logic.JournalModuleLogic.ModuleAPI.CurrentPatient;
 
