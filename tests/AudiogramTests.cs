@@ -25,6 +25,7 @@ public class AudiogramTests
     {
         Audiogram200.TAudioSession200 session = new Audiogram200.TAudioSession200();
         session.ToneTHRAudiogram[2].Curve[1].Intensity1 = 45;
+        session.ToneNotes.DateOfLastCalibration.DateAndTime[0] = 2024;
         byte[] blob = Audiogram200.ParseAudiogramActionData200.EncodeData(session);
 
         Audiogram200.TAudioSession200 parsed = Audiogram200.ParseAudiogramActionData200.ParseData(blob);

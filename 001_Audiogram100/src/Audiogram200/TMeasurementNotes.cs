@@ -67,7 +67,7 @@ namespace Audiogram200
             string str2 = "";
             foreach (UInt16 ss in arr1)
             {
-                byte ch = (byte) ss;
+                UInt16 ch = ss;
                 str1 += Convert.ToString(ch);
                 str2 += Convert.ToString(arr2[i]);
                 i++;
