@@ -36,4 +36,17 @@ public class AudiogramTests
         byte[] changed = Audiogram200.ParseAudiogramActionData200.EncodeData(parsed);
         Assert.NotEmpty(Audiogram200.ParseAudiogramActionData200.CompareAudiogramBlobs(blob, changed));
     }
+
+    [Fact]
+    public void Format200RoundTripKeepsMeasurementNotes()
+    {
+        Audiogram200.TAudioSession200 session = new Audiogram200.TAudioSession200();
+        session.ToneNotes.MakeModel = new string('M', 50);
+        session.ToneNotes.SerialNo = "SN-7";
+
+        Audiogram200.TAudioSession200 parsed = Audiogram200.ParseAudiogramActionData200.ParseData(Audiogram200.ParseAudiogramActionData200.EncodeData(session));
+
+        Assert.Equal(new string('M', 41), parsed.ToneNotes.MakeModel);
+        Assert.Equal("SN-7", parsed.ToneNotes.SerialNo);
+    }
 }

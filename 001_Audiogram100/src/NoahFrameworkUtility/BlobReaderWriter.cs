@@ -39,10 +39,11 @@ namespace NoahFrameworkUtility
 		{
 			try
 			{
-				base.ReadUInt16();
+				ushort nLength=base.ReadUInt16();
 				byte[] bytes=base.ReadBytes(count*2);
 				UnicodeEncoding unicode=new UnicodeEncoding();
-				return unicode.GetString(bytes);
+				string str=unicode.GetString(bytes);
+				return str.Substring(0, Math.Min((int)nLength, str.Length));
 			}
 			catch (Exception e)
 			{
@@ -77,7 +78,7 @@ namespace NoahFrameworkUtility
 			{
 				UnicodeEncoding unicode=new UnicodeEncoding();
 				byte[] bytes=unicode.GetBytes(s);
-				base.Write(bytes);
+				base.Write(bytes, 0, Math.Min(bytes.Length, count*2));
 				for (int nIndex=s.Length; nIndex<count; nIndex++)
 				{
 					base.Write((ushort)0);
