@@ -101,7 +101,7 @@ namespace BitmapExtractor
 				// If not determined earlier, determine the current color config
 				if (!nColors.HasValue)
 				{
-					hDC = Api.CreateCompatibleDC (IntPtr.Zero);
+					hDC = Api.GetDC (IntPtr.Zero);
 					nColors = Api.GetDeviceCaps (hDC, Api.DeviceCap.NUMCOLORS);
 				}
 
@@ -220,6 +220,8 @@ namespace BitmapExtractor
 			{
                 foreach (string sID in sIDs)
                 {
+                    pwID = 0;
+
                     // Position rdr to the beginning of the Directory
                     rdr.BaseStream.Position = DosHdr.e_lfanew + Os2Hdr.ne_rsrctab;
                 
@@ -322,7 +324,7 @@ namespace BitmapExtractor
 
 									// Calculate the size of the color table
 									uint dwNumClrs = binfo.biClrUsed;
-									if (dwNumClrs == 0 && binfo.biBitCount != 24)
+									if (dwNumClrs == 0 && binfo.biBitCount <= 8)
 									{
 										dwNumClrs = 1u << binfo.biBitCount;
 									}
@@ -361,7 +363,10 @@ namespace BitmapExtractor
 											Api.DibColorTableType.DIB_RGB_COLORS);
 										
 										// Create the appropriate bitmap type and return
-										return new Bitmap (Image.FromHbitmap (hBitmap));
+										using (Image img = Image.FromHbitmap (hBitmap))
+										{
+											return new Bitmap (img);
+										}
 									}
 									finally
 									{
