@@ -94,6 +94,10 @@ public class BusinessSystemControlsTests
         reloaded.LoadComments();
         Assert.Equal("Prefers the left ear", reloaded.Comments);
         Assert.False(reloaded.IsDataUnSaved);
+
+        reloaded.LoadComments();
+        reloaded.Comments = "Prefers the right ear";
+        Assert.True(reloaded.IsDataUnSaved);
     }
 
     [Fact]

@@ -113,8 +113,10 @@ namespace BusinessSystemControlsLibrary.ViewModel
                     {
                         this.OnSaveComments(null);
                     }
-
-                    IsDataUnSaved = false;
+                    else
+                    {
+                        IsDataUnSaved = false;
+                    }
                 }
             }
             catch (Exception e)
@@ -154,10 +156,15 @@ namespace BusinessSystemControlsLibrary.ViewModel
                 {
                     Comments = string.Empty;
                 }
+                _isLoadedFirstTime = false;
             }
             catch (Exception e)
             {
                 l.log.Debug("BusinessSystemControlsLibrary.ViewModel.CommentBoxControlViewModel.LoadComments()" + e);
+                _comments = string.Empty;
+                IsDataUnSaved = false;
+                _isLoadedFirstTime = false;
+                OnPropertyChanged("Comments");
             }
         }
 
