@@ -68,6 +68,9 @@ namespace BusinessSystemControlsLibrary.ViewModel
 
         private int _countryCode;
 
+        [System.Runtime.InteropServices.DllImport("gdi32.dll")]
+        private static extern bool DeleteObject(IntPtr hObject);
+
         #endregion
 
         #region Properties
@@ -119,6 +122,8 @@ namespace BusinessSystemControlsLibrary.ViewModel
         /// call.
         /// </summary>
         bool isReadyToLanuch = false;
+
+        private readonly object _clockLock = new object();
 
         public ICommand LaunchModuleWithActionCommand
         {
@@ -502,15 +507,26 @@ namespace BusinessSystemControlsLibrary.ViewModel
 
                     //converting cropped image to bitmap 
 
-                    Bitmap bit = new Bitmap(stream);
-                    // The Bitmap is converted through a GDI bitmap handle into a WPF BitmapSource,
-                    // which is what Clipboard.SetImage takes.
-                    BitmapSource img = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(bit.GetHbitmap(),
-                        IntPtr.Zero,
-                        Int32Rect.Empty,
-                        BitmapSizeOptions.FromEmptyOptions());
+                    stream.Position = 0;
+                    using (Bitmap bit = new Bitmap(stream))
+                    {
+                        // The Bitmap is converted through a GDI bitmap handle into a WPF BitmapSource,
+                        // which is what Clipboard.SetImage takes.
+                        IntPtr hBitmap = bit.GetHbitmap();
+                        try
+                        {
+                            BitmapSource img = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(hBitmap,
+                                IntPtr.Zero,
+                                Int32Rect.Empty,
+                                BitmapSizeOptions.FromEmptyOptions());
 
-                    Clipboard.SetImage(img);     //setting clipboard with the tone image 
+                            Clipboard.SetImage(img);     //setting clipboard with the tone image 
+                        }
+                        finally
+                        {
+                            DeleteObject(hBitmap);
+                        }
+                    }
 
                 }
                 // The message and its timer are reached only after a successful clipboard write;
@@ -628,6 +644,8 @@ namespace BusinessSystemControlsLibrary.ViewModel
             {
                 // The first click in a burst arms the launch. Later clicks leave isFirstTime false
                 // until Clock_Elapsed resets it, so they do not launch.
+                lock (_clockLock)
+                {
                 if (isFirstTime)
                 {
                     this.isReadyToLanuch = true;
@@ -643,6 +661,7 @@ namespace BusinessSystemControlsLibrary.ViewModel
                 Clock.Interval = 2000;
                 Clock.Start();
                 Clock.Elapsed += new System.Timers.ElapsedEventHandler(Clock_Elapsed);
+                }
                 if (isReadyToLanuch)
                 {
                     Action action = LatestAudiogramAction;
@@ -686,11 +705,14 @@ namespace BusinessSystemControlsLibrary.ViewModel
         {
             try
             {
-                if (sender == this.Clock)
+                lock (_clockLock)
                 {
-                    this.isFirstTime = true;
-                    this.Clock.Stop();
+                    if (sender == this.Clock)
+                    {
+                        this.isFirstTime = true;
+                        this.Clock.Stop();
 
+                    }
                 }
             }
             catch
