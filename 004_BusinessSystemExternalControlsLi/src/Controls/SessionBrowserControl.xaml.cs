@@ -458,6 +458,7 @@ namespace BusinessSystemExternalControlsLibrary.Controls
             catch (Exception ex)
             {
                 log4net.l.log.ErrorFormat("BusinessSystemControlsLibrary.Controls.SessionBrowserControlOnMenuPrintActionCommand {0}", ex);
+                CustomMessageBox.Show(DefaultConfigurationData.GetEmbeddedResourceByName("noah4GUIEncounteredAnException"));
                 return;
             }
         }
