@@ -33,6 +33,8 @@ namespace BusinessSystemExternalControlsLibrary.Converters
 
                         if (bitmap == null)
                             stretch = Stretch.Uniform;
+                        else
+                            bitmap.Dispose();
 
                         return stretch;
                     }
