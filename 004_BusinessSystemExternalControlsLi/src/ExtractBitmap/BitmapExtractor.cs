@@ -66,8 +66,8 @@ namespace ExtractBitmap {
 			IntPtr hDC = IntPtr.Zero;
 			try {
 				if (nColors.HasValue == false) {
-					// Create a device context and read the number of colors from NUMCOLORS.
-					hDC = Api.CreateCompatibleDC(IntPtr.Zero);
+					// Get a screen device context and read the number of colors from NUMCOLORS.
+					hDC = Api.GetDC(IntPtr.Zero);
 					nColors = Api.GetDeviceCaps(hDC, Api.DeviceCap.NUMCOLORS);
 				}
 				// (bmpHigh or bmpLow)
@@ -133,6 +133,7 @@ namespace ExtractBitmap {
 			int nDif = ho.ne_restab - ho.ne_rsrctab;
 			if (nDif > RTYPE.Size) {
 				foreach (string s in sIDs) {
+					lRet = 0;
 					rdr.BaseStream.Position = (h.e_lfanew + ho.ne_rsrctab);
 					data = rdr.ReadBytes(nDif);
 					System.IO.MemoryStream ms = new System.IO.MemoryStream(data);
@@ -211,7 +212,7 @@ namespace ExtractBitmap {
 										throw new InvalidDataException("Unsupported bitmap dimensions or bit count.");
 									}
 									uint ClrUsed = bi.biClrUsed;
-									if ((0 == ClrUsed) && (bi.biBitCount != 24)) {
+									if ((0 == ClrUsed) && (bi.biBitCount <= 8)) {
 										ClrUsed = (1U << bi.biBitCount); // biBitCount 8 then biClrUsed = 256
 									}
 									long biSize = ((long)ClrUsed - 1) * 4;
@@ -244,7 +245,9 @@ namespace ExtractBitmap {
 										// total offset 54 + 24 = 78 (But windows added 2 more)
 										Api.SetDIBits(hdc, hBitmap, 0, (uint)bi.biHeight, ref pixelMap[0], arrData, 
 											Api.DibColorTableType.DIB_RGB_COLORS);
-										return new Bitmap(Image.FromHbitmap(hBitmap));
+										using (Bitmap tmp = Image.FromHbitmap(hBitmap)) {
+											return new Bitmap(tmp);
+										}
 									} finally {
 										try {
 											if (hdc != IntPtr.Zero) {
