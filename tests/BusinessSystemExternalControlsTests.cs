@@ -55,6 +55,20 @@ public class BusinessSystemExternalControlsTests : IDisposable
         Assert.Equal("Clinic A", readBack.GetLastUsedProfile().ProfileName);
         Assert.True(readBack.IsProfileAlreadyExists("Home"));
         Assert.Equal(1031, readBack.GetLanguageID());
+
+        readBack.UpdateServerProfile("Clinic A", "Clinic A", "server4", null, null);
+        Assert.Equal("", InFolder(new BusinessSystemSettings()).GetServerProfiles()[0].PortNo);
+    }
+
+    [Fact]
+    public void SettingsWithoutUserNameGiveTheDefaultAndKeepANewOne()
+    {
+        File.WriteAllText(Path.Combine(_folder, "BusinessSystemSettings.xml"), "<Settings><ServerProfiles /></Settings>");
+        BusinessSystemSettings settings = InFolder(new BusinessSystemSettings());
+        Assert.Equal("ABC", settings.GetUserName());
+
+        settings.UpdateUserName("IB");
+        Assert.Equal("IB", InFolder(new BusinessSystemSettings()).GetUserName());
     }
 
     // 021's "create new profile" opens the server-profile editor on this view model; the login then reloads the profiles.

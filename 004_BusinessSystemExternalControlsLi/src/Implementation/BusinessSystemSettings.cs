@@ -302,6 +302,7 @@ namespace BusinessSystemExternalControlsLibrary.Implementation
             catch (Exception ex)
             {
                 log4net.l.log.Error("CommonControlsLibrary.Implementation.BusinessSystemSettings.UpdateModulesPosition() " + ex.ToString());
+                throw;
             }
         }
 
@@ -436,6 +437,7 @@ namespace BusinessSystemExternalControlsLibrary.Implementation
                     else
                     {
                         element.Attribute(SERVER_NAME_ATTRIB).Value = newServerName;
+                        element.SetAttributeValue(PORT_NO_ATTRIB, string.Empty);
                     }
 
 
@@ -659,7 +661,7 @@ namespace BusinessSystemExternalControlsLibrary.Implementation
             try
             {
                 string retValue = USER_NAME_ELEMENT_DEFAULT_VALUE;
-                var value = (from e in GetElement(USER_NAME_ELEMENT) select e).First();
+                var value = (from e in GetElement(USER_NAME_ELEMENT) select e).FirstOrDefault();
                 if (value != null)
                 {
                     retValue = value.Value;
@@ -677,17 +679,22 @@ namespace BusinessSystemExternalControlsLibrary.Implementation
         {
             try
             {
-                var userNameElement = (from e in GetElement(USER_NAME_ELEMENT) select e).First();
+                var userNameElement = (from e in GetElement(USER_NAME_ELEMENT) select e).FirstOrDefault();
 
                 if (userNameElement != null)
                 {
                     userNameElement.Value = userName;
                     SaveDoc();
                 }
+                else
+                {
+                    AddElement(USER_NAME_ELEMENT, userName);
+                }
             }
             catch (Exception ex)
             {
                 log4net.l.log.Error("CommonControlsLibrary.Implementation.BusinessSystemSettings.UpdateUserName() " + ex.ToString());
+                throw;
             }
         }
         #endregion
