@@ -38,18 +38,25 @@ namespace BusinessSystemExternalControlsLibrary.Implementation
 
             if (dp != null && elem != null)
             {
+                ConvParamBindWrapper prevWrap = null;
+                PropertyChangedEventHandler prevHandler = null;
+
                 elem.IsVisibleChanged += (aaa,bbb) =>
                 {
+                    if (prevWrap != null)
+                        prevWrap.PropertyChanged -= prevHandler;
                     Binding b = BindingOperations.GetBinding(elem, dp);
 
                     BindingExpression bindExp = BindingOperations.GetBindingExpression(elem, dp);
 
                     ConvParamBindWrapper wrap = b.ConverterParameter as ConvParamBindWrapper;
 
-                    wrap.PropertyChanged += (xxx, yyy) =>
+                    prevHandler = (xxx, yyy) =>
                     {
                         bindExp.UpdateTarget();
                     };
+                    wrap.PropertyChanged += prevHandler;
+                    prevWrap = wrap;
                 };
             }
         }
