@@ -77,9 +77,10 @@ namespace BusinessSystemExternalControlsLibrary.Implementation
                     XElement dataElement = dataElements.First();
                     if (dataElement != null)
                     {
-                        // Value concatenates all text under the element, including a nested value
-                        // child, and Trim removes the surrounding whitespace and line breaks.
-                        sValue = dataElement.Value.Trim();
+                        // The text of the nested value child is used when present, otherwise all text
+                        // under the element, and Trim removes the surrounding whitespace and line breaks.
+                        XElement valueElement = dataElement.Element("value");
+                        sValue = (valueElement != null ? valueElement.Value : dataElement.Value).Trim();
                         return sValue;
                     }
                 }
@@ -191,7 +192,7 @@ namespace BusinessSystemExternalControlsLibrary.Implementation
                 case 2052:
                     result = "localeresources/localeresources.zh-cn.resx";
                     break;
-                case 3031:
+                case 3081:
                     result = "localeresources/localeresources.en-au.resx";
                     break;
                 case 5129:
