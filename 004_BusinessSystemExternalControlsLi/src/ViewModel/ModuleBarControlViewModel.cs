@@ -406,6 +406,14 @@ namespace BusinessSystemExternalControlsLibrary.ViewModel
 
                     IsPreviousButtonEnabled = true;
                     IsPreviousActiveButtonEnabled = ButtonStateEnum.Enabled;
+
+                    foreach (var noahModul in activeNoahModules)
+                    {
+                        if (!VisibleModules.Contains(noahModul))
+                        {
+                            IsPreviousActiveButtonEnabled = ButtonStateEnum.Opened;
+                        }
+                    }
                 }
             }
             catch (Exception ex)
@@ -487,6 +495,7 @@ namespace BusinessSystemExternalControlsLibrary.ViewModel
                 try
                 {
                     Monitor.Enter(_resetEventLock, ref lockReleased);
+                    _resetEvent.Close();
                     _resetEvent = null;
                 }
                 finally
@@ -662,7 +671,8 @@ namespace BusinessSystemExternalControlsLibrary.ViewModel
             foreach (var noahModule in activeModules)
             {
               var index = NoahModules.IndexOf(noahModule);
-              this.IsNextActiveButtonEnabled = index >= ModuleCount ? ButtonStateEnum.Opened : ButtonStateEnum.Enabled;
+              if (index >= ModuleCount)
+                this.IsNextActiveButtonEnabled = ButtonStateEnum.Opened;
             }
         }
 
@@ -676,6 +686,7 @@ namespace BusinessSystemExternalControlsLibrary.ViewModel
             try
             {
                 this._businessApi = businessServer;
+                this._businessApi.BusinessAPIEvent -= OnNoahBusinessAPIEvent;
                 this._businessApi.BusinessAPIEvent += OnNoahBusinessAPIEvent;
                 this.BusinessAPI = businessServer;
 
@@ -989,11 +1000,10 @@ namespace BusinessSystemExternalControlsLibrary.ViewModel
                     }
                 }
 
-                else
                 {
                     currModelIndex = NoahModules.IndexOf(VisibleModules.Last());
                     int offset = NoahModules.Count - currModelIndex;
-                    List<NoahModule> nexModules = NoahModules.GetRange(currModelIndex, offset);
+                    List<NoahModule> nexModules = NoahModules.GetRange(currModelIndex + 1, offset - 1);
                     bool isContains = nexModules.Contains(module);
                     if (isContains)
                     {
