@@ -122,6 +122,7 @@ namespace BusinessSystemExternalControlsLibrary.ViewModel
             catch (Exception e)
             {
                 log.Log.ErrorFormat("BusinessSystemControlsLibrary.Controls.SessionBrowserControl.LaunchAction {0}", e);
+                return;
             }
             win.DialogResult = true;
         }
