@@ -145,6 +145,11 @@ public class BusinessSystemExternalControlsTests : IDisposable
 
         browser.Init(api, true, true, true, true);
         Assert.Equal(new[] { 10, 30 }, browser.SessionList.Select(s => s.ID));
+
+        server.Sessions.Add(new Noah4Session { ID = 40, PatientID = 1, CreateDate = new DateTime(2023, 1, 1) });
+        server.Actions.Add(new Noah4Action { ID = 400, SessionID = 40 });
+        browser.ActionAdded(new BusinessAPIEventArg(BusinessAPI.NOAHEventType.NoahEvtActionAdded) { SessionId = 40 });
+        Assert.Equal(new[] { 10, 30, 40 }, browser.SessionList.Select(s => s.ID));
     }
 
     [Fact]

@@ -213,7 +213,10 @@ namespace BusinessSystemExternalControlsLibrary.ViewModel
         {
             try
             {
+                if (_businessServer != null)
+                    _businessServer.BusinessAPIEvent -= OnNoahBusinessAPIEvent;
                 _businessServer = businessServer;
+                _businessServer.BusinessAPIEvent -= OnNoahBusinessAPIEvent;
                 _businessServer.BusinessAPIEvent += OnNoahBusinessAPIEvent;
                 _canViewNoahRelatedActions = canViewNoahRelatedActions;
                 _canDeleteData = canDeleteData;
@@ -321,8 +324,10 @@ namespace BusinessSystemExternalControlsLibrary.ViewModel
 
                 if (sFriendlyFirstOrUpdated == null)
                 {
-                    sessionListWithNew.Add(sNewOrUpdated);
-                    sessionListWithNew.Reverse();
+                    if (this.IsSessionListAscending)
+                        sessionListWithNew.Add(sNewOrUpdated);
+                    else
+                        sessionListWithNew.Insert(0, sNewOrUpdated);
                 }
                 else
                 {
