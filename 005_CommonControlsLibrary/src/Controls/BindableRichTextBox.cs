@@ -21,6 +21,7 @@ namespace CommonControlsLibrary.Controls
         /// the format of all boxes at once.
         /// </summary>
         public static string Dataformat = DataFormats.Rtf;
+        private bool _savingRichText;
         /// <summary>
         /// Identifies the dependency property RichTextProperty
         /// </summary>
@@ -39,8 +40,7 @@ namespace CommonControlsLibrary.Controls
             {
                 // Bindings read the dependency property directly and never call this getter, so
                 // only code reading RichText gets a fresh copy. The SetValue inside
-                // UpdateRichTextProperty also fires RichTextChanged, which reloads the document
-                // from the text just saved.
+                // UpdateRichTextProperty does not reload the document from the text just saved.
                 UpdateRichTextProperty();
                 return (string)GetValue(RichTextProperty);
             }
@@ -72,7 +72,7 @@ namespace CommonControlsLibrary.Controls
         /// </summary>
         private static void RichTextChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            if (d is BindableRichTextBox)
+            if (d is BindableRichTextBox && !((BindableRichTextBox)d)._savingRichText)
             {
                 ((BindableRichTextBox)d).SetRichText((string)e.NewValue);
             }
@@ -93,7 +93,9 @@ namespace CommonControlsLibrary.Controls
 
                 using (var streamReader = new StreamReader(rtfMemoryStream))
                 {
-                    SetValue(RichTextProperty, streamReader.ReadToEnd());
+                    _savingRichText = true;
+                    try { SetValue(RichTextProperty, streamReader.ReadToEnd()); }
+                    finally { _savingRichText = false; }
                 }
             }
         }
@@ -103,8 +105,8 @@ namespace CommonControlsLibrary.Controls
         /// </summary>
         private void SetRichText(string rtfText)
         {
-            // A null or empty value leaves the current document as it is, so setting the source to
-            // an empty string does not clear the box.
+            // A null or empty value clears the current document, so setting the source to
+            // an empty string clears the box.
             if (!string.IsNullOrEmpty(rtfText))
             {
                 var textRange = new TextRange(Document.ContentStart, Document.ContentEnd);
@@ -120,6 +122,10 @@ namespace CommonControlsLibrary.Controls
                         textRange.Load(rtfMemoryStream, Dataformat);
                     }
                 }
+            }
+            else
+            {
+                Document.Blocks.Clear();
             }
         }
     }
