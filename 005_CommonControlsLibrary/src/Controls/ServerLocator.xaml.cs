@@ -73,10 +73,11 @@ namespace CommonControlsLibrary.Controls
 			                             	                                 		ServerCollection.Clear();
 			                             	                                 		IsProcessing = true;
 			                             	                                 		this.Cursor = Cursors.Wait;
+			                             	                                 	}, DispatcherPriority.Normal);
 			                             	                                 		IPHostEntry myIP = Dns.Resolve(hostname);
 			                             	                                 		foreach (IPAddress i in myIP.AddressList) {
 			                             	                                 			if (i.ToString().EndsWith(".1") == false) {
-			                             	                                 				Socket s = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
+			                             	                                 				using (Socket s = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp)) {
 			                             	                                 				IPEndPoint iep1 = new IPEndPoint(i, 0);
 			                             	                                 				s.Bind(iep1);
 			                             	                                 				var ep = new IPEndPoint(IPAddress.Broadcast, Port);
@@ -103,6 +104,7 @@ namespace CommonControlsLibrary.Controls
 			                             	                                 							if (guid.Equals("{451C64BC-A680-4C5E-95E9-28ADAD293EA9}"))
 			                             	                                 							{
 			                             	                                 								packet = Remote.ToString().Split(':')[0];
+			                             	                                 								this.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)(() => {
 			                             	                                 								bool Exists = false;
 			                             	                                 								foreach (ServerData sd in ServerCollection) {
 			                             	                                 									if (sd.ServerIp.Equals(packet))
@@ -121,6 +123,7 @@ namespace CommonControlsLibrary.Controls
 			                             	                                 									};
 			                             	                                 									ServerCollection.Add(sdata);
 			                             	                                 								}
+			                             	                                 								}));
 			                             	                                 							}
 			                             	                                 						} catch (SocketException ) {
 			                             	                                 							if (DateTime.Now > TimeStamp_CheckPoint) {
@@ -131,8 +134,11 @@ namespace CommonControlsLibrary.Controls
 			                             	                                 				} catch (Exception ex ) {
 			                             	                                 					log4net.LogManager.GetLogger("*").Error("CommonControlsLibrary.Controls.ServerLocator.button1_Click() " + ex);
 			                             	                                 				}
+			                             	                                 				}
 			                             	                                 			}
 			                             	                                 		}
+			                             	                                 	this.Dispatcher.InvokeIfRequired(() =>
+			                             	                                 	{
 			                             	                                 		IsProcessing = false;
 			                             	                                 		this.Cursor = Cursors.Arrow;
 			                             	                                 	}, DispatcherPriority.Normal);
