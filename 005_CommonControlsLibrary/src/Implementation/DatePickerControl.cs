@@ -18,6 +18,7 @@ namespace CommonControlsLibrary.Implementation
             if (fieldInfo != null)
             {
                 DatePickerTextBox dateTextBox = (DatePickerTextBox)fieldInfo.GetValue(this);
+                dateTextBox.LostFocus -= new RoutedEventHandler(dateTextBox_LostFocus);
                 dateTextBox.LostFocus += new RoutedEventHandler(dateTextBox_LostFocus);
 
                 PropertyInfo propInfo = typeof(DatePickerTextBox).GetProperty("Watermark", BindingFlags.NonPublic | BindingFlags.Instance);
