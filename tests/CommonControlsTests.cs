@@ -1,8 +1,10 @@
 using System;
 using System.Linq;
 using System.Text;
+using CommonControlsLibrary;
 using CommonControlsLibrary.Implementation;
 using CommonControlsLibrary.Model;
+using NoahDataInterfaces;
 using NoahSystemCS_SharedLib;
 using Privevex.Noah.BusinessAPI;
 using Xunit;
@@ -88,5 +90,15 @@ public class CommonControlsTests
         // the other culture folders there (the test packages') hold none. The language's name comes
         // through WPF's Application, which Mono lacks.
         Assert.Equal(new[] { 1033 }, new LanguageSettings().Languages.Select(l => l.ID));
+    }
+
+    [Fact]
+    public void ANewerServerAsksForAClientUpdate()
+    {
+        bool update = false;
+        string message = Helper.ParseNoahConnectionException(new NoahConnectException("Version mismatch (client/server) 4.4.2.100/4.5.1.200, update available"), ref update);
+
+        Assert.True(update);
+        Assert.Contains("server has version 4.5.1 and this client version 4.4.2: the client must be updated", message);
     }
 }

@@ -67,7 +67,7 @@ namespace CommonControlsLibrary.Implementation
             string[] versions = message.Split(new char[] { '/' });
             clientVersion = versions[0];
             serverVersion = versions[1];
-            if (IsServerVersionNewer(clientVersion, serverVersion))
+            if (IsServerVersionNewer(serverVersion, clientVersion))
             {
                 update = true;
                 Text.GetError("tbServerClientMismatch", out iD, out type, out errorMessage, EQATECLog.Noah4ErrorLog);
