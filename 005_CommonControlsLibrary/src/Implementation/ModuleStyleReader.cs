@@ -126,7 +126,7 @@ namespace CommonControlsLibrary.Implementation
             if (string.IsNullOrEmpty(resourceValue))
                 return defaultFontSize;
 
-            return Convert.ToDouble(resourceValue);
+            return Convert.ToDouble(resourceValue, CultureInfo.InvariantCulture);
         }
 
         private Brush GetFontColor(string resourceValue, SolidColorBrush defaultFontColor)
@@ -157,7 +157,7 @@ namespace CommonControlsLibrary.Implementation
 
                 if (string.IsNullOrEmpty(moduleAssemblyFile))
                     return;
-                else if (moduleAssemblyFile.EndsWith(".dll") || moduleAssemblyFile.EndsWith(".DLL"))
+                else if (!(moduleAssemblyFile.EndsWith(".dll") || moduleAssemblyFile.EndsWith(".DLL")))
                     return;
 
                 #region Read Resources
