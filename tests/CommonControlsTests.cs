@@ -101,4 +101,12 @@ public class CommonControlsTests
         Assert.True(update);
         Assert.Contains("server has version 4.5.1 and this client version 4.4.2: the client must be updated", message);
     }
+
+    [Fact]
+    public void ConfigXmlKeepsTextBeyondAscii()
+    {
+        byte[] data = ObjectConverter.ConvertToByeArray("<Label>Høreapparat 助听器</Label>");
+
+        Assert.Equal("Høreapparat 助听器", ObjectConverter.GetXDocument(data).Root.Value);
+    }
 }

@@ -37,19 +37,15 @@ namespace CommonControlsLibrary.Implementation
 
         private static string ByteArrayToStr(byte[] byteArray)
         {
-            ASCIIEncoding enc = new ASCIIEncoding();
-            return enc.GetString(byteArray);
+            using (StreamReader reader = new StreamReader(new MemoryStream(byteArray), Encoding.UTF8, true))
+            {
+                return reader.ReadToEnd();
+            }
         }
 
         public static byte[] ConvertToByeArray(string strXmlData)
         {
-            int index = 0;
-            byte[] bytestring = new byte[strXmlData.Length];
-            foreach (char c in strXmlData)
-            {
-                bytestring[index] = Convert.ToByte(c);
-                index++;
-            }
+            byte[] bytestring = Encoding.UTF8.GetBytes(strXmlData);
 
             return bytestring;
         }
