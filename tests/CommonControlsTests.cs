@@ -109,4 +109,15 @@ public class CommonControlsTests
 
         Assert.Equal("Høreapparat 助听器", ObjectConverter.GetXDocument(data).Root.Value);
     }
+
+    [Fact]
+    public void LanguagesKeepTheAssignedListAndTheCheckedItems()
+    {
+        LanguageSettings settings = new LanguageSettings();
+        settings.Languages.Single().IsChecked = true;
+        Assert.True(settings.Languages.Single().IsChecked);
+
+        settings.Languages = new System.Collections.Generic.List<Language> { new Language { ID = 1030 } };
+        Assert.Equal(new[] { 1030 }, settings.Languages.Select(l => l.ID));
+    }
 }

@@ -37,7 +37,8 @@ namespace CommonControlsLibrary.Model
     {
       get
       {
-        GetInstalledLanguages();
+        if (_languages == null)
+          GetInstalledLanguages();
         return _languages;
       }
       set
