@@ -120,4 +120,18 @@ public class CommonControlsTests
         settings.Languages = new System.Collections.Generic.List<Language> { new Language { ID = 1030 } };
         Assert.Equal(new[] { 1030 }, settings.Languages.Select(l => l.ID));
     }
+
+    [Fact]
+    public void AFailedAddRangeLeavesTheChangeEventsOn()
+    {
+        ThreadSafeObservableCollection<int> items = new ThreadSafeObservableCollection<int>();
+        items.AddRange(new[] { 1, 2, 0 }.Select(i => 6 / i));
+        int changes = 0;
+        items.CollectionChanged += (sender, e) => changes++;
+
+        items.Add(9);
+
+        Assert.Equal(new[] { 6, 3, 9 }, items);
+        Assert.Equal(1, changes);
+    }
 }

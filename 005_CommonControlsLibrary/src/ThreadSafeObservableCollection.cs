@@ -74,7 +74,19 @@ namespace CommonControlsLibrary
                 // Send is the highest dispatcher priority, so when this clear goes through the
                 // dispatcher queue it is handled ahead of the DataBind-priority work the other
                 // overrides post.
-                _dispatcher.InvokeIfRequired(() => base.ClearItems(), DispatcherPriority.Send);
+                _dispatcher.InvokeIfRequired(() =>
+                                                 {
+                                                     _lock.EnterWriteLock();
+                                                     try
+                                                     {
+                                                         base.ClearItems();
+                                                     }
+                                                     finally
+                                                     {
+                                                         _lock.ExitWriteLock();
+                                                     }
+                                                 },
+                                             DispatcherPriority.Send);
             }
             catch (Exception ex)
             {
@@ -98,7 +110,15 @@ namespace CommonControlsLibrary
                                                      if (index > Count)
                                                          return;
                                                      // Thread-safey.
-                                                     base.InsertItem(index, item);
+                                                     _lock.EnterWriteLock();
+                                                     try
+                                                     {
+                                                         base.InsertItem(index, item);
+                                                     }
+                                                     finally
+                                                     {
+                                                         _lock.ExitWriteLock();
+                                                     }
                                                  },
                                              DispatcherPriority.DataBind);
             }
@@ -234,12 +254,19 @@ namespace CommonControlsLibrary
                 _suppressNotification = true;
                 // Add calls the overridden InsertItem at index Count, so each item goes through
                 // the dispatcher one by one.
-                foreach (T item in list)
-                    Add(item);
-                _suppressNotification = false;
+                try
+                {
+                    foreach (T item in list)
+                        Add(item);
+                }
+                finally
+                {
+                    _suppressNotification = false;
+                }
                 // One Reset event tells bound views to re-read the whole collection, in place of
                 // the per-item events muted above.
-                OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
+                _dispatcher.InvokeIfRequired(() => OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset)),
+                                             DispatcherPriority.DataBind);
             }
             catch (Exception ex)
             {
