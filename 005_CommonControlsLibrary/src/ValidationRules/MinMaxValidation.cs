@@ -14,7 +14,7 @@ namespace CommonControlsLibrary.ValidationRules
         {
             try
             {
-                if (string.IsNullOrWhiteSpace(value.ToString()))
+                if (value == null || string.IsNullOrWhiteSpace(value.ToString()))
                 {
                     return new ValidationResult(true, null);
                 }
@@ -41,6 +41,10 @@ namespace CommonControlsLibrary.ValidationRules
                
             }
             catch (FormatException)
+            {
+                return GetError();
+            }
+            catch (OverflowException)
             {
                 return GetError();
             }
