@@ -17,7 +17,7 @@ namespace CommonControlsLibrary.ValidationRules
         {
             try
             {
-                DateTime endDate = DateTime.Parse(value.ToString());
+                DateTime endDate = value == null ? DateTime.MinValue : DateTime.Parse(value.ToString());
 
                 if (endDate == DateTime.MinValue)
                 {
@@ -29,9 +29,9 @@ namespace CommonControlsLibrary.ValidationRules
                     return new ValidationResult(true, null);
                 }
 
-                // Only the end is cut to its date, so a StartDate with a time rejects same-day
-                // ends: 5 March becomes midnight, which is before a StartDate of 5 March 09:00.
-                if (endDate.Date < StartDate)
+                // Both sides are cut to their dates, so an end on the same day as a StartDate
+                // with a time of day, such as 5 March 09:00, is accepted.
+                if (endDate.Date < StartDate.Value.Date)
                 {
                     return GetMinValueError();
                 }
@@ -64,10 +64,9 @@ namespace CommonControlsLibrary.ValidationRules
         {
             try
             {
-                // A null value throws here before any check. Only FormatException is caught below,
-                // so null and numbers too large for int, which raise OverflowException, reach the
-                // caller.
-                if (string.IsNullOrWhiteSpace(value.ToString()))
+                // A null value counts as blank. FormatException and OverflowException, raised for
+                // numbers too large for int, are caught below and return the range error.
+                if (value == null || string.IsNullOrWhiteSpace(value.ToString()))
                 {
                     return new ValidationResult(true, null);
                 }
@@ -92,6 +91,10 @@ namespace CommonControlsLibrary.ValidationRules
                 }
             }
             catch (FormatException)
+            {
+                return GetError();
+            }
+            catch (OverflowException)
             {
                 return GetError();
             }
