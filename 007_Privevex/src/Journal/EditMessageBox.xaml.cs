@@ -15,6 +15,7 @@ namespace Journal {
         private static string result = "{res:Cancel}";
 
         public static string ShowBox() {
+            result = "{res:Cancel}";
             editMessageBox = new EditMessageBox();
             editMessageBox.ShowDialog();
             return result;
