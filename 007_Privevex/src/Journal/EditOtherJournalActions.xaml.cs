@@ -16,6 +16,7 @@ namespace Journal
 
 		public static string ShowBox()
 		{
+			result = "";
 			win = new EditOtherJournalActions();
 			win.ShowDialog();
 			return result;
