@@ -24,6 +24,9 @@ namespace Journal{
                 this._docPaginators[index] = ((DocumentPaginator)(((IDocumentPaginatorSource)(document)).DocumentPaginator));
                 index = (index + 1);
             }
+            if ((this._docPaginators.Length > 0)) {
+                this._docPaginator = this._docPaginators[0];
+            }
         }
         
         public override bool IsPageCountValid {
