@@ -18,6 +18,7 @@ namespace Journal
 
         public static string ShowBox()
         {
+            option = LocalizableStrings.GetString(46); // Print all journal entries
             box = new PrintOrPrintAll();
             box.ShowDialog();
 
