@@ -74,7 +74,6 @@ namespace Privevex.Noah.JournalModule.UI
                                          DefaultExt = ".pdf",
                                          Filter = Logic.getJournalResources.GetResourceByName("Label_AllFiles")
                                      };
-            RegisterChangesCallback();
             if (!ShowDialog)
                 return;
             bool? result = openFileDialog.ShowDialog();
@@ -96,6 +95,8 @@ namespace Privevex.Noah.JournalModule.UI
                         AttachedFiles.Add(file);
                         lstAttachedFiles.DataContext = null;
                         lstAttachedFiles.DataContext = _AttachedFiles;
+                        if (RegisterChangesCallback != null)
+                            RegisterChangesCallback();
                     }
                 }
                 else
