@@ -195,6 +195,7 @@ namespace Privevex.Noah.JournalModule.UI
                 RegistryKey currentUserKey = Registry.CurrentUser;
                 currentUserKey = currentUserKey.OpenSubKey(LCGAKPBADMBNNHFIAGBFEJNGIFLDOBBAHJGH.AGPFLPLFLCDJOOJCBNCPJMCLOFGIOCPAIOJB(10690), true);
 
+                using (currentUserKey)
                 if (currentUserKey != null)
                 {
                     currentUserKey.SetValue(LCGAKPBADMBNNHFIAGBFEJNGIFLDOBBAHJGH.AGPFLPLFLCDJOOJCBNCPJMCLOFGIOCPAIOJB(11026), Top);
@@ -234,6 +235,7 @@ namespace Privevex.Noah.JournalModule.UI
                 RegistryKey currentUserKey = Registry.CurrentUser;
                 currentUserKey = currentUserKey.OpenSubKey(LCGAKPBADMBNNHFIAGBFEJNGIFLDOBBAHJGH.AGPFLPLFLCDJOOJCBNCPJMCLOFGIOCPAIOJB(11420));
 
+                using (currentUserKey)
                 if (currentUserKey != null)
                 {
                     Top = (currentUserKey.GetValue(LCGAKPBADMBNNHFIAGBFEJNGIFLDOBBAHJGH.AGPFLPLFLCDJOOJCBNCPJMCLOFGIOCPAIOJB(11452))== null) ? Top : Convert.ToDouble(currentUserKey.GetValue(LCGAKPBADMBNNHFIAGBFEJNGIFLDOBBAHJGH.AGPFLPLFLCDJOOJCBNCPJMCLOFGIOCPAIOJB(11482)));
