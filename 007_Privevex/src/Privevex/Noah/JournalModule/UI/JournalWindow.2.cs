@@ -251,6 +251,10 @@ namespace Privevex.Noah.JournalModule.UI
                             stream.Close();
                         }
                     }
+                    else
+                    {
+                        rtbBody.Selection.Text = string.Empty;
+                    }
                     rtbBody.ScrollToVerticalOffset(0);
                     rtbBody.IsReadOnly = isReadOnly;
 
