@@ -47,7 +47,7 @@ namespace Privevex.Noah.JournalModule.UI
                             OFFIGDHBPFKPIEJAOFPEOBLNEBMJCDNKLGPG.Id = JournalModuleLogic.ModuleAPI.CurrentPatient.Id;
                             if (OFFIGDHBPFKPIEJAOFPEOBLNEBMJCDNKLGPG.BirthDate != DateTime.MinValue)
                             {
-                                OFFIGDHBPFKPIEJAOFPEOBLNEBMJCDNKLGPG.BirthDateText = OFFIGDHBPFKPIEJAOFPEOBLNEBMJCDNKLGPG.BirthDate.Date.ToString();
+                                OFFIGDHBPFKPIEJAOFPEOBLNEBMJCDNKLGPG.BirthDateText = OFFIGDHBPFKPIEJAOFPEOBLNEBMJCDNKLGPG.BirthDate.Date.ToShortDateString();
                             }
                             else
                             {
