@@ -254,7 +254,7 @@ namespace Privevex.Noah.JournalModule.UI
                                 btnShowArchived.IsEnabled = false;
                                 btnAdd.IsEnabled = false;
                                 btnDelete.IsEnabled = false;
-                                btnDelete.IsEnabled = false;
+                                btnEdit.IsEnabled = false;
 
                                 dtDatePicker.Visibility = Visibility.Hidden;
                                 lblDate.Visibility = Visibility.Visible;
