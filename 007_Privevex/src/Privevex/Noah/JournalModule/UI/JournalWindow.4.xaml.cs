@@ -338,10 +338,11 @@ namespace Privevex.Noah.JournalModule.UI
                 {
                     rtbBody.SelectAll();
                 }
-                rtbBody.Selection.ApplyPropertyValue(TextElement.ForegroundProperty, (fontd.Color).Name.ToString());
+                rtbBody.Selection.ApplyPropertyValue(TextElement.ForegroundProperty, new SolidColorBrush(System.Windows.Media.Color.FromArgb(fontd.Color.A, fontd.Color.R, fontd.Color.G, fontd.Color.B)));
                 rtbBody.Selection.ApplyPropertyValue(TextElement.FontFamilyProperty, fontd.Font.FontFamily.Name.ToString());
                 rtbBody.Selection.ApplyPropertyValue(TextElement.FontSizeProperty, fontd.Font.Size.ToString());
-                rtbBody.Selection.ApplyPropertyValue(TextElement.FontStyleProperty, fontd.Font.Style.ToString());
+                rtbBody.Selection.ApplyPropertyValue(TextElement.FontStyleProperty, fontd.Font.Italic ? FontStyles.Italic : FontStyles.Normal);
+                rtbBody.Selection.ApplyPropertyValue(TextElement.FontWeightProperty, fontd.Font.Bold ? FontWeights.Bold : FontWeights.Normal);
 
             }
             catch
