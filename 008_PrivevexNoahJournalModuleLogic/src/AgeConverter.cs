@@ -31,8 +31,7 @@ namespace Privevex.Noah.JournalModule.Logic
                 {                    
                     long ticks = hah.Ticks;
                     DateTime age = new DateTime(ticks - ((DateTime)value).Ticks);
-                    DateTime res = age.AddYears(-1);
-                    year = res.Year;
+                    year = age.Year - 1;
                 }
                 catch
                 {
