@@ -179,7 +179,7 @@ namespace Privevex.Noah.JournalModule.Logic {
 				if(log4net.l.log.IsDebugEnabled)log4net.l.log.DebugFormat("{0}", MethodInfo.GetCurrentMethod().Name);
 				string location = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
 				Guid newGuid = Guid.NewGuid();
-				location += "AttachedTempDir";
+				location = Path.Combine(location, "AttachedTempDir");
 				try {
 					DirectoryInfo directory = new DirectoryInfo(location);
 
@@ -213,11 +213,13 @@ namespace Privevex.Noah.JournalModule.Logic {
 				exe.EnableRaisingEvents = true;
 
 				exe.Exited += delegate(object e, EventArgs arg) {
+					exe.Dispose();
 				};
 				try {
-					exe.Start();
+					if(!exe.Start()) exe.Dispose();
 				}
 				catch(Exception e) {
+					exe.Dispose();
 					throw new Exception(String.Format(getJournalResources.GetResourceByName("LB_00_CANNOT_SHOW_FILE"),e));
 				}
 			}
