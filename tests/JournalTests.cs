@@ -188,6 +188,38 @@ public class JournalTests : ICallbackHandler, IDisposable
         Assert.Equal("scan two", System.Text.Encoding.Default.GetString(entries.Single(e => e.Subject == "Second").AttachedFiles.Single().Data));
     }
 
+    private static JournalEntry OtherModulesNote(DateTime date, int sessionID)
+    {
+        NoahServer.Instance.Actions.Add(new Noah4Action { ID = NoahServer.Instance.NextId(), SessionID = sessionID, ModuleID = (1 << 16) + 7, DataTypeCode = 0x100, DataFmtStd = 100, Description = "Other", PublicBlob = new byte[0], CreateDate = date });
+        return Load().Single(e => e.Subject == "Other");
+    }
+
+    [Fact]
+    public void ANoteOfAnotherModuleIsSavedAsANewNoteBesideAttachedFiles()
+    {
+        Save("Report", "see file", DateTime.Today, File("report.txt", "hearing report"));
+        JournalEntry other = OtherModulesNote(DateTime.Today, NoahServer.Instance.Sessions[0].ID);
+        other.Subject = "Other, copied";
+        JournalModuleLogic.SaveJournalEntry(other);
+
+        Assert.Equal(JournalModuleId, other.Action.ModuleId);
+        Assert.Contains("Other, copied", Subjects());
+    }
+
+    [Fact]
+    public void APastNoteOfAnotherModuleIsSavedAsANewNoteOfItsDate()
+    {
+        DateTime past = DateTime.Today.AddDays(-5).AddHours(9);
+        Save("Earlier", "body", past);
+        Save("Today", "body", DateTime.Today);
+        JournalEntry other = OtherModulesNote(past.AddHours(1), NoahServer.Instance.Sessions[0].ID);
+
+        JournalModuleLogic.SaveJournalEntry(other);
+
+        Assert.Equal(JournalModuleId, other.Action.ModuleId);
+        Assert.Equal(past.AddHours(1), other.Action.CreateDate);
+    }
+
     [Fact]
     public void ReportObjectCarriesThePatientHeaderAndTheEntry()
     {

@@ -283,6 +283,8 @@ namespace Privevex.Noah.JournalModule.Logic
 			try
 			{
 				AttachedFile attachFile = new AttachedFile(fileName);
+				if (_AttachedFiles == null)
+					_AttachedFiles = new List<AttachedFile>();
 				_AttachedFiles.Add(attachFile);
 			}
 			catch (Exception ex)
@@ -360,7 +362,7 @@ namespace Privevex.Noah.JournalModule.Logic
 				//Check to see if the JournalEntry has any AttachedReferences, if it doesn't, create one, or if the Date or Action of the attached reference
 				//are different from the JournalEntry (because of a postdated note), update the Reference ID.
 				var refID = (Date.Date != DateTime.Today || (Action != null &&
-					Action.ModuleId != JournalModuleLogic.ManufacturerModuleId) || _AttachedReferences.JournalEntryID == Guid.Empty) ?
+					Action.ModuleId != JournalModuleLogic.ModuleID) || _AttachedReferences == null || _AttachedReferences.JournalEntryID == Guid.Empty) ?
 						Guid.NewGuid() :
 						_AttachedReferences.JournalEntryID;
 
@@ -412,6 +414,7 @@ namespace Privevex.Noah.JournalModule.Logic
 					else
 					{
 						currentPatient.AddNonCurrentAction(Date, action);
+						Action = null;
 						//Traverse backwards the sessions to find the action we just added
 						Sessions sessions = currentPatient.Sessions;
 						for (var i = sessions.Count; i > 0; i--)
@@ -425,7 +428,8 @@ namespace Privevex.Noah.JournalModule.Logic
 								Action act = session.Actions[j];
 
 								//find the Action we just added
-								if (act.DataType.Code != 0x100 || act.DataType.Format != 100 || act.CreateDate != Date)
+								if (act.ModuleId != JournalModuleLogic.ModuleID ||
+									act.DataType.Code != 0x100 || act.DataType.Format != 100 || act.CreateDate != Date)
 									continue;
 
 								//Set the Action to be this Journal Action.
@@ -521,7 +525,7 @@ namespace Privevex.Noah.JournalModule.Logic
 							{
 								fileAction = new Guid(byteArray);
 
-								if (_AttachedReferences.AttachedFilesIDs != null)
+								if (_AttachedReferences != null && _AttachedReferences.AttachedFilesIDs != null)
 								{
 									foreach (Guid attachedFileID in _AttachedReferences.AttachedFilesIDs)
 									{
