@@ -144,7 +144,7 @@ namespace Privevex.Noah.JournalModule.Logic
 
                     AppDomain.CurrentDomain.SetData(
                          "DataDirectory",
-                         fileConfigPath);
+                         Path.GetDirectoryName(fileConfigPath));
 
                     FieldInfo[] fiArray = null;
                     Type configurationManagerType = typeof(ConfigurationManager);
