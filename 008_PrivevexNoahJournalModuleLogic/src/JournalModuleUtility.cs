@@ -94,7 +94,7 @@ namespace Privevex.Noah.JournalModule.Logic
             }
             catch (Exception ex)
             {
-                log.log.ErrorFormat("JournalModuleUtility:UnregisterJournalModule でエラー", ex);
+                log.log.ErrorFormat("JournalModuleUtility:UnregisterJournalModule でエラー {0}", ex);
                 throw;
             }
         }
