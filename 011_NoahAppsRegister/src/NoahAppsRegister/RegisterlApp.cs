@@ -62,7 +62,7 @@ namespace NoahAppsRegister
                 if (m_NOAHClient == null)
                 {
                     log4net.l.log.Debug("Failed connect to NOAH Client");
-                    return;
+                    throw new InvalidOperationException("Failed connect to NOAH Client");
                 }
             }
             catch( Exception ex)
