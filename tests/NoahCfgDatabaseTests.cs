@@ -114,8 +114,15 @@ public class NoahCfgDatabaseTests
             entry.CopyTo(file);
 
         Send(Noah4EngineCommandEnum.PutConfigurationData, Config("Job3", 0, 0, new byte[] { 2 }));
-        Db.DbRestore(restored);
+        Assert.True(Db.DbRestore(restored));
         Assert.Equal(new byte[] { 1 }, Send(Noah4EngineCommandEnum.GetConfigurationData, Config("Job3", 0, 0)));
+        Assert.False(Db.DbRestore(Path.Combine(NewFolder("norestore"), "NOAHCfgDatabase.sdf")));
+
+        Send(Noah4EngineCommandEnum.CreateCFGBackup, backup); // a second backup to the same folder replaces the zip
+        watch.Restart();
+        while (Directory.Exists(zipTemp) && watch.Elapsed.TotalSeconds < 30)
+            Thread.Sleep(50);
+        Assert.False(Directory.Exists(zipTemp));
     }
 
     [Fact]

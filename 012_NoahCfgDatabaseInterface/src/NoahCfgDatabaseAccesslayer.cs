@@ -582,6 +582,16 @@ namespace NoahCfgDatabaseInterface
             return 1;
         }
 
+        private int GetLikeScopeCount(string scope)
+        {
+            using (var cmd = new SqlCeCommand("Select Count(ID) from CfgValues where Scope like @scope", sqlCeConnection))
+            {
+                cmd.Parameters.Add("@scope", SqlDbType.NVarChar).Value = scope;
+                object obj = cmd.ExecuteScalar();
+                return obj == DBNull.Value ? 0 : Convert.ToInt32(obj);
+            }
+        }
+
 
         public void GetLikeConfigurationData(string scope, out byte[] scopeValues)
         {
@@ -593,7 +603,7 @@ namespace NoahCfgDatabaseInterface
                     if (log.IsDebugEnabled)
                         log.DebugFormat("Enter: {0}", MethodBase.GetCurrentMethod().Name);
 
-                    if (GetScopeCount(scope) == 0)
+                    if (GetLikeScopeCount(scope) == 0)
                     {
                         log.Debug(
                             "NoahCfgDatabaseInterface.NoahCfgDatabaseAccesslayer.GetConfigurationData: NOAH_E_DB_OBJECT_NOT_FOUND");
@@ -798,6 +808,7 @@ namespace NoahCfgDatabaseInterface
                 catch (Exception ex)
                 {
                     log.Error("NoahCfgDatabaseInterface.NoahCfgDatabaseAccesslayer.UpdateScope: " + ex);
+                    throw;
                 }
                 finally
                 {
@@ -888,6 +899,7 @@ namespace NoahCfgDatabaseInterface
                     log.Error("NoahCfgDatabaseInterface.NoahCfgDatabaseAccesslayer.PutConfigurationData: " + ex);
                     if (tr != null)
                         tr.Rollback();
+                    throw;
                 }
                 finally
                 {
@@ -927,6 +939,7 @@ namespace NoahCfgDatabaseInterface
                     log.Error("NoahCfgDatabaseInterface.NoahCfgDatabaseAccesslayer.PutConfigurationData: " + ex);
                     if (tr != null)
                         tr.Rollback();
+                    throw;
                 }
                 finally
                 {
@@ -974,6 +987,7 @@ namespace NoahCfgDatabaseInterface
                 catch (Exception ex)
                 {
                     log.Error("NoahCfgDatabaseInterface.NoahCfgDatabaseAccesslayer.GetConfigurationData: " + ex);
+                    throw;
                 }
                 finally
                 {
@@ -1050,6 +1064,7 @@ namespace NoahCfgDatabaseInterface
                 catch (Exception ex)
                 {
                     log.Error("NoahCfgDatabaseInterface.NoahCfgDatabaseAccesslayer.UpdateScope: " + ex);
+                    throw;
                 }
                 finally
                 {
@@ -1102,6 +1117,7 @@ namespace NoahCfgDatabaseInterface
                     log.Error("NoahCfgDatabaseInterface.NoahCfgDatabaseAccesslayer.PutConfigurationData: " + ex);
                     if (tr != null)
                         tr.Rollback();
+                    throw;
                 }
                 finally
                 {
@@ -1151,7 +1167,7 @@ namespace NoahCfgDatabaseInterface
                 {
                     log.Error( e.Message );
                 }
-                return true;
+                return false;
             }
         }
 
@@ -1192,7 +1208,7 @@ namespace NoahCfgDatabaseInterface
 
                 // copy
                 if (destFile.DirectoryName != null)
-                    File.Copy(zippedBackupName, Path.Combine(destFile.DirectoryName, sourceFile.Name));
+                    File.Copy(zippedBackupName, Path.Combine(destFile.DirectoryName, sourceFile.Name), true);
                 else
                     throw new Exception("Backup destination directory is null");
 
@@ -1218,7 +1234,7 @@ namespace NoahCfgDatabaseInterface
                 }
                 if (t.DirectoryName != null)
                     if (Directory.Exists(t.DirectoryName))
-                        Directory.Delete(t.DirectoryName);
+                        Directory.Delete(t.DirectoryName, true);
             }
         }
 
@@ -1286,6 +1302,7 @@ namespace NoahCfgDatabaseInterface
 
         internal bool DbRestore(string restorePath)
         {
+            bool restored = false;
 
             lock (this)
             {
@@ -1301,6 +1318,7 @@ namespace NoahCfgDatabaseInterface
                         if (log.IsInfoEnabled)
                             log.InfoFormat("NoahCfgDatabaseAccesslayer.DbRestore: {0}", restorePath);
                         File.Copy(restorePath, DatabaseName, true);
+                        restored = true;
                     }
                     else
                         log.ErrorFormat("NoahCfgDatabaseAccesslayer.DbRestore: {0} Does not exists", restorePath);
@@ -1321,7 +1339,7 @@ namespace NoahCfgDatabaseInterface
                     DatabaseUpdaterCheck();
                 }
             }
-            return true;
+            return restored;
         }
         #endregion
 

@@ -1145,7 +1145,7 @@ namespace NoahCfgDatabaseInterface
             try
             {
                 setNoahCfgDatabaseAccesslayerReady();
-                _NoahCfgDatabaseAccesslayer.CreateBackUp(destPath);
+                return _NoahCfgDatabaseAccesslayer.CreateBackUp(destPath);
             }
 
             catch (Exception e)
@@ -1153,7 +1153,6 @@ namespace NoahCfgDatabaseInterface
                 log.Fatal(e);
                 throw;
             }
-            return true;
         }
 
         public bool DbRestore(string restorePath)
@@ -1162,14 +1161,13 @@ namespace NoahCfgDatabaseInterface
             {
                 restorePath = Path.GetDirectoryName(restorePath);
                 setNoahCfgDatabaseAccesslayerReady();
-                _NoahCfgDatabaseAccesslayer.DbRestore(@restorePath);
+                return _NoahCfgDatabaseAccesslayer.DbRestore(@restorePath);
             }
             catch (Exception e)
             {
                 log.Fatal(e);
                 throw;
             }
-            return true;
         }
 
         private XmlDocument AddPropertyToXMLDoc(XmlDocument doc, string scope, string property, string value)
