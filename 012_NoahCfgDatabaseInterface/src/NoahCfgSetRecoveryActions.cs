@@ -33,8 +33,11 @@ namespace NoahCfgDatabaseInterface
         [DllImport("advapi32.dll", EntryPoint = "OpenService")]
         public static extern IntPtr OpenService(IntPtr hSCManager, string lpServiceName, int dwDesiredAccess);
 
-        [DllImport("advapi32.dll", EntryPoint = "ChangeServiceConfig2")]
+        [DllImport("advapi32.dll", EntryPoint = "ChangeServiceConfig2", SetLastError = true)]
         public static extern bool ChangeServiceFailureActions(IntPtr hService, int dwInfoLevel, [MarshalAs(UnmanagedType.Struct)] ref SERVICE_FAILURE_ACTIONS lpInfo);
+
+        [DllImport("advapi32.dll", EntryPoint = "CloseServiceHandle")]
+        private static extern bool CloseServiceHandle(IntPtr hSCObject);
 
         [DllImport("advapi32.dll", CharSet = System.Runtime.InteropServices.CharSet.Unicode, EntryPoint = "QueryServiceConfig2W", SetLastError = true)]
         public static extern bool QueryServiceConfig2(IntPtr hService, uint dwInfoLevel, IntPtr buffer, uint cbBufSize, out uint pcbBytesNeeded);
@@ -71,7 +74,7 @@ namespace NoahCfgDatabaseInterface
                 hSCManager = OpenSCManager(null, null,
                                           SC_MANAGER_ALL_ACCESS);
 
-                if (hSCManager.ToInt32() <= 0)
+                if (hSCManager == IntPtr.Zero)
                 {
                     // Failed to open the service control manager
                     return;
@@ -80,7 +83,7 @@ namespace NoahCfgDatabaseInterface
                 hService = OpenService(hSCManager, ServiceName,
                                       SERVICE_ALL_ACCESS);
 
-                if (hService.ToInt32() <= 0)
+                if (hService == IntPtr.Zero)
                 {
                     // Failed to open service.
                     return;
@@ -116,14 +119,18 @@ namespace NoahCfgDatabaseInterface
 
                 FailureActions.lpRebootMsg = null;
 
-                FailureActions.lpsaActions = new IntPtr(lpsaActions.ToInt32());
+                FailureActions.lpsaActions = lpsaActions;
 
                 success = ChangeServiceFailureActions(hService, SERVICE_CONFIG_FAILURE_ACTIONS, ref FailureActions);
 
 
                 if (!success)
                 {
-                    error = GetLastError();
+                    error = Marshal.GetLastWin32Error();
+                    if (error != ERROR_ACCESS_DENIED)
+                    {
+                        throw new Exception("Failed to set Failure Actions, error " + error);
+                    }
                     if (error == ERROR_ACCESS_DENIED)
                     {
                         throw new Exception("Access Denied while setting Failure Actions");
@@ -139,6 +146,22 @@ namespace NoahCfgDatabaseInterface
             {
 				log4net.ILog iLog = log4net.LogManager.GetLogger(log4net.Core.LoggerManager.GetRepository(System.Reflection.Assembly.GetExecutingAssembly()).Name, typeof(NoahCfgSetRecoveryActions));
 				iLog.ErrorFormat("NoahCfgSetRecoveryActions::SetRecovryActions: {0}", ex); 
+            }
+            finally
+            {
+                if (lpsaActions != IntPtr.Zero)
+                {
+                    Marshal.FreeHGlobal(lpsaActions);
+                    lpsaActions = IntPtr.Zero;
+                }
+                if (hService != IntPtr.Zero)
+                {
+                    CloseServiceHandle(hService);
+                }
+                if (hSCManager != IntPtr.Zero)
+                {
+                    CloseServiceHandle(hSCManager);
+                }
  			}
         }
 
