@@ -156,6 +156,11 @@ public class NoahCfgDatabaseTests
 
         Assert.Equal(3, Send(Noah4EngineCommandEnum.GetNumberOfChuncksFromFile, log));
         Assert.Equal(bytes.Skip(2 * 64 * 1024).ToArray(), Send(Noah4EngineCommandEnum.GetChunckFromFile, "2;" + log));
+
+        string small = Path.Combine(NewFolder("logs"), "small.log");
+        File.WriteAllBytes(small, new byte[] { 1, 2, 3 });
+        using (new FileStream(small, FileMode.Open, FileAccess.Read, FileShare.Read)) // open elsewhere, so no one may write it
+            Assert.Equal(new byte[] { 1, 2, 3 }, Send(Noah4EngineCommandEnum.GetChunckFromFile, "0;" + small));
     }
 
     [Fact]

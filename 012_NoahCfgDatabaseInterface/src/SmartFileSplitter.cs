@@ -33,11 +33,13 @@ namespace NoahCfgDatabaseInterface
 	}
 	private byte[] ReadAllFileAsByteArray(string fileName)
 	{
-		FileStream FS = new FileStream(fileName,FileMode.Open);
+		using (FileStream FS = new FileStream(fileName,FileMode.Open,FileAccess.Read))
+		{
 		Byte[] chunk = new Byte[FS.Length];
 		FS.Read(chunk,0,(int)FS.Length);
                 FS.Close();
 		return chunk;
+		}
 	}
 	public string GetCollectCommand(String fileName)
 	{
@@ -55,7 +57,9 @@ namespace NoahCfgDatabaseInterface
 	{
 		try
 		{
-			FileStream FS = new FileStream(fileName,FileMode.Open,FileAccess.Read);
+			_ListOfFileStreamObjects = null;
+			using (FileStream FS = new FileStream(fileName,FileMode.Open,FileAccess.Read))
+			{
 			int pkgSize = _PackageSize*1024;
 		        if(pkgSize >= FS.Length) {FS.Close();return;}
 			int nPackages = int.Parse(FS.Length.ToString())/pkgSize;
@@ -81,6 +85,7 @@ namespace NoahCfgDatabaseInterface
                                 _ListOfFileStreamObjects.Add(data);
 			}
 			FS.Close();
+			}
 		}
                 catch (System.IO.FileNotFoundException)
                 {
@@ -88,6 +93,8 @@ namespace NoahCfgDatabaseInterface
                 }
 		catch(Exception)
 		{
+			_ListOfFileStreamObjects = null;
+			throw;
 		}
 	
 	}
