@@ -6,7 +6,7 @@ namespace NoahMessagePlugin.DatabaseAccessLayer
 {
     public class MessageGPDPManager
     {
-        private BusinessAPI _businessApi = new BusinessAPI();
+        private BusinessAPI _businessApi;
         public MessageGPDPManager(BusinessAPI businessApi)
         {
             _businessApi = businessApi;
