@@ -25,4 +25,19 @@ public class NetworkVerificationTests
         Assert.False(test.IsNoahServerAvailble("127.0.0.1", 8200));
         Assert.False(test.IsNoahServerConnectable("127.0.0.1"));
     }
+
+    [Fact]
+    public void ServerIsAvailableOnTheGivenPort()
+    {
+        TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        try
+        {
+            Assert.True(new NetworkTest().IsNoahServerAvailble("127.0.0.1", ((IPEndPoint)listener.LocalEndpoint).Port));
+        }
+        finally
+        {
+            listener.Stop();
+        }
+    }
 }

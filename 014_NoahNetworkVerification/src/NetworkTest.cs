@@ -331,7 +331,8 @@ namespace NoahNetworkVerification
 
                 foreach (string dnsAddress in noahNetworkInterface.DNSAddresses)
                 {
-                    Ping ping = new Ping();
+                    using (Ping ping = new Ping())
+                    {
 
 
                     IPAddress tempAddress;
@@ -347,6 +348,7 @@ namespace NoahNetworkVerification
                                 retValue = 1;
                                 break;
                         }
+                    }
                     }
                 }
             }
@@ -383,7 +385,8 @@ namespace NoahNetworkVerification
                     IPAddress dump;
                     IPAddress.TryParse("0.0.0.0", out dump);
 
-                    Ping ping = new Ping();
+                    using (Ping ping = new Ping())
+                    {
 
 
                     IPAddress tempAddress;
@@ -402,6 +405,7 @@ namespace NoahNetworkVerification
                                     break;
                             }
                         }
+                    }
                     }
                 }
             }
@@ -437,19 +441,21 @@ namespace NoahNetworkVerification
         {
             bool retValue = false;
 
-            int PortNum = 8200;
+            int PortNum = portNumber;
 
-            IPAddress IpAddr = Dns.GetHostAddresses(NoahServerHost)[0];
             try
             {
-                Socket sock = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
-                sock.Connect(IpAddr, PortNum);
-                if (sock.Connected == true)
+                IPAddress IpAddr = Dns.GetHostAddresses(NoahServerHost)[0];
+                using (Socket sock = new Socket(IpAddr.AddressFamily, SocketType.Stream, ProtocolType.Tcp))
                 {
-                    retValue = true;
-                }
+                    sock.Connect(IpAddr, PortNum);
+                    if (sock.Connected == true)
+                    {
+                        retValue = true;
+                    }
 
-                sock.Close();
+                    sock.Close();
+                }
             }
             catch (SocketException socketException)
             {
