@@ -324,6 +324,7 @@ namespace NoahServerAdministration
         public object SendMessage(PluginMsg Msg)
         {
 
+            ClearItems();
             GetConnectedClients();
             return null;
         }
@@ -389,6 +390,10 @@ namespace NoahServerAdministration
                                 pnvm.updateRadioButton();
                             }
                         }
+                        else
+                        {
+                            pnvm.updateRadioButton();
+                        }
                     }
                     else
                     {
@@ -431,6 +436,10 @@ namespace NoahServerAdministration
                                 pnvm.updateRadioButton();
 
                             }
+                        }
+                        else
+                        {
+                            pnvm.updateRadioButton();
                         }
                     }
                     else
