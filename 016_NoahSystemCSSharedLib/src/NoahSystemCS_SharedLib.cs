@@ -25,7 +25,8 @@ namespace NoahSystemCS_SharedLib
             int nHashBytes;
             int nIterations;
 
-            RNGCryptoServiceProvider cryptoProvider = new RNGCryptoServiceProvider();
+            using (RNGCryptoServiceProvider cryptoProvider = new RNGCryptoServiceProvider())
+            {
 
             switch (version)
             {
@@ -46,6 +47,7 @@ namespace NoahSystemCS_SharedLib
             hash = PBKDF2(password, salt, nIterations, nHashBytes);
 
             return BuildServerPasswordHash(version, nIterations, salt, hash);
+            }
         }
 
         public static bool ValidatePassword(string password, string serverPasswordHash)
