@@ -41,7 +41,7 @@ namespace Privevex.Noah.NoahWebIntegrationGUIStart
                         "NoahWSIGUIStartHost.OnStart: ");
 
                 }
-                Uri servicePort = GetServicePort();
+                Uri servicePort = GetServicePort() ?? new Uri(string.Format(_DefaultAddress, Environment.MachineName));
                 if (servicePort != null)
                 {
                     
@@ -59,6 +59,7 @@ namespace Privevex.Noah.NoahWebIntegrationGUIStart
                 WriteEventToWindowsLog("NoahWebIntegrationGUIStart", "OnStart Exception: " + err);
                 log.ErrorFormat(
                    "Privevex.Noah.NoahWebIntegrationGUIStart::OnStart Exception: {0}", err);
+                throw;
             }
         }
 
@@ -66,10 +67,18 @@ namespace Privevex.Noah.NoahWebIntegrationGUIStart
         {
             try
             {
-                serviceHost.Close();
+                if (serviceHost != null)
+                {
+                    if (serviceHost.State == CommunicationState.Faulted)
+                        serviceHost.Abort();
+                    else
+                        serviceHost.Close();
+                }
             }
             catch (Exception err)
             {
+                if (serviceHost != null)
+                    serviceHost.Abort();
                 log.ErrorFormat(
                    "Privevex.Noah.NoahWebIntegrationGUIStart::OnStop Exception: {0}", err);
             }
@@ -134,9 +143,11 @@ namespace Privevex.Noah.NoahWebIntegrationGUIStart
                 EventLog.CreateEventSource(strMyApp, "Application");
             }
 
-            EventLog elog = new EventLog();
-            elog.Source = strMyApp;
-            elog.WriteEntry(strEvent, EventLogEntryType.Information);
+            using (EventLog elog = new EventLog())
+            {
+                elog.Source = strMyApp;
+                elog.WriteEntry(strEvent, EventLogEntryType.Information);
+            }
 
         }
     }
