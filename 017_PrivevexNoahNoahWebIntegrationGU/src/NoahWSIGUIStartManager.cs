@@ -17,7 +17,7 @@ namespace Privevex.Noah.NoahWebIntegrationGUIStart
         {
             log4net.GlobalContext.Properties["ProcessID"] = Process.GetCurrentProcess().Id.ToString();
             string assemblyName = log4net.Util.SystemInfo.AssemblyShortName(Assembly.GetExecutingAssembly()) + ".dll.config";
-            FileInfo applicationConfigPath = new FileInfo(assemblyName);
+            FileInfo applicationConfigPath = new FileInfo(Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), assemblyName));
             XmlConfigurator.ConfigureAndWatch(LogManager.GetRepository(), applicationConfigPath);
 
             
