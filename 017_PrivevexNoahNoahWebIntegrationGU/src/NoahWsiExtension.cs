@@ -15,7 +15,9 @@ namespace Privevex.Noah.NoahWebIntegrationGUIStart
 
         public void StartWebSerice()
         {
+#if DEBUG
             System.Diagnostics.Debugger.Launch();
+#endif
             _Host = new NoahWSIGUIStartHost();
             _Host.Open();
         }
