@@ -244,9 +244,10 @@ namespace PatientManagerGUI
             }
             catch (Exception ex)
             {
-                // Any exception, including one rethrown by AppMutex.Start, is logged and startup
-                // simply ends here.
+                // Any exception, including one rethrown by AppMutex.Start, is logged and the
+                // application shuts down.
                 log.ErrorFormat("PatientManagerGUI.App::Application_Startup() " + ex);
+                Shutdown();
             }
         }
         private void ShowUserLoginWindow()
