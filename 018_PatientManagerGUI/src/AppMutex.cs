@@ -184,13 +184,16 @@ namespace PatientManagerGUI
 
                     try
                     {
-                        // A failure here is only logged, and the code goes on to read the server's
-                        // module list.
+                        // A failure here is logged, the server is cleared so a later call can
+                        // create it again, and the exception is rethrown.
                         App._businessServer.Initialize(urlServerName, urlPortNo, App._bsCallback, App.AppType);
                     }
                     catch (Exception ex)
                     {
                         log.ErrorFormat("PatientManagerGUI.App::Initialize() " + ex);
+                        App._businessServer.Dispose();
+                        App._businessServer = null;
+                        throw;
                     }
                     Modules modules = App._businessServer.Modules;
 
