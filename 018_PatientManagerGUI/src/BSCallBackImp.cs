@@ -29,6 +29,7 @@ namespace PatientManagerGUI
 
         public BSCallBackImp()
         {
+            _winHelper = new WinHelper();
         }
 
         public BSCallBackImp(PatientManagerServer.PatientManager patientManager)
