@@ -203,6 +203,7 @@ namespace PatientManagerGUI.ViewModel
             catch (Exception e)
             {
                 LogHelper.log.Error("PatientManagerGUI.ViewModel.MainWindowViewModel.InitializeNoah() " + e);
+                throw;
             }
         }
 
