@@ -83,6 +83,7 @@ namespace PatientManagerGUI
                         {
                             if (PatientIDs != null && PatientIDs.Length > 0) ((MainWindow)win)._mainWindowViewModel._PatientListControlViewModel.inIDs = null;
                             pointerMVVM.PatientSelected -= new PatientSelectedDelegate(_mvvm_PatientSelected);
+                            autoEvent.Reset();
                         }
                     }
                     else                    
