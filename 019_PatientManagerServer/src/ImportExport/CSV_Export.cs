@@ -204,7 +204,7 @@ namespace PatientManagerServer.ImportExport
             value = value.Replace("\"", "\"\"");
 
             // quote string if contains seperator/digit grouping or quotation, according to RFC 4180
-            if (value.Contains(CSVSeparator) || value.Contains("\""))
+            if (value.Contains(CSVSeparator) || value.Contains("\"") || value.Contains("\r") || value.Contains("\n"))
             {
                 value = '"' + value + '"';
             }
