@@ -158,10 +158,12 @@ namespace PatientManagerServer.ImportExport
         private void LoadMapFile()
         {
             String modName = Path.GetDirectoryName(new Uri(Assembly.GetExecutingAssembly().CodeBase).LocalPath);
-            StreamReader xmlFile = new StreamReader(Path.Combine(modName,"ClientFieldMapper.xml"));
-
-            XmlSerializer xmlworker = new XmlSerializer(typeof(ClientFieldMapping));
-            ClientFieldMapping xmldata = (ClientFieldMapping)xmlworker.Deserialize(xmlFile);
+            ClientFieldMapping xmldata;
+            using (StreamReader xmlFile = new StreamReader(Path.Combine(modName,"ClientFieldMapper.xml")))
+            {
+                XmlSerializer xmlworker = new XmlSerializer(typeof(ClientFieldMapping));
+                xmldata = (ClientFieldMapping)xmlworker.Deserialize(xmlFile);
+            }
             ClientFieldMappingConverters[] tmp = xmldata.Items;
             m_Converters = tmp[0].Converter;
             foreach (ClientFieldMappingConvertersConverter conv in m_Converters)
