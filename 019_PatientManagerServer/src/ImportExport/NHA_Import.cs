@@ -79,6 +79,7 @@ namespace PatientManagerServer.ImportExport
             catch (Exception ex)
             {
                 log.ErrorFormat("Error importing Nha file {0}", ex);
+                this.Dispose();
                 throw new ArgumentException("ErrorMessagesRes:tbInvalidImportFile");
             }
         }
@@ -435,7 +436,9 @@ namespace PatientManagerServer.ImportExport
                     List<int> newActionIDsThisImport = new List<int>();
                     foreach (var oldactionid in item.Value)
                     {
-                        int newActionID = LookUpActionID(oldactionid);
+                        int newActionID;
+                        if (!m_ActionID2UniqueID.TryGetValue(oldactionid, out newActionID))
+                            continue;
                         if (newActionID > 0 && !newActionIDsThisImport.Contains(newActionID))
                         {
                             newActionIDsThisImport.Add(newActionID);
@@ -512,11 +515,10 @@ namespace PatientManagerServer.ImportExport
             action.SessionID = SessionID;
             action.ModuleID = getInt(objNode, "ModuleID", 0);
 
+            action.CreateDate = dt;
+
             dt = getDate(objNode, "ActionGroup");
             action.ActionGroup = dt;
-
-            dt = this.getDate(objNode, "CreateDate");
-            action.CreateDate = dt;
 
             action.DataFmtExt = getShort(objNode, "DataFmtCodePriv", 0);
             action.DataFmtStd = getShort(objNode, "DataFmtCodeStd", 0);
@@ -661,7 +663,7 @@ namespace PatientManagerServer.ImportExport
                 node = objNode.SelectSingleNode("/@CreateDate");
                 if (node == null)
                 {
-                    node = objNode.ParentNode.SelectSingleNode("//SESSION/@CreateDate");
+                    node = objNode.ParentNode.SelectSingleNode("../@CreateDate");
                 }
                 if (node == null)
                 {
@@ -1076,6 +1078,11 @@ namespace PatientManagerServer.ImportExport
         {
             for (int i = 0; i < s.Length; i++)
             {
+                if (char.IsSurrogatePair(s, i))
+                {
+                    i++;
+                    continue;
+                }
                 bool accept = false;
                 int charcode = s[i];
                 if (charcode == 9) accept = true;
