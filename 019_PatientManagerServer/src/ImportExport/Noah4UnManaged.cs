@@ -121,6 +121,7 @@ namespace PatientManagerServer.ImportExport
             catch (Exception ex)
             {
                 log4net.l.log.Error("WriteBlob: " + ex);
+                throw;
             }
             return m_wrt.BaseStream.Position;
         }
@@ -185,7 +186,7 @@ namespace PatientManagerServer.ImportExport
             m_rdr.BaseStream.Position = offset;
             byte[] data;
             int blobLen = m_rdr.ReadInt32();
-            if (blobLen - 8 - 4 < 1)
+            if (blobLen - 8 < 1)
             {
                 return null;
             }
@@ -481,7 +482,7 @@ namespace PatientManagerServer.ImportExport
                 case ZipCompressionAssembly.ICSharpLib:
                     return DecompressWithSharpZipLib(s);
                 default:
-                    return null;
+                    return s;
             }
         }
         static byte[] DecompressWithSharpZipLib(byte[] s)
