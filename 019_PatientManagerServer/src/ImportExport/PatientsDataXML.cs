@@ -118,8 +118,8 @@ namespace PatientManagerServer.ImportExport
             }
 
             Patient4XML patient = new Patient4XML(noahpatient);
-            AddActionsToXml(patient);
-            return GetPatientXML(patient, ref doc, node);
+            bool actionsOk = AddActionsToXml(patient);
+            return GetPatientXML(patient, ref doc, node) && actionsOk;
         }
 
         public void XML_Finalize()
@@ -193,6 +193,7 @@ namespace PatientManagerServer.ImportExport
                 return false;
             }
 
+            bool success = true;
             foreach (Noah4Action noahaction in pActions.Actions)
             {
                 if (noahaction != null)
@@ -226,12 +227,12 @@ namespace PatientManagerServer.ImportExport
                     {
                         ILog log = LogManager.GetLogger("General Log");
                         log.Error("PatientmanagerServer.ImportExport.AddactionsToXml: " + ex.ToString());
-                        return false;
+                        success = false;
                     }
 
                 }
             }
-            return true;
+            return success;
         }
 
 
