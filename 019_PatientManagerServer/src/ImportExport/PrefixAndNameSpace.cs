@@ -227,7 +227,7 @@ namespace PatientManagerServer.ImportExport
             if (node == null)
                 return DateTime.MinValue;
             string s = node.InnerText;
-            if (s == null)
+            if (string.IsNullOrEmpty(s))
                 return DateTime.MinValue;
             return (Convert.ToDateTime(s));
         }
@@ -260,7 +260,7 @@ namespace PatientManagerServer.ImportExport
             if (node == null)
                 return 0;
             string s = node.InnerText;
-            if (s != null)
+            if (!string.IsNullOrEmpty(s))
                 return Convert.ToInt32(s);
             return 0;
         }
