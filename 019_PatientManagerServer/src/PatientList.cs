@@ -104,7 +104,7 @@ namespace PatientManagerServer
 
 
             List<Patient> additions = new List<Patient>();
-            _server.GetPatientSorted(_pageSize, ++_page, _columns, _sortInf, out additions, false, 0, null);
+            _server.GetPatientSorted(_pageSize, ++_page, _columns, _sortInf, out additions, _bSortByRecentAction, _sortRecentActionUserId, null);
 
             if (additions.Count > 0)
             {
