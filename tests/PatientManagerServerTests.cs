@@ -57,6 +57,20 @@ public class PatientManagerServerTests : IDisposable
         }).ToArray();
     }
 
+    /// <summary>Patients "P1".."Pn" in that order, each with one action, the later patient's the more recent.</summary>
+    private int[] SeedPatientsWithActions(int count)
+    {
+        return Enumerable.Range(1, count).Select(i =>
+        {
+            Noah4Patient patient = new Noah4Patient { ID = server.NextId(), FirstName = "Ann", LastName = "P" + i };
+            Noah4Session session = new Noah4Session { ID = server.NextId(), PatientID = patient.ID };
+            server.Patients.Add(patient);
+            server.Sessions.Add(session);
+            server.Actions.Add(new Noah4Action { ID = server.NextId(), SessionID = session.ID, CreateDate = new DateTime(2024, 1, i) });
+            return patient.ID;
+        }).ToArray();
+    }
+
     /// <summary>The patients, their sessions and action data as seeded, checked in a store that imported them.</summary>
     private void AssertImportedTwoPatients()
     {
@@ -105,6 +119,36 @@ public class PatientManagerServerTests : IDisposable
     }
 
     [Fact]
+    public void PatientManagerSortsByEachColumnAndFindsEveryRecentlyActivePatient()
+    {
+        int[] ids = SeedPatientsWithActions(5);
+        server.Patients[0].FirstName = "Bob";
+        PatientManager manager = NewPatientManager();
+        manager.PatientListPageSize = 2;
+        List<Patient> found;
+        manager.GetPatientSorted(0, 0, "LastName", "FirstName, LastName DESC", out found, false, 0, null);
+        Assert.Equal(new[] { "P5", "P4", "P3", "P2", "P1" }, found.Select(p => p.LastName));
+        manager.GetPatientBySearchField("LastName", null, null, null, out found, true, 0, ids);
+        Assert.Equal(new[] { "P5", "P4", "P3", "P2", "P1" }, found.Select(p => p.LastName));
+        manager.GetPatientBySearchField("LastName", "LastName", "P2", null, out found, true, 0, ids);
+        Assert.Equal(new[] { "P2" }, found.Select(p => p.LastName));
+    }
+
+    [Fact]
+    public void PatientListSortedByRecentActionPagesOnInThatOrder()
+    {
+        SeedPatientsWithActions(7);
+        PatientList list = new PatientList(NewPatientManager(), 2, "LastName", "LastName", 2, true, 0);
+        List<string> shown = new List<string>();
+        do
+        {
+            shown.AddRange(list.patientsToAdd.Select(p => p.LastName));
+        }
+        while (list.LoadFromBuffer(2));
+        Assert.Equal(new[] { "P7", "P6", "P5", "P4", "P3", "P2", "P1" }, shown);
+    }
+
+    [Fact]
     public void PatientManagerKeepsCommentsAndFindsDuplicates()
     {
         PatientManager manager = NewPatientManager();
@@ -124,6 +168,7 @@ public class PatientManagerServerTests : IDisposable
     public void NhaExportImportsIntoAnEmptyStore()
     {
         int[] ids = SeedTwoPatients();
+        server.Actions[1].CreateDate = DateTime.MinValue;
         using (NHA_Writer writer = new NHA_Writer(file, 1033, 1033, api))
         {
             PatientSectionClientInfo[] directory = writer.InitalizeNhaFile(ids.Length);
@@ -148,6 +193,7 @@ public class PatientManagerServerTests : IDisposable
         }
         AssertImportedTwoPatients();
         Assert.Equal(new[] { "P-Adams", "P-Baker" }, server.Patients.Select(p => p.PatientNo).OrderBy(n => n));
+        Assert.Equal(new DateTime(2024, 5, 6), server.Actions.Single(a => Encoding.UTF8.GetString(a.PublicBlob).Contains("Baker")).CreateDate);
     }
 
     [Fact]
@@ -207,6 +253,18 @@ public class PatientManagerServerTests : IDisposable
     }
 
     [Fact]
+    public void CsvExportQuotesAFieldWithALineBreak()
+    {
+        int[] ids = SeedTwoPatients();
+        server.Patients[0].Address1 = "1 Main St\r\nBack door";
+        CSV_Export export = new CSV_Export(api);
+        export.CSV_Initialize(file, false, true);
+        export.ExportPatient(ids[0]);
+        export.CSV_Finalize();
+        Assert.Contains(",\"1 Main St\r\nBack door\",", File.ReadAllText(file));
+    }
+
+    [Fact]
     public void XmlExportHoldsThePatientsAndTheirActions()
     {
         int[] ids = SeedTwoPatients();
@@ -230,6 +288,7 @@ public class PatientManagerServerTests : IDisposable
     {
         File.WriteAllText(file + "x", "no");
         Assert.Equal("ErrorMessagesRes:tbInvalidImportFile", Assert.Throws<ArgumentException>(() => new NHA_Import(file + "x", api, false)).Message);
+        File.Open(file + "x", FileMode.Open, FileAccess.ReadWrite, FileShare.None).Dispose();
         using (BinaryWriter writer = new BinaryWriter(File.Create(file)))
         {
             writer.Write(40);
@@ -237,6 +296,7 @@ public class PatientManagerServerTests : IDisposable
             writer.Write(new byte[32]);
         }
         Assert.Equal("ErrorMessagesRes:tbInvalidImportFile", Assert.Throws<ArgumentException>(() => new Nhax_Import(file, api, false)).Message);
+        File.Open(file, FileMode.Open, FileAccess.ReadWrite, FileShare.None).Dispose();
     }
 
     [Fact]

@@ -143,21 +143,23 @@ namespace PatientManagerServer
             SortColumn[] columns = null;
             if (!String.IsNullOrEmpty(sortInf))
             {
+                List<SortColumn> columnList = new List<SortColumn>();
                 foreach (string sSortColumn in sortInf.Split(','))
                 {
-                    string[] subStr = sSortColumn.TrimEnd(" ,".ToCharArray()).Split(' ');
+                    string[] subStr = sSortColumn.Trim(" ,".ToCharArray()).Split(' ');
 
                     if (subStr.Length == 2)
                     {
-                        columns = new SortColumn[] 
-                        { new SortColumn() 
-                            { Column = subStr[0], SortDesc = subStr[1].ToUpper().CompareTo("DESC") == 0 ? true : false } };
+                        columnList.Add(new SortColumn() 
+                            { Column = subStr[0], SortDesc = subStr[1].ToUpper().CompareTo("DESC") == 0 ? true : false });
                     }
                     else if (subStr.Length == 1)
                     {
-                        columns = new SortColumn[] { new SortColumn() { Column = subStr[0] } };
+                        columnList.Add(new SortColumn() { Column = subStr[0] });
                     }
                 }
+                if (columnList.Count > 0)
+                    columns = columnList.ToArray();
             }
             return columns;
         }
@@ -328,14 +330,14 @@ namespace PatientManagerServer
                 {
                     if (sortByRecentActionActivity)
                     {
-                        int page = 0, pageSize = this.PatientListPageSize, uindexed_patients = Math.Min(this.PatientListPageSize, inIDs.Length);
+                        int page = 1, pageSize = this.PatientListPageSize, uindexed_patients = inIDs.Length;
                         Noah4Patient[] page_patients;
 
                         while (uindexed_patients > 0)
                         {
                             Noah4SystemCommand nsCommand = new Noah4SystemCommand();
                             nsCommand.Command = Noah4SystemCommandEnum.GetPatients;
-                            nsCommand.Data = new Noah4GetPatients() { Page = page, PageSize = pageSize, Columns = visibleColumns.Split(','), InIDs = inIDs, SortByRecentActionActivity = true, UserID = sortRecentActionUserID };
+                            nsCommand.Data = new Noah4GetPatients() { Page = page, PageSize = pageSize, Columns = visibleColumns.Split(','), InIDs = inIDs, Search = new SearchColumn() { Column = searchColumn, SearchString = searchText }, SortByRecentActionActivity = true, UserID = sortRecentActionUserID };
                             page_patients = DatabaseCommandHandler(nsCommand) as Noah4Patient[];
 
                             if (page_patients != null)
@@ -348,7 +350,7 @@ namespace PatientManagerServer
 
                             ++page;
                             uindexed_patients -= pageSize;
-                            pageSize = Math.Min(uindexed_patients, this.PatientListPageSize);
+                            pageSize = this.PatientListPageSize;
                         }
                     }
                     else
