@@ -111,6 +111,9 @@ public class UserManagerTests
         Assert.True(_userManager.GetLoginSystemInf().LoginSystemEnabled);
         Assert.Equal(3, _userManager.GetLoginSystemInf().LockAccountAfterBadAtempts);
         Assert.False(administration.UnsavedData());
+        administration.BadLogonAttempts = "";
+        administration.ApplyCommand.Execute(null);
+        Assert.Equal(3, _userManager.GetLoginSystemInf().LockAccountAfterBadAtempts);
 
         administration.DefaultCommand.Execute(null);
         administration.ApplyCommand.Execute(null);

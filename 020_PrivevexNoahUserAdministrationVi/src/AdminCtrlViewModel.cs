@@ -1215,8 +1215,10 @@ namespace Privevex.Noah.UserAdministration.ViewModel
             IsBadLogonAttemptsEnabled = Enable;
             IsForcePasswordChangeEnabled = Enable;
             IsPasswordReminderEnabled = Enable;
-            IsPPasswordExpiresAfterEnabled = Enable;
+            IsPPasswordExpiresAfterEnabled = Enable && !RButNeverExpires;
             IsForceStrongPasswordEnabled = Enable;
+            IsRButNeverExpiresEnabled = Enable;
+            IsRButExpiresAfterEnabled = Enable;
         }
 
         /// <summary>
@@ -1534,9 +1536,13 @@ namespace Privevex.Noah.UserAdministration.ViewModel
                 else
                 {
                     _loginSystemInf.LoginSystemEnabled = true;                  
-                    _loginSystemInf.LockAccountAfterBadAtempts = int.Parse(this.BadLogonAttempts);
+                    int badAttempts;
+                    if (int.TryParse(this.BadLogonAttempts, out badAttempts))
+                        _loginSystemInf.LockAccountAfterBadAtempts = badAttempts;
                     _loginSystemInf.PasswordNeverExpires = this.RButNeverExpires;
-                    _loginSystemInf.PasswordExpiresAfter = int.Parse(this.PasswordExpiresAfter);
+                    int expiresAfter;
+                    if (int.TryParse(this.PasswordExpiresAfter, out expiresAfter))
+                        _loginSystemInf.PasswordExpiresAfter = expiresAfter;
                     _loginSystemInf.ForcePasswordChange = this.ForcePasswordChange;
                     _loginSystemInf.PasswordReminder = this.PasswordReminder;
                     _loginSystemInf.ForceStrongPassword = this.ForceStrongPassword;                    
