@@ -637,6 +637,10 @@ namespace UserManager.ViewModel
                     lastUsedProfile = ServerProfiles[0];
                 }
                 this.SelectedServerProfileIndex = ServerProfiles.FindIndex(m => m.ProfileName == lastUsedProfile.ProfileName);
+                if (this.SelectedServerProfileIndex < 0)
+                {
+                    this.SelectedServerProfileIndex = 0;
+                }
                 if (this.ServerProfiles.Count == 1)
                 {
                     this.IsServerProfilesEnabled = false;
@@ -1254,7 +1258,8 @@ namespace UserManager.ViewModel
                     string businessSystemName = SelectedServerProfile.ServerName;
                     int? portNo = string.IsNullOrWhiteSpace(SelectedServerProfile.PortNo) ? (int?)null : Convert.ToInt32(SelectedServerProfile.PortNo);
 
-                    NoahSoftwareUpdateAPI noahAPI = new NoahSoftwareUpdateAPI();
+                    using (NoahSoftwareUpdateAPI noahAPI = new NoahSoftwareUpdateAPI())
+                    {
                     noahAPI.Initialize(businessSystemName, portNo, _mWorker);
                     if (ModuleCollection.Count > 0)
                     {
@@ -1288,6 +1293,7 @@ namespace UserManager.ViewModel
                             }
 
                         }
+                    }
                     }
                 }, DispatcherPriority.Normal);
 
@@ -1369,9 +1375,11 @@ namespace UserManager.ViewModel
                     string businessSystemName = SelectedServerProfile.ServerName;
                     int? portNo = string.IsNullOrWhiteSpace(SelectedServerProfile.PortNo) ? (int?)null : Convert.ToInt32(SelectedServerProfile.PortNo);
                      
-                    NoahSoftwareUpdateAPI noahAPI = new NoahSoftwareUpdateAPI();
-                    noahAPI.Initialize(businessSystemName, portNo, _mWorker);
-                    noahAPI.GetNoahUpdateFile(ref _Updatefile);
+                    using (NoahSoftwareUpdateAPI noahAPI = new NoahSoftwareUpdateAPI())
+                    {
+                        noahAPI.Initialize(businessSystemName, portNo, _mWorker);
+                        noahAPI.GetNoahUpdateFile(ref _Updatefile);
+                    }
                 }, DispatcherPriority.Normal);
             }
             catch (Exception ex)
