@@ -147,7 +147,7 @@ namespace Privevex.Noah.JournalModule.UI
                             log.Error(ex);
                             foreach (KeyValuePair<int, JournalEntry> list in JournalModuleLogic.JournalEntries)
                             {
-                                foreach (AttachedFile afile in list.Value.AttachedFiles)
+                                foreach (AttachedFile afile in list.Value.AttachedFiles ?? new List<AttachedFile>())
                                 {
                                     if (afile.FileName == file.FileName)
                                     {
@@ -205,7 +205,7 @@ namespace Privevex.Noah.JournalModule.UI
                             PrintDataHolder.Subject = journal.Subject;
 
                             string attachedFiles = "";
-                            foreach (AttachedFile file in journal.AttachedFiles)
+                            foreach (AttachedFile file in journal.AttachedFiles ?? new List<AttachedFile>())
                             {
                                 attachedFiles += file.FileNameForList + " ";
                             }
