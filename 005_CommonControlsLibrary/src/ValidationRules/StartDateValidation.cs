@@ -18,7 +18,7 @@ namespace CommonControlsLibrary.ValidationRules
             {
                 // Parses with the thread's current culture, not the culture argument; only
                 // FormatException is turned into a result.
-                DateTime startDate = DateTime.Parse(value.ToString());
+                DateTime startDate = value == null ? DateTime.MinValue : DateTime.Parse(value.ToString());
 
                 if (startDate == DateTime.MinValue)
                 {
