@@ -33,7 +33,7 @@ namespace NoahCfgDatabaseInterface
         {
             log4net.GlobalContext.Properties["ProcessID"] = System.Diagnostics.Process.GetCurrentProcess().Id.ToString();
             string confFile = log4net.Util.SystemInfo.AssemblyShortName(System.Reflection.Assembly.GetExecutingAssembly()) + ".dll.config";
-            FileInfo fileInfo = new FileInfo(confFile);
+            FileInfo fileInfo = new FileInfo(Path.Combine(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location), confFile));
             XmlConfigurator.ConfigureAndWatch(LogManager.GetRepository(), fileInfo);
             log = LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
 
