@@ -73,12 +73,14 @@ namespace PatientManagerServer.ImportExport
             catch (Exception ex)
             {
                 Nha_utils.log.ErrorFormat("Error importing Nhax file {0}", ex);
+                this.Dispose();
                 throw new ArgumentException("ErrorMessagesRes:tbInvalidImportFile");
             }
 
             if(rootsection.MagicNumber != MagicNumber)
             {
                 Nha_utils.log.ErrorFormat("Error importing Nhax file invalid MagicNumber {0}", rootsection.MagicNumber.ToString("X"));
+                this.Dispose();
                 throw new ArgumentException("ErrorMessagesRes:tbInvalidImportFile");
             }
         }
@@ -396,7 +398,9 @@ namespace PatientManagerServer.ImportExport
                     List<int> Refs = new List<int>();
                     foreach (int act in kp.Value)
                     {
-                        int aID = LookUpActionID((int)act);
+                        int aID;
+                        if (!m_ActionID2UniqueID.TryGetValue(act, out aID))
+                            continue;
                         if (aID > 0)
                             if (Refs.Contains(aID) == false)
                                 Refs.Add(aID);
