@@ -36,7 +36,7 @@ namespace Privevex.Noah.JournalModule.UI
             log.DebugFormat(System.Globalization.CultureInfo.InvariantCulture, "{0}: Entering the method.", LCGAKPBADMBNNHFIAGBFEJNGIFLDOBBAHJGH.AGPFLPLFLCDJOOJCBNCPJMCLOFGIOCPAIOJB(9948));
             try
             {
-                ENOHJMNAPAAHKPNGCAEGHNELICBNCLAFPGOI = lstJournalEntries.SelectedIndex;
+                rememberedSelectedIndex = lstJournalEntries.SelectedIndex;
             }
             catch (Exception ex)
             {
@@ -65,13 +65,13 @@ namespace Privevex.Noah.JournalModule.UI
                 {
                     lstJournalEntries.SelectedIndex = 0;
                 }
-                else if (lstJournalEntries.SelectedIndex == ENOHJMNAPAAHKPNGCAEGHNELICBNCLAFPGOI)
+                else if (lstJournalEntries.SelectedIndex == rememberedSelectedIndex)
                 {
                     lstJournalEntries_SelectionChanged(lstJournalEntries, null);
                 }
-                else if (ENOHJMNAPAAHKPNGCAEGHNELICBNCLAFPGOI < lstJournalEntries.Items.Count)
+                else if (rememberedSelectedIndex < lstJournalEntries.Items.Count)
                 {
-                    lstJournalEntries.SelectedIndex = ENOHJMNAPAAHKPNGCAEGHNELICBNCLAFPGOI.Value;
+                    lstJournalEntries.SelectedIndex = rememberedSelectedIndex.Value;
                 }
                 else
                 {

@@ -69,7 +69,7 @@ namespace Privevex.Noah.JournalModule.UI
                     return;
                 }
 
-                AKJJGNBMKBHMEJNLCOMCFLDDDONFLFAJHIFN = action.ModuleId;
+                selectedModuleId = action.ModuleId;
 
                 if (log.IsDebugEnabled)
                 {
@@ -136,7 +136,7 @@ namespace Privevex.Noah.JournalModule.UI
                 }
 
                 JournalModuleLogic.SaveJournalEntry(selectedEntry);
-                DGPBGJPOCKLKMEALEEIMDKDMDFFLOBHLPHGM = false;
+                hasUnsavedChanges = false;
                 LoadJournalEntries();
                 SetSaveButtonContent();
             }
@@ -169,7 +169,7 @@ namespace Privevex.Noah.JournalModule.UI
                     log.DebugFormat(Localize.GetString(5778), System.Threading.Thread.CurrentThread.ManagedThreadId);
                 }
 
-                if (DGPBGJPOCKLKMEALEEIMDKDMDFFLOBHLPHGM)
+                if (hasUnsavedChanges)
                 {
                     if (log.IsDebugEnabled)
                     {
@@ -210,7 +210,7 @@ namespace Privevex.Noah.JournalModule.UI
                         }
                     }
 
-                    DGPBGJPOCKLKMEALEEIMDKDMDFFLOBHLPHGM = false;
+                    hasUnsavedChanges = false;
                 }
 
                 if (lstJournalEntries.SelectedItem != null)
@@ -238,7 +238,7 @@ namespace Privevex.Noah.JournalModule.UI
 
                     if (entry.Action != null)
                     {
-                        AKJJGNBMKBHMEJNLCOMCFLDDDONFLFAJHIFN = entry.Action.ModuleId;
+                        selectedModuleId = entry.Action.ModuleId;
                     }
 
                     bool isReadOnly = rtbBody.IsReadOnly;
@@ -307,8 +307,8 @@ namespace Privevex.Noah.JournalModule.UI
 
         private void JournalWindow_Unloaded(object sender, RoutedEventArgs e)
         {
-            LGEBNPOJLAJCEGFMNLPFIEAAKNCNIKAGPMDJ = true;
-            ENOHJMNAPAAHKPNGCAEGHNELICBNCLAFPGOI = null;
+            isUnloaded = true;
+            rememberedSelectedIndex = null;
             WindowMode = JournalWindowMode.None;
         }
 

@@ -39,22 +39,22 @@ namespace Privevex.Noah.JournalModule.UI
                         JournalModuleLogic.LoadJournalForCurrentPatient();
                         if (JournalModuleLogic.ModuleAPI.CurrentPatient != null)
                         {
-                            OFFIGDHBPFKPIEJAOFPEOBLNEBMJCDNKLGPG.FirstName = JournalModuleLogic.ModuleAPI.CurrentPatient.FirstName;
-                            OFFIGDHBPFKPIEJAOFPEOBLNEBMJCDNKLGPG.LastName = JournalModuleLogic.ModuleAPI.CurrentPatient.LastName;
-                            OFFIGDHBPFKPIEJAOFPEOBLNEBMJCDNKLGPG.PatientNo = JournalModuleLogic.ModuleAPI.CurrentPatient.Number;
-                            OFFIGDHBPFKPIEJAOFPEOBLNEBMJCDNKLGPG.Gender = JournalModuleLogic.ModuleAPI.CurrentPatient.Gender.ToString();
-                            OFFIGDHBPFKPIEJAOFPEOBLNEBMJCDNKLGPG.BirthDate = JournalModuleLogic.ModuleAPI.CurrentPatient.BirthDate;
-                            OFFIGDHBPFKPIEJAOFPEOBLNEBMJCDNKLGPG.Id = JournalModuleLogic.ModuleAPI.CurrentPatient.Id;
-                            if (OFFIGDHBPFKPIEJAOFPEOBLNEBMJCDNKLGPG.BirthDate != DateTime.MinValue)
+                            patientBannerData.FirstName = JournalModuleLogic.ModuleAPI.CurrentPatient.FirstName;
+                            patientBannerData.LastName = JournalModuleLogic.ModuleAPI.CurrentPatient.LastName;
+                            patientBannerData.PatientNo = JournalModuleLogic.ModuleAPI.CurrentPatient.Number;
+                            patientBannerData.Gender = JournalModuleLogic.ModuleAPI.CurrentPatient.Gender.ToString();
+                            patientBannerData.BirthDate = JournalModuleLogic.ModuleAPI.CurrentPatient.BirthDate;
+                            patientBannerData.Id = JournalModuleLogic.ModuleAPI.CurrentPatient.Id;
+                            if (patientBannerData.BirthDate != DateTime.MinValue)
                             {
-                                OFFIGDHBPFKPIEJAOFPEOBLNEBMJCDNKLGPG.BirthDateText = OFFIGDHBPFKPIEJAOFPEOBLNEBMJCDNKLGPG.BirthDate.Date.ToShortDateString();
+                                patientBannerData.BirthDateText = patientBannerData.BirthDate.Date.ToShortDateString();
                             }
                             else
                             {
-                                OFFIGDHBPFKPIEJAOFPEOBLNEBMJCDNKLGPG.BirthDateText = "";
+                                patientBannerData.BirthDateText = "";
                             }
                         }
-                        pBanner.DataContext = OFFIGDHBPFKPIEJAOFPEOBLNEBMJCDNKLGPG;
+                        pBanner.DataContext = patientBannerData;
                         lstJournalEntries.DataContext = JournalModuleLogic.JournalEntries;
                     }
                     else
@@ -245,22 +245,22 @@ namespace Privevex.Noah.JournalModule.UI
                     if (WindowMode == JournalWindowMode.AddBasedOn)
                     {
                         WindowMode = JournalWindowMode.CopyChanged;
-                        DGPBGJPOCKLKMEALEEIMDKDMDFFLOBHLPHGM = true;
+                        hasUnsavedChanges = true;
                     }
                     else if (WindowMode == JournalWindowMode.Add)
                     {
                         WindowMode = JournalWindowMode.NewChanged;
-                        DGPBGJPOCKLKMEALEEIMDKDMDFFLOBHLPHGM = true;
+                        hasUnsavedChanges = true;
                     }
                     else if (WindowMode == JournalWindowMode.Empty)
                     {
                         WindowMode = JournalWindowMode.NewChanged;
-                        DGPBGJPOCKLKMEALEEIMDKDMDFFLOBHLPHGM = true;
+                        hasUnsavedChanges = true;
                     }
                     else if (WindowMode == JournalWindowMode.Edit)
                     {
                         WindowMode = JournalWindowMode.EditChanged;
-                        DGPBGJPOCKLKMEALEEIMDKDMDFFLOBHLPHGM = true;
+                        hasUnsavedChanges = true;
                     }
                 }
                 catch (Exception ex)

@@ -354,7 +354,7 @@ namespace Privevex.Noah.JournalModule.UI
 
         private void lstJournalEntries_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
-            IHHOHBFLKNPJNLPBJKEEBNHLLEONHCJPKHEP.Add(EDCLIPIHMBGDPIHOCHIDGDIAPBCCJFPNOGAA());
+            clickedIndexes.Add(GetSelectedIndex());
 
         }
         private void Archivelst_Click(object sender, RoutedEventArgs e)
@@ -378,7 +378,7 @@ namespace Privevex.Noah.JournalModule.UI
 
             rtbBody.ScrollToHome();
 
-            JGAAICGAMJJGMEOIMDFDMBFBDDBEDADJCKHG = true;
+            bodyLoadedFromFile = true;
 
             loadFromRtfFile();
 

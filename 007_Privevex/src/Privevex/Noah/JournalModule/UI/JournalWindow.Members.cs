@@ -52,22 +52,22 @@ namespace Privevex.Noah.JournalModule.UI
         private int? ActionID;
 
         /// <summary>Module id of the selected entry's action</summary>
-        private int AKJJGNBMKBHMEJNLCOMCFLDDDONFLFAJHIFN;
+        private int selectedModuleId;
 
         /// <summary>The entry shown has changes that are not saved</summary>
-        private bool DGPBGJPOCKLKMEALEEIMDKDMDFFLOBHLPHGM;
+        private bool hasUnsavedChanges;
 
         /// <summary>The remembered selected index of the list</summary>
-        private int? ENOHJMNAPAAHKPNGCAEGHNELICBNCLAFPGOI;
+        private int? rememberedSelectedIndex;
 
         /// <summary>The window is unloaded</summary>
-        private bool LGEBNPOJLAJCEGFMNLPFIEAAKNCNIKAGPMDJ;
+        private bool isUnloaded;
 
         /// <summary>The body was loaded from a file</summary>
-        private bool JGAAICGAMJJGMEOIMDFDMBFBDDBEDADJCKHG;
+        private bool bodyLoadedFromFile;
 
         /// <summary>The list indexes clicked</summary>
-        private readonly List<int> IHHOHBFLKNPJNLPBJKEEBNHLLEONHCJPKHEP = new List<int>();
+        private readonly List<int> clickedIndexes = new List<int>();
         #endregion
 
         #region Properties
@@ -237,7 +237,7 @@ namespace Privevex.Noah.JournalModule.UI
             bool editing = WindowMode == JournalWindowMode.Edit || WindowMode == JournalWindowMode.EditChanged;
             JournalModuleLogic.SaveJournalEntry(editing && editedItem != null ? GetJournalEntry(editedItem) : GetJournalEntry());
             editedItem = null;
-            DGPBGJPOCKLKMEALEEIMDKDMDFFLOBHLPHGM = false;
+            hasUnsavedChanges = false;
             LoadJournalEntries();
             WindowMode = JournalWindowMode.View;
         }
@@ -314,7 +314,7 @@ namespace Privevex.Noah.JournalModule.UI
             return flag == handler;
         }
 
-        private int EDCLIPIHMBGDPIHOCHIDGDIAPBCCJFPNOGAA()
+        private int GetSelectedIndex()
         {
             return lstJournalEntries.SelectedIndex;
         }
@@ -372,6 +372,6 @@ namespace Privevex.Noah.JournalModule.UI
             public string BirthDateText { get; set; }
         }
 
-        private readonly PatientBannerData OFFIGDHBPFKPIEJAOFPEOBLNEBMJCDNKLGPG = new PatientBannerData();
+        private readonly PatientBannerData patientBannerData = new PatientBannerData();
     }
 }

@@ -129,7 +129,7 @@ namespace Privevex.Noah.JournalModule.UI
                 {
                     JournalEntry newEntry = GetJournalEntry();
                     JournalModuleLogic.SaveJournalEntry(newEntry);
-                    DGPBGJPOCKLKMEALEEIMDKDMDFFLOBHLPHGM = false;
+                    hasUnsavedChanges = false;
                     LoadJournalEntries();
                 }
             }
