@@ -74,7 +74,7 @@ namespace Privevex.Noah.JournalModule.UI
                 PrintQueue queue = GetPrintQueue();
                 if (queue == null)
                 {
-                    System.Windows.MessageBox.Show(rsc.getJournalResorces("PRINT_DIALOG_NO_POINTER_TITLE").msg_1, rsc.getJournalResorces("PRINT_DIALOG_NO_POINTER_TITLE").msg_2, MessageBoxButton.OK, MessageBoxImage.Information);
+                    System.Windows.MessageBox.Show(resourceReader.getJournalResorces("PRINT_DIALOG_NO_POINTER_TITLE").Title, resourceReader.getJournalResorces("PRINT_DIALOG_NO_POINTER_TITLE").Message, MessageBoxButton.OK, MessageBoxImage.Information);
                     return;
                 }
 
@@ -158,12 +158,12 @@ namespace Privevex.Noah.JournalModule.UI
             {
                 log.Error(String.Format("印刷処理に失敗しました。 原因:" + e.ToString()));
                 int msgID = 0;
-                string msg_1, msg_2;
+                string title, message;
 
-                getJournalResources.GetError2("JOURNAL_PRINT_DIALOG_CLOSED", out msgID, out msg_1, out msg_2); //印刷に失敗しました。
+                getJournalResources.GetError2("JOURNAL_PRINT_DIALOG_CLOSED", out msgID, out title, out message); //印刷に失敗しました。
 
-                string errmsgType = string.Format(rsc.getJournalResorces("PRINT_ERROR_TITLE").msg_1, this.GetType().Name);
-                System.Windows.MessageBox.Show(msg_1 + " P0" + msgID + "\r\n" + msg_2, errmsgType, MessageBoxButton.OK, MessageBoxImage.Hand);
+                string errmsgType = string.Format(resourceReader.getJournalResorces("PRINT_ERROR_TITLE").Title, this.GetType().Name);
+                System.Windows.MessageBox.Show(title + " P0" + msgID + "\r\n" + message, errmsgType, MessageBoxButton.OK, MessageBoxImage.Hand);
 
 
             }
@@ -199,8 +199,8 @@ namespace Privevex.Noah.JournalModule.UI
             {
                 if (log.IsDebugEnabled) { log.Debug(String.Format("start")); }
 
-                string flg = (string)this.doProcValue();
-                if (jdgArchive(flg, "Archivelst_Click"))
+                string flg = (string)this.GetShownListHandler();
+                if (IsHandler(flg, "Archivelst_Click"))
                 {
                     //アーカイブ
                     lnkPrintList_Click(sender, e2);
@@ -298,12 +298,12 @@ namespace Privevex.Noah.JournalModule.UI
             {
                 log.Error(String.Format("印刷処理に失敗しました。 原因:" + e.ToString()));
                 int msgID = 0;
-                string msg_1, msg_2;
+                string title, message;
 
-                getJournalResources.GetError2("JOURNAL_PRINT_DIALOG_CLOSED", out msgID, out msg_1, out msg_2); //印刷に失敗しました。
+                getJournalResources.GetError2("JOURNAL_PRINT_DIALOG_CLOSED", out msgID, out title, out message); //印刷に失敗しました。
 
-                string errmsgType = string.Format(rsc.getJournalResorces("PRINT_ERROR_TITLE").msg_1, this.GetType().Name);
-                System.Windows.MessageBox.Show(msg_1 + " P0" + msgID + "\r\n" + msg_2, errmsgType, MessageBoxButton.OK, MessageBoxImage.Hand);
+                string errmsgType = string.Format(resourceReader.getJournalResorces("PRINT_ERROR_TITLE").Title, this.GetType().Name);
+                System.Windows.MessageBox.Show(title + " P0" + msgID + "\r\n" + message, errmsgType, MessageBoxButton.OK, MessageBoxImage.Hand);
             }
         }
 
@@ -321,7 +321,7 @@ namespace Privevex.Noah.JournalModule.UI
 
         /*	FONT選択のキーハンドラー
          * ----------------------------------------------------------------------------*/
-        private void Kotei_Font_Click(object sender, RoutedEventArgs e2)
+        private void btnChangeFont_Click(object sender, RoutedEventArgs e2)
         {
             System.Windows.Forms.FontDialog fontd = new System.Windows.Forms.FontDialog();
             fontd.ShowColor = true;

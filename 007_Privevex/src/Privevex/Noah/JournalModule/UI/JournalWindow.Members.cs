@@ -43,7 +43,7 @@ namespace Privevex.Noah.JournalModule.UI
         private DispatcherTimer popupTimer;
         private DispatcherTimer timerTimeout;
         private SortAdorner sortAdorner;
-        private readonly JournalResourceReader rsc = new JournalResourceReader();
+        private readonly JournalResourceReader resourceReader = new JournalResourceReader();
 
         /// <summary>The list item whose entry is being edited</summary>
         private object editedItem;
@@ -257,7 +257,7 @@ namespace Privevex.Noah.JournalModule.UI
         /// <summary>
         /// Shows the host's current patient in the banner; false when there is none
         /// </summary>
-        private bool getUser()
+        private bool ShowCurrentPatient()
         {
             if (JournalModuleLogic.ModuleAPI == null || JournalModuleLogic.ModuleAPI.CurrentPatient == null)
             {
@@ -304,12 +304,12 @@ namespace Privevex.Noah.JournalModule.UI
         /// <summary>
         /// The handler whose list is shown: the archive's while archived entries are shown
         /// </summary>
-        private object doProcValue()
+        private object GetShownListHandler()
         {
             return JournalModuleLogic.ShowArchivedEntries ? "Archivelst_Click" : string.Empty;
         }
 
-        private bool jdgArchive(string flag, string handler)
+        private bool IsHandler(string flag, string handler)
         {
             return flag == handler;
         }
@@ -348,14 +348,14 @@ namespace Privevex.Noah.JournalModule.UI
                 string title;
                 string message;
                 getJournalResources.GetError2(key, out id, out title, out message);
-                return new JournalResourceText { msg_1 = title, msg_2 = message };
+                return new JournalResourceText { Title = title, Message = message };
             }
         }
 
         private class JournalResourceText
         {
-            public string msg_1;
-            public string msg_2;
+            public string Title;
+            public string Message;
         }
 
         /// <summary>

@@ -88,7 +88,7 @@ namespace Privevex.Noah.JournalModule.UI
 
                 if (JournalModuleLogic.ModuleAPI.CurrentPatient == null)
                 {
-                    bool userFound = getUser();
+                    bool userFound = ShowCurrentPatient();
                     if (!userFound)
                     {
                         if (JournalModuleLogic.ModuleAPI.CurrentPatient == null)
@@ -97,7 +97,7 @@ namespace Privevex.Noah.JournalModule.UI
                         }
                         else
                         {
-                            log.Error("!getUser() userId=" + JournalModuleLogic.ModuleAPI.CurrentPatient.Id);
+                            log.Error("!ShowCurrentPatient() userId=" + JournalModuleLogic.ModuleAPI.CurrentPatient.Id);
 
                             MessageBox.Show(Journal.Properties.Resources.PatientInfoErrMsg, Journal.Properties.Resources.PatientInfoErrCap, MessageBoxButton.OK, MessageBoxImage.Exclamation);
                         }
