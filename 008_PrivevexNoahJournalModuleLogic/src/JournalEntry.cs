@@ -385,15 +385,15 @@ namespace Privevex.Noah.JournalModule.Logic
 				}
 
 				//A new action is created if it's new or it doesn't belong to our module
-				if (Action == null || Action.ModuleId != JournalModuleLogic.ManufacturerId * 65536 + JournalModuleLogic.ManufacturerModuleId)
+				if (Action == null || Action.ModuleId != JournalModuleLogic.ModuleID)
 				{
 					//Create the new empty action.
 					Action action = new Action
 					{
 						DataType = new DataType
 						{
-							Code = 0x100,
-							Format = 100,
+							Code = JournalModuleLogic.JournalEntryCode,
+							Format = JournalModuleLogic.JournalEntryFormat,
 							FormatExt = 0
 						},
 						Description = Subject,
@@ -429,7 +429,7 @@ namespace Privevex.Noah.JournalModule.Logic
 
 								//find the Action we just added
 								if (act.ModuleId != JournalModuleLogic.ModuleID ||
-									act.DataType.Code != 0x100 || act.DataType.Format != 100 || act.CreateDate != Date)
+									act.DataType.Code != JournalModuleLogic.JournalEntryCode || act.DataType.Format != JournalModuleLogic.JournalEntryFormat || act.CreateDate != Date)
 									continue;
 
 								//Set the Action to be this Journal Action.
@@ -448,8 +448,8 @@ namespace Privevex.Noah.JournalModule.Logic
 					{
 						DataType = new DataType
 						{
-							Code = 0x100,
-							Format = 100,
+							Code = JournalModuleLogic.JournalEntryCode,
+							Format = JournalModuleLogic.JournalEntryFormat,
 							FormatExt = 0
 						},
 						Description = Subject,
@@ -516,7 +516,7 @@ namespace Privevex.Noah.JournalModule.Logic
 						Action act = session.Actions[i];
 
 						//checks if its belongs to the module
-						if (act.ModuleId == JournalModuleLogic.ManufacturerId * 65536 + JournalModuleLogic.ManufacturerModuleId && act.DataType != null && act.DataType.Code == AttachedFile.AttachedFileCode)
+						if (act.ModuleId == JournalModuleLogic.ModuleID && act.DataType != null && act.DataType.Code == AttachedFile.AttachedFileCode)
 						{
 							Guid fileAction = new Guid();
 							var byteArray = act.GetPrivateData();

@@ -46,10 +46,10 @@ namespace Privevex.Noah.JournalModule.Logic
             FileVersionInfo versionInfo = FileVersionInfo.GetVersionInfo(Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), JournalModuleLogic.ModuleName + ".dll"));
             data.Version = versionInfo.FileVersion;
 
-            data.ActionShow = new System.Collections.Generic.List<Registration.DataType>() { new Registration.DataType() { DataTypeCode = 0x100, DataFmtStd = 100 } };
+            data.ActionShow = new System.Collections.Generic.List<Registration.DataType>() { new Registration.DataType() { DataTypeCode = JournalModuleLogic.JournalEntryCode, DataFmtStd = JournalModuleLogic.JournalEntryFormat } };
 
             // 生成
-            data.ActionMake = new System.Collections.Generic.List<Registration.DataType>() { new Registration.DataType() { DataTypeCode = 0x100, DataFmtStd = 100 } };
+            data.ActionMake = new System.Collections.Generic.List<Registration.DataType>() { new Registration.DataType() { DataTypeCode = JournalModuleLogic.JournalEntryCode, DataFmtStd = JournalModuleLogic.JournalEntryFormat } };
 
             data.IMCServer = "";
             data.UninstallCmd = "";

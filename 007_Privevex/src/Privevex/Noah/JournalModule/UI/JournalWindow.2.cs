@@ -64,7 +64,7 @@ namespace Privevex.Noah.JournalModule.UI
                     log.DebugFormat(Localize.GetString(5050), action.ModuleId, (JournalModuleLogic.ManufacturerId << 16) + JournalModuleLogic.ManufacturerModuleId);
                 }
 
-                if (action.DataType == null || action.DataType.Code != 256)
+                if (action.DataType == null || action.DataType.Code != JournalModuleLogic.JournalEntryCode)
                 {
                     return;
                 }
