@@ -71,7 +71,7 @@ namespace Privevex.Noah.JournalModule.Logic
 
 			try
 			{
-				Subject = (string)action.Description;
+				Subject = action.Description;
 
 				//We have to read the contents of the public data, we cannot read it as a string directly,
 				//so we have to convert it using the default encoding

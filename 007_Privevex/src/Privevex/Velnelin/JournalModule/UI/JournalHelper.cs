@@ -17,9 +17,9 @@ namespace Privevex.Noah.JournalModule.UI
             switch (patienSex)
             {
                 case ((short)EnumSex.Male):
-                    return (string)DefaultConfigurationData.GetResourceByName("journal_male");
+                    return DefaultConfigurationData.GetResourceByName("journal_male");
                 case (short)EnumSex.Female:
-                    return (string)DefaultConfigurationData.GetResourceByName("journal_female");
+                    return DefaultConfigurationData.GetResourceByName("journal_female");
             }
 
             return string.Empty;
