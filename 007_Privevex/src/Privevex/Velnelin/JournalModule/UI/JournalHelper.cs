@@ -13,8 +13,7 @@ namespace Privevex.Noah.JournalModule.UI
         /// <returns>string</returns>
         public static string GetGender(short sex)
         {  
-            var patienSex = sex;
-            switch (patienSex)
+            switch (sex)
             {
                 case ((short)EnumSex.Male):
                     return DefaultConfigurationData.GetResourceByName("journal_male");
