@@ -681,14 +681,14 @@ namespace BusinessSystemControlsLibrary.ViewModel
             catch (Privevex.Noah.Exceptions.Noah_E_Module_Already_LaunchedException ex)
             {
                 int error_code;
-                string error_text;
-                string error_lesif;
+                string error_title;
+                string error_message;
 
                 BusinessSystemExternalControlsLibrary.Implementation.DefaultConfigurationData.GetEmbeddedError(
-                "Noah_E_Module_Already_LaunchedException", out error_code, out error_text, out error_lesif, (ushort) this._businessApi.LanguageID);
+                "Noah_E_Module_Already_LaunchedException", out error_code, out error_title, out error_message, (ushort) this._businessApi.LanguageID);
 
-                BusinessSystemExternalControlsLibrary.Controls.CustomMessageBox.Show(error_lesif,
-                (string)error_text,
+                BusinessSystemExternalControlsLibrary.Controls.CustomMessageBox.Show(error_message,
+                error_title,
                 MessageBoxButton.OK,
                 MessageBoxImage.Hand
                 );

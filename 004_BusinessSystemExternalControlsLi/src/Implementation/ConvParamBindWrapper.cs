@@ -41,7 +41,7 @@ namespace BusinessSystemExternalControlsLibrary.Implementation
                 ConvParamBindWrapper prevWrap = null;
                 PropertyChangedEventHandler prevHandler = null;
 
-                elem.IsVisibleChanged += (aaa,bbb) =>
+                elem.IsVisibleChanged += (sender, visibleArgs) =>
                 {
                     if (prevWrap != null)
                         prevWrap.PropertyChanged -= prevHandler;
@@ -51,7 +51,7 @@ namespace BusinessSystemExternalControlsLibrary.Implementation
 
                     ConvParamBindWrapper wrap = b.ConverterParameter as ConvParamBindWrapper;
 
-                    prevHandler = (xxx, yyy) =>
+                    prevHandler = (wrapper, changedArgs) =>
                     {
                         bindExp.UpdateTarget();
                     };

@@ -652,18 +652,17 @@ namespace BusinessSystemExternalControlsLibrary.Implementation
         {
             // There is no try block here, so an exception from GetEmbeddedResource leaves this
             // method and reaches the caller, unlike in the GetEmbeddedResourceByName overloads.
-            // resID is the lookup key; resName holds the text that was returned, not a name.
-            string resName = LocaleResourceReader.GetEmbeddedResource(resID, cultureId);
-            // GetError parses resName into the three outputs and returns false on any format
+            string resourceText = LocaleResourceReader.GetEmbeddedResource(resID, cultureId);
+            // GetError parses resourceText into the three outputs and returns false on any format
             // problem or exception. resID is passed only so that GetError's log message can name
             // the key whose text was malformed.
-            if (!GetError(resID, resName, out errorID, out titel, out msg))
+            if (!GetError(resID, resourceText, out errorID, out titel, out msg))
             {
                 // On failure, the out values from GetError are overwritten with FatalError's fixed
                 // ones, so callers always get an ID, a title and a message. Example: the text
                 // '20026' has no space, so GetError returns false. The caller then receives ID
                 // 50125 and the title 'Fatal error loading 20026.'.
-                FatalError(resName, out errorID, out titel, out msg);
+                FatalError(resourceText, out errorID, out titel, out msg);
             }
         }
 
@@ -759,19 +758,19 @@ namespace BusinessSystemExternalControlsLibrary.Implementation
         /// <summary>
         /// Null resources given as out parameter
         /// </summary>
-        /// <param name="resName">Name of the resource</param>
+        /// <param name="resourceText">Text of the resource</param>
         /// <param name="errorID">Output int value containing the ID of the passed error code</param>
         /// <param name="titel">Titel (shortdescription) of the passed error code</param>
         /// <param name="msg">Full Text of the passed error value</param>
-        private static void FatalError(string resName, out int errorID, out string titel, out string msg)
+        private static void FatalError(string resourceText, out int errorID, out string titel, out string msg)
         {
             // Fixed error ID used for every text that could not be parsed. Callers see the same
             // number whichever resource failed; the title below carries the detail.
             errorID = 50125;
-            // Quotes resName, which GetEmbeddedError fills with the looked-up text, not the key.
+            // Quotes resourceText, which GetEmbeddedError fills with the looked-up text, not the key.
             // If that text is null, string concatenation treats it as empty and the title becomes
             // 'Fatal error loading .'.
-            titel = "Fatal error loading " + resName + ".";
+            titel = "Fatal error loading " + resourceText + ".";
             // Fixed English text that is not taken from the resources, so it is still available
             // when the resource lookup itself produced the unusable text.
             msg = "Fatal eror occured when trying to load the error text message from the resource file. Please contact your system administrator";
