@@ -1457,11 +1457,11 @@ namespace NoahCfgDatabaseInterface
                         {
                             var SmartRdr = new SmartDataReader(rdr);
 
-                            int xer = 0;
+                            int index = 0;
                             while (SmartRdr.Read())
                             {
-                                scopes[xer] = SmartRdr.GetString("Scope");
-                                xer++;
+                                scopes[index] = SmartRdr.GetString("Scope");
+                                index++;
                             }
                         }
                     }

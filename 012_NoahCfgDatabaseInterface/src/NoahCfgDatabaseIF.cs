@@ -284,7 +284,7 @@ namespace NoahCfgDatabaseInterface
 
         void SaveToCfgDb()
         {
-            List<string> tojoin = new List<string>()
+            List<string> propertyNames = new List<string>()
             {
                 "DownloadFolder",
                 "UseInternetUpdate",
@@ -304,7 +304,7 @@ namespace NoahCfgDatabaseInterface
             string remoteHttpServerPath = string.Empty;
             string downloadPath;
 
-            foreach (string s in tojoin)
+            foreach (string s in propertyNames)
             {
                 switch (s)
                 {
@@ -406,8 +406,8 @@ namespace NoahCfgDatabaseInterface
             System.Management.ManagementObjectCollection collection = wmi_searcher.Get();
             foreach (System.Management.ManagementObject serviceObject in collection)
             {
-              var serviceStatus = serviceObject.GetPropertyValue("StartMode");
-              return serviceStatus.ToString();
+              var startMode = serviceObject.GetPropertyValue("StartMode");
+              return startMode.ToString();
             }
           }
           catch (Exception)
@@ -501,8 +501,8 @@ namespace NoahCfgDatabaseInterface
               if (!IsServiceInstalled(_NoahUpdateServiceName))
                   return;
 
-              var _mode = GetServiceStartUpMode(_NoahUpdateServiceName);
-              if ("Disabled" == _mode)
+              var startUpMode = GetServiceStartUpMode(_NoahUpdateServiceName);
+              if ("Disabled" == startUpMode)
               {
                 log.InfoFormat("Service StartUpMode: Disabled");
                 return;
@@ -675,12 +675,12 @@ namespace NoahCfgDatabaseInterface
                             break;
 
                         case Noah4EngineCommandEnum.GetAllConfigurationDataByScope:
-                            CfgScopeValues dataDeleteAllByScope = c.Data as CfgScopeValues;
+                            CfgScopeValues scopeValuesToGet = c.Data as CfgScopeValues;
 
-                            if (dataDeleteAllByScope != null)
+                            if (scopeValuesToGet != null)
                             {
-                                GetAllConfigurationDataByScope(dataDeleteAllByScope.Scope, out dataDeleteAllByScope);
-                                noahEngineDataObject = dataDeleteAllByScope;
+                                GetAllConfigurationDataByScope(scopeValuesToGet.Scope, out scopeValuesToGet);
+                                noahEngineDataObject = scopeValuesToGet;
                             }
                             else
                                 noahEngineDataObject = null;
@@ -761,8 +761,8 @@ namespace NoahCfgDatabaseInterface
 
                             if (logChunkPathNoOfChunks != null)
                             {
-                                SmartFileSplitter spliter = new SmartFileSplitter();
-                                noahEngineDataObject = spliter.GetNumberOfFileChunks(logChunkPathNoOfChunks);
+                                SmartFileSplitter splitter = new SmartFileSplitter();
+                                noahEngineDataObject = splitter.GetNumberOfFileChunks(logChunkPathNoOfChunks);
                             }
                             else
                                 noahEngineDataObject = null;
@@ -794,15 +794,15 @@ namespace NoahCfgDatabaseInterface
 
                         case Noah4EngineCommandEnum.GetCollectComand:
 
-                          string logImageChunkPathNoOfChunks = c.Data as string;
+                          string logFilePath = c.Data as string;
 
-                          if (logImageChunkPathNoOfChunks == "NoahServerService.log")
-                            logImageChunkPathNoOfChunks = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), string.Format("PRIVEVEX{0}Noah{0}Logs{0}{1}", Path.DirectorySeparatorChar, "NoahServerService.log"));
+                          if (logFilePath == "NoahServerService.log")
+                            logFilePath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), string.Format("PRIVEVEX{0}Noah{0}Logs{0}{1}", Path.DirectorySeparatorChar, "NoahServerService.log"));
 
-                          if (logImageChunkPathNoOfChunks != null)
+                          if (logFilePath != null)
                           {
-                            SmartFileSplitter spliter = new SmartFileSplitter();
-                            noahEngineDataObject = spliter.GetCollectCommand(logImageChunkPathNoOfChunks);
+                            SmartFileSplitter splitter = new SmartFileSplitter();
+                            noahEngineDataObject = splitter.GetCollectCommand(logFilePath);
                           }
                           else
                             noahEngineDataObject = null;
@@ -1330,9 +1330,9 @@ namespace NoahCfgDatabaseInterface
                         }
                     }
                 }
-                List<Noah4Module> modLis = BuildUpdateList(moduleList, confDatas);
-                if (modLis != null)
-                    returnVal = modLis.ToArray();
+                List<Noah4Module> modulesToUpdate = BuildUpdateList(moduleList, confDatas);
+                if (modulesToUpdate != null)
+                    returnVal = modulesToUpdate.ToArray();
             }
             catch (Exception e)
             {

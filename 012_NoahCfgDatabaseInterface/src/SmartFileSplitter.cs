@@ -8,7 +8,7 @@ namespace NoahCfgDatabaseInterface
     {
 	// Fields
 	private int _PackageSize =64; //In kb
-	public List<byte[]> _ListOfFileStreamObjects;
+	public List<byte[]> _fileChunks;
 	private string _Tempfilenames;
 	public int GetNumberOfFileChunks(string fileName)
 	{					
@@ -19,11 +19,11 @@ namespace NoahCfgDatabaseInterface
 		try
 		{
                         SplitFile(fileName);
-                        if (_ListOfFileStreamObjects == null)
+                        if (_fileChunks == null)
                         {
                             return this.ReadAllFileAsByteArray(fileName);
                         }
-                        byte[] memStream = _ListOfFileStreamObjects[chunkNo];
+                        byte[] memStream = _fileChunks[chunkNo];
                         return memStream;
 		}
 		catch(Exception)
@@ -46,10 +46,10 @@ namespace NoahCfgDatabaseInterface
 		string strCmd = string.Empty;       
 		SplitFile(fileName);
 		string filePath = fileName.Substring(0,fileName.LastIndexOf(Path.DirectorySeparatorChar));
-		string fNameOpy = fileName.Substring(fileName.LastIndexOf(Path.DirectorySeparatorChar)+1);
+		string fileNameOnly = fileName.Substring(fileName.LastIndexOf(Path.DirectorySeparatorChar)+1);
 		StringBuilder strBuild = new StringBuilder();
 		strBuild.Append("Copy /b ");
-		strBuild.Append(_Tempfilenames + " \""  + fNameOpy + "\"");		
+		strBuild.Append(_Tempfilenames + " \""  + fileNameOnly + "\"");		
 		strCmd = strBuild.ToString();
 		return strCmd;
 	}
@@ -57,7 +57,7 @@ namespace NoahCfgDatabaseInterface
 	{
 		try
 		{
-			_ListOfFileStreamObjects = null;
+			_fileChunks = null;
 			using (FileStream FS = new FileStream(fileName,FileMode.Open,FileAccess.Read))
 			{
 			int pkgSize = _PackageSize*1024;
@@ -69,7 +69,7 @@ namespace NoahCfgDatabaseInterface
 			string dir;
 			string fName = fileName.Substring(fileName.LastIndexOf(Path.DirectorySeparatorChar)+1);
 			dir = fileName.Substring(0,fileName.LastIndexOf(Path.DirectorySeparatorChar));
-			_ListOfFileStreamObjects = new List<byte[]>(nPackages);
+			_fileChunks = new List<byte[]>(nPackages);
 			for(int i=0;i<nPackages;i++)
 			{
 				if((restData>0) && (i==(nPackages-1)))
@@ -82,7 +82,7 @@ namespace NoahCfgDatabaseInterface
 					data = new byte[pkgSize];
 					FS.Read(data,0,pkgSize);
 				}
-                                _ListOfFileStreamObjects.Add(data);
+                                _fileChunks.Add(data);
 			}
 			FS.Close();
 			}
@@ -93,7 +93,7 @@ namespace NoahCfgDatabaseInterface
                 }
 		catch(Exception)
 		{
-			_ListOfFileStreamObjects = null;
+			_fileChunks = null;
 			throw;
 		}
 	
