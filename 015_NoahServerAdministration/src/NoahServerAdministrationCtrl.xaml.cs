@@ -179,12 +179,12 @@ namespace NoahServerAdministration
             {
                 try
                 {
-                    Assembly ass = Assembly.GetExecutingAssembly();
-                    Stream strm = ass.GetManifestResourceStream("NoahServerAdministration.Plugin.ico");
-                    if (strm != null)
+                    Assembly assembly = Assembly.GetExecutingAssembly();
+                    Stream stream = assembly.GetManifestResourceStream("NoahServerAdministration.Plugin.ico");
+                    if (stream != null)
                     {
-                        Icon retVal = new Icon(strm);
-                        strm.Close();
+                        Icon retVal = new Icon(stream);
+                        stream.Close();
                         return retVal;
                     }
                 }
@@ -366,12 +366,12 @@ namespace NoahServerAdministration
                         if (ad.DialogResult == true)
                         {
 
-                            UserManager.UserManager pc = new UserManager.UserManager(_businessAPI);
+                            UserManager.UserManager userManager = new UserManager.UserManager(_businessAPI);
                             // A null user means the name and password were not accepted.
-                            UserManager.User userpc = pc.ValidateUser(globalClass.UserInput, globalClass.PasswordInput, true);
-                            if (userpc != null)
+                            UserManager.User user = userManager.ValidateUser(globalClass.UserInput, globalClass.PasswordInput, true);
+                            if (user != null)
                             {
-                                UserManager.UserRole usrRole = pc.GetUserRoleFromUserID(userpc.Id);
+                                UserManager.UserRole usrRole = userManager.GetUserRoleFromUserID(user.Id);
                                 // Only the Administrator role may change the mode; any other role
                                 // resets the buttons and leaves the database unchanged.
                                 if (usrRole.RoleID != NoahSystemCS_SharedLib.RoleID.Administrator)
@@ -416,12 +416,12 @@ namespace NoahServerAdministration
                         {
 
 
-                            UserManager.UserManager pc = new UserManager.UserManager(_businessAPI);
-                            UserManager.User userpc = pc.ValidateUser(globalClass.UserInput,
+                            UserManager.UserManager userManager = new UserManager.UserManager(_businessAPI);
+                            UserManager.User user = userManager.ValidateUser(globalClass.UserInput,
                                 globalClass.PasswordInput, true);
-                            if (userpc != null)
+                            if (user != null)
                             {
-                                UserManager.UserRole usrRole = pc.GetUserRoleFromUserID(userpc.Id);
+                                UserManager.UserRole usrRole = userManager.GetUserRoleFromUserID(user.Id);
                                 if (usrRole.RoleID != NoahSystemCS_SharedLib.RoleID.Administrator)
                                 {
                                     MessageBox.Show(Text.Get("NumberingManagerRes:nmYouNeedAdmin"), Text.Get("NumberingManagerRes:nmInfo"), MessageBoxButton.OK, MessageBoxImage.Information);
@@ -512,8 +512,8 @@ namespace NoahServerAdministration
 
                 try
                 {
-                    Privevex.Noah.ClientIF.NoahClientConnect nocc = new Privevex.Noah.ClientIF.NoahClientConnect();
-                    nocc.GetNoahClientDataNoConnectCall(out ID, out strDOB, out PatientIndex, out strNoahPatientName, out PatientInformation, false, out showError);
+                    Privevex.Noah.ClientIF.NoahClientConnect noahClientConnect = new Privevex.Noah.ClientIF.NoahClientConnect();
+                    noahClientConnect.GetNoahClientDataNoConnectCall(out ID, out strDOB, out PatientIndex, out strNoahPatientName, out PatientInformation, false, out showError);
 
                     return strNoahPatientName;
                 }
@@ -531,7 +531,7 @@ namespace NoahServerAdministration
             void GetConnectedClients()
             {
                 List<ConnectedPcClientInfo> connectionsInfo = _businessAPI.GetListOfConnectedPcClients();
-                List<ConnectedClientPc> usr = new List<ConnectedClientPc>(connectionsInfo.Count);
+                List<ConnectedClientPc> connectedClients = new List<ConnectedClientPc>(connectionsInfo.Count);
                 string currentPatientName = string.Empty;
 
                 string thisComputer = System.Environment.MachineName;
@@ -571,7 +571,7 @@ namespace NoahServerAdministration
                     };
 
 
-                    usr.Add(ClientPc);
+                    connectedClients.Add(ClientPc);
 
 
                     // Rows are added through the dispatcher so the grid only changes on its UI
