@@ -1179,7 +1179,6 @@ namespace NoahCfgDatabaseInterface
         {
             try
             {
-                var temp = new FileInfo(_tempPathFileName);
                 string zippedBackupName = _tempPathFileName + ".zip";
                 using (var zipStream = new ZipOutputStream(File.Create(zippedBackupName)))
                 {
