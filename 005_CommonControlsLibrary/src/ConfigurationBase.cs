@@ -258,8 +258,7 @@ namespace CommonControlsLibrary
         /// <returns></returns>
         private bool IsAttributeContainsInNode(XmlNode listField, string name)
         {
-            var found = listField.Attributes.Cast<XmlAttribute>().Any(xa => xa.Name.Contains(name));
-            return found;
+            return listField.Attributes.Cast<XmlAttribute>().Any(xa => xa.Name.Contains(name));
         }
 
         /// <summary>
@@ -270,8 +269,7 @@ namespace CommonControlsLibrary
         /// <returns></returns>
         private bool IsAttributeContainsInNodeValue(XmlNode listField, string name)
         {
-            var found = listField.Attributes.Cast<XmlAttribute>().Any(xa => xa.Value.Contains(name));
-            return found;
+            return listField.Attributes.Cast<XmlAttribute>().Any(xa => xa.Value.Contains(name));
         }
 
         /// <summary>
@@ -306,8 +304,7 @@ namespace CommonControlsLibrary
             {
                 var arrayByte = ObjectConverter.ConvertToByeArray(_defaultConfigData);
                 _configDataFromDbViaGPDP.PutConfigData(_dataType, _userID, _localeID, arrayByte);
-                var result = _configDataFromDbViaGPDP.GetConfigData(_dataType, _userID, _localeID);
-                return result;
+                return _configDataFromDbViaGPDP.GetConfigData(_dataType, _userID, _localeID);
             }
             catch (Exception ex)
             {

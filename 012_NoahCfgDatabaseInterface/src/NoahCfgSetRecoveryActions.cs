@@ -104,7 +104,7 @@ namespace NoahCfgDatabaseInterface
                 foreach (FailureAction failureAction in FailureActionsList)
                 {
                     Actions[idx] = (int)failureAction.Type;
-                    Actions[++idx] = (int)failureAction.Delay;
+                    Actions[++idx] = failureAction.Delay;
                     idx++;
                 }
 

@@ -15,43 +15,36 @@ namespace NoahCfgDatabaseInterface
 
         public int GetInt32(string column)
         {
-            int ret_value = reader.IsDBNull(reader.GetOrdinal(column)) ? 0 : (int)reader[column];
-            return ret_value;
+            return reader.IsDBNull(reader.GetOrdinal(column)) ? 0 : (int)reader[column];
         }
 
         public short GetInt16(string column)
         {
-            short ret_value = reader.IsDBNull(reader.GetOrdinal(column)) ? (short)0 : (short)reader[column];
-            return ret_value;
+            return reader.IsDBNull(reader.GetOrdinal(column)) ? (short)0 : (short)reader[column];
         }
 
         public float GetFloat(string column)
         {
-            float ret_value = reader.IsDBNull(reader.GetOrdinal(column)) ? (float)0.0 : (float)float.Parse(reader[column].ToString());
-            return ret_value;
+            return reader.IsDBNull(reader.GetOrdinal(column)) ? 0f : float.Parse(reader[column].ToString());
         }
 
         public bool GetBoolean(string column)
         {
-            bool ret_value = reader.IsDBNull(reader.GetOrdinal(column)) ? false : (bool)reader[column];
-            return ret_value;
+            return reader.IsDBNull(reader.GetOrdinal(column)) ? false : (bool)reader[column];
         }
 
         public string GetString(string column)
         {
-            string ret_value = reader.IsDBNull(reader.GetOrdinal(column)) ? null : reader[column].ToString();
-            return ret_value;
+            return reader.IsDBNull(reader.GetOrdinal(column)) ? null : reader[column].ToString();
         }
         public DateTime GetDateTime(string column)
         {
-            DateTime ret_value= reader.IsDBNull(reader.GetOrdinal(column)) ? defaultDate : (DateTime)reader[column];
-            return ret_value;
+            return reader.IsDBNull(reader.GetOrdinal(column)) ? defaultDate : (DateTime)reader[column];
         }
 
         public byte[] GetImage(string column)
         {
-            byte[] ret_value = reader.IsDBNull(reader.GetOrdinal(column)) ? null : (byte[])reader[column];
-            return ret_value;
+            return reader.IsDBNull(reader.GetOrdinal(column)) ? null : (byte[])reader[column];
         }
 
         public bool Read()

@@ -23,8 +23,7 @@ namespace NoahCfgDatabaseInterface
                         {
                             return this.ReadAllFileAsByteArray(fileName);
                         }
-                        byte[] memStream = _fileChunks[chunkNo];
-                        return memStream;
+                        return _fileChunks[chunkNo];
 		}
 		catch(Exception)
 		{

@@ -12,9 +12,7 @@ namespace NoahNetworkVerification
 
         public bool isAnyNetworkAvailable()
         {
-            bool retValue = false;
-            retValue = NetworkInterface.GetIsNetworkAvailable();
-            return retValue;
+            return NetworkInterface.GetIsNetworkAvailable();
         }
 
         public int GetloopbackIndex()
@@ -120,11 +118,7 @@ namespace NoahNetworkVerification
         /// <returns>The MAC address of the adapter</returns>
         private string GetPhysicalAddr(PhysicalAddress physicalAddress)
         {
-            string retValue = string.Empty;
-
-            retValue = physicalAddress.ToString();
-
-            return retValue;
+            return physicalAddress.ToString();
         }
 
         /// <summary>
@@ -428,9 +422,7 @@ namespace NoahNetworkVerification
         /// <returns>always false</returns>
         public bool isNoahConfiguredPortsOpen()
         {
-            bool retValue = false;
-
-            return retValue;
+            return false;
         }
 
         /// <summary>

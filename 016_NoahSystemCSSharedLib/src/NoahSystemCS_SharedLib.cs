@@ -257,8 +257,7 @@ namespace NoahSystemCS_SharedLib
 
         public static CoreUtil.LoginSystemInf FromNoah4LoginSystemInf(Noah4LoginSystemInf n4lsi)
         {
-            CoreUtil.LoginSystemInf lsi = new CoreUtil.LoginSystemInf(n4lsi.LoginSystemEnabled, n4lsi.LockAccountAfterBadAtempts, n4lsi.PasswordNeverExpires, n4lsi.PasswordExpiresAfter, n4lsi.ForcePasswordChange, n4lsi.PasswordReminder, n4lsi.ForceStrongPassword);
-            return lsi;
+            return new CoreUtil.LoginSystemInf(n4lsi.LoginSystemEnabled, n4lsi.LockAccountAfterBadAtempts, n4lsi.PasswordNeverExpires, n4lsi.PasswordExpiresAfter, n4lsi.ForcePasswordChange, n4lsi.PasswordReminder, n4lsi.ForceStrongPassword);
         }
 
         public static Noah4LoginSystemInf ToNoah4LoginSystemInf(CoreUtil.LoginSystemInf lsi)

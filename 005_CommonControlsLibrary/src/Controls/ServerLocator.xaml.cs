@@ -163,9 +163,7 @@ namespace CommonControlsLibrary.Controls
 			binForm.Binder = new PayloadBinder();
 			memStream.Write(arrBytes, 0, arrBytes.Length);
 			memStream.Seek(0, SeekOrigin.Begin);
-			Object obj = (Object)binForm.Deserialize(memStream);
-			
-			return obj;
+			return binForm.Deserialize(memStream);
 		}
 		
 		void BrowseButton_Click(object sender, RoutedEventArgs e)

@@ -93,8 +93,7 @@ namespace CommonControlsLibrary.Implementation
 
         public static string GetTextForProgressBar(string resNameResId)
         {
-           string resourceText=  Text.Get(resNameResId);
-           return resourceText;
+           return Text.Get(resNameResId);
         }
 
         public static int GetVersionNofromString(string versionNo)

@@ -63,11 +63,7 @@ namespace CommonControlsLibrary.Implementation
             PropertyInfo resourceMgr = resourceType.GetProperty(ResourceManagerName, ResourceBindingFlags);
             MethodInfo mgrGetter = resourceMgr.GetGetMethod(true);
 
-            object obj = mgrGetter.Invoke(null, null);
-
-            ResourceManager manager = (ResourceManager)obj;
-
-            return manager;
+            return (ResourceManager)mgrGetter.Invoke(null, null);
         }
         #endregion
 
@@ -104,8 +100,7 @@ namespace CommonControlsLibrary.Implementation
             else
             {
                 BrushConverter converter = new BrushConverter();
-                SolidColorBrush color = converter.ConvertFromString(resourceValue) as SolidColorBrush;
-                return color;
+                return converter.ConvertFromString(resourceValue) as SolidColorBrush;
             }
         }
 
@@ -116,9 +111,7 @@ namespace CommonControlsLibrary.Implementation
 
             BrushConverter converter = new BrushConverter();
             SolidColorBrush brushColor = converter.ConvertFromString(resourceValue) as SolidColorBrush;
-            Color color = brushColor.Color;
-
-            return color;
+            return brushColor.Color;
         }
 
         private double GetFontSize(string resourceValue, double defaultFontSize)

@@ -30,9 +30,7 @@ namespace CommonControlsLibrary.Implementation
 
         public static XDocument GetXDocument(byte[] byteArray)
         {
-            XDocument doc = XDocument.Parse(ByteArrayToStr(byteArray));
-
-            return doc;
+            return XDocument.Parse(ByteArrayToStr(byteArray));
         }
 
         private static string ByteArrayToStr(byte[] byteArray)
@@ -45,9 +43,7 @@ namespace CommonControlsLibrary.Implementation
 
         public static byte[] ConvertToByeArray(string strXmlData)
         {
-            byte[] bytestring = Encoding.UTF8.GetBytes(strXmlData);
-
-            return bytestring;
+            return Encoding.UTF8.GetBytes(strXmlData);
         }
 
         public static byte[] ConvertToByeArray(bool value)

@@ -191,8 +191,7 @@ namespace CommonControlsLibrary.Implementation
 			try
 			{
 				IEnumerable<PatientField> fieldsReturn = _patientFields.Where(field => field.NormalView != 0 && field.IsActive);
-				List<PatientField> normalViewList = fieldsReturn.OrderBy(field => field.NormalView).Select(m => m).ToList();
-				return normalViewList;
+				return fieldsReturn.OrderBy(field => field.NormalView).Select(m => m).ToList();
 			}
 			catch(Exception e)
 			{
@@ -206,8 +205,7 @@ namespace CommonControlsLibrary.Implementation
 			try
 			{
 				IEnumerable<PatientField> fieldsReturn = _patientFields.Where(field => field.AdvancedView != 0 && field.IsActive);
-				List<PatientField> advancedViewList = fieldsReturn.OrderBy(field => field.AdvancedView).Select(m => m).ToList();
-				return advancedViewList;
+				return fieldsReturn.OrderBy(field => field.AdvancedView).Select(m => m).ToList();
 			}
 			catch(Exception e)
 			{
@@ -876,9 +874,7 @@ namespace CommonControlsLibrary.Implementation
 		{
 			try
 			{
-				List<PatientField> requiredFieldList = _patientFields.Where(field => (field.IsRequired == true)).ToList();
-
-				return requiredFieldList;
+				return _patientFields.Where(field => (field.IsRequired == true)).ToList();
 			}
 			catch(Exception e)
 			{
