@@ -451,7 +451,7 @@ namespace NoahNetworkVerification
             }
             catch (SocketException socketException)
             {
-                if (socketException.ErrorCode == 10061)
+                if (socketException.ErrorCode == (int)SocketError.ConnectionRefused)
                 {
                     retValue = false;
                 }

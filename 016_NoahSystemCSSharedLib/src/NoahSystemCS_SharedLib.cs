@@ -91,7 +91,7 @@ namespace NoahSystemCS_SharedLib
 
             try
             {
-                string[] segments = serverPasswordHash.Split(":".ToArray());
+                string[] segments = serverPasswordHash.Split(Delimiter.ToArray());
                 version = int.Parse(segments[0]);
                 iterations = int.Parse(segments[1]);
                 salt = Convert.FromBase64String(segments[2]);
