@@ -1,5 +1,5 @@
 /*
- * A namespace of 004 that the latest-audiogram view model imports with nothing of its in it: an
+ * A namespace of BusinessSystemExternalControlsLibrary that the latest-audiogram view model imports with nothing of its in it: an
  * empty namespace isn't written into an assembly, so it is declared here, where it is imported.
  */
 namespace BusinessSystemExternalControlsLibrary.Properties

@@ -24,7 +24,7 @@ namespace PatientManagerControlsLibrary.ViewModel
 {
     /// <summary>
     /// The patient list: search, select, add, edit, delete, import and export of patients,
-    /// all through the patient manager and 019's import and export classes.
+    /// all through the patient manager and PatientManagerServer's import and export classes.
     /// </summary>
     public class PatientListControlViewModel : ViewModelBase
     {
