@@ -946,8 +946,8 @@ namespace PatientManagerServer.ImportExport
             else
             if (xmldata.GetType() == typeof(string))
             {
-                string xxislocate = (string)xmldata;
-                xmldomdoc.LoadXml(RemoveUnknownCharsFromString(xxislocate));
+                string xmlText = (string)xmldata;
+                xmldomdoc.LoadXml(RemoveUnknownCharsFromString(xmlText));
             }
             else
             {
@@ -984,8 +984,8 @@ namespace PatientManagerServer.ImportExport
             else
             if (xmldata.GetType() == typeof(string))
             {
-                string xxislocate = (string)xmldata;
-                xmldomdoc.LoadXml(RemoveUnknownCharsFromString(xxislocate));
+                string xmlText = (string)xmldata;
+                xmldomdoc.LoadXml(RemoveUnknownCharsFromString(xmlText));
             }
             else
             {

@@ -252,17 +252,16 @@ namespace PatientManagerServer.ImportExport
 
 
             UTF8Encoding enc = new UTF8Encoding();
-            byte[] testtest = dataOut as byte[];
+            byte[] dataBytes = dataOut as byte[];
             string a = enc.GetString(dataOut as byte[]);            
 
-            string ac = a;
-            if (ac != null &&  ac.Length > 0)             
+            if (a != null &&  a.Length > 0)             
             {
                 var xDoc = new XmlDocument();
                 xDoc.XmlResolver = null;
                 using (var ms = new MemoryStream())
                 {
-                    ms.Write(testtest, 0, testtest.Length);
+                    ms.Write(dataBytes, 0, dataBytes.Length);
                     ms.Position = 0;
                     xDoc.Load(ms);
                     ms.Close();
