@@ -257,7 +257,7 @@ namespace PatientManagerServer
             patients = new List<Patient>();
             try
             {
-                SortColumn[] columns_emun = MakeSortColumn(sortInf);
+                SortColumn[] sortColumns = MakeSortColumn(sortInf);
 
                 Noah4Patient[] noah4patients;
 
@@ -265,7 +265,7 @@ namespace PatientManagerServer
                 nsCommand.Command = Noah4SystemCommandEnum.GetPatients;
                 nsCommand.Data = new Noah4GetPatients() 
                                     { Page = page, PageSize = pageSize, 
-                                    Columns = columns.Split(','), SortColumns = columns_emun, 
+                                    Columns = columns.Split(','), SortColumns = sortColumns, 
                                     SortByRecentActionActivity = sortByRecentActionActivity, UserID = userID, InIDs = inIDs };
                 noah4patients = DatabaseCommandHandler(nsCommand) as Noah4Patient[];
                 

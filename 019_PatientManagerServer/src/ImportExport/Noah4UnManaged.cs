@@ -433,12 +433,12 @@ namespace PatientManagerServer.ImportExport
             {
                 m_ZipType = ZipCompressionAssembly.None;
                 // ICSharpLib erkennen
-                System.Reflection.Assembly asmb1 = AssemblyLoader("ICSharpCode.SharpZipLib");
-                if (asmb1 != null)
+                System.Reflection.Assembly zipAssembly = AssemblyLoader("ICSharpCode.SharpZipLib");
+                if (zipAssembly != null)
                 {
                     m_ZipType = ZipCompressionAssembly.ICSharpLib;
                 }
-                asmb1 = null;
+                zipAssembly = null;
             }
             catch (System.Exception ex)
             {
