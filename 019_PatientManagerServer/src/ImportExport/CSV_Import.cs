@@ -234,15 +234,13 @@ namespace PatientManagerServer.ImportExport
         /// <returns>the userID</returns>
         private int GetIdFromUserInits(string initials)
         {
-            int retval;
             object cmd = new Noah4SystemCommand()
             {
                 Command = Noah4SystemCommandEnum.GetUserIdFromUserInitials,
                 Data = initials
             };
             object retObj = DatabaseCommandHandler(cmd);
-            retval = Convert.ToInt32(retObj);
-            return retval;
+            return Convert.ToInt32(retObj);
         }
 
 

@@ -450,10 +450,8 @@ namespace PatientManagerServer.ImportExport
         {
             try
             {
-                System.Reflection.Assembly _tempAssembly;
                 // try to load usual dll
-                _tempAssembly = System.Reflection.Assembly.Load(LoadedAssemblyName);
-                return _tempAssembly;
+                return System.Reflection.Assembly.Load(LoadedAssemblyName);
             }
             catch (System.IO.FileNotFoundException)
             {
