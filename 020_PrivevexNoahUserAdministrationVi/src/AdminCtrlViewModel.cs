@@ -1288,7 +1288,6 @@ namespace Privevex.Noah.UserAdministration.ViewModel
         private UserRole[] GetUserRoles()
         {
             NoahSystemCS_SharedLib.UserRights bit5 = 0;
-            bit5 = 0;
             bit5 = bit5 | ToBit(false, NoahSystemCS_SharedLib.UserRights.SetUserCnfOptions);
             bit5 = bit5 | ToBit(SetUserPassword1, NoahSystemCS_SharedLib.UserRights.SetUserPassword);
             bit5 = bit5 | ToBit(ImportExportNative1, NoahSystemCS_SharedLib.UserRights.ImpExpNativeNoahFormat);
@@ -1304,7 +1303,6 @@ namespace Privevex.Noah.UserAdministration.ViewModel
             _userRoles[1].Rights = bit5;
 
             NoahSystemCS_SharedLib.UserRights bit16 = 0;
-            bit16 = 0;
             bit16 = bit16 | ToBit(false, NoahSystemCS_SharedLib.UserRights.SetUserCnfOptions);
             bit16 = bit16 | ToBit(SetUserPassword2, NoahSystemCS_SharedLib.UserRights.SetUserPassword);
             bit16 = bit16 | ToBit(ImportExportNative2, NoahSystemCS_SharedLib.UserRights.ImpExpNativeNoahFormat);
