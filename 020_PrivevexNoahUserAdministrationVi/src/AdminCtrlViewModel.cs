@@ -1287,35 +1287,35 @@ namespace Privevex.Noah.UserAdministration.ViewModel
         /// <returns></returns>
         private UserRole[] GetUserRoles()
         {
-            NoahSystemCS_SharedLib.UserRights bit5 = 0;
-            bit5 = bit5 | ToBit(false, NoahSystemCS_SharedLib.UserRights.SetUserCnfOptions);
-            bit5 = bit5 | ToBit(SetUserPassword1, NoahSystemCS_SharedLib.UserRights.SetUserPassword);
-            bit5 = bit5 | ToBit(ImportExportNative1, NoahSystemCS_SharedLib.UserRights.ImpExpNativeNoahFormat);
-            bit5 = bit5 | ToBit(ImportExportOther1, NoahSystemCS_SharedLib.UserRights.ImpExpOtherFormat);
-            bit5 = bit5 | ToBit(DeleteData1, NoahSystemCS_SharedLib.UserRights.DeleteData);
-            bit5 = bit5 | ToBit(PrintPatientDemoData1, NoahSystemCS_SharedLib.UserRights.PrintClientDemographicData);
-            bit5 = bit5 | ToBit(ViewNoahRelatedActions1, NoahSystemCS_SharedLib.UserRights.ViewNoahRelatedActions);
-            bit5 = bit5 | ToBit(PrintNoahRelatedActions1, NoahSystemCS_SharedLib.UserRights.PrintNoahRelatedActions);
-            bit5 = bit5 | ToBit(InstUinstModules1, NoahSystemCS_SharedLib.UserRights.InstUInstModules);
-            bit5 = bit5 | ToBit(DbAdm1, NoahSystemCS_SharedLib.UserRights.DBAdm);
-            bit5 = bit5 | ToBit(SetupPatientDemoData1, NoahSystemCS_SharedLib.UserRights.SetupClientDemographicData);
-            bit5 = bit5 | ToBit(ViewActivityFile1, NoahSystemCS_SharedLib.UserRights.ViewActivityLogFile);
-            _userRoles[1].Rights = bit5;
+            NoahSystemCS_SharedLib.UserRights level1Rights = 0;
+            level1Rights = level1Rights | ToBit(false, NoahSystemCS_SharedLib.UserRights.SetUserCnfOptions);
+            level1Rights = level1Rights | ToBit(SetUserPassword1, NoahSystemCS_SharedLib.UserRights.SetUserPassword);
+            level1Rights = level1Rights | ToBit(ImportExportNative1, NoahSystemCS_SharedLib.UserRights.ImpExpNativeNoahFormat);
+            level1Rights = level1Rights | ToBit(ImportExportOther1, NoahSystemCS_SharedLib.UserRights.ImpExpOtherFormat);
+            level1Rights = level1Rights | ToBit(DeleteData1, NoahSystemCS_SharedLib.UserRights.DeleteData);
+            level1Rights = level1Rights | ToBit(PrintPatientDemoData1, NoahSystemCS_SharedLib.UserRights.PrintClientDemographicData);
+            level1Rights = level1Rights | ToBit(ViewNoahRelatedActions1, NoahSystemCS_SharedLib.UserRights.ViewNoahRelatedActions);
+            level1Rights = level1Rights | ToBit(PrintNoahRelatedActions1, NoahSystemCS_SharedLib.UserRights.PrintNoahRelatedActions);
+            level1Rights = level1Rights | ToBit(InstUinstModules1, NoahSystemCS_SharedLib.UserRights.InstUInstModules);
+            level1Rights = level1Rights | ToBit(DbAdm1, NoahSystemCS_SharedLib.UserRights.DBAdm);
+            level1Rights = level1Rights | ToBit(SetupPatientDemoData1, NoahSystemCS_SharedLib.UserRights.SetupClientDemographicData);
+            level1Rights = level1Rights | ToBit(ViewActivityFile1, NoahSystemCS_SharedLib.UserRights.ViewActivityLogFile);
+            _userRoles[1].Rights = level1Rights;
 
-            NoahSystemCS_SharedLib.UserRights bit16 = 0;
-            bit16 = bit16 | ToBit(false, NoahSystemCS_SharedLib.UserRights.SetUserCnfOptions);
-            bit16 = bit16 | ToBit(SetUserPassword2, NoahSystemCS_SharedLib.UserRights.SetUserPassword);
-            bit16 = bit16 | ToBit(ImportExportNative2, NoahSystemCS_SharedLib.UserRights.ImpExpNativeNoahFormat);
-            bit16 = bit16 | ToBit(ImportExportOther2, NoahSystemCS_SharedLib.UserRights.ImpExpOtherFormat);
-            bit16 = bit16 | ToBit(DeleteData2, NoahSystemCS_SharedLib.UserRights.DeleteData);
-            bit16 = bit16 | ToBit(PrintPatientDemoData2, NoahSystemCS_SharedLib.UserRights.PrintClientDemographicData);
-            bit16 = bit16 | ToBit(ViewNoahRelatedActions2, NoahSystemCS_SharedLib.UserRights.ViewNoahRelatedActions);
-            bit16 = bit16 | ToBit(PrintNoahRelatedActions2, NoahSystemCS_SharedLib.UserRights.PrintNoahRelatedActions);
-            bit16 = bit16 | ToBit(InstUinstModules2, NoahSystemCS_SharedLib.UserRights.InstUInstModules);
-            bit16 = bit16 | ToBit(DbAdm2, NoahSystemCS_SharedLib.UserRights.DBAdm);
-            bit16 = bit16 | ToBit(SetupPatientDemoData2, NoahSystemCS_SharedLib.UserRights.SetupClientDemographicData);
-            bit16 = bit16 | ToBit(ViewActivityFile2, NoahSystemCS_SharedLib.UserRights.ViewActivityLogFile);
-            _userRoles[2].Rights = bit16;
+            NoahSystemCS_SharedLib.UserRights level2Rights = 0;
+            level2Rights = level2Rights | ToBit(false, NoahSystemCS_SharedLib.UserRights.SetUserCnfOptions);
+            level2Rights = level2Rights | ToBit(SetUserPassword2, NoahSystemCS_SharedLib.UserRights.SetUserPassword);
+            level2Rights = level2Rights | ToBit(ImportExportNative2, NoahSystemCS_SharedLib.UserRights.ImpExpNativeNoahFormat);
+            level2Rights = level2Rights | ToBit(ImportExportOther2, NoahSystemCS_SharedLib.UserRights.ImpExpOtherFormat);
+            level2Rights = level2Rights | ToBit(DeleteData2, NoahSystemCS_SharedLib.UserRights.DeleteData);
+            level2Rights = level2Rights | ToBit(PrintPatientDemoData2, NoahSystemCS_SharedLib.UserRights.PrintClientDemographicData);
+            level2Rights = level2Rights | ToBit(ViewNoahRelatedActions2, NoahSystemCS_SharedLib.UserRights.ViewNoahRelatedActions);
+            level2Rights = level2Rights | ToBit(PrintNoahRelatedActions2, NoahSystemCS_SharedLib.UserRights.PrintNoahRelatedActions);
+            level2Rights = level2Rights | ToBit(InstUinstModules2, NoahSystemCS_SharedLib.UserRights.InstUInstModules);
+            level2Rights = level2Rights | ToBit(DbAdm2, NoahSystemCS_SharedLib.UserRights.DBAdm);
+            level2Rights = level2Rights | ToBit(SetupPatientDemoData2, NoahSystemCS_SharedLib.UserRights.SetupClientDemographicData);
+            level2Rights = level2Rights | ToBit(ViewActivityFile2, NoahSystemCS_SharedLib.UserRights.ViewActivityLogFile);
+            _userRoles[2].Rights = level2Rights;
 
             return _userRoles;
         }
@@ -1328,31 +1328,31 @@ namespace Privevex.Noah.UserAdministration.ViewModel
         {
             if (ur != null)
             {
-                NoahSystemCS_SharedLib.UserRights bit5 = ur[1].Rights;
-                SetUserPassword1 = ToBool(bit5, NoahSystemCS_SharedLib.UserRights.SetUserPassword);
-                ImportExportNative1 = ToBool(bit5, NoahSystemCS_SharedLib.UserRights.ImpExpNativeNoahFormat);
-                ImportExportOther1 = ToBool(bit5, NoahSystemCS_SharedLib.UserRights.ImpExpOtherFormat);
-                DeleteData1 = ToBool(bit5, NoahSystemCS_SharedLib.UserRights.DeleteData);
-                PrintPatientDemoData1 = ToBool(bit5, NoahSystemCS_SharedLib.UserRights.PrintClientDemographicData);
-                ViewNoahRelatedActions1 = ToBool(bit5, NoahSystemCS_SharedLib.UserRights.ViewNoahRelatedActions);
-                PrintNoahRelatedActions1 = ToBool(bit5, NoahSystemCS_SharedLib.UserRights.PrintNoahRelatedActions);
-                InstUinstModules1 = ToBool(bit5, NoahSystemCS_SharedLib.UserRights.InstUInstModules);
-                DbAdm1 = ToBool(bit5, NoahSystemCS_SharedLib.UserRights.DBAdm);
-                SetupPatientDemoData1 = ToBool(bit5, NoahSystemCS_SharedLib.UserRights.SetupClientDemographicData);
-                ViewActivityFile1 = ToBool(bit5, NoahSystemCS_SharedLib.UserRights.ViewActivityLogFile);
+                NoahSystemCS_SharedLib.UserRights level1Rights = ur[1].Rights;
+                SetUserPassword1 = ToBool(level1Rights, NoahSystemCS_SharedLib.UserRights.SetUserPassword);
+                ImportExportNative1 = ToBool(level1Rights, NoahSystemCS_SharedLib.UserRights.ImpExpNativeNoahFormat);
+                ImportExportOther1 = ToBool(level1Rights, NoahSystemCS_SharedLib.UserRights.ImpExpOtherFormat);
+                DeleteData1 = ToBool(level1Rights, NoahSystemCS_SharedLib.UserRights.DeleteData);
+                PrintPatientDemoData1 = ToBool(level1Rights, NoahSystemCS_SharedLib.UserRights.PrintClientDemographicData);
+                ViewNoahRelatedActions1 = ToBool(level1Rights, NoahSystemCS_SharedLib.UserRights.ViewNoahRelatedActions);
+                PrintNoahRelatedActions1 = ToBool(level1Rights, NoahSystemCS_SharedLib.UserRights.PrintNoahRelatedActions);
+                InstUinstModules1 = ToBool(level1Rights, NoahSystemCS_SharedLib.UserRights.InstUInstModules);
+                DbAdm1 = ToBool(level1Rights, NoahSystemCS_SharedLib.UserRights.DBAdm);
+                SetupPatientDemoData1 = ToBool(level1Rights, NoahSystemCS_SharedLib.UserRights.SetupClientDemographicData);
+                ViewActivityFile1 = ToBool(level1Rights, NoahSystemCS_SharedLib.UserRights.ViewActivityLogFile);
 
-                NoahSystemCS_SharedLib.UserRights bit16 = ur[2].Rights;
-                SetUserPassword2 = ToBool(bit16, NoahSystemCS_SharedLib.UserRights.SetUserPassword);
-                ImportExportNative2 = ToBool(bit16, NoahSystemCS_SharedLib.UserRights.ImpExpNativeNoahFormat);
-                ImportExportOther2 = ToBool(bit16, NoahSystemCS_SharedLib.UserRights.ImpExpOtherFormat);
-                DeleteData2 = ToBool(bit16, NoahSystemCS_SharedLib.UserRights.DeleteData);
-                PrintPatientDemoData2 = ToBool(bit16, NoahSystemCS_SharedLib.UserRights.PrintClientDemographicData);
-                ViewNoahRelatedActions2 = ToBool(bit16, NoahSystemCS_SharedLib.UserRights.ViewNoahRelatedActions);
-                PrintNoahRelatedActions2 = ToBool(bit16, NoahSystemCS_SharedLib.UserRights.PrintNoahRelatedActions);
-                InstUinstModules2 = ToBool(bit16, NoahSystemCS_SharedLib.UserRights.InstUInstModules);
-                DbAdm2 = ToBool(bit16, NoahSystemCS_SharedLib.UserRights.DBAdm);
-                SetupPatientDemoData2 = ToBool(bit16, NoahSystemCS_SharedLib.UserRights.SetupClientDemographicData);
-                ViewActivityFile2 = ToBool(bit16, NoahSystemCS_SharedLib.UserRights.ViewActivityLogFile);
+                NoahSystemCS_SharedLib.UserRights level2Rights = ur[2].Rights;
+                SetUserPassword2 = ToBool(level2Rights, NoahSystemCS_SharedLib.UserRights.SetUserPassword);
+                ImportExportNative2 = ToBool(level2Rights, NoahSystemCS_SharedLib.UserRights.ImpExpNativeNoahFormat);
+                ImportExportOther2 = ToBool(level2Rights, NoahSystemCS_SharedLib.UserRights.ImpExpOtherFormat);
+                DeleteData2 = ToBool(level2Rights, NoahSystemCS_SharedLib.UserRights.DeleteData);
+                PrintPatientDemoData2 = ToBool(level2Rights, NoahSystemCS_SharedLib.UserRights.PrintClientDemographicData);
+                ViewNoahRelatedActions2 = ToBool(level2Rights, NoahSystemCS_SharedLib.UserRights.ViewNoahRelatedActions);
+                PrintNoahRelatedActions2 = ToBool(level2Rights, NoahSystemCS_SharedLib.UserRights.PrintNoahRelatedActions);
+                InstUinstModules2 = ToBool(level2Rights, NoahSystemCS_SharedLib.UserRights.InstUInstModules);
+                DbAdm2 = ToBool(level2Rights, NoahSystemCS_SharedLib.UserRights.DBAdm);
+                SetupPatientDemoData2 = ToBool(level2Rights, NoahSystemCS_SharedLib.UserRights.SetupClientDemographicData);
+                ViewActivityFile2 = ToBool(level2Rights, NoahSystemCS_SharedLib.UserRights.ViewActivityLogFile);
 
                 _userRoles = ur;
             }
@@ -1481,23 +1481,23 @@ namespace Privevex.Noah.UserAdministration.ViewModel
                 if(_CurrentUser.Role != null)
                 { 
                     NoahSystemCS_SharedLib.UserRights CurrentUserRights = _CurrentUser.Role.Rights;
-                    bool DisableAll = ToBool(CurrentUserRights, NoahSystemCS_SharedLib.UserRights.SetUserCnfOptions);
+                    bool canSetUserOptions = ToBool(CurrentUserRights, NoahSystemCS_SharedLib.UserRights.SetUserCnfOptions);
                     switch (_CurrentUser.Role.RoleID)
                     {
                         case RoleID.Administrator:
-                            EnableAll(DisableAll);
+                            EnableAll(canSetUserOptions);
                             break;
                         case RoleID.Level1:
-                            UserLevel1EnableAll(DisableAll);
+                            UserLevel1EnableAll(canSetUserOptions);
                             UserLevel2EnableAll(false);
-                            LogonAdmEnableAll(DisableAll);
+                            LogonAdmEnableAll(canSetUserOptions);
                             IsDefaultCommandEnabled = false;
                             IsNewEnabled = false;
                             break;
                         case RoleID.Level2:
-                            UserLevel2EnableAll(DisableAll);
+                            UserLevel2EnableAll(canSetUserOptions);
                             UserLevel1EnableAll(false);
-                            LogonAdmEnableAll(DisableAll);
+                            LogonAdmEnableAll(canSetUserOptions);
                             IsDefaultCommandEnabled = false;
                             IsNewEnabled = false;
                             break;
