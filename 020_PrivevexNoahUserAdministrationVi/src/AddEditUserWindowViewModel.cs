@@ -357,8 +357,8 @@ namespace Privevex.Noah.UserAdministration.ViewModel
         }
         private void OnOkCommand(object obj)
         {
-            bool InactiveUserKill = false;
-            User UC = null; ;
+            bool reuseInactiveUser = false;
+            User matchingUser = null; ;
             try
             {
                 Window Win = obj as Window;
@@ -377,17 +377,17 @@ namespace Privevex.Noah.UserAdministration.ViewModel
 
                 if (Users != null)
                 {
-                    if ((UC = Users.Find(uu => uu.UserName == _userName)) != null)
+                    if ((matchingUser = Users.Find(uu => uu.UserName == _userName)) != null)
                     {
-                        if ((!EditUser) || (EditUser && UC != SelectedUser))
+                        if ((!EditUser) || (EditUser && matchingUser != SelectedUser))
                         {
                             MessageBox.Show(LoadText("txtUserNameInUse"), MsgCaption, MessageBoxButton.OK, MessageBoxImage.Error);
                             return;
                         }
                     }
-                    if ((UC = Users.Find(uu => uu.Initials == _userInitials)) != null)
+                    if ((matchingUser = Users.Find(uu => uu.Initials == _userInitials)) != null)
                     {
-                        if ((!EditUser) || (EditUser && UC != SelectedUser))
+                        if ((!EditUser) || (EditUser && matchingUser != SelectedUser))
                         {
                             MessageBox.Show(LoadText("txtDuplicatesInitials"), MsgCaption, MessageBoxButton.OK, MessageBoxImage.Error);
                             return;
@@ -397,30 +397,30 @@ namespace Privevex.Noah.UserAdministration.ViewModel
                 }
                 if (InactiveUsers != null)
                 {
-                    if ((UC = InactiveUsers.Find(uu => uu.UserName == _userName)) != null)
+                    if ((matchingUser = InactiveUsers.Find(uu => uu.UserName == _userName)) != null)
                     {
-                        string usernameInUse = string.Format(LoadText("txtUserNameInactive"), _userName);
-                        if (MessageBox.Show(usernameInUse, MsgCaption, MessageBoxButton.YesNo, MessageBoxImage.Error)
+                        string question = string.Format(LoadText("txtUserNameInactive"), _userName);
+                        if (MessageBox.Show(question, MsgCaption, MessageBoxButton.YesNo, MessageBoxImage.Error)
                             == MessageBoxResult.No)
                         {
                             return;
                         }
                         else
                         {
-                            InactiveUserKill = true;
+                            reuseInactiveUser = true;
                         }
                     }
-                    else if ((UC = InactiveUsers.Find(uu => uu.Initials == _userInitials)) != null)
+                    else if ((matchingUser = InactiveUsers.Find(uu => uu.Initials == _userInitials)) != null)
                     {
-                        string usernameInUse = string.Format(LoadText("txtUserInitialsInactive"), _userInitials);
-                        if (MessageBox.Show(usernameInUse, MsgCaption, MessageBoxButton.YesNo, MessageBoxImage.Error)
+                        string question = string.Format(LoadText("txtUserInitialsInactive"), _userInitials);
+                        if (MessageBox.Show(question, MsgCaption, MessageBoxButton.YesNo, MessageBoxImage.Error)
                             == MessageBoxResult.No)
                         {
                             return;
                         }
                         else
                         {
-                            InactiveUserKill = true;
+                            reuseInactiveUser = true;
                         }
                     }
                 }
@@ -430,55 +430,55 @@ namespace Privevex.Noah.UserAdministration.ViewModel
                         return;
                     }
 
-                User U = new User();
+                User user = new User();
                 DateTime currentTime = DateTime.Now;
-                if (InactiveUserKill)
+                if (reuseInactiveUser)
                 {
-                    U.Id = UC.Id;
-                    U.CreateDate = UC.CreateDate;
-                    if (UC.Password != _userPassword)
+                    user.Id = matchingUser.Id;
+                    user.CreateDate = matchingUser.CreateDate;
+                    if (matchingUser.Password != _userPassword)
                     {
-                        U.LastChangedPswd = currentTime;
+                        user.LastChangedPswd = currentTime;
                     }
                     else
                     {
-                        U.LastChangedPswd = UC.LastChangedPswd;
+                        user.LastChangedPswd = matchingUser.LastChangedPswd;
                     }
                 }
                 else
                 {
-                    U.Id = UserID;
+                    user.Id = UserID;
                     if (EditUser)
                     {
-                        U.CreateDate = SelectedUser.CreateDate;
+                        user.CreateDate = SelectedUser.CreateDate;
                         if (SelectedUser.Password != _userPassword)
                         {
-                            U.LastChangedPswd = DateTime.Now;
+                            user.LastChangedPswd = DateTime.Now;
                         }
                         else
                         {
-                            U.LastChangedPswd = SelectedUser.LastChangedPswd;
+                            user.LastChangedPswd = SelectedUser.LastChangedPswd;
                         }
                     }
                     else
                     {
-                        U.CreateDate = currentTime;
-                        U.LastChangedPswd = currentTime;
+                        user.CreateDate = currentTime;
+                        user.LastChangedPswd = currentTime;
                     }
                 }
 
-                U.Name = _userFullName;
-                U.UserName = _userName;
-                U.Initials = _userInitials;
-                U.Password = (SelectedUser == null || (SelectedUser.Password != _userPassword)) ? _userPassword : null;
-                U.UserActive = true;
+                user.Name = _userFullName;
+                user.UserName = _userName;
+                user.Initials = _userInitials;
+                user.Password = (SelectedUser == null || (SelectedUser.Password != _userPassword)) ? _userPassword : null;
+                user.UserActive = true;
 
-                U.BusinessSystemSigning = BusinessSystemSigning;
-                U.BusinessSystemUserID = BusinessSystemUserID;
+                user.BusinessSystemSigning = BusinessSystemSigning;
+                user.BusinessSystemUserID = BusinessSystemUserID;
 
 
-                U.Role = _userManager.GetUserRole((NoahSystemCS_SharedLib.RoleID)SelectedUserLevel.ID);
-                _userManager.PutUser(U);
+                user.Role = _userManager.GetUserRole((NoahSystemCS_SharedLib.RoleID)SelectedUserLevel.ID);
+                _userManager.PutUser(user);
                 Win.DialogResult = true;
 
             }
