@@ -145,14 +145,14 @@ namespace PatientManagerGUI
             // The file name is the assembly file name plus ".config". For an assembly Tool.exe
             // this gives Tool.exe.config, looked up under CommonApplicationData in
             // PRIVEVEX\Noah\ConfigFiles.
-            string configFileChef = Path.GetFileName(System.Reflection.Assembly.GetExecutingAssembly().Location + ".config");
-            string configFileUrl = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.CommonApplicationData), string.Format(@"PRIVEVEX{0}Noah{0}ConfigFiles{0}{1}", Path.DirectorySeparatorChar, Path.GetFileName(configFileChef)));
-            FileInfo configFileInfo = new FileInfo(configFileUrl);
+            string configFileName = Path.GetFileName(System.Reflection.Assembly.GetExecutingAssembly().Location + ".config");
+            string configFilePath = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.CommonApplicationData), string.Format(@"PRIVEVEX{0}Noah{0}ConfigFiles{0}{1}", Path.DirectorySeparatorChar, Path.GetFileName(configFileName)));
+            FileInfo configFileInfo = new FileInfo(configFilePath);
             // If the file is missing, neither the app domain config path nor log4net is changed
             // here.
             if (configFileInfo.Exists)
             {
-                AppDomain.CurrentDomain.SetData("APP_CONFIG_FILE", configFileUrl);
+                AppDomain.CurrentDomain.SetData("APP_CONFIG_FILE", configFilePath);
                 // ConfigureAndWatch also reloads the log4net settings whenever the file changes.
                 log4net.Config.XmlConfigurator.ConfigureAndWatch(log4net.LogManager.GetRepository(), configFileInfo);
             }

@@ -63,12 +63,12 @@ namespace PatientManagerGUI
                 }
                 else
                 {
-                    var pointerMVVM = (win as MainWindow)._mainWindowViewModel;
+                    var mainWindowViewModel = (win as MainWindow)._mainWindowViewModel;
 
                     // Call the VM, and set the OnPatientSelect			
-                    if (pointerMVVM != null)
+                    if (mainWindowViewModel != null)
                     {
-                        pointerMVVM.PatientSelected += new PatientSelectedDelegate(_mvvm_PatientSelected);
+                        mainWindowViewModel.PatientSelected += new PatientSelectedDelegate(_mvvm_PatientSelected);
                         try
                         {
                             if (PatientIDs != null && PatientIDs.Length > 0) ((MainWindow)win)._mainWindowViewModel._PatientListControlViewModel.inIDs = PatientIDs;
@@ -82,7 +82,7 @@ namespace PatientManagerGUI
                         finally
                         {
                             if (PatientIDs != null && PatientIDs.Length > 0) ((MainWindow)win)._mainWindowViewModel._PatientListControlViewModel.inIDs = null;
-                            pointerMVVM.PatientSelected -= new PatientSelectedDelegate(_mvvm_PatientSelected);
+                            mainWindowViewModel.PatientSelected -= new PatientSelectedDelegate(_mvvm_PatientSelected);
                             autoEvent.Reset();
                         }
                     }

@@ -458,8 +458,8 @@ namespace PatientManagerGUI.ViewModel
                     {
                         // 2022/05/26 added to check if patient is already in use
                         int lockingUserId = 0;
-                        var reuslt = _businessServer.SetCurrentPatientID(newPatientID, out lockingUserId);
-                        if (!reuslt)
+                        var result = _businessServer.SetCurrentPatientID(newPatientID, out lockingUserId);
+                        if (!result)
                         {
                             // patient is locked
                             int messageId;
