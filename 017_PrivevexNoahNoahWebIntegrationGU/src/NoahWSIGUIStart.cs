@@ -22,28 +22,28 @@ namespace Privevex.Noah.NoahWebIntegrationGUIStart
         /// </summary>
         public PatientsBespid GetPatientByFirstLastName(string firstname, string lastname)
         {
-            PatientsBespid patienbespid = new PatientsBespid();
+            PatientsBespid patientBespids = new PatientsBespid();
             try
             {
                 if (log.IsDebugEnabled)
                 {
                     log.DebugFormat("NoahWSIGUIStart.GetPatientByFirstLastName: Enter");
                 }
-                if (!GetIpAdd())
+                if (!IsLocalCall())
                 {
                     throw new Exception("Outside calls to this service is not allowed");
                 }
                 GetNoahClientConnection();
-                patienbespid.Firstname = firstname;
-                patienbespid.Lastname = lastname;
-                patienbespid.Bespids = _NoahClient.GetPatientByFirstLastName(firstname, lastname);
+                patientBespids.Firstname = firstname;
+                patientBespids.Lastname = lastname;
+                patientBespids.Bespids = _NoahClient.GetPatientByFirstLastName(firstname, lastname);
 
             }
             catch (Exception ex)
             {
                 log.ErrorFormat("NoahWSIGUIStart.GetPatientByFirstLastName: Exception caught: {0}", ex);
             }
-            return patienbespid;
+            return patientBespids;
         }
 
         /// <summary>
@@ -58,7 +58,7 @@ namespace Privevex.Noah.NoahWebIntegrationGUIStart
                 {
                     log.DebugFormat("NoahWSIGUIStart.SetPatientByBESPID: Enter");
                 }
-                if (!GetIpAdd())
+                if (!IsLocalCall())
                 {
                     throw new Exception("Outside calls to this service is not allowed");
                 }
@@ -84,7 +84,7 @@ namespace Privevex.Noah.NoahWebIntegrationGUIStart
                 {
                     log.DebugFormat("NoahWSIGUIStart.SetPatientByBESPIDAandStartsGUI: Enter");
                 }
-                if (!GetIpAdd())
+                if (!IsLocalCall())
                 {
                     throw new Exception("Outside calls to this service is not allowed");
                 }
@@ -115,7 +115,7 @@ namespace Privevex.Noah.NoahWebIntegrationGUIStart
                 {
                     log.DebugFormat("NoahWSIGUIStart.StartsGUI: Enter");
                 }
-                if(!GetIpAdd())
+                if(!IsLocalCall())
                 {
                     throw new Exception("Outside calls to this service is not allowed");
                 }
@@ -132,7 +132,7 @@ namespace Privevex.Noah.NoahWebIntegrationGUIStart
         /// <summary>
         ///  makes sure the call is not coming from the outside, if it does we will return false
         /// </summary>
-        private bool GetIpAdd()
+        private bool IsLocalCall()
         {
             bool result = false;
 

@@ -41,11 +41,11 @@ namespace Privevex.Noah.NoahWebIntegrationGUIStart
                         "NoahWSIGUIStartHost.OnStart: ");
 
                 }
-                Uri servicePort = GetServicePort() ?? new Uri(string.Format(_DefaultAddress, Environment.MachineName));
-                if (servicePort != null)
+                Uri serviceAddress = GetConfiguredAddress() ?? new Uri(string.Format(_DefaultAddress, Environment.MachineName));
+                if (serviceAddress != null)
                 {
                     
-                    baseAddress.Add(servicePort);
+                    baseAddress.Add(serviceAddress);
                     serviceHost = new WebServiceHost(typeof(NoahWSIGUIStart), baseAddress.ToArray());
                 }
               
@@ -89,12 +89,12 @@ namespace Privevex.Noah.NoahWebIntegrationGUIStart
         }
 
         private string _DefaultAddress = "http://{0}:8080/NoahWebIntegrationGUIStart";
-        private Uri GetServicePort()
+        private Uri GetConfiguredAddress()
         {
             if (log.IsDebugEnabled)
             {
                 log.DebugFormat(
-                   "Privevex.Noah.NoahWebIntegrationGUIStart::GetServicePort: Enter");
+                   "Privevex.Noah.NoahWebIntegrationGUIStart::GetConfiguredAddress: Enter");
 
             }
             WriteEventToWindowsLog("NoahWebIntegrationGUIStart", "Getting Service port");
