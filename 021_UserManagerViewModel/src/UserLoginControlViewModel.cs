@@ -1060,14 +1060,14 @@ namespace UserManager.ViewModel
                     count++;
             }
 
-            List<NoahSystemCS_SharedLib.Noah4Module> names = new List<NoahSystemCS_SharedLib.Noah4Module>();
+            List<NoahSystemCS_SharedLib.Noah4Module> installedModules = new List<NoahSystemCS_SharedLib.Noah4Module>();
             count = 0;
             foreach (Privevex.Noah.BusinessAPI.Module module in _businessApi.Modules)
             {
                 if (module.Manufacturer.Code == 1)
                 {
-                    NoahSystemCS_SharedLib.Noah4Module module4 = new NoahSystemCS_SharedLib.Noah4Module { BuildNo = BuildNo3Digits(module.ModuleVersionNumber), Name = module.Name, ModuleId = module.ModuleID };
-                    names.Add(module4);
+                    NoahSystemCS_SharedLib.Noah4Module noah4Module = new NoahSystemCS_SharedLib.Noah4Module { BuildNo = BuildNo3Digits(module.ModuleVersionNumber), Name = module.Name, ModuleId = module.ModuleID };
+                    installedModules.Add(noah4Module);
                     count++;
                 }
             }
@@ -1084,12 +1084,12 @@ namespace UserManager.ViewModel
 
             if (obj != null)
             {
-                NoahSystemCS_SharedLib.Noah4ConfigurationDataByPropertyValue[] retVales = obj as NoahSystemCS_SharedLib.Noah4ConfigurationDataByPropertyValue[];
-                string[] returnVals = retVales[0].Value.Split(";".ToCharArray()[0]);
-                if (log.IsDebugEnabled) log.DebugFormat("UserLoginControlViewModel.GetModulesReadyForUpdate: Noah4ConfigurationDataByPropertyValue = {0}", retVales[0].Value);
+                NoahSystemCS_SharedLib.Noah4ConfigurationDataByPropertyValue[] downloadedModules = obj as NoahSystemCS_SharedLib.Noah4ConfigurationDataByPropertyValue[];
+                string[] returnVals = downloadedModules[0].Value.Split(";".ToCharArray()[0]);
+                if (log.IsDebugEnabled) log.DebugFormat("UserLoginControlViewModel.GetModulesReadyForUpdate: Noah4ConfigurationDataByPropertyValue = {0}", downloadedModules[0].Value);
                 for (int i = 0; i + 1 < returnVals.Length; i += 2)
                 {
-                    Noah4Module tmpMod = names.Find(delegate(Noah4Module item) { return item.Name.ToUpper() == returnVals[i].ToUpper() && item.BuildNo == returnVals[i + 1]; });
+                    Noah4Module tmpMod = installedModules.Find(delegate(Noah4Module item) { return item.Name.ToUpper() == returnVals[i].ToUpper() && item.BuildNo == returnVals[i + 1]; });
                     if (tmpMod == null)
                         availableModules.Add(new Noah4Module { BuildNo = returnVals[i + 1], Name = returnVals[i] });
                 }
