@@ -1,5 +1,5 @@
 /*
- * The product's logger (016's log4net.log) under the names the patient tool's files use: plain log
+ * The product's logger (NoahSystemCS_SharedLib's log4net.log) under the names the patient tool's files use: plain log
  * and LogHelper.log. App and MainWindow also import Privevex.Noah.StandardModule.Misc, a namespace
  * with nothing of theirs in it.
  */
