@@ -150,17 +150,51 @@ public class NoahCfgDatabaseTests
     [Fact]
     public void LogFileIsSplitIntoChunksReadByIndex()
     {
-        string log = Path.Combine(NewFolder("logs"), "client.log");
-        byte[] bytes = Enumerable.Range(0, 2 * 64 * 1024 + 100).Select(i => (byte)i).ToArray();
-        File.WriteAllBytes(log, bytes);
+        string logs = Directory.CreateDirectory(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "PRIVEVEX", "Noah", "Logs")).FullName;
+        string log = Path.Combine(logs, "client-" + Guid.NewGuid().ToString("N") + ".log");
+        string small = Path.Combine(logs, "small-" + Guid.NewGuid().ToString("N") + ".log");
+        string beside = Path.Combine(Path.GetDirectoryName(logs), "beside-" + Guid.NewGuid().ToString("N") + ".log");
+        try
+        {
+            byte[] bytes = Enumerable.Range(0, 2 * 64 * 1024 + 100).Select(i => (byte)i).ToArray();
+            File.WriteAllBytes(log, bytes);
 
-        Assert.Equal(3, Send(Noah4EngineCommandEnum.GetNumberOfChuncksFromFile, log));
-        Assert.Equal(bytes.Skip(2 * 64 * 1024).ToArray(), Send(Noah4EngineCommandEnum.GetChunckFromFile, "2;" + log));
+            Assert.Equal(3, Send(Noah4EngineCommandEnum.GetNumberOfChuncksFromFile, log));
+            Assert.Equal(bytes.Skip(2 * 64 * 1024).ToArray(), Send(Noah4EngineCommandEnum.GetChunckFromFile, "2;" + log));
+            string name = Path.GetFileName(log);
+            Assert.Equal("Copy /b \"" + name + ".0\"+\"" + name + ".1\"+\"" + name + ".2\" \"" + name + "\"", Send(Noah4EngineCommandEnum.GetCollectComand, log));
 
-        string small = Path.Combine(NewFolder("logs"), "small.log");
-        File.WriteAllBytes(small, new byte[] { 1, 2, 3 });
-        using (new FileStream(small, FileMode.Open, FileAccess.Read, FileShare.Read)) // open elsewhere, so no one may write it
-            Assert.Equal(new byte[] { 1, 2, 3 }, Send(Noah4EngineCommandEnum.GetChunckFromFile, "0;" + small));
+            File.WriteAllBytes(small, new byte[] { 1, 2, 3 });
+            using (new FileStream(small, FileMode.Open, FileAccess.Read, FileShare.Read)) // open elsewhere, so no one may write it
+                Assert.Equal(new byte[] { 1, 2, 3 }, Send(Noah4EngineCommandEnum.GetChunckFromFile, "0;" + Path.GetFileName(small)));
+
+            // only the server's log folder is read
+            string outside = Path.Combine(NewFolder("logs"), "other.log");
+            File.WriteAllBytes(outside, new byte[] { 4 });
+            Assert.Null(Send(Noah4EngineCommandEnum.GetChunckFromFile, "0;" + outside));
+            File.Copy(outside, beside);
+            Assert.Null(Send(Noah4EngineCommandEnum.GetChunckFromFile, "0;" + Path.Combine(logs, "..", Path.GetFileName(beside))));
+            Assert.Null(Send(Noah4EngineCommandEnum.GetNumberOfChuncksFromFile, outside));
+            Assert.Null(Send(Noah4EngineCommandEnum.GetChunckFromFile, "0"));
+        }
+        finally
+        {
+            File.Delete(log);
+            File.Delete(small);
+            File.Delete(beside);
+        }
+    }
+
+    [Fact]
+    public void ModuleUpdateListHoldsModulesWithANewerBuild()
+    {
+        Send(Noah4EngineCommandEnum.PutConfigurationDataByPropertyValue, Property("Fit_ProductName", "Value", "Fit"));
+        Send(Noah4EngineCommandEnum.PutConfigurationDataByPropertyValue, Property("Fit_FileName", "Value", "Fit.exe"));
+        Send(Noah4EngineCommandEnum.PutConfigurationDataByPropertyValue, Property("Fit_BuildNumber", "Value", "2.0.0.1"));
+        Send(Noah4EngineCommandEnum.PutConfigurationDataByPropertyValue, Property("Fit_NewVersion", "Value", "1"));
+
+        Assert.Equal("Fit", Db.GetUnInstalledModulesDef(new[] { new Noah4Module { Name = "Fit", BuildNo = "1.10.0.1" } }).Single().Name);
+        Assert.Null(Db.GetUnInstalledModulesDef(new[] { new Noah4Module { Name = "Fit", BuildNo = "10.0.0.1" } }));
     }
 
     [Fact]

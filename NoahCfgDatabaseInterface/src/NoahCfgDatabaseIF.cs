@@ -544,6 +544,11 @@ namespace NoahCfgDatabaseInterface
             if (log.IsWarnEnabled)
               log.WarnFormat("Service '{0}' failed to start within '{1}' seconds", _NoahUpdateServiceName, timeout.Seconds);
           }
+          catch (InvalidOperationException ex)
+          {
+            if (log.IsWarnEnabled)
+              log.WarnFormat("Service '{0}' could not be stopped: {1}", _NoahUpdateServiceName, ex);
+          }
           finally
           {
             if (log.IsDebugEnabled)
@@ -604,6 +609,18 @@ namespace NoahCfgDatabaseInterface
               if (log.IsDebugEnabled)
                 log.DebugFormat("Leave: {0}", System.Reflection.MethodBase.GetCurrentMethod().Name);
             }
+        }
+
+        /// <summary>
+        /// The full path of a file in the server's log folder, where a bare file name is looked up; null for a path outside it
+        /// </summary>
+        private static string GetLogFilePath(string fileName)
+        {
+            if (fileName == null)
+                return null;
+            string logFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), string.Format("PRIVEVEX{0}Noah{0}Logs", Path.DirectorySeparatorChar));
+            string logFilePath = Path.GetFullPath(Path.Combine(logFolder, fileName));
+            return logFilePath.StartsWith(logFolder + Path.DirectorySeparatorChar, StringComparison.OrdinalIgnoreCase) ? logFilePath : null;
         }
 
         /// <summary>
@@ -758,6 +775,7 @@ namespace NoahCfgDatabaseInterface
                             
                             if (logChunkPathNoOfChunks == "NoahServerService.log")
                               logChunkPathNoOfChunks = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), string.Format("PRIVEVEX{0}Noah{0}Logs{0}{1}",Path.DirectorySeparatorChar, "NoahServerService.log"));
+                            logChunkPathNoOfChunks = GetLogFilePath(logChunkPathNoOfChunks);
 
                             if (logChunkPathNoOfChunks != null)
                             {
@@ -775,14 +793,16 @@ namespace NoahCfgDatabaseInterface
                             {
                                 
                                 string[] tmp = logChunkIndexAndPath.Split(new char[] { ';' }, 2);
-                                string logChunkPath;
+                                string logChunkPath = null;
                                 if (logChunkIndexAndPath.Contains("NoahServerService.log"))
                                   logChunkPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), string.Format("PRIVEVEX{0}Noah{0}Logs{0}{1}", Path.DirectorySeparatorChar, "NoahServerService.log"));
-                                else
-                                  logChunkPath = tmp[1];
+                                else if (tmp.Length == 2)
+                                  logChunkPath = GetLogFilePath(tmp[1]);
 
                                 int i = -1;
-                                if (Int32.TryParse(tmp[0], out i))
+                                if (logChunkPath == null)
+                                    noahEngineDataObject = null;
+                                else if (Int32.TryParse(tmp[0], out i))
                                 {
                                 SmartFileSplitter splitter = new SmartFileSplitter();
                                 noahEngineDataObject = splitter.GetFileChunk(logChunkPath, i);
@@ -798,6 +818,7 @@ namespace NoahCfgDatabaseInterface
 
                           if (logFilePath == "NoahServerService.log")
                             logFilePath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), string.Format("PRIVEVEX{0}Noah{0}Logs{0}{1}", Path.DirectorySeparatorChar, "NoahServerService.log"));
+                          logFilePath = GetLogFilePath(logFilePath);
 
                           if (logFilePath != null)
                           {
@@ -1388,11 +1409,11 @@ namespace NoahCfgDatabaseInterface
                             {
                                 string[] newver = module.BuildNo.Split(delimChar);
                                 string[] oldver = foundListModule.BuildNo.Split(delimChar);
-                                int iVal;
-                                if (int.TryParse(newver[0] + newver[1] + newver[2], out iVal))
+                                Version iVal;
+                                if (Version.TryParse(newver[0] + "." + newver[1] + "." + newver[2], out iVal))
                                 {
-                                    int curVal;
-                                    int.TryParse(oldver[0] + oldver[1] + oldver[2], out curVal);
+                                    Version curVal;
+                                    Version.TryParse(oldver[0] + "." + oldver[1] + "." + oldver[2], out curVal);
                                     if (curVal < iVal)
                                     {
                                         if (returnVal.Find(delegate(Noah4Module item)

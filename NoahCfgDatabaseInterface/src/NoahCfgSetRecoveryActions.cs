@@ -91,9 +91,9 @@ namespace NoahCfgDatabaseInterface
 
                 List<FailureAction> FailureActionsList = new List<FailureAction>();
 
-                FailureActionsList.Add(new FailureAction(this.FirstFailure, 60000));
-                FailureActionsList.Add(new FailureAction(this.SecondFailure, 120000));
-                FailureActionsList.Add(new FailureAction(this.SubsequentFailure, 0));
+                FailureActionsList.Add(new FailureAction(this.FirstFailure, this.FirstFailureDelay));
+                FailureActionsList.Add(new FailureAction(this.SecondFailure, this.SecondFailureDelay));
+                FailureActionsList.Add(new FailureAction(this.SubsequentFailure, this.SubsequentFailureDelay));
                 int NumberOfFailureActions = FailureActionsList.Count;
 
                 //SC_ACTION each contain two variables 
@@ -166,9 +166,9 @@ namespace NoahCfgDatabaseInterface
         }
 
         public RecoverAction FirstFailure { get; set; }
-        public int FirstFailureDelay { get; set; }
+        public int FirstFailureDelay { get; set; } = 60000;
         public RecoverAction SecondFailure { get; set; }
-        public int SecondFailureDelay { get; set; }
+        public int SecondFailureDelay { get; set; } = 120000;
         public RecoverAction SubsequentFailure { get; set; }
         public int SubsequentFailureDelay { get; set; }
         public string ServiceName { get; set; }

@@ -57,6 +57,7 @@ namespace NoahCfgDatabaseInterface
 		try
 		{
 			_fileChunks = null;
+			_Tempfilenames = null;
 			using (FileStream FS = new FileStream(fileName,FileMode.Open,FileAccess.Read))
 			{
 			int pkgSize = _PackageSize*1024;
@@ -82,6 +83,7 @@ namespace NoahCfgDatabaseInterface
 					FS.Read(data,0,pkgSize);
 				}
                                 _fileChunks.Add(data);
+				_Tempfilenames += (i > 0 ? "+" : "") + "\"" + fName + "." + i + "\"";
 			}
 			FS.Close();
 			}
