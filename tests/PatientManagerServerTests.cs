@@ -310,4 +310,17 @@ public class PatientManagerServerTests : IDisposable
         }
         Assert.Equal(new[] { "a A", "b B", "c C", "d D", "e E" }, server.Patients.Select(p => p.FirstName + " " + p.LastName));
     }
+
+    [Fact]
+    public void CsvImportReadsQuotedFieldsAndStartsAPatientOnEachRow()
+    {
+        File.WriteAllLines(file, new[] { "LastName,FirstName,Address1", "Adams,Ann,\"1 Main St, Suite 2\"", "", "Baker,Bob", "Clark,Cy,Elm St,extra", "Dunn,Di,\"Back \"\"door\"\"\nYard\"" });
+        CSV_Import import = new CSV_Import(file, api, false);
+        foreach (Noah4PatientDirectory patient in import.readCSV())
+        {
+            import.ImportPatient(patient);
+        }
+        Assert.Equal(new[] { "Ann Adams 1 Main St, Suite 2", "Bob Baker ", "Cy Clark Elm St", "Di Dunn Back \"door\"\nYard" },
+            server.Patients.Select(p => p.FirstName + " " + p.LastName + " " + p.Address1));
+    }
 }

@@ -5,6 +5,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using Microsoft.VisualBasic.FileIO;
 using Privevex.Noah.BusinessAPI;
 using NoahSystemCS_SharedLib;
 
@@ -69,7 +70,7 @@ namespace PatientManagerServer.ImportExport
                 noah4PD.Capacity = valueList.Count / (_Noah4PatientFieldInfos.Length - 3);// calculate the number of patients needed, patientguid and patientno and forceid are not part it
 
                 // create a temp data storage with default values
-                int count = 0;
+                int row = valueList[0].Item2;
                 Noah4PatientDirectory tmpData = null;
                 tmpData = new Noah4PatientDirectory();
                 tmpData.offset = 0;
@@ -79,10 +80,9 @@ namespace PatientManagerServer.ImportExport
                 foreach (var val in valueList)
                 {
                     // check if the value is not part of the actual patient anymore, if so store it, create a new one and set the new value
-                    if (count < _ColumnsList.Count)
+                    if (val.Item2 == row)
                     {
                         SetFieldInNoah4Patient(ref tmpData, val);
-                        count++;
                     }
                     else
                     {
@@ -95,7 +95,7 @@ namespace PatientManagerServer.ImportExport
                         tmpData.ImportOption = NativeImportOptions.New;
                         //set the value
                         SetFieldInNoah4Patient(ref tmpData, val);
-                        count = 1;
+                        row = val.Item2;
 
                     }
 
@@ -366,17 +366,16 @@ namespace PatientManagerServer.ImportExport
 
             try
             {
-                using (var sr = new StreamReader(_FileName))
+                using (var sr = new TextFieldParser(_FileName) { Delimiters = new[] { CSVSeparator.ToString() }, TrimWhiteSpace = false })
                 {
-                    string line;
                     string[] columns;
 
                     int rowcounter = 0;// count the row number
 
-                    while ((line = sr.ReadLine()) != null)
+                    while (!sr.EndOfData)
                     {
 
-                        columns = line.Split(CSVSeparator);
+                        columns = sr.ReadFields();
                         // header line - store columns to get the column number for the value mapping =>  Tuple<column number, column name>
                         if (rowcounter == 0)
                         {
