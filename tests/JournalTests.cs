@@ -188,6 +188,14 @@ public class JournalTests : ICallbackHandler, IDisposable
         Assert.Equal("scan two", System.Text.Encoding.Default.GetString(entries.Single(e => e.Subject == "Second").AttachedFiles.Single().Data));
     }
 
+    [Fact]
+    public void SavingAnEntryAgainKeepsOneCopyOfItsAttachedFile()
+    {
+        JournalEntry entry = Save("Report", "see file", DateTime.Today, File("report.txt", "hearing report"));
+        JournalModuleLogic.SaveJournalEntry(entry);
+        Assert.Single(Current.Sessions[0].Actions.Where(action => action.Description == "report.txt"));
+    }
+
     private static JournalEntry OtherModulesNote(DateTime date, int sessionID)
     {
         NoahServer.Instance.Actions.Add(new Noah4Action { ID = NoahServer.Instance.NextId(), SessionID = sessionID, ModuleID = (1 << 16) + 7, DataTypeCode = 0x100, DataFmtStd = 100, Description = "Other", PublicBlob = new byte[0], CreateDate = date });

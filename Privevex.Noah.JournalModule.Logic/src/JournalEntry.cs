@@ -672,6 +672,7 @@ namespace Privevex.Noah.JournalModule.Logic
 					//If it's postdated then add it there.
 					JournalModuleLogic.ModuleAPI.CurrentPatient.AddNonCurrentAction(Date, action);
 				}
+				attachedFile.FileAction = action;
 			}
 			catch (Exception ex)
 			{

@@ -251,6 +251,7 @@ namespace Privevex.Noah.JournalModule.UI
 
             Encoding enc = Encoding.Default;
             string strText;
+            List<string> shownBodies = journalEntries.Select(item => item.Body).ToList();
             foreach (JournalEntry item in journalEntries)
             {
                 System.Windows.Controls.RichTextBox rtb = new System.Windows.Controls.RichTextBox();
@@ -275,6 +276,8 @@ namespace Privevex.Noah.JournalModule.UI
             }
 
             PrintFlowDocument(GenerateFlowDocumentForJournalPrinting(journalEntries));
+            for (int i = 0; i < journalEntries.Count; i++)
+                journalEntries[i].Body = shownBodies[i];
         }
 
         private FlowDocument GenerateFlowDocumentForJournalPrinting(List<Logic.JournalEntry> journalEntries)
@@ -322,9 +325,9 @@ namespace Privevex.Noah.JournalModule.UI
                     TextRange content = new TextRange(rtb.Document.ContentStart, rtb.Document.ContentEnd);
 
                     content.Save(stream, DataFormats.Rtf);
-                    content.Text = "";
 
                     doc.Blocks.AddRange(rtb.Document.Blocks.ToList());
+                    content.Text = "";
                 }
             }
 
@@ -356,7 +359,7 @@ namespace Privevex.Noah.JournalModule.UI
 
 
             
-            this.Close();
+            docViewer.Print();
         }
     }
 
