@@ -100,6 +100,7 @@ public class CommonControlsTests
 
         Assert.True(update);
         Assert.Contains("server has version 4.5.1 and this client version 4.4.2: the client must be updated", message);
+        Assert.True(Helper.GetVersionNofromString("4.5.1.200") > Helper.GetVersionNofromString("4.1.5.200"));
     }
 
     [Fact]

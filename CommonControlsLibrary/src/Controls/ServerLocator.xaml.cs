@@ -43,7 +43,7 @@ namespace CommonControlsLibrary.Controls
 			public override Type BindToType(string assemblyName, string typeName)
 			{
 				Type type = Type.GetType(typeName + ", " + assemblyName, false);
-				if (type != null && (type.Assembly == typeof(CommonUtil.Payload).Assembly || type.IsPrimitive || type.IsEnum || type == typeof(string) || type == typeof(DateTime) || type == typeof(Guid) || type == typeof(Version) || type == typeof(TimeSpan) || type == typeof(decimal)))
+				if (type != null && (type == typeof(CommonUtil.Payload) || type.IsPrimitive || type.IsEnum || type == typeof(string) || type == typeof(DateTime) || type == typeof(Guid) || type == typeof(Version) || type == typeof(TimeSpan) || type == typeof(decimal)))
 				{
 					return type;
 				}

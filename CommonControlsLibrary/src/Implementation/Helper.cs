@@ -111,7 +111,7 @@ namespace CommonControlsLibrary.Implementation
             foreach (string part in versions)
             {
                 if (Int32.TryParse(part, out localVersionNo))
-                    numVersionNo = numVersionNo + localVersionNo;
+                    numVersionNo = numVersionNo * 1000 + localVersionNo;
                 i++;
                 if (i == 3)
                     break;
