@@ -150,6 +150,10 @@ public class BusinessSystemExternalControlsTests : IDisposable
         server.Actions.Add(new Noah4Action { ID = 400, SessionID = 40 });
         browser.ActionAdded(new BusinessAPIEventArg(BusinessAPI.NOAHEventType.NoahEvtActionAdded) { SessionId = 40 });
         Assert.Equal(new[] { 10, 30, 40 }, browser.SessionList.Select(s => s.ID));
+
+        server.Actions.Single(a => a.ID == 300).Description = "Changed";
+        browser.ActionUpdated(new BusinessAPIEventArg(BusinessAPI.NOAHEventType.EventTypeActionUpdated) { SessionId = 30, ActionId = 300 }, api.CurrentPatient.Sessions.Single(s => s.ID == 30).Actions.Single());
+        Assert.Equal("Changed", browser.SessionList.Single(s => s.ID == 30).Actions.Single().Description);
     }
 
     [Fact]

@@ -279,7 +279,7 @@ namespace BusinessSystemExternalControlsLibrary.ViewModel
                 Action ac = GetActionFromSession(args.SessionId, args.ActionId);
                 if (ac != null)
                 {
-                    ac = action;
+                    ActionAdded(args);
                 }
             }
             catch (Exception e)
