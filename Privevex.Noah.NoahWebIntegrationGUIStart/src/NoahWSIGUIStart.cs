@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using System.ServiceModel;
 using System.ServiceModel.Channels;
 using System.ServiceModel.Description;
@@ -20,6 +21,7 @@ namespace Privevex.Noah.NoahWebIntegrationGUIStart
         /// <summary>
         /// Returns back all bespids
         /// </summary>
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public PatientsBespid GetPatientByFirstLastName(string firstname, string lastname)
         {
             PatientsBespid patientBespids = new PatientsBespid();
@@ -49,6 +51,7 @@ namespace Privevex.Noah.NoahWebIntegrationGUIStart
         /// <summary>
         /// if Noah4 is not in smartlaunch mode this method will return status code -1 in patient id
         /// </summary>
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public Patient SetPatientByBESPID(string bespid)
         {
             Patient patient = new Patient();
@@ -75,6 +78,7 @@ namespace Privevex.Noah.NoahWebIntegrationGUIStart
         /// <summary>
         /// If patient is already loaded in Noah Smartlaunch mode, Noah will not clear the patient and will not launch a new GUI
         /// </summary>
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public Patient SetPatientByBESPIDAandStartsGUI(string bespid)
         {
             Patient patient = new Patient();
@@ -106,6 +110,7 @@ namespace Privevex.Noah.NoahWebIntegrationGUIStart
         /// <summary>
         ///  starts the Noah4 GUI
         /// </summary>
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public StartResult StartsGUI()
         {
             StartResult startResult = new StartResult();
@@ -224,9 +229,11 @@ namespace Privevex.Noah.NoahWebIntegrationGUIStart
             catch (Exception er)
             {
                 log.Error("NoahAPIConnection.GetNoahClientConnection: ", er);
+                _NoahClient = null;
             }
         }
 
+        [MethodImpl(MethodImplOptions.Synchronized)]
         private void _Timer_Elapsed(object sender, System.Timers.ElapsedEventArgs e)
         {
             if (log.IsDebugEnabled)

@@ -6,7 +6,7 @@ namespace torlaLin
     using System.Runtime.InteropServices;
     using System.Runtime.InteropServices.CustomMarshalers;
 
-    [Guid("F583A953-25B8-4CBF-9AAC-EE3B32067897"), CoClass(typeof(AddressesClass))]
+    [Guid("F61DB0AA-4595-42F3-97D1-5B2D8BC946D4"), CoClass(typeof(AddressesClass))]
     public interface Addresses : IAddresses
     {
     }
